@@ -1,0 +1,47 @@
+using System;
+using System.Net;
+using System.Collections.Specialized;
+
+using UnityEngine;
+
+public class FPSMemStoreWeb : FPSMemStoreAbstract {
+
+	public string WebStoreAddress;
+
+	public override void Store (FPSMemRecord[] records)
+	{
+		foreach( var record in records )
+		{
+			Store (record);
+		}
+	}
+
+	private void Store(FPSMemRecord record)
+	{
+		var wc = CreateWebClient();
+		var postParams = CreateParams(record);
+		// Each record goes out on its own client without waiting for the reply; the new GUID only
+		// tags the async call. WebStoreAddress must be an absolute URI or the Uri constructor
+		// throws.
+		wc.UploadValuesAsync(new Uri(WebStoreAddress), "POST", postParams, Guid.NewGuid().ToString());
+
+	}
+
+	private WebClient CreateWebClient()
+	{
+		var wc = new WebClient();
+		return wc;
+	}
+	
+	private NameValueCollection CreateParams(FPSMemRecord record)
+	{
+		var postParams = new NameValueCollection();
+		
+		foreach(var pair in record.Data())
+		{
+			postParams.Add(pair.Key, pair.Value.ToString());
+		}
+		
+		return postParams;
+	}
+}

@@ -1,0 +1,3 @@
+namespace PlayHaven {
+    public delegate void DidDisplayContentHandler(int requestId);
+}

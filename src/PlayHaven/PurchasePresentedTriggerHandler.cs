@@ -1,0 +1,3 @@
+namespace PlayHaven {
+    public delegate void PurchasePresentedTriggerHandler(int requestId, Purchase purchase);
+}

@@ -1,0 +1,3 @@
+namespace PlayHaven {
+    public delegate void RequestRegisteredHandler(int requestId);
+}
