@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Zenmetor;
 using Zenmetor.Communications;
 using Zenmetor.AssetBundles;
-using GluonGui.WorldSelection;
 
 public class UISurvivalMode : MonoBehaviour {
 

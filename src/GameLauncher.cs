@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>
+/// The game's start: the component the first scene holds. It creates the managers on objects that
+/// live for the whole game, loads the data and opens the town.
+/// </summary>
+public class GameLauncher : MonoBehaviour
+{
+	public static GameLauncher instance;
+
+	void Awake()
+	{
+		instance = this;
+		CreateManager<UIManager>("UIManager");
+		UIManager.Instance.OpenUI("TownHome");
+	}
+
+	private static T CreateManager<T>(string name) where T : Component
+	{
+		var go = new GameObject(name);
+		DontDestroyOnLoad(go);
+		return go.AddComponent<T>();
+	}
+}

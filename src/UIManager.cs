@@ -1,0 +1,84 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Opens and closes the screens by name. Each screen is built from its entry in UIViews; a name with
+/// no entry opens as a blank placeholder. The last screen opened is the current one.
+/// </summary>
+public class UIManager : MonoBehaviour
+{
+	public static UIManager Instance { get; private set; }
+
+	private readonly List<GameObject> _opened = new List<GameObject>();
+
+	void Awake()
+	{
+		Instance = this;
+	}
+
+	/// <summary>The open screens, oldest first.</summary>
+	public GameObject[] OpenedUIs
+	{
+		get
+		{
+			_opened.RemoveAll(ui => !ui);
+			return _opened.ToArray();
+		}
+	}
+
+	public string CurrentUI
+	{
+		get
+		{
+			GameObject[] opened = OpenedUIs;
+			return opened.Length > 0 ? opened[opened.Length - 1].name : null;
+		}
+	}
+
+	public bool OpenUI(string name)
+	{
+		GameObject ui = GetUI(name);
+		if (ui != null)
+		{
+			// Opening an open screen brings it to the front.
+			_opened.Remove(ui);
+			_opened.Add(ui);
+			return true;
+		}
+		// Built inactive, so that the screen's scripts wake with their fields set, as from a prefab.
+		ui = UIViews.Build(name);
+		ui.name = name;
+		ui.transform.parent = transform;
+		_opened.Add(ui);
+		ui.SetActive(true);
+		return true;
+	}
+
+	public void CloseUI(string name)
+	{
+		GameObject ui = GetUI(name);
+		if (ui == null)
+		{
+			return;
+		}
+		_opened.Remove(ui);
+		Destroy(ui);
+	}
+
+	public bool IsUIOpened(string name)
+	{
+		return GetUI(name) != null;
+	}
+
+	public GameObject GetUI(string name)
+	{
+		foreach (GameObject ui in OpenedUIs)
+		{
+			if (ui.name == name)
+			{
+				return ui;
+			}
+		}
+		return null;
+	}
+}

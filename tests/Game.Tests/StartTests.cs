@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class StartTests
+	{
+		[Fact]
+		public void TheStartOpensTheTownAsAPlaceholder()
+		{
+			using (var game = new TestGame())
+			{
+				string shown = game.Run("show");
+				Assert.Contains("screen TownHome", shown);
+				Assert.Equal("TownHome", UIManager.Instance.CurrentUI);
+				Assert.Single(game.Find("TownHome").GetComponents<Component>());
+			}
+		}
+
+		[Fact]
+		public void ScreensOpenToTheFrontAndClose()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("open Quest", "open Skills", "open Quest");
+				Assert.Equal("Quest", UIManager.Instance.CurrentUI);
+				UIManager.Instance.CloseUI("Quest");
+				PlayerLoop.Frame();
+				Assert.False(UIManager.Instance.IsUIOpened("Quest"));
+				Assert.Equal("Skills", UIManager.Instance.CurrentUI);
+			}
+		}
+	}
+
+	public class FPSMemTests
+	{
+		[Fact]
+		public void TheSamplerLogsOneRecordASecond()
+		{
+			using (var game = new TestGame())
+			{
+				string log = game.Run("open FPSMem", "wait 3");
+				string[] lines = log.Split('\n').Where(l => l.StartsWith("timestamp: ")).ToArray();
+				Assert.Equal(3, lines.Length);
+				Assert.Matches(@"^timestamp: .+, fps: (20|19\.9+\d*), mem: \d+, platform: \w+Player, scene: Game\s*$", lines[0]);
+			}
+		}
+
+		[Fact]
+		public async System.Threading.Tasks.Task TheWebStorePostsTheSameKeys()
+		{
+			using (var listener = new HttpListener())
+			{
+				int port = new Random().Next(20000, 40000);
+				listener.Prefixes.Add("http://127.0.0.1:" + port + "/fpsmem/");
+				listener.Start();
+				Environment.SetEnvironmentVariable("GAME_FPSMEM_URL", "http://127.0.0.1:" + port + "/fpsmem/");
+				try
+				{
+					using (var game = new TestGame())
+					{
+						var received = listener.GetContextAsync();
+						game.Run("open FPSMem", "wait 1");
+						Assert.Same(received, await System.Threading.Tasks.Task.WhenAny(received, System.Threading.Tasks.Task.Delay(10000)));
+						HttpListenerContext context = await received;
+						string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+						context.Response.Close();
+						var keys = body.Split('&').Select(p => p.Split('=')[0]).ToArray();
+						Assert.Equal(new[] { "timestamp", "fps", "mem", "platform", "scene" }, keys);
+					}
+				}
+				finally
+				{
+					Environment.SetEnvironmentVariable("GAME_FPSMEM_URL", null);
+				}
+			}
+		}
+
+		[Fact]
+		public void WithoutAnAddressTheWebStoreIsLeftOut()
+		{
+			using (var game = new TestGame())
+			{
+				string log = game.Run("open FPSMem", "wait 1");
+				Assert.False(game.Find("FPSMem").GetComponent<FPSMemStoreWeb>().enabled);
+				Assert.DoesNotContain("Error", log);
+			}
+		}
+	}
+
+	public class PhotonSampleTests
+	{
+		[Fact]
+		public void InstantiationLaysAGridOfBricks()
+		{
+			using (var game = new TestGame())
+			{
+				string shown = game.Run("open Instantiation", "show");
+				var bricks = PlayerLoop.Roots.Where(g => g.name == "Brick(Clone)").Select(g => g.transform.position).ToList();
+				Assert.Equal(25, bricks.Count);
+				Assert.Contains(new Vector3(4, 1, 0), bricks);
+				Assert.Equal(bricks.Count, bricks.Distinct().Count());
+				Assert.Contains("object Brick(Clone) at (4.0, 4.0, 0.0)", shown);
+			}
+		}
+
+		[Fact]
+		public void SpawnBoxGivesTheCloneItsViewId()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("open AllocateTest", "send AllocateTest SpawnBox 7 1,2,3");
+				GameObject box = PlayerLoop.Roots.Single(g => g.name == "Cube(Clone)");
+				Assert.Equal(new Vector3(1, 2, 3), box.transform.position);
+				Assert.Equal(7, box.GetComponent<PhotonView>().viewID);
+			}
+		}
+
+		[Fact]
+		public void TheRemoteCopyReadsWhatTheOwnerWrites()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("open AllocateSerialize");
+				game.Find("AllocateSerialize/Mine").GetComponent<AllocateSerialize>().currentHealth = 42;
+				string shown = game.Run("wait 0.05", "show");
+				Assert.Equal(42, game.Find("AllocateSerialize/Remote").GetComponent<AllocateSerialize>().currentHealth);
+				Assert.Contains("AllocateSerialize/Remote AllocateSerialize currentHealth=42", shown);
+			}
+		}
+	}
+}
