@@ -67,21 +67,29 @@ public static class Program
 		}
 	}
 
-	// Words split on spaces; "quoted words" stay one.
+	// Words split on spaces; "quoted words" stay one, and \" is a quote inside them.
 	private static List<string> Split(string line)
 	{
 		var words = new List<string>();
-		foreach (string part in line.Trim().Split('"'))
+		var word = new System.Text.StringBuilder();
+		bool quoted = false, any = false;
+		for (int i = 0; i < line.Length; i++)
 		{
-			words.Add(part);
+			char c = line[i];
+			if (c == '\\' && i + 1 < line.Length && line[i + 1] == '"') word.Append(line[++i]);
+			else if (c == '"') quoted = !quoted;
+			else if (c == ' ' && !quoted)
+			{
+				if (any) words.Add(word.ToString());
+				word.Clear();
+				any = false;
+				continue;
+			}
+			else word.Append(c);
+			any = true;
 		}
-		var result = new List<string>();
-		for (int i = 0; i < words.Count; i++)
-		{
-			if (i % 2 == 1) result.Add(words[i]);
-			else result.AddRange(words[i].Split(' ', StringSplitOptions.RemoveEmptyEntries));
-		}
-		return result;
+		if (any) words.Add(word.ToString());
+		return words;
 	}
 
 	/// <summary>An object by path: an open screen's name, or a root object's, then the names below it.</summary>
@@ -96,7 +104,8 @@ public static class Program
 
 	/// <summary>
 	/// Calls the method on the first script of the object that has it, as a tap or a network message
-	/// does; each argument is read as the parameter's type. "GUI" taps or types into the test screens.
+	/// does, or a static method of the class of that name; each argument is read as the parameter's
+	/// type, and what the method returns is printed. "GUI" taps or types into the test screens.
 	/// </summary>
 	public static void Send(string path, string method, string[] args)
 	{
@@ -107,7 +116,15 @@ public static class Program
 			return;
 		}
 		GameObject go = Find(path);
-		if (go == null) throw new ArgumentException("no object " + path);
+		if (go == null)
+		{
+			Type type = typeof(GameLauncher).Assembly.GetType(path);
+			MethodInfo m = type == null ? null : type.GetMethods(BindingFlags.Static | BindingFlags.Public)
+				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+			if (m == null) throw new ArgumentException("no object " + path);
+			Call(m, null, args);
+			return;
+		}
 		foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
 		{
 			for (Type t = script.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
@@ -115,8 +132,7 @@ public static class Program
 				MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
 				if (m == null) continue;
-				object[] values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
-				object result = m.Invoke(script, values);
+				object result = Call(m, script, args);
 				if (result is System.Collections.IEnumerator) script.StartCoroutine((System.Collections.IEnumerator)result);
 				return;
 			}
@@ -124,9 +140,30 @@ public static class Program
 		throw new ArgumentException("no method " + method + " with " + args.Length + " arguments on " + path);
 	}
 
+	private static object Call(MethodInfo m, object target, string[] args)
+	{
+		object[] values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
+		object result = m.Invoke(target, values);
+		if (m.ReturnType != typeof(void) && !(result is System.Collections.IEnumerator)) Console.WriteLine("=> " + Format(result));
+		return result;
+	}
+
+	// A value as text: a list item by item, a plain record by its public fields.
+	private static string Format(object value)
+	{
+		if (value == null) return "null";
+		if (value is Array) return "[" + string.Join(", ", ((Array)value).Cast<object>().Select(Format)) + "]";
+		Type type = value.GetType();
+		if (type.IsPrimitive || value is string || type.IsEnum || value is UnityEngine.Object || type.Namespace == "UnityEngine") return value.ToString();
+		FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public);
+		if (fields.Length == 0) return value.ToString();
+		return "{" + string.Join(" ", fields.Select(f => f.Name + "=" + f.GetValue(value))) + "}";
+	}
+
 	private static object Parse(string text, Type type)
 	{
 		if (type == typeof(string)) return text;
+		if (text == "null" && !type.IsValueType) return null;
 		if (type == typeof(Vector3))
 		{
 			float[] v = text.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
@@ -137,13 +174,18 @@ public static class Program
 		return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	/// <summary>Prints each open screen with its labels, buttons and scripts' values, then the scene's other objects and the test screens' controls.</summary>
+	/// <summary>Prints each open screen and message box with its labels, buttons and scripts' values, then the scene's other objects and the test screens' controls.</summary>
 	public static void Show()
 	{
 		foreach (GameObject ui in UIManager.Instance.OpenedUIs)
 		{
 			Console.WriteLine("screen " + ui.name);
 			ShowTree(ui, ui.name);
+		}
+		foreach (GameObject box in UIMessageBoxManager.Instance.OpenedBoxes)
+		{
+			Console.WriteLine("box " + box.name);
+			ShowTree(box, "UIMessageBoxManager/" + box.name);
 		}
 		foreach (GameObject go in PlayerLoop.Roots)
 		{
@@ -161,6 +203,7 @@ public static class Program
 	private static void ShowTree(GameObject go, string path)
 	{
 		if (!go.activeSelf) return;
+		if (go.GetComponents<Component>().Length == 1 && go.transform.childCount == 0) Console.WriteLine("  " + path + " (blank)");
 		var label = go.GetComponent<UILabel>();
 		if (label != null) Console.WriteLine("  " + path + ": " + label.text);
 		if (go.GetComponent<UIButtonMessage>() != null || go.GetComponent<UIImageButton>() != null || go.GetComponent<UIButton>() != null)

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Zenmetor.Plugins.AStats;
-using Zenmetor.Plugins.ASocial.PlayGameServices;
 using zenmetor.Telbeto;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using zenmetor.Telbeto;
-using zenmetor.Telbeto.error;
-using zenmetor.Telbeto.util;
 
 /// <summary>
 /// Developer test screen that signs in, sends free text to a named custom game server and shows the

@@ -266,7 +266,7 @@ public class CgsTest : MonoBehaviour
 			{
 				// The item's rarity has to be one of white up to num. Any other value has no key
 				// in lootStat, and the += throws.
-				string rarity = ((EnumRareLevel)SurvivalModeTest.Instance.GetItemData(l.itemId)._rareLevel).ToString();
+				string rarity = ((EnumRareLevel)CgsTest.Instance.GetItemData(l.itemId)._rareLevel).ToString();
 				lootStat[rarity] += l.count;
 				enemyLootTotalCount += l.count;
 			}
@@ -518,6 +518,7 @@ public class CgsTest : MonoBehaviour
 	
 	void Start()
 	{
+		ReadSettings();
 		Initialize();
 		_itemDataManager= new ItemDataManager();
 		_itemDataManager.SetData(_itemDataList);
@@ -600,6 +601,7 @@ public class CgsTest : MonoBehaviour
 		
 		ProcessSettings();
 		ProcessCommand();
+		ProcessCommands();
 		
 		GUILayout.EndVertical();
 		GUILayout.EndArea();

@@ -2,15 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Zenmetor.Localization;
 using Zenmetor.Plugins;
 using zenmetor.Telbeto;
 using Zenmetor.Utils;
-using Zenmetor.Financial;
-using Zenmetor.AnimationSystem;
 using Zenmetor.AssetBundles;
-using Zenmetor.UI;
-using Zenmetor.AudioSystem;
 
 
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Zenmetor.Financial;
-using Zenmetor.Localization;
 
 /// <summary>
 /// Global debug switches read as statics by other code. The component itself holds no behaviour.

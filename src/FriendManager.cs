@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using zenmetor.Telbeto;
-using zenmetor.Telbeto.Internal;
 using Zenmetor.Utils;
 
 /// <summary>

@@ -12,6 +12,16 @@ public class GameLauncher : MonoBehaviour
 	{
 		instance = this;
 		CreateManager<UIManager>("UIManager");
+		CreateManager<UIMessageBoxManager>("UIMessageBoxManager");
+		CreateManager<DataManager>("DataManager");
+		CreateManager<StoreDataManager>("StoreDataManager");
+		CreateManager<PlayerInfoManager>("PlayerInfoManager");
+		CreateManager<GameManager>("GameManager");
+		CreateManager<PluginManager>("PluginManager");
+		CreateManager<GluonManager>("GluonManager");
+		CreateManager<ConnectManager>("ConnectManager");
+		CreateManager<Zenmetor.Gameplay.ChatManager>("ChatManager");
+		AndroidPluginsManager.Instance.Initialize();
 		UIManager.Instance.OpenUI("TownHome");
 	}
 

@@ -1,4 +1,3 @@
-using Zenmetor.Localization;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Zenmetor.Localization;
 
 public class UIEnterLevel : MonoBehaviour
 {

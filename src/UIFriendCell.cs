@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using zenmetor.Telbeto;
-using zenmetor.Telbeto.Internal;
 
 public class UIFriendCell : MonoBehaviour 
 {

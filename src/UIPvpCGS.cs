@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Zenmetor.Plugins.AChart;
 
 /// <summary>
 /// Lobby screen for PvP: loads rating data from the game server, checks level, gear and skills

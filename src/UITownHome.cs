@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Diagnostics;
 using UnityEngine;
 
-using com.zenmetor.plugins.acommon;
 using zenmetor;
 using zenmetor.Telbeto;
 using AJavaTools;

@@ -14,6 +14,10 @@ public static class UIViews
 		{ "Instantiation", ui => ui.AddComponent<Instantiation>().brick = Prefab("Brick").transform },
 		{ "AllocateTest", ui => ui.AddComponent<AllocateTest>().cubePrefab = Prefab("Cube", typeof(PhotonView)).transform },
 		{ "AllocateSerialize", BuildAllocateSerialize },
+		{ "TestAuthenticate", ui => ui.AddComponent<TestAuthenticate>() },
+		{ "CGS", ui => ui.AddComponent<CGS>() },
+		{ "CgsTest", ui => ui.AddComponent<CgsTest>()._itemDataList = new[] { Resources.Load<ItemDataList>("ItemDataList") } },
+		{ "DynamicAssets", ui => Resources.Load<DynamicAssetLoader>("DynamicAssetLoader").LoadAllAssets(ui.transform) },
 	};
 
 	private static GameObject _prefabs;

@@ -33,12 +33,12 @@ public class WhisperChat : IChatChannel
 
     public override void Join()
     {
-        GluonClient.Instance.SubscribeToMessage(typeof(ReceivePrivateMessageNotification), OnReceivePrivateMsg);
+        TelbetoClient.Instance.SubscribeToMessage(typeof(ReceivePrivateMessageNotification), OnReceivePrivateMsg);
     }
 
     public override void Leave()
     {
-        GluonClient.Instance.UnsubscribeFromMessage(typeof(ReceivePrivateMessageNotification), OnReceivePrivateMsg);
+        TelbetoClient.Instance.UnsubscribeFromMessage(typeof(ReceivePrivateMessageNotification), OnReceivePrivateMsg);
     }
 
     public override void Reset()

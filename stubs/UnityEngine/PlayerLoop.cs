@@ -80,6 +80,7 @@ namespace UnityEngine
 			_toDestroy.Clear();
 			Time.Reset();
 			Application.isQuitting = false;
+			PlayerPrefs.Forget();
 			GUI.BeginFrame();
 			GUI.EndFrame();
 		}

@@ -35,6 +35,9 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out v) && v[0] == type ? v.Substring(2) : null;
 		}
 
+		// A new start of the game reads the file again.
+		internal static void Forget() { _values = null; }
+
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }

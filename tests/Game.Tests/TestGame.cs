@@ -13,11 +13,18 @@ namespace Game.Tests
 		private readonly StringWriter _out = new StringWriter();
 		private readonly TextWriter _console = Console.Out;
 
-		public TestGame()
+		/// <summary>The data folder of this run; a later run given it starts on the same device.</summary>
+		public readonly string DataPath;
+
+		public TestGame() : this(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"))) { }
+
+		public TestGame(string dataPath)
 		{
 			PlayerLoop.Reset();
-			string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+			zenmetor.Telbeto.Server.GameServer.Reset();
+			zenmetor.Telbeto.Gluon.Reset();
+			DataPath = dataPath;
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
 			Console.SetOut(_out);
 			Program.Start();
 		}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>A data file of items.</summary>
+public class ItemDataList : ScriptableObject
+{
+	public ItemData[] _dataList;
+}

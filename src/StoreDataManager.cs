@@ -1,0 +1,49 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Serves the store data of Resources/StoreData.json: one store list for each language.
+/// </summary>
+public class StoreDataManager : MonoBehaviour
+{
+	public static StoreDataManager Instance { get; private set; }
+
+	private readonly List<StoreDataForLanuage> _languages = new List<StoreDataForLanuage>();
+
+	void Awake()
+	{
+		Instance = this;
+		var asset = Resources.Load("StoreData") as TextAsset;
+		var list = asset == null ? null : Zenmetor.Utils.EW3Json.jsonDecode(asset.text) as ArrayList;
+		if (list == null)
+		{
+			return;
+		}
+		foreach (Hashtable entry in list)
+		{
+			var language = new StoreDataForLanuage();
+			language.LoadFrom(entry);
+			_languages.Add(language);
+		}
+	}
+
+	/// <summary>The store list of the current language, else the first one.</summary>
+	public StoreDataList GetStoreDataListByCurrentLanguage()
+	{
+		foreach (StoreDataForLanuage language in _languages)
+		{
+			if (language._language == Localization.instance.currentLanguage)
+			{
+				return language._storeDataList;
+			}
+		}
+		return _languages.Count > 0 ? _languages[0]._storeDataList : ScriptableObject.CreateInstance<StoreDataList>();
+	}
+
+	/// <summary>The US dollar price of an in-app purchase, 0 for an unknown one.</summary>
+	public double GetIapPriceById(string iapId)
+	{
+		return GetStoreDataListByCurrentLanguage().GetIAPKontagentPrice(iapId);
+	}
+}

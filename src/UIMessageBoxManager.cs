@@ -1,0 +1,132 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public enum MB_TYPE
+{
+	MB_OK,
+	MB_OKCANCEL,
+	MB_YESNO,
+	MB_CANCEL,
+	MB_WAITING,
+	MB_INPUT,
+}
+
+public enum ID_BUTTON
+{
+	ID_OK,
+	ID_CANCEL,
+	ID_YES,
+	ID_NO,
+}
+
+/// <summary>
+/// Shows the message boxes: each is an object with its title, text and the buttons of its type, kept
+/// under this manager until a button closes it (or the code does).
+/// </summary>
+public class UIMessageBoxManager : MonoBehaviour
+{
+	public static UIMessageBoxManager Instance { get; private set; }
+
+	private readonly List<GameObject> _boxes = new List<GameObject>();
+
+	void Awake()
+	{
+		Instance = this;
+	}
+
+	/// <summary>The open boxes, oldest first.</summary>
+	public GameObject[] OpenedBoxes
+	{
+		get
+		{
+			_boxes.RemoveAll(box => !box);
+			return _boxes.ToArray();
+		}
+	}
+
+	public bool hasBoxOpening()
+	{
+		return OpenedBoxes.Length > 0;
+	}
+
+	public GameObject ShowMessageBox(string text, string title, MB_TYPE type)
+	{
+		return ShowMessageBox(text, title, type, null, false);
+	}
+
+	public GameObject ShowMessageBox(string text, string title, MB_TYPE type, UIMessageBox.OnClickCallback callback)
+	{
+		return ShowMessageBox(text, title, type, callback, false);
+	}
+
+	/// <summary>A box of the type's buttons; the button pressed closes it and is passed to the callback.</summary>
+	public GameObject ShowMessageBox(string text, string title, MB_TYPE type, UIMessageBox.OnClickCallback callback, bool onTop)
+	{
+		var go = new GameObject("MessageBox");
+		go.SetActive(false);
+		go.transform.parent = transform;
+		var box = go.AddComponent<UIMessageBox>();
+		box._title = AddLabel(go, "Title", title);
+		box._text = AddLabel(go, "Text", text);
+		box._callback = callback;
+		switch (type)
+		{
+			case MB_TYPE.MB_OK:
+				AddButton(go, "OK", "OnClickOK");
+				break;
+			case MB_TYPE.MB_OKCANCEL:
+				AddButton(go, "OK", "OnClickOK");
+				AddButton(go, "Cancel", "OnClickCancel");
+				break;
+			case MB_TYPE.MB_YESNO:
+				AddButton(go, "Yes", "OnClickYes");
+				AddButton(go, "No", "OnClickNo");
+				break;
+			case MB_TYPE.MB_CANCEL:
+				AddButton(go, "Cancel", "OnClickCancel");
+				break;
+		}
+		_boxes.Add(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	/// <summary>The box for a custom game server error code, with the code's text.</summary>
+	public GameObject ShowCGSErrorMessageBox(string errorCode)
+	{
+		return ShowCGSErrorMessageBox(errorCode, null);
+	}
+
+	public GameObject ShowCGSErrorMessageBox(string errorCode, UIMessageBox.OnClickCallback callback)
+	{
+		return ShowMessageBox(Localization.instance.Get("IDS_CGS_ERROR_" + errorCode), Localization.instance.Get("IDS_MESSAGE_TITLE_GLOBAL"), MB_TYPE.MB_OK, callback, true);
+	}
+
+	public void CloseMessageBox(GameObject box)
+	{
+		if (box == null)
+		{
+			return;
+		}
+		_boxes.Remove(box);
+		Destroy(box);
+	}
+
+	private static UILabel AddLabel(GameObject box, string name, string text)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = box.transform;
+		var label = go.AddComponent<UILabel>();
+		label.text = text;
+		return label;
+	}
+
+	private static void AddButton(GameObject box, string name, string functionName)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = box.transform;
+		var message = go.AddComponent<UIButtonMessage>();
+		message.target = box;
+		message.functionName = functionName;
+	}
+}

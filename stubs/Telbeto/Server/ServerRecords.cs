@@ -1,0 +1,94 @@
+// Stand-in for the game's server (in-process, behind the zenmetor.Telbeto SDK stand-in): the
+// records it keeps in memory, the link to the device, and the error a request fails with.
+using System;
+using System.Collections.Generic;
+using zenmetor.Telbeto;
+
+namespace zenmetor.Telbeto.Server
+{
+	public class ServerPlayer
+	{
+		public const string HC = "hc";
+		public const string SC = "sc";
+
+		public string id;
+		public string nickName = string.Empty;
+		public Dictionary<string, string> attributes = new Dictionary<string, string>();
+		private Dictionary<string, int> _currencies = new Dictionary<string, int> { { HC, 0 }, { SC, 0 } };
+
+		public int hc { get { return GetCurrency(HC); } }
+		public int sc { get { return GetCurrency(SC); } }
+
+		/// <summary>The balance of "hc" (hard currency) or "sc" (soft currency).</summary>
+		public int GetCurrency(string currency)
+		{
+			if (!_currencies.ContainsKey(currency)) throw new ArgumentException("unknown currency " + currency);
+			return _currencies[currency];
+		}
+
+		/// <summary>Adds amount (negative to take) and returns the new balance.</summary>
+		public int AddCurrency(string currency, int amount)
+		{
+			return _currencies[currency] = GetCurrency(currency) + amount;
+		}
+
+		public PlayerInfo ToPlayerInfo()
+		{
+			return new PlayerInfo(id, nickName);
+		}
+	}
+
+	public class ServerMail
+	{
+		public string id;
+		public string fromId;	// null or empty: sent by the game itself
+		public string toId;
+		public string subject;
+		public string body;
+		public List<string> tags = new List<string>();
+		public DateTime createDate;
+		public bool isRead;
+		internal long seq;		// send order, for mails sent in the same tick
+
+		public MailMessage ToMailMessage()
+		{
+			return new MailMessage(id, GameServer.InfoOf(fromId), GameServer.InfoOf(toId), subject, body, isRead, createDate, new List<string>(tags));
+		}
+	}
+
+	/// <summary>A group (a guild: type "clan"): members by player id with their role, and attributes.</summary>
+	public class ServerGroup
+	{
+		public string name;
+		public string type;
+		public Dictionary<string, string> members = new Dictionary<string, string>();
+		public Dictionary<string, object> attributes = new Dictionary<string, object>();
+	}
+
+	/// <summary>The device's link to the server: who is signed in on it, and where pushes go.</summary>
+	internal class Connection
+	{
+		internal string playerId;
+		internal bool open = true;
+		internal Action<object> onPush;
+		internal Action onClosed;
+	}
+
+	/// <summary>A request the server refuses; errorType and description go into the reply.</summary>
+	public class ServerError : Exception
+	{
+		public ErrorType errorType;
+		// A custom game server failure's reply text ({"error_code": N, "op_type": ...}).
+		public string payload;
+
+		public ServerError(ErrorType errorType, string description) : this(errorType, description, null)
+		{
+		}
+
+		public ServerError(ErrorType errorType, string description, string payload) : base(description)
+		{
+			this.errorType = errorType;
+			this.payload = payload;
+		}
+	}
+}
