@@ -206,6 +206,8 @@ public static class Program
 		if (go.GetComponents<Component>().Length == 1 && go.transform.childCount == 0) Console.WriteLine("  " + path + " (blank)");
 		var label = go.GetComponent<UILabel>();
 		if (label != null) Console.WriteLine("  " + path + ": " + label.text);
+		var sprite = go.GetComponent<UISprite>();
+		if (sprite != null && go.transform.childCount == 0) Console.WriteLine("  " + path + " (sprite " + sprite.spriteName + ")");
 		if (go.GetComponent<UIButtonMessage>() != null || go.GetComponent<UIImageButton>() != null || go.GetComponent<UIButton>() != null)
 		{
 			Console.WriteLine("  [" + path + "]");

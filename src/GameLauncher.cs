@@ -21,6 +21,15 @@ public class GameLauncher : MonoBehaviour
 		CreateManager<GluonManager>("GluonManager");
 		CreateManager<ConnectManager>("ConnectManager");
 		CreateManager<Zenmetor.Gameplay.ChatManager>("ChatManager");
+		CreateManager<GluonCGSManager>("GluonCGSManager");
+		CreateManager<KontagentManager>("KontagentManager");
+		CreateManager<SoundManager>("SoundManager");
+		CreateManager<BackKeyManager>("BackKeyManager");
+		CreateManager<QuestManager>("QuestManager");
+		CreateManager<AndroidAchievementsManager>("AndroidAchievementsManager");
+		CreateManager<GuildManager>("GuildManager");
+		CreateManager<GiftManager>("GiftManager");
+		UIViews.Fill(CreateManager<UIRewardHint>("UIRewardHint"));
 		AndroidPluginsManager.Instance.Initialize();
 		UIManager.Instance.OpenUI("TownHome");
 	}

@@ -36,7 +36,8 @@ public class GameManager : MonoBehaviour
 
 	/// <summary>
 	/// Applies a server reward to the player's account: the server's new currency totals
-	/// ("hc_current", "sc_current"). A saved reward is written to the save data at once.
+	/// ("hc_current", "sc_current") and the items granted ("items": prop_id and count) into the
+	/// current profile's inventory. A saved reward is written to the save data at once.
 	/// </summary>
 	public void ParseCommonReward(Hashtable reward, bool save, string source)
 	{
@@ -52,6 +53,14 @@ public class GameManager : MonoBehaviour
 		if (reward["sc_current"] != null)
 		{
 			account.SoftCurrency = Convert.ToInt32(reward["sc_current"]);
+		}
+		ArrayList items = reward["items"] as ArrayList;
+		if (items != null)
+		{
+			foreach (Hashtable item in items)
+			{
+				account.CurPlayerProfile._playerInventory.AddItem((string)item["prop_id"], Convert.ToInt32(item["count"]));
+			}
 		}
 		if (save)
 		{

@@ -24,6 +24,10 @@ public class GluonManager : MonoBehaviour
 
 	private bool _signingIn;
 
+	/// <summary>The player's mail box and friends on the server.</summary>
+	public Mailbox Mailbox { get; private set; }
+	public FriendManager Friends { get; private set; }
+
 	/// <summary>The server's clock; the server runs on this machine.</summary>
 	public DateTime serverTime
 	{
@@ -33,6 +37,8 @@ public class GluonManager : MonoBehaviour
 	void Awake()
 	{
 		Instance = this;
+		Mailbox = new Mailbox();
+		Friends = new FriendManager();
 	}
 
 	void Start()

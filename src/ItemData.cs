@@ -6,4 +6,9 @@ public class ItemData
 {
 	public string _id;
 	public int _rareLevel;
+	public ItemType _type;
+	/// <summary>The class that can use it, for class-only items.</summary>
+	public int _class;
+	/// <summary>PvP power; above 0 the item is a PvP item.</summary>
+	public int _pvpPower;
 }

@@ -120,7 +120,7 @@ public class MultiUseMailMessage : MailMessage
 			default:
                 break;
 		}
-        TelbetoManager.Instance.Mailbox.RequestDeleteMail(this.id);
+        GluonManager.Instance.Mailbox.RequestDeleteMail(this.id);
     }
 
 	MessageType GetMessageTypeFromTag(string s)

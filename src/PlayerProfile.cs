@@ -14,6 +14,7 @@ public class PlayerProfile
 	public int _currentSC;
 	public List<string> _equipment = new List<string>();
 	public List<string> _items = new List<string>();
+	public PlayerInventory _playerInventory = new PlayerInventory();
 	public Dictionary<string, int> _tutorialStates = new Dictionary<string, int>();
 
 	public delegate void OnProfileChanged(PlayerProfile profile);
@@ -52,6 +53,11 @@ public class PlayerProfile
 		_equipment = new List<string>(target._equipment);
 		_items = new List<string>(target._items);
 		_tutorialStates = new Dictionary<string, int>(target._tutorialStates);
+		_playerInventory = new PlayerInventory();
+		foreach (ItemInventory item in target._playerInventory._inventory)
+		{
+			_playerInventory.AddItem(item._itemDataId, item._amount);
+		}
 	}
 
 	/// <summary>The state of a tutorial shown once (2 when done), 0 when not started.</summary>

@@ -17,4 +17,25 @@ public static class TimeUtils
 		}
 		return new DateTime(n[0], n[1], n[2], n[3], n[4], n[5]);
 	}
+
+	/// <summary>The local time of a Unix timestamp in seconds.</summary>
+	public static DateTime ConvertFromUnixTimestamp(double timestamp)
+	{
+		return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(timestamp).ToLocalTime();
+	}
+
+	/// <summary>How long ago a player was last in the game, in minutes, hours or days.</summary>
+	public static string GetLastLoginTimeText(DateTime lastLogin)
+	{
+		TimeSpan ago = GluonManager.Instance.serverTime - lastLogin;
+		if (ago.TotalHours < 1)
+		{
+			return string.Format(Localization.instance.Get("IDS_LAST_LOGIN_MINUTES"), Math.Max(1, (int)ago.TotalMinutes));
+		}
+		if (ago.TotalDays < 1)
+		{
+			return string.Format(Localization.instance.Get("IDS_LAST_LOGIN_HOURS"), (int)ago.TotalHours);
+		}
+		return string.Format(Localization.instance.Get("IDS_LAST_LOGIN_DAYS"), (int)ago.TotalDays);
+	}
 }

@@ -14,8 +14,8 @@ public class UIMailDeleteHandler : MonoBehaviour {
     /// </summary>
     void OnClickOK()
     {
-        MultiUseMailMessage mail = TelbetoManager.Instance.Mailbox.ViewMail;
-        TelbetoManager.Instance.Mailbox.RequestDeleteMail(mail.id);
+        MultiUseMailMessage mail = GluonManager.Instance.Mailbox.ViewMail;
+        GluonManager.Instance.Mailbox.RequestDeleteMail(mail.id);
         UIManager.Instance.CloseUI("DeleteMail");
     }
 
@@ -29,7 +29,7 @@ public class UIMailDeleteHandler : MonoBehaviour {
     /// </summary>
     void OnActivateWarn(bool isActive)
     {
-        TelbetoManager.Instance.Mailbox.SetNoDeletionWarning(isActive);
+        GluonManager.Instance.Mailbox.SetNoDeletionWarning(isActive);
     }
     #endregion
 }

@@ -89,7 +89,7 @@ public class UIMailItem : MonoBehaviour, UITimer.UITimeUp {
     {
         // The read view takes its mail from ViewMail in OnEnable, so this must be set before
         // OpenUI.
-        TelbetoManager.Instance.Mailbox.ViewMail = _mail;
+        GluonManager.Instance.Mailbox.ViewMail = _mail;
         UIManager.Instance.OpenUI("ReadMail_Friend");
         SoundManager.Instance.PlaySoundEffect("menu_scroll");
     }
@@ -97,16 +97,16 @@ public class UIMailItem : MonoBehaviour, UITimer.UITimeUp {
     void OnClickDeleteMail()
     {
         // The delete dialog also reads ViewMail, so it is set whichever branch follows.
-        TelbetoManager.Instance.Mailbox.ViewMail = _mail;
+        GluonManager.Instance.Mailbox.ViewMail = _mail;
         // When the player has turned off the warning, delete at once without the confirmation
         // dialog.
-        if (! TelbetoManager.Instance.Mailbox.IsNoDeletionWarning())
+        if (! GluonManager.Instance.Mailbox.IsNoDeletionWarning())
         {
             UIManager.Instance.OpenUI("DeleteMail");
         }
         else
         {
-            TelbetoManager.Instance.Mailbox.RequestDeleteMail(_mail.id);
+            GluonManager.Instance.Mailbox.RequestDeleteMail(_mail.id);
         }
     }
     #endregion

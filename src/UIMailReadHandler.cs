@@ -58,12 +58,12 @@ public class UIMailReadHandler : MonoBehaviour, CGSCallback
 
         // ViewMail is set by the list item or delete handler before this view opens; if it is
         // null, the view is left as it was.
-        _mail = TelbetoManager.Instance.Mailbox.ViewMail;
+        _mail = GluonManager.Instance.Mailbox.ViewMail;
 		if(_mail != null)
 		{
 			// Opening the view marks the mail as read, which makes the list item show its delete
 			// button.
-			TelbetoManager.Instance.Mailbox.MarkMailAsRead(_mail);
+			GluonManager.Instance.Mailbox.MarkMailAsRead(_mail);
 			string date = Localization.instance.Get("IDS_MAIL_DATE");
 			// The localized date template takes the arguments year, month and day in that order.
 			_date.text = string.Format(date, _mail.createDate.Year, _mail.createDate.Month, _mail.createDate.Day);
@@ -304,19 +304,19 @@ public class UIMailReadHandler : MonoBehaviour, CGSCallback
     #region CGSCallback
     public void OnCGSSuccess(CGSMessage msg)
     {
-        if (msg.OP == TelbetoCGSManager.CGSMessageOP.response_guild_invite.ToString())
+        if (msg.OP == GluonCGSManager.CGSMessageOP.response_guild_invite.ToString())
         {
             // The mail is deleted before the success box so the invite cannot be accepted twice.
             DeleteMail();
             UIMessageBoxManager.Instance.ShowMessageBox(Localization.instance.Get("IDS_GUILD_INVITE_SUCCESS"), "", MB_TYPE.MB_OK, null, true);
             GuildManager.Instance.OnNewJoinedGuild(_tempGuildName);
         }
-        else if (msg.OP == TelbetoCGSManager.CGSMessageOP.receive_gift.ToString())
+        else if (msg.OP == GluonCGSManager.CGSMessageOP.receive_gift.ToString())
         {
             getAttachment(msg);
             // Removes the mail locally after the claim succeeds, rather than requesting a
             // deletion.
-            TelbetoManager.Instance.Mailbox.DeleteMessageWithId(_mail.id);
+            GluonManager.Instance.Mailbox.DeleteMessageWithId(_mail.id);
             OnClickBackToMailbox();
             if(!string.IsNullOrEmpty(_tournamentId))
             {
@@ -328,7 +328,7 @@ public class UIMailReadHandler : MonoBehaviour, CGSCallback
 
     public void OnCGSError(CGSMessage msg)
     {
-        TelbetoCGSManager.Instance.popupConnectError();
+        GluonCGSManager.Instance.popupConnectError();
         _guildYes.isEnabled = true;
         _guildNo.isEnabled = true;
     }
@@ -401,7 +401,7 @@ public class UIMailReadHandler : MonoBehaviour, CGSCallback
     /// </summary>
     void DeleteMail()
     {
-        TelbetoManager.Instance.Mailbox.RequestDeleteMail(_mail.id);
+        GluonManager.Instance.Mailbox.RequestDeleteMail(_mail.id);
         OnClickBackToMailbox();
     }
 
@@ -488,7 +488,7 @@ public class UIMailReadHandler : MonoBehaviour, CGSCallback
 		{
 			DateTime effectiveTime = TimeUtils.ConvertFromStringWithSplit(mb.getValue("effective_time").ToString(),"- :");
 			DateTime expireTime = TimeUtils.ConvertFromStringWithSplit(mb.getValue("expire_time").ToString(),"- :");
-			DateTime nowTime = TelbetoManager.Instance.serverTime;
+			DateTime nowTime = GluonManager.Instance.serverTime;
 
 			// Expired gifts are deleted and the player is told they are overdue.
 			if (nowTime >= expireTime) {
@@ -499,13 +499,13 @@ public class UIMailReadHandler : MonoBehaviour, CGSCallback
 			} else {
 				// The reward is granted in OnCGSSuccess; invite tracking fires here, when the
 				// request is sent.
-				TelbetoCGSManager.Instance.getMailAttachment(_mail.id, this);                
+				GluonCGSManager.Instance.getMailAttachment(_mail.id, this);                
                 TrackKontagentInviteCode();
 			}
 		}
 		else
 		{
-			TelbetoCGSManager.Instance.getMailAttachment(_mail.id, this);
+			GluonCGSManager.Instance.getMailAttachment(_mail.id, this);
             TrackKontagentInviteCode();
 		}
 	}

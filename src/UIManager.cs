@@ -11,9 +11,13 @@ public class UIManager : MonoBehaviour
 
 	private readonly List<GameObject> _opened = new List<GameObject>();
 
+	/// <summary>The camera that draws the screens.</summary>
+	public Camera MainCamera { get; private set; }
+
 	void Awake()
 	{
 		Instance = this;
+		MainCamera = gameObject.AddComponent<Camera>();
 	}
 
 	/// <summary>The open screens, oldest first.</summary>
@@ -33,6 +37,12 @@ public class UIManager : MonoBehaviour
 			GameObject[] opened = OpenedUIs;
 			return opened.Length > 0 ? opened[opened.Length - 1].name : null;
 		}
+	}
+
+	/// <summary>Opens the screen; the caller passes nothing for it here.</summary>
+	public bool OpenUI(string name, object caller)
+	{
+		return OpenUI(name);
 	}
 
 	public bool OpenUI(string name)

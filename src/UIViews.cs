@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 /// <summary>
 /// The screens that UIManager opens, by name: each entry builds the screen as its prefab would, on an
@@ -18,6 +19,11 @@ public static class UIViews
 		{ "CGS", ui => ui.AddComponent<CGS>() },
 		{ "CgsTest", ui => ui.AddComponent<CgsTest>()._itemDataList = new[] { Resources.Load<ItemDataList>("ItemDataList") } },
 		{ "DynamicAssets", ui => Resources.Load<DynamicAssetLoader>("DynamicAssetLoader").LoadAllAssets(ui.transform) },
+		{ "Mailbox", BuildMailbox },
+		{ "ReadMail_Friend", BuildReadMail },
+		{ "DeleteMail", BuildDeleteMail },
+		{ "SocialFriend", BuildFriends },
+		{ "UIGift", BuildGift },
 	};
 
 	private static GameObject _prefabs;
@@ -49,6 +55,148 @@ public static class UIViews
 		var prefab = new GameObject(name, components);
 		prefab.transform.parent = _prefabs.transform;
 		return prefab;
+	}
+
+	/// <summary>
+	/// Gives each empty widget field of the script a blank child of that name holding the widget, as
+	/// the prefab's children would: a GameObject, a component (filled in turn), or an array of them.
+	/// </summary>
+	public static void Fill(Component script)
+	{
+		Fill(script, script.gameObject, 2);
+	}
+
+	private static void Fill(object owner, GameObject go, int depth)
+	{
+		foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+		{
+			Type type = field.FieldType;
+			if (field.GetValue(owner) != null && !type.IsArray || type == typeof(Transform))
+			{
+				continue;
+			}
+			if (type == typeof(GameObject))
+			{
+				field.SetValue(owner, Child(go, field.Name));
+			}
+			else if (typeof(Component).IsAssignableFrom(type))
+			{
+				field.SetValue(owner, Widget(go, field.Name, type, depth));
+			}
+			else if (type.IsArray && ((Array)field.GetValue(owner) ?? new object[0]).Length == 0 && depth > 0)
+			{
+				field.SetValue(owner, WidgetArray(go, field.Name, type.GetElementType(), depth));
+			}
+		}
+	}
+
+	private static Component Widget(GameObject parent, string name, Type type, int depth)
+	{
+		Component widget = Child(parent, name, type).GetComponent(type);
+		if (depth > 0 && !(widget is UIWidget))
+		{
+			Fill(widget, widget.gameObject, depth - 1);
+		}
+		return widget;
+	}
+
+	// Three elements: widgets, or plain records whose widget fields get children of their own.
+	private static Array WidgetArray(GameObject parent, string name, Type elementType, int depth)
+	{
+		Array array = Array.CreateInstance(elementType, 3);
+		for (int i = 0; i < array.Length; i++)
+		{
+			if (typeof(Component).IsAssignableFrom(elementType))
+			{
+				array.SetValue(Widget(parent, name + i, elementType, depth - 1), i);
+			}
+			else
+			{
+				object record = Activator.CreateInstance(elementType);
+				Fill(record, Child(parent, name + i), depth - 1);
+				array.SetValue(record, i);
+			}
+		}
+		return array;
+	}
+
+	/// <summary>Makes the object a button that sends functionName to target when tapped.</summary>
+	private static void Button(GameObject button, GameObject target, string functionName)
+	{
+		UIButtonMessage message = button.GetComponent<UIButtonMessage>() ?? button.AddComponent<UIButtonMessage>();
+		message.target = target;
+		message.functionName = functionName;
+	}
+
+	// A prefab of the item: the script on its root, its widgets filled.
+	private static T ItemPrefab<T>(string name) where T : Component
+	{
+		T item = Prefab(name, typeof(T)).GetComponent<T>();
+		Fill(item);
+		return item;
+	}
+
+	private static void BuildMailbox(GameObject ui)
+	{
+		var mailbox = ui.AddComponent<UIMailbox>();
+		mailbox._mailItemPrefab = ItemPrefab<UIMailItem>("MailItem");
+		Button(mailbox._mailItemPrefab._deleteButton, mailbox._mailItemPrefab.gameObject, "OnClickDeleteMail");
+		Fill(mailbox);
+		Button(Child(ui, "Back"), ui, "OnClickBack");
+	}
+
+	private static void BuildReadMail(GameObject ui)
+	{
+		var read = ui.AddComponent<UIMailReadHandler>();
+		Fill(read);
+		Button(Child(read._friendButtons, "Accept"), ui, "OnClickAcceptAdd");
+		Button(Child(read._friendButtons, "Decline"), ui, "OnClickDecline");
+		foreach (GameObject button in new[] { read._giftClaimBtn, read._giftDeleteBtn, read._systemButtonMessage.gameObject, read._systemButtonLabel.gameObject })
+		{
+			button.transform.parent = read._systemButtons.transform;
+		}
+		Button(read._giftClaimBtn, ui, "OnClickDeleteGiftMail");
+		Button(read._giftDeleteBtn, ui, "OnClickDelete");
+		Button(read._systemButtonMessage.gameObject, ui, "OnClickBackToMailbox");
+		read._guildYes.transform.parent = read._guildButtons.transform;
+		read._guildNo.transform.parent = read._guildButtons.transform;
+		Button(read._guildYes.gameObject, ui, "OnClickAcceptGuild");
+		Button(read._guildNo.gameObject, ui, "OnClickDeclineGuild");
+		foreach (UIMailAttachItem item in read._attachItems)
+		{
+			item.transform.parent = read._attachment.transform;
+		}
+		Button(Child(ui, "Back"), ui, "OnClickBackToMailbox");
+	}
+
+	private static void BuildDeleteMail(GameObject ui)
+	{
+		ui.AddComponent<UIMailDeleteHandler>();
+		Button(Child(ui, "OK"), ui, "OnClickOK");
+		Button(Child(ui, "Cancel"), ui, "OnClickCancel");
+		var warn = Child(ui, "DontWarnAgain", typeof(UICheckbox)).GetComponent<UICheckbox>();
+		warn.isChecked = false;
+		warn.eventReceiver = ui;
+		warn.functionName = "OnActivateWarn";
+	}
+
+	private static void BuildFriends(GameObject ui)
+	{
+		var friends = ui.AddComponent<UIFriendsHandler>();
+		friends._friendCellPrefab = ItemPrefab<UIFriendCell>("FriendCell");
+		friends._rewardItemPrefab = ItemPrefab<UIInviteCodeRewardItem>("InviteReward");
+		Fill(friends);
+		Button(Child(ui, "Back"), ui, "OnClickBack");
+	}
+
+	private static void BuildGift(GameObject ui)
+	{
+		var gift = ui.AddComponent<UIGift>();
+		gift._giftItemPrefab = ItemPrefab<UIGiftItem>("GiftItem");
+		gift._giftItemPrefab._buyButton.gameObject.AddComponent<UIButtonMessage>();
+		gift._giftItemPrefab._webTexture.gameObject.AddComponent<UITexture>();
+		Fill(gift);
+		Button(Child(ui, "Back"), ui, "OnClickBack");
 	}
 
 	private static GameObject Child(GameObject parent, string name, params Type[] components)

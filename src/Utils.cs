@@ -47,4 +47,16 @@ public static class Utils
 		}
 		return Convert.ToInt32(reply["error_code"]).ToString();
 	}
+
+	/// <summary>
+	/// The parts of a friend mail's body ({"opcode", "sender", "nickname"}): what it asks, and who sent
+	/// it. Missing parts read as empty.
+	/// </summary>
+	public static void DecodeMailBody(string body, out string opcode, out string sender, out string nickname)
+	{
+		var table = Zenmetor.Utils.EW3Json.jsonDecode(body) as Hashtable ?? new Hashtable();
+		opcode = table["opcode"] as string ?? string.Empty;
+		sender = table["sender"] as string ?? string.Empty;
+		nickname = table["nickname"] as string ?? string.Empty;
+	}
 }

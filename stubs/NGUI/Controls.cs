@@ -28,6 +28,12 @@ public class UICheckbox : MonoBehaviour
 			}
 		}
 	}
+
+	// A tap turns it over.
+	void OnClick()
+	{
+		isChecked = !isChecked;
+	}
 }
 
 /// <summary>Base of the controls that show a value between 0 and 1.</summary>

@@ -3,6 +3,7 @@
 // operations, so tests and ops can act as any player; Gluon calls them for the signed-in one.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using zenmetor.Telbeto;
 
 namespace zenmetor.Telbeto.Server
@@ -31,8 +32,26 @@ namespace zenmetor.Telbeto.Server
 			ServerPlayer player = new ServerPlayer();
 			player.id = Guid.NewGuid().ToString("N");
 			player.nickName = nickName ?? string.Empty;
+			player.seq = ++_seq;
 			_players[player.id] = player;
 			return player.id;
+		}
+
+		public static void SetNickname(string playerId, string nickName)
+		{
+			RequirePlayer(playerId).nickName = nickName ?? string.Empty;
+		}
+
+		/// <summary>The id of the player with exactly that nickname (the first made, if several), or null.</summary>
+		public static string FindPlayerByNickname(string nickName)
+		{
+			if (string.IsNullOrEmpty(nickName)) return null;
+			ServerPlayer found = null;
+			foreach (ServerPlayer player in _players.Values)
+			{
+				if (player.nickName == nickName && (found == null || player.seq < found.seq)) found = player;
+			}
+			return found == null ? null : found.id;
 		}
 
 		/// <summary>The player's record, or null.</summary>
@@ -66,6 +85,13 @@ namespace zenmetor.Telbeto.Server
 		{
 			string value;
 			return RequirePlayer(playerId).attributes.TryGetValue(name, out value) ? value : null;
+		}
+
+		/// <summary>How many of the item the server has granted the player (0 when none).</summary>
+		public static int GetItemCount(string playerId, string itemId)
+		{
+			int count;
+			return itemId != null && RequirePlayer(playerId).items.TryGetValue(itemId, out count) ? count : 0;
 		}
 
 		public static int GetCurrency(string playerId, string currency)
@@ -125,7 +151,7 @@ namespace zenmetor.Telbeto.Server
 			if (c == _connection) CloseConnection(false);
 		}
 
-		/// <summary>Signs the device in; its player is made on the first sign-in.</summary>
+		/// <summary>Signs the device in; its player is made on the first sign-in. Sets its "loginTime" (Unix seconds).</summary>
 		internal static ServerPlayer SignIn(Connection c, string deviceId)
 		{
 			if (c != _connection || !c.open) throw new ServerError(ErrorType.NOT_CONNECTED, "not connected");
@@ -136,6 +162,7 @@ namespace zenmetor.Telbeto.Server
 				_deviceToPlayer[deviceId] = playerId;
 			}
 			c.playerId = playerId;
+			SetAttribute(playerId, "loginTime", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture));
 			return GetPlayer(playerId);
 		}
 

@@ -1,7 +1,10 @@
 // Stand-in for the game's server (in-process, behind the zenmetor.Telbeto SDK stand-in): mail boxes,
-// private messages, groups and leaderboards, kept in memory.
+// private messages, friends, invite codes, groups and leaderboards, kept in memory.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Text;
+using Zenmetor.Utils;
 using zenmetor.Telbeto;
 
 namespace zenmetor.Telbeto.Server
@@ -20,12 +23,15 @@ namespace zenmetor.Telbeto.Server
 		private static Dictionary<string, ServerGroup> _groups = new Dictionary<string, ServerGroup>();
 		private static Dictionary<string, Dictionary<string, LeaderboardRow>> _leaderboards = new Dictionary<string, Dictionary<string, LeaderboardRow>>();
 		private static long _seq;
+		// Invite codes made so far; the next code is made from this count.
+		private static long _inviteCodeCount;
 
 		private static void ResetSocial()
 		{
 			_mailboxes.Clear();
 			_groups.Clear();
 			_leaderboards.Clear();
+			_inviteCodeCount = 0;
 		}
 
 		// ---- mail ----
@@ -93,6 +99,12 @@ namespace zenmetor.Telbeto.Server
 			Mailbox(playerId).Remove(FindMail(playerId, mailId));
 		}
 
+		/// <summary>The mail in the player's box, or null.</summary>
+		internal static ServerMail MailOrNull(string playerId, string mailId)
+		{
+			return Mailbox(RequirePlayer(playerId).id).Find(delegate(ServerMail m) { return m.id == mailId; });
+		}
+
 		private static ServerMail FindMail(string playerId, string mailId)
 		{
 			ServerMail mail = Mailbox(RequirePlayer(playerId).id).Find(delegate(ServerMail m) { return m.id == mailId; });
@@ -112,6 +124,67 @@ namespace zenmetor.Telbeto.Server
 			notification.message = text;
 			notification.timestamp = DateTime.Now;
 			Push(toId, notification);
+		}
+
+		// ---- friends ----
+
+		/// <summary>The player's friends: the ids in the player's attribute "FriendList" (a JSON array).</summary>
+		public static List<string> GetFriends(string playerId)
+		{
+			List<string> friends = new List<string>();
+			ArrayList list = EW3Json.jsonDecode(GetAttribute(playerId, "FriendList")) as ArrayList;
+			if (list == null) return friends;
+			foreach (object id in list)
+			{
+				if (id is string && !friends.Contains((string)id)) friends.Add((string)id);
+			}
+			return friends;
+		}
+
+		/// <summary>Makes the two players friends (each in the other's "FriendList") and drops their friend requests.</summary>
+		public static void AddFriends(string playerId, string otherId)
+		{
+			ServerPlayer player = RequirePlayer(playerId);
+			ServerPlayer other = RequirePlayer(otherId);
+			if (player == other) throw new ServerError(ErrorType.INVALID_PLAYERID, "a player cannot befriend itself");
+			AddToFriendList(player, other.id);
+			AddToFriendList(other, player.id);
+			player.friendRequestsFrom.Remove(other.id);
+			other.friendRequestsFrom.Remove(player.id);
+		}
+
+		private static void AddToFriendList(ServerPlayer player, string friendId)
+		{
+			List<string> friends = GetFriends(player.id);
+			if (friends.Contains(friendId)) return;
+			friends.Add(friendId);
+			player.attributes["FriendList"] = EW3Json.jsonEncode(friends);
+		}
+
+		// ---- invite codes ----
+
+		/// <summary>Gives the player an invite code if it has none, and returns its code.</summary>
+		internal static string MakeInviteCode(ServerPlayer player)
+		{
+			if (player.inviteCode != null) return player.inviteCode;
+			// n -> n*1000003+7654321 mod 36^6 is one-to-one, so codes differ and repeat from run to run.
+			const string Digits = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+			const long Codes = 36L * 36 * 36 * 36 * 36 * 36;
+			long n = (++_inviteCodeCount * 1000003L + 7654321L) % Codes;
+			StringBuilder code = new StringBuilder();
+			for (int i = 0; i < 6; i++, n /= 36) code.Insert(0, Digits[(int)(n % 36)]);
+			return player.inviteCode = code.ToString();
+		}
+
+		/// <summary>The player whose invite code it is, or null.</summary>
+		internal static ServerPlayer FindPlayerByInviteCode(string code)
+		{
+			if (string.IsNullOrEmpty(code)) return null;
+			foreach (ServerPlayer player in _players.Values)
+			{
+				if (player.inviteCode == code) return player;
+			}
+			return null;
 		}
 
 		// ---- groups ----
@@ -158,6 +231,26 @@ namespace zenmetor.Telbeto.Server
 		public static void DeleteGroup(string groupName)
 		{
 			_groups.Remove(RequireGroup(groupName).name);
+		}
+
+		/// <summary>The name of a group of the type that the player is a member of, or null.</summary>
+		public static string GroupOf(string playerId, string type)
+		{
+			foreach (ServerGroup group in _groups.Values)
+			{
+				if (group.type == type && group.members.ContainsKey(playerId)) return group.name;
+			}
+			return null;
+		}
+
+		/// <summary>Mails the player an invite to the group (tag "g_invite", body {"name", "id"}) from the inviter; returns the mail's id.</summary>
+		public static string SendGuildInvite(string fromId, string toId, string groupName)
+		{
+			RequireGroup(groupName);
+			Hashtable body = new Hashtable();
+			body["name"] = groupName;
+			body["id"] = groupName;
+			return SendMail(fromId, toId, "GuildInvite", EW3Json.jsonEncode(body), new List<string> { "g_invite" });
 		}
 
 		public static void SetGroupAttribute(string groupName, string name, object value)

@@ -14,6 +14,16 @@ namespace zenmetor.Telbeto.Server
 		public string id;
 		public string nickName = string.Empty;
 		public Dictionary<string, string> attributes = new Dictionary<string, string>();
+		// Items granted by the server (gift mails, gift packs): count by item id.
+		public Dictionary<string, int> items = new Dictionary<string, int>();
+		// Players whose friend request waits for this player's answer.
+		public HashSet<string> friendRequestsFrom = new HashSet<string>();
+		// The player's own invite code (null until made) and how often others entered it.
+		public string inviteCode;
+		public int inviteCodeUses;
+		// The code this player entered, or null.
+		public string enteredInviteCode;
+		internal long seq;		// creation order, so the first of equal nicknames wins
 		private Dictionary<string, int> _currencies = new Dictionary<string, int> { { HC, 0 }, { SC, 0 } };
 
 		public int hc { get { return GetCurrency(HC); } }
@@ -30,6 +40,14 @@ namespace zenmetor.Telbeto.Server
 		public int AddCurrency(string currency, int amount)
 		{
 			return _currencies[currency] = GetCurrency(currency) + amount;
+		}
+
+		/// <summary>Adds count of the item and returns how many the player has now.</summary>
+		public int AddItem(string itemId, int count)
+		{
+			int have;
+			items.TryGetValue(itemId, out have);
+			return items[itemId] = have + count;
 		}
 
 		public PlayerInfo ToPlayerInfo()

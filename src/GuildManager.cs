@@ -1,0 +1,39 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>The player's guild: whether the player is in one, and the answers to guild invites.</summary>
+public class GuildManager : MonoBehaviour
+{
+	public static GuildManager Instance { get; private set; }
+
+	public bool HasGuild { get; private set; }
+	public string GuildName { get; private set; }
+
+	void Awake()
+	{
+		Instance = this;
+	}
+
+	public void OnNewJoinedGuild(string guildName)
+	{
+		HasGuild = true;
+		GuildName = guildName;
+	}
+
+	public void OnNewLeavedGuild()
+	{
+		HasGuild = false;
+		GuildName = null;
+	}
+
+	/// <summary>Accepts or declines the invite to a guild; the callback hears the server's answer.</summary>
+	public void responseGuildInvite(bool accept, string guildName, string guildId, string inviterId, CGSCallback callback)
+	{
+		Hashtable request = new Hashtable();
+		request["accept"] = accept;
+		request["guild_name"] = guildName;
+		request["guild_id"] = guildId;
+		request["inviter"] = inviterId;
+		GluonCGSManager.Instance.Send("guild", GluonCGSManager.CGSMessageOP.response_guild_invite, request, callback);
+	}
+}
