@@ -7,6 +7,12 @@ public class AndroidAchievementsManager : MonoBehaviour
 
 	public int FriendsProgress { get; private set; }
 
+	/// <summary>The fusions made, toward the fusion achievements.</summary>
+	public int FusionCount { get; private set; }
+
+	/// <summary>The soft currency (coins) earned, toward the coin achievements.</summary>
+	public int CoinsProgress { get; private set; }
+
 	void Awake()
 	{
 		Instance = this;
@@ -15,5 +21,19 @@ public class AndroidAchievementsManager : MonoBehaviour
 	public void AddProgressFriends()
 	{
 		FriendsProgress++;
+	}
+
+	public void UpdateFusionCount()
+	{
+		FusionCount++;
+	}
+
+	/// <summary>Adds the coins gained; a loss earns nothing.</summary>
+	public void UpdateCoinsAchievements(int gain)
+	{
+		if (gain > 0)
+		{
+			CoinsProgress += gain;
+		}
 	}
 }

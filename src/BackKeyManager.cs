@@ -7,11 +7,18 @@ using System.Collections.Generic;
 /// </summary>
 public class BackKeyManager : MonoBehaviour
 {
-	public delegate void OnBackKey();
+	public delegate void BackDelegate();
+
+	/// <summary>One layer: its object and the handler that closes it.</summary>
+	public class SBackKeyInfo
+	{
+		public GameObject _go;
+		public BackDelegate _onBack;
+	}
 
 	public static BackKeyManager Instance { get; private set; }
 
-	private readonly List<OnBackKey> _layers = new List<OnBackKey>();
+	private readonly List<SBackKeyInfo> _layers = new List<SBackKeyInfo>();
 
 	void Awake()
 	{
@@ -24,9 +31,9 @@ public class BackKeyManager : MonoBehaviour
 	}
 
 	/// <summary>Adds a layer that onBack closes; the rest tells who pushed it, from where.</summary>
-	public void Push(object owner, GameObject go, OnBackKey onBack, string methodName, int line)
+	public void Push(object owner, GameObject go, BackDelegate onBack, string methodName, int line)
 	{
-		_layers.Add(onBack);
+		_layers.Add(new SBackKeyInfo { _go = go, _onBack = onBack });
 	}
 
 	public void Pop()
@@ -37,11 +44,17 @@ public class BackKeyManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>The newest layer, or null.</summary>
+	public SBackKeyInfo Top()
+	{
+		return _layers.Count > 0 ? _layers[_layers.Count - 1] : null;
+	}
+
 	void Update()
 	{
 		if (Input.GetKeyDown(KeyCode.Escape) && _layers.Count > 0)
 		{
-			_layers[_layers.Count - 1]();
+			Top()._onBack();
 		}
 	}
 }

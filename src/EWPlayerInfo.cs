@@ -41,6 +41,30 @@ public class EWPlayerInfo
 		CurrentLevel = _tablePlayerProfile[_class]._currentLevel;
 	}
 
+	/// <summary>The gear scores of all its classes together.</summary>
+	public int GetTotalGS()
+	{
+		int total = 0;
+		foreach (ClassProfile profile in _tablePlayerProfile)
+		{
+			total += profile._gearScore;
+		}
+		return total;
+	}
+
+	/// <summary>For the local player: takes each class's level and gear score from the account as it is now.</summary>
+	public void UpdateTableInfo()
+	{
+		AccountProfile account = PlayerInfoManager.Singleton.AccountProfile;
+		for (int i = 0; i < _tablePlayerProfile.Length; i++)
+		{
+			_tablePlayerProfile[i]._currentLevel = account._playerProfiles[i].CurrentLevel;
+			_tablePlayerProfile[i]._gearScore = account._playerGS[i];
+		}
+		_class = account._curRole;
+		UpdateCurrentClassData();
+	}
+
 	/// <summary>Downloads the player's attributes; _haveDonwloadedData turns true when they are in.</summary>
 	public void GetSelfInformation()
 	{

@@ -1,5 +1,8 @@
 using UnityEngine;
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using Zenmetor.Utils;
 using zenmetor.Telbeto;
 
 /// <summary>
@@ -63,10 +66,58 @@ public class GluonManager : MonoBehaviour
 		Gluon.Instance.AuthenticatePlayer(OnAuthenticated, 60f);
 	}
 
+	/// <summary>
+	/// Takes the server's copy of the inventory (UIInventory.ATTR_INVENTORY) in place of the local
+	/// one, as after the server refused an item request: an item at the same place and of the same
+	/// kind is updated in place. The inventory screen, if open, redraws its list.
+	/// </summary>
+	public void DownloadInventoryAttributes()
+	{
+		Gluon.Instance.GetAttributes(Gluon.Instance.playerInfo.playerId, new List<string> { UIInventory.ATTR_INVENTORY }, delegate(GetAttributesMessage message)
+		{
+			if (!message.succeeded || message.response.attributes.Count == 0)
+			{
+				return;
+			}
+			Hashtable record = (Hashtable)EW3Json.jsonDecode(message.response.attributes[0].value);
+			PlayerProfile profile = PlayerInfoManager.Singleton.AccountProfile._playerProfiles[Convert.ToInt32(record["class"])];
+			List<ItemInventory> inventory = profile._playerInventory._inventory;
+			ArrayList items = (ArrayList)record["items"];
+			List<ItemInventory> loaded = new List<ItemInventory>();
+			for (int pos = 0; pos < items.Count; pos++)
+			{
+				Hashtable entry = (Hashtable)items[pos];
+				ItemInventory item = pos < inventory.Count && inventory[pos]._itemDataId == (string)entry["prop_id"] ? inventory[pos] : new ItemInventory();
+				item.LoadFromJson(entry);
+				item._inventoryPos = pos;
+				loaded.Add(item);
+			}
+			inventory.Clear();
+			inventory.AddRange(loaded);
+			if (UIInventory.Instance)
+			{
+				UIInventory.Instance.RefreshScrollList();
+			}
+		});
+	}
+
 	private void OnAuthenticated(bool success)
 	{
 		_signingIn = false;
 		Debug.Log("sign-in: " + success);
+		if (!success)
+		{
+			return;
+		}
+		// Signed in: the events kept on the server report their state.
+		if (StarterDailyBonusManager.Instance)
+		{
+			StarterDailyBonusManager.Instance.Init();
+		}
+		if (TieredSpenderHcManager.Instance)
+		{
+			TieredSpenderHcManager.Instance.CheckTieredSpenderHcState();
+		}
 	}
 
 	private void OnDisconnected(DisconnectReason reason)

@@ -14,6 +14,24 @@ public class GuildManager : MonoBehaviour
 		Instance = this;
 	}
 
+	/// <summary>
+	/// Opens the guild screen, in place of the town when asked from it, or tells that the guild
+	/// server is down.
+	/// </summary>
+	public void tryToOpenGuildUI(bool fromTown)
+	{
+		if (!LiveOpsManager.instance.IsGuildServerEnable)
+		{
+			UIMessageBoxManager.Instance.ShowMessageBox(Localization.instance.Get("IDS_SERVER_DOWN_GUILD"));
+			return;
+		}
+		if (fromTown)
+		{
+			UIManager.Instance.CloseUI("TownHome");
+		}
+		UIManager.Instance.OpenUI("Guild");
+	}
+
 	public void OnNewJoinedGuild(string guildName)
 	{
 		HasGuild = true;

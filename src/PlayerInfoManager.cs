@@ -12,6 +12,21 @@ public class PlayerInfoManager : MonoBehaviour
 
 	public AccountProfile AccountProfile { get; private set; }
 
+	/// <summary>Set when the account changed and should be saved.</summary>
+	public bool SaveFlag;
+
+	private readonly EWPlayerInfo _localPlayerInfo = new EWPlayerInfo();
+
+	/// <summary>The local player as others see the player, its class table up to date with the account.</summary>
+	public EWPlayerInfo LocalPlayerInfo
+	{
+		get
+		{
+			_localPlayerInfo.UpdateTableInfo();
+			return _localPlayerInfo;
+		}
+	}
+
 	private static string SavePath
 	{
 		get { return Path.Combine(Application.persistentDataPath, "account.json"); }

@@ -1,7 +1,11 @@
+using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-/// <summary>The items of one class's profile; items of a kind stack on one entry.</summary>
+/// <summary>
+/// The items of one class's profile. Items of a kind stack on one entry, except equipment: each
+/// piece is an entry of its own with its own attributes.
+/// </summary>
 [Serializable]
 public class PlayerInventory
 {
@@ -9,10 +13,19 @@ public class PlayerInventory
 
 	public void AddItem(string itemDataId, int amount)
 	{
+		ItemData itemData = DataManager.Instance.GetItemData(itemDataId);
+		if (itemData != null && itemData._type == ItemType.EQUIPMENT)
+		{
+			for (int i = 0; i < amount; ++i)
+			{
+				_inventory.Add(PlayerProfile.CreateItem(itemData));
+			}
+			return;
+		}
 		ItemInventory item = _inventory.Find(i => i._itemDataId == itemDataId);
 		if (item == null)
 		{
-			_inventory.Add(new ItemInventory { _itemDataId = itemDataId, _amount = amount });
+			_inventory.Add(new ItemInventory { _itemDataId = itemDataId, _amount = amount, _isNew = true });
 		}
 		else
 		{
@@ -22,7 +35,20 @@ public class PlayerInventory
 
 	public int GetItemCount(string itemDataId)
 	{
-		ItemInventory item = _inventory.Find(i => i._itemDataId == itemDataId);
-		return item == null ? 0 : item._amount;
+		int count = 0;
+		foreach (ItemInventory item in _inventory)
+		{
+			if (item._itemDataId == itemDataId)
+			{
+				count += item._amount;
+			}
+		}
+		return count;
+	}
+
+	/// <summary>Whether the inventory holds an item of that type.</summary>
+	public bool HasAnyItem(ItemType type)
+	{
+		return _inventory.Exists(item => item.ItemData != null && item.ItemData._type == type);
 	}
 }

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-/// <summary>Runs the plugins' share of the game: the play time the analytics report.</summary>
+/// <summary>Runs the plugins' share of the game: the ad placements and the play time the analytics report.</summary>
 public class PluginManager : MonoBehaviour
 {
 	public static PluginManager Instance { get; private set; }
@@ -11,6 +11,21 @@ public class PluginManager : MonoBehaviour
 	void Awake()
 	{
 		Instance = this;
+	}
+
+	// The ad and offer placements of the screens: the ad plugins show nothing here, so each asks for
+	// its placement and the request is recorded.
+	public void ShowAdColony() { Zenmetor.Plugins.AAds.AAds.Tapjoy.Launch(false); }
+	public void ShowPlayHaven_LaunchStore() { ShowPlayHaven("store_launch"); }
+	public void ShowPlayHaven_CloseStore() { ShowPlayHaven("store_close"); }
+	public void ShowPlayHaven_LaunchBank() { ShowPlayHaven("bank_launch"); }
+	public void ShowPlayHaven_CloseBank() { ShowPlayHaven("bank_close"); }
+	public void ShowPlayHaven_InsufficientHC() { ShowPlayHaven("insufficient_hc"); }
+	public void ShowPlayHaven_MoreGame() { ShowPlayHaven("more_games"); }
+
+	public void ShowPlayHaven(string placement)
+	{
+		Analytics.Record("PlayHaven", "content " + placement);
 	}
 
 	void Update()

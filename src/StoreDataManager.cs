@@ -11,9 +11,16 @@ public class StoreDataManager : MonoBehaviour
 
 	private readonly List<StoreDataForLanuage> _languages = new List<StoreDataForLanuage>();
 
+	/// <summary>The month card's app-store product.</summary>
+	public MonthCardIAP _monthCardIAP;
+
+	/// <summary>The store data is loaded.</summary>
+	public bool IsReady { get; private set; }
+
 	void Awake()
 	{
 		Instance = this;
+		_monthCardIAP = Resources.Load<MonthCardIAP>("MonthCardIAP");
 		var asset = Resources.Load("StoreData") as TextAsset;
 		var list = asset == null ? null : Zenmetor.Utils.EW3Json.jsonDecode(asset.text) as ArrayList;
 		if (list == null)
@@ -26,6 +33,7 @@ public class StoreDataManager : MonoBehaviour
 			language.LoadFrom(entry);
 			_languages.Add(language);
 		}
+		IsReady = true;
 	}
 
 	/// <summary>The store list of the current language, else the first one.</summary>

@@ -10,4 +10,5 @@ public enum StoreItemType : int {
     PET = 5,
     GACHA = 6,
     MAX = 7,
+    COMMON = 8,
 }

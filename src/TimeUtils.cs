@@ -38,4 +38,43 @@ public static class TimeUtils
 		}
 		return string.Format(Localization.instance.Get("IDS_LAST_LOGIN_DAYS"), (int)ago.TotalDays);
 	}
+
+	/// <summary>Pacific standard time now, the clock of the store's sales and windows.</summary>
+	public static DateTime GetPSTDateTime()
+	{
+		return DateTime.UtcNow.AddHours(-8);
+	}
+
+	/// <summary>Whether the time lies in the window given as texts of numbers ("2026-12-01 00:00:00").</summary>
+	public static bool IsBetweenTime(DateTime time, string start, string end)
+	{
+		return time >= ConvertFromStringWithSplit(start, " -:,") && time < ConvertFromStringWithSplit(end, " -:,");
+	}
+
+	/// <summary>The time left until the end, Pacific time, as days and hh:mm:ss.</summary>
+	public static string GetSurplusTimeString(DateTime end)
+	{
+		TimeSpan left = end - GetPSTDateTime();
+		if (left < TimeSpan.Zero)
+		{
+			left = TimeSpan.Zero;
+		}
+		return left.Days > 0 ? left.Days + "d " + GetTimeString(left) : GetTimeString(left);
+	}
+
+	/// <summary>The time left until the end, Pacific time, as days, hours and minutes ("2d5h13m"; "0d0h0m" once past).</summary>
+	public static string GetSurPlusTimeString2(DateTime end)
+	{
+		TimeSpan left = end - GetPSTDateTime();
+		if (left < TimeSpan.Zero)
+		{
+			left = TimeSpan.Zero;
+		}
+		return left.Days + "d" + left.Hours + "h" + left.Minutes + "m";
+	}
+
+	public static string GetTimeString(TimeSpan span)
+	{
+		return string.Format("{0:00}:{1:00}:{2:00}", span.Hours, span.Minutes, span.Seconds);
+	}
 }

@@ -61,6 +61,8 @@ public class UIManager : MonoBehaviour
 		ui.transform.parent = transform;
 		_opened.Add(ui);
 		ui.SetActive(true);
+		// Each screen sets itself up for the new opening in OnInitialize.
+		ui.SendMessage("OnInitialize", null, SendMessageOptions.DontRequireReceiver);
 		return true;
 	}
 

@@ -49,6 +49,11 @@ public class UIMessageBoxManager : MonoBehaviour
 		return OpenedBoxes.Length > 0;
 	}
 
+	public GameObject ShowMessageBox(string text)
+	{
+		return ShowMessageBox(text, string.Empty, MB_TYPE.MB_OK, null, false);
+	}
+
 	public GameObject ShowMessageBox(string text, string title, MB_TYPE type)
 	{
 		return ShowMessageBox(text, title, type, null, false);
@@ -100,6 +105,46 @@ public class UIMessageBoxManager : MonoBehaviour
 	public GameObject ShowCGSErrorMessageBox(string errorCode, UIMessageBox.OnClickCallback callback)
 	{
 		return ShowMessageBox(Localization.instance.Get("IDS_CGS_ERROR_" + errorCode), Localization.instance.Get("IDS_MESSAGE_TITLE_GLOBAL"), MB_TYPE.MB_OK, callback, true);
+	}
+
+	/// <summary>
+	/// Shows the list of the game's current events, the "EventList" popup (no file of the project
+	/// implements it, so it opens as the blank placeholder screen).
+	/// </summary>
+	public void ShowEventList()
+	{
+		UIManager.Instance.OpenUI("EventList");
+	}
+
+	/// <summary>The box offering the gift packs on sale: OK goes to them. Empty texts take the offer's own.</summary>
+	public GameObject ShowTargetPromotionGift(string text, string title, UIMessageBox.OnClickCallback callback)
+	{
+		return ShowMessageBox(string.IsNullOrEmpty(text) ? Localization.instance.Get("IDS_TARGET_PROMOTION_GIFT") : text,
+			string.IsNullOrEmpty(title) ? Localization.instance.Get("IDS_MESSAGE_TITLE_GLOBAL") : title, MB_TYPE.MB_OKCANCEL, callback);
+	}
+
+	/// <summary>The box telling what runes are, shown once the player has one.</summary>
+	public GameObject ShowRuneTutorial()
+	{
+		return ShowMessageBox(Localization.instance.Get("IDS_RUNE_TUTORIAL"), Localization.instance.Get("IDS_MESSAGE_TITLE_GLOBAL"), MB_TYPE.MB_OK);
+	}
+
+	/// <summary>The PvP tutorial box; its OK counts the tutorial done.</summary>
+	public GameObject ShowPvpTutorial()
+	{
+		GameObject box = ShowMessageBox(Localization.instance.Get("IDS_PVP_TUTORIAL"), Localization.instance.Get("IDS_MESSAGE_TITLE_GLOBAL"), MB_TYPE.MB_OK, delegate(ID_BUTTON button)
+		{
+			MultiplayerDataManager.Instance.SetTowerTutorialFinished();
+		});
+		box.AddComponent<PvpTutorial>();
+		return box;
+	}
+
+	/// <summary>Opens the gold store on its hard or soft currency page, to buy more.</summary>
+	public void ShowShortcutIAP(GameObject caller = null, bool hc = true)
+	{
+		UIManager.Instance.OpenUI("StoreGold");
+		UIManager.Instance.GetUI("StoreGold").SendMessage(hc ? "OnHCPress" : "OnSCPress");
 	}
 
 	public void CloseMessageBox(GameObject box)

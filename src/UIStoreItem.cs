@@ -688,12 +688,14 @@ public class UIStoreItem : MonoBehaviour
 
             if (HaveEnoughScAndHc(_myStoreData, cost))
             {
-                // The confirm box, and with it the buy request, is only reached when the HC cost
-                // is above zero. When the player can afford an item that costs only SC or nothing,
-                // this method does nothing more.
+                // HC purchases are confirmed first; the others are bought at once.
                 if (cost._hardCurrency > 0)
                 {
                     UIMessageBoxManager.Instance.ShowMessageBox(Localization.instance.Get("IDS_CHECK_WHEN_BUY_IAP"), string.Empty, MB_TYPE.MB_OKCANCEL, OnClickBuyButton);
+                }
+                else
+                {
+                    OnClickBuyButton(ID_BUTTON.ID_OK);
                 }
             }
             else

@@ -24,6 +24,10 @@ public static class UIViews
 		{ "DeleteMail", BuildDeleteMail },
 		{ "SocialFriend", BuildFriends },
 		{ "UIGift", BuildGift },
+		{ "Store", BuildStore },
+		{ "StoreGold", BuildStoreGold },
+		{ "FirstPayEvtTip", BuildFirstPayTip },
+		{ "Inventory", BuildInventory },
 	};
 
 	private static GameObject _prefabs;
@@ -52,8 +56,12 @@ public static class UIViews
 			_prefabs = new GameObject("Prefabs");
 			_prefabs.SetActive(false);
 		}
-		var prefab = new GameObject(name, components);
+		var prefab = new GameObject(name);
 		prefab.transform.parent = _prefabs.transform;
+		foreach (Type component in components)
+		{
+			prefab.AddComponent(component);
+		}
 		return prefab;
 	}
 
@@ -71,7 +79,7 @@ public static class UIViews
 		foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 		{
 			Type type = field.FieldType;
-			if (field.GetValue(owner) != null && !type.IsArray || type == typeof(Transform))
+			if (field.GetValue(owner) != null && !type.IsArray)
 			{
 				continue;
 			}
@@ -79,13 +87,17 @@ public static class UIViews
 			{
 				field.SetValue(owner, Child(go, field.Name));
 			}
+			else if (type == typeof(Transform))
+			{
+				field.SetValue(owner, Child(go, field.Name).transform);
+			}
 			else if (typeof(Component).IsAssignableFrom(type))
 			{
 				field.SetValue(owner, Widget(go, field.Name, type, depth));
 			}
-			else if (type.IsArray && ((Array)field.GetValue(owner) ?? new object[0]).Length == 0 && depth > 0)
+			else if (type.IsArray && depth > 0 && !type.GetElementType().IsValueType && type.GetElementType() != typeof(string))
 			{
-				field.SetValue(owner, WidgetArray(go, field.Name, type.GetElementType(), depth));
+				field.SetValue(owner, WidgetArray(go, field.Name, type.GetElementType(), (Array)field.GetValue(owner), depth));
 			}
 		}
 	}
@@ -100,13 +112,29 @@ public static class UIViews
 		return widget;
 	}
 
-	// Three elements: widgets, or plain records whose widget fields get children of their own.
-	private static Array WidgetArray(GameObject parent, string name, Type elementType, int depth)
+	// The array's empty slots (three when it has none): objects, widgets, or plain records whose
+	// widget fields get children of their own.
+	private static Array WidgetArray(GameObject parent, string name, Type elementType, Array array, int depth)
 	{
-		Array array = Array.CreateInstance(elementType, 3);
+		if (array == null || array.Length == 0)
+		{
+			array = Array.CreateInstance(elementType, 3);
+		}
 		for (int i = 0; i < array.Length; i++)
 		{
-			if (typeof(Component).IsAssignableFrom(elementType))
+			if (array.GetValue(i) != null)
+			{
+				continue;
+			}
+			if (elementType == typeof(GameObject))
+			{
+				array.SetValue(Child(parent, name + i), i);
+			}
+			else if (elementType == typeof(Transform))
+			{
+				array.SetValue(Child(parent, name + i).transform, i);
+			}
+			else if (typeof(Component).IsAssignableFrom(elementType))
 			{
 				array.SetValue(Widget(parent, name + i, elementType, depth - 1), i);
 			}
@@ -197,6 +225,121 @@ public static class UIViews
 		gift._giftItemPrefab._webTexture.gameObject.AddComponent<UITexture>();
 		Fill(gift);
 		Button(Child(ui, "Back"), ui, "OnClickBack");
+	}
+
+	/// <summary>Makes each object a button whose script wires its own target and function.</summary>
+	private static void Buttons(params GameObject[] buttons)
+	{
+		foreach (GameObject button in buttons)
+		{
+			button.AddComponent<UIButtonMessage>();
+		}
+	}
+
+	// A store row: its buy button, and the first-pay rewards it may show.
+	private static GameObject StoreItemPrefab(UIStoreItem.STORE_ITEM_TYPE itemType)
+	{
+		GameObject prefab = Prefab("StoreItem", typeof(UIStoreItem));
+		var item = prefab.GetComponent<UIStoreItem>();
+		item._itemType = itemType;
+		item._firstPayEvtPrefab = ItemPrefab<UIFirstPayRewardItem>("FirstPayReward").gameObject;
+		Fill(item);
+		Buttons(item._buyButton);
+		return prefab;
+	}
+
+	private static UITopPanel TopPanel(GameObject ui)
+	{
+		var top = Child(ui, "TopPanel", typeof(UITopPanel)).GetComponent<UITopPanel>();
+		Fill(top);
+		Buttons(top._freeButton, top._scButton, top._hcButton);
+		return top;
+	}
+
+	private static void BuildStore(GameObject ui)
+	{
+		var store = ui.AddComponent<UIStore>();
+		store._uiStoreItem = StoreItemPrefab(UIStoreItem.STORE_ITEM_TYPE.STORE);
+		Fill(store);
+		TopPanel(ui);
+		Buttons(store._backButton, store._gachaButton);
+		for (int i = 0; i < store._filterButtons.Length; i++)
+		{
+			Button(store._filterButtons[i], ui, "OnFilter" + (i + 1));
+		}
+		Button(store._ad1, ui, "OnAD1Press");
+		Button(store._ad2, ui, "OnAD2Press");
+		Button(store._moreGame, ui, "OnMoreGames");
+		store._tutorialColliderMask.transform.parent = Child(ui, "Tutorial").transform;
+		foreach (GameObject tip in store._tutorialTips)
+		{
+			Child(tip, "Text", typeof(UILabel));
+		}
+	}
+
+	private static void BuildStoreGold(GameObject ui)
+	{
+		var gold = ui.AddComponent<UIStoreGold>();
+		gold._uiStoreItem = StoreItemPrefab(UIStoreItem.STORE_ITEM_TYPE.IAP);
+		Fill(gold);
+		TopPanel(ui);
+		Buttons(gold._hcButton, gold._tokenButton, gold._backButton, gold._blankButton, gold._AD1, gold._AD2, gold._uiStoreGold);
+		foreach (TabButton tab in gold._tabs)
+		{
+			tab._page = Child(tab.gameObject, "Page");
+			tab._others = gold._tabs;
+		}
+		ItemDetail(gold._itemDetailPanel);
+	}
+
+	// The item detail panel: its progress bar's fill and its stars under a row of their own.
+	private static void ItemDetail(UIInventoryDetail detail)
+	{
+		detail._progressBar.foreground = Child(detail._progressBar.gameObject, "Foreground", typeof(UISprite)).transform;
+		Transform stars = Child(detail.gameObject, "Stars").transform;
+		foreach (UISprite star in detail._stars)
+		{
+			star.transform.parent = stars;
+			star.gameObject.AddComponent<TweenAlpha>();
+		}
+	}
+
+	private static void BuildFirstPayTip(GameObject ui)
+	{
+		Fill(ui.AddComponent<UIFirstPayEvtPopup>());
+		Button(Child(ui, "BuyHC"), ui, "OnClickBuyHC");
+		Button(Child(ui, "Close"), ui, "OnClose");
+	}
+
+	// The inventory list, with the fusion panel on an inactive child: each add slot is a button
+	// with its texture, flashing icon and rarity background.
+	private static void BuildInventory(GameObject ui)
+	{
+		var inventory = ui.AddComponent<UIInventory>();
+		inventory._itemPrefab = ItemPrefab<UIInventoryItem>("InventoryItem");
+		GameObject panel = Child(ui, "Fusion");
+		panel.SetActive(false);
+		var fusion = panel.AddComponent<UIFusion>();
+		inventory._fusion = fusion;
+		Fill(fusion);
+		fusion._tutorialColliderMask.transform.parent = Child(panel, "Tutorial").transform;
+		foreach (GameObject tip in fusion._tutorialTips)
+		{
+			Child(tip, "Text", typeof(UILabel));
+		}
+		foreach (GameObject slot in fusion._addButtons)
+		{
+			Button(slot, panel, "OnClickAddButton");
+			slot.AddComponent<UIImageButton>();
+			Child(slot, "Texture", typeof(UITexture));
+			Child(slot, "Icon", typeof(UISprite), typeof(UIAlphaFlash));
+			Child(slot, "RareBg", typeof(UISprite));
+		}
+		Button(fusion._fusionButton, panel, "OnClickFusionButton");
+		Button(fusion._inventoryButton, panel, "OnClickBackButton");
+		fusion._fusionProgressBar.foreground = Child(fusion._fusionProgressBar.gameObject, "Foreground", typeof(UISprite)).transform;
+		Fill(inventory);
+		Button(Child(ui, "Back"), ui, "OnClose");
 	}
 
 	private static GameObject Child(GameObject parent, string name, params Type[] components)

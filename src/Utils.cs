@@ -59,4 +59,44 @@ public static class Utils
 		sender = table["sender"] as string ?? string.Empty;
 		nickname = table["nickname"] as string ?? string.Empty;
 	}
+
+	/// <summary>A number with its thousands split, e.g. "12,500".</summary>
+	public static string GetSplitNumberString(int value)
+	{
+		return value.ToString("N0", System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>Sets the object's public fields from the table's values of the same names.</summary>
+	public static void LoadFromTable(object target, Hashtable table, bool keepMissing)
+	{
+		foreach (System.Reflection.FieldInfo field in target.GetType().GetFields())
+		{
+			if (!table.ContainsKey(field.Name))
+			{
+				if (!keepMissing)
+				{
+					field.SetValue(target, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+				}
+				continue;
+			}
+			field.SetValue(target, Convert.ChangeType(table[field.Name], field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+		}
+	}
+
+	/// <summary>
+	/// Puts the colliders under the object in front of the others (a tutorial's layer catching the
+	/// taps) or back, by their depth.
+	/// </summary>
+	public static void ChangeColliderZPos(GameObject go, bool front)
+	{
+		ChangeColliderZPos(go, front, -1f, 0f);
+	}
+
+	public static void ChangeColliderZPos(GameObject go, bool front, float frontZ, float backZ)
+	{
+		foreach (BoxCollider collider in go.GetComponentsInChildren<BoxCollider>(true))
+		{
+			collider.center = new Vector3(collider.center.x, collider.center.y, front ? frontZ : backZ);
+		}
+	}
 }

@@ -1,8 +1,11 @@
 // Stand-in for the Unity engine's Resources, ScriptableObject and TextAsset: assets are files in the
 // game's Resources/ folder (the GAME_RESOURCES setting, else the nearest Resources/ above the program).
-// A .json asset whose type is asked for fills that ScriptableObject's fields; any other is a TextAsset.
+// A .json asset whose type is asked for fills that ScriptableObject's fields; a .prefab asset (JSON:
+// {"components": [script type names]}) is a prefab, a GameObject holding those components (the art is
+// not here); any other is a TextAsset.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text.Json;
@@ -53,7 +56,7 @@ namespace UnityEngine
 			return files.Length > 0 ? files[0] : null;
 		}
 
-		public static Object Load(string path) { return Load(path, typeof(TextAsset)); }
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
@@ -62,6 +65,10 @@ namespace UnityEngine
 			string file = FindFile(path);
 			if (file == null) return null;
 			string text = File.ReadAllText(file);
+			if (Path.GetExtension(file) == ".prefab")
+			{
+				return type.IsAssignableFrom(typeof(GameObject)) ? Prefab(path, text) : null;
+			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				ScriptableObject so = ScriptableObject.CreateInstance(type);
@@ -72,8 +79,46 @@ namespace UnityEngine
 			return new TextAsset { name = Path.GetFileName(path), text = text };
 		}
 
-		// Nothing is cached here, so there is nothing to unload.
+		// Only prefabs are kept, and they stay in use, so there is nothing to unload.
 		public static void UnloadUnusedAssets() { }
+
+		private static GameObject _prefabHolder;
+		private static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
+
+		// One prefab per path, kept under an inactive holder so it runs nothing and stays out of the
+		// scene; Object.Instantiate makes the live copies.
+		private static GameObject Prefab(string path, string text)
+		{
+			if (_prefabHolder == null)
+			{
+				_prefabs.Clear();
+				_prefabHolder = new GameObject("Resources (loaded prefabs)");
+				_prefabHolder.SetActive(false);
+			}
+			GameObject prefab;
+			if (_prefabs.TryGetValue(path, out prefab)) return prefab;
+			prefab = new GameObject(Path.GetFileName(path));
+			prefab.transform.parent = _prefabHolder.transform;
+			using (JsonDocument doc = JsonDocument.Parse(text))
+			{
+				JsonElement components;
+				if (doc.RootElement.TryGetProperty("components", out components))
+				{
+					foreach (JsonElement name in components.EnumerateArray()) prefab.AddComponent(ScriptType(name.GetString()));
+				}
+			}
+			return _prefabs[path] = prefab;
+		}
+
+		private static Type ScriptType(string name)
+		{
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type type = assembly.GetType(name);
+				if (type != null && typeof(Component).IsAssignableFrom(type)) return type;
+			}
+			throw new InvalidDataException("no script type " + name + " for a prefab");
+		}
 
 		/// <summary>Sets the object's public fields from the JSON object's members of the same names.</summary>
 		internal static void Fill(object target, JsonElement json)

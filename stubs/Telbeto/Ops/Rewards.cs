@@ -1,5 +1,6 @@
 // Stand-in for the game server's reward handling, shared by the ops that give things (gift mails,
-// gift packs): a list of {"prop_id", "count"}; "money" is sc, "hard_currency" is hc, the rest items.
+// gift packs, stores, first pay): a list of {"prop_id", "count"}; "money" is sc, "hard_currency" is
+// hc, "soul_shard" is soul, the rest items.
 using System;
 using System.Collections;
 using zenmetor.Telbeto.Server;
@@ -10,6 +11,7 @@ namespace zenmetor.Telbeto.Ops
 	{
 		public const string Money = "money";
 		public const string HardCurrency = "hard_currency";
+		public const string SoulShard = "soul_shard";
 
 		/// <summary>
 		/// The list as fresh {"prop_id": text, "count": int} entries, or null unless it is a list of
@@ -51,6 +53,7 @@ namespace zenmetor.Telbeto.Ops
 				int count = (int)entry["count"];
 				if (propId == Money) player.AddCurrency(ServerPlayer.SC, count);
 				else if (propId == HardCurrency) player.AddCurrency(ServerPlayer.HC, count);
+				else if (propId == SoulShard) player.AddCurrency(ServerPlayer.SOUL, count);
 				else
 				{
 					player.AddItem(propId, count);
@@ -60,11 +63,12 @@ namespace zenmetor.Telbeto.Ops
 			return items;
 		}
 
-		/// <summary>The reply's balances: "sc_current" and "hc_current".</summary>
+		/// <summary>The reply's balances: "sc_current", "hc_current" and "soul_current".</summary>
 		public static void AddBalances(Hashtable reply, ServerPlayer player)
 		{
 			reply["sc_current"] = player.sc;
 			reply["hc_current"] = player.hc;
+			reply["soul_current"] = player.soul;
 		}
 	}
 }

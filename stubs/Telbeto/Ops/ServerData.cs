@@ -1,5 +1,5 @@
 // Stand-in for the game server's data files: the JSON files of stubs/Telbeto/Data/ that the ops
-// read (gift packs, invite rewards), loaded once.
+// read (gift packs, invite rewards, store rows, app-store products, first pay, soul store), loaded once.
 using System;
 using System.Collections;
 using System.Collections.Generic;

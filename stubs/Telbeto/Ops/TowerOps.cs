@@ -1,5 +1,6 @@
-// Stand-in for the game's custom game server ops of messageType "tower": the enemies of a tower's
-// wave, from the server's data (stubs/Telbeto/Data/towers.json), made harder as the waves go up.
+// Stand-in for the game's custom game server ops of messageType "tower": entering the tower map, and
+// the enemies of a tower's wave, from the server's data (stubs/Telbeto/Data/towers.json), made
+// harder as the waves go up.
 using System;
 using System.Collections;
 using System.IO;
@@ -22,6 +23,22 @@ namespace zenmetor.Telbeto.Ops
 		public override void Register()
 		{
 			GameServer.RegisterOp("tower", "tower_wave_test", WaveTest);
+			GameServer.RegisterOp("tower", "enter_map", EnterMap);
+		}
+
+		/// <summary>Entering the tower map: the ids of its towers, in order.</summary>
+		private static Hashtable EnterMap(CgsRequest request)
+		{
+			ArrayList ids = new ArrayList();
+			foreach (object id in Towers().Keys)
+			{
+				if (!((string)id).StartsWith("_")) ids.Add(id);
+			}
+			ids.Sort(StringComparer.Ordinal);
+			Hashtable reply = new Hashtable();
+			reply["op_type"] = request.opType;
+			reply["towers"] = ids;
+			return reply;
 		}
 
 		/// <summary>

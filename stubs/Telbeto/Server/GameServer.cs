@@ -32,6 +32,7 @@ namespace zenmetor.Telbeto.Server
 			ServerPlayer player = new ServerPlayer();
 			player.id = Guid.NewGuid().ToString("N");
 			player.nickName = nickName ?? string.Empty;
+			player.createTime = DateTime.UtcNow;
 			player.seq = ++_seq;
 			_players[player.id] = player;
 			return player.id;
@@ -94,15 +95,23 @@ namespace zenmetor.Telbeto.Server
 			return itemId != null && RequirePlayer(playerId).items.TryGetValue(itemId, out count) ? count : 0;
 		}
 
+		/// <summary>The player's balance of "hc", "sc" or "soul".</summary>
 		public static int GetCurrency(string playerId, string currency)
 		{
 			return RequirePlayer(playerId).GetCurrency(currency);
 		}
 
-		/// <summary>Adds amount of "hc" or "sc" and returns the new balance.</summary>
+		/// <summary>Adds amount of "hc", "sc" or "soul" and returns the new balance.</summary>
 		public static int AddCurrency(string playerId, string currency, int amount)
 		{
 			return RequirePlayer(playerId).AddCurrency(currency, amount);
+		}
+
+		/// <summary>The player's soul store slots, in order (empty until the store is first listed).</summary>
+		public static List<ServerSoulSlot> GetSoulStore(string playerId)
+		{
+			List<ServerSoulSlot> slots = RequirePlayer(playerId).soulStore;
+			return slots == null ? new List<ServerSoulSlot>() : new List<ServerSoulSlot>(slots);
 		}
 
 		/// <summary>Marks another player online or offline (the device's player is online while signed in).</summary>

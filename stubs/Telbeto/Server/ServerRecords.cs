@@ -10,6 +10,7 @@ namespace zenmetor.Telbeto.Server
 	{
 		public const string HC = "hc";
 		public const string SC = "sc";
+		public const string SOUL = "soul";
 
 		public string id;
 		public string nickName = string.Empty;
@@ -23,23 +24,44 @@ namespace zenmetor.Telbeto.Server
 		public int inviteCodeUses;
 		// The code this player entered, or null.
 		public string enteredInviteCode;
+		// When the player was made (UTC); the first-pay event runs for some days from it.
+		public DateTime createTime;
+		// Whether the store tutorial's free purchase was made.
+		public bool storeTutorialDone;
+		// Order ids of the app-store purchases verified for this player; the first ends the first-pay event.
+		public HashSet<string> iapOrders = new HashSet<string>();
+		// The soul store's slots (null until first drawn) and how many paid refreshes drew a new set.
+		public List<ServerSoulSlot> soulStore;
+		public int soulStoreRefreshes;
+		// The paid refreshes made on soulStoreRefreshDay (a UTC date).
+		public int soulStoreRefreshesToday;
+		public DateTime soulStoreRefreshDay;
+		// The starter daily bonus's days (1 to 7, counted from the creation day, Pacific time) whose reward was claimed.
+		public List<int> starterDaysClaimed = new List<int>();
+		// Each hc taken (UTC time, amount), which the tiered spender campaign counts within its window,
+		// and the tiers whose reward each campaign (by id) mailed.
+		public List<KeyValuePair<DateTime, int>> hcSpent = new List<KeyValuePair<DateTime, int>>();
+		public Dictionary<string, List<int>> campaignTiersReceived = new Dictionary<string, List<int>>();
 		internal long seq;		// creation order, so the first of equal nicknames wins
-		private Dictionary<string, int> _currencies = new Dictionary<string, int> { { HC, 0 }, { SC, 0 } };
+		private Dictionary<string, int> _currencies = new Dictionary<string, int> { { HC, 0 }, { SC, 0 }, { SOUL, 0 } };
 
 		public int hc { get { return GetCurrency(HC); } }
 		public int sc { get { return GetCurrency(SC); } }
+		public int soul { get { return GetCurrency(SOUL); } }
 
-		/// <summary>The balance of "hc" (hard currency) or "sc" (soft currency).</summary>
+		/// <summary>The balance of "hc" (hard currency), "sc" (soft currency) or "soul" (soul shards).</summary>
 		public int GetCurrency(string currency)
 		{
 			if (!_currencies.ContainsKey(currency)) throw new ArgumentException("unknown currency " + currency);
 			return _currencies[currency];
 		}
 
-		/// <summary>Adds amount (negative to take) and returns the new balance.</summary>
+		/// <summary>Adds amount (negative to take) and returns the new balance; hc taken is noted in hcSpent.</summary>
 		public int AddCurrency(string currency, int amount)
 		{
-			return _currencies[currency] = GetCurrency(currency) + amount;
+			int balance = _currencies[currency] = GetCurrency(currency) + amount;
+			if (currency == HC && amount < 0) hcSpent.Add(new KeyValuePair<DateTime, int>(DateTime.UtcNow, -amount));
+			return balance;
 		}
 
 		/// <summary>Adds count of the item and returns how many the player has now.</summary>
@@ -54,6 +76,20 @@ namespace zenmetor.Telbeto.Server
 		{
 			return new PlayerInfo(id, nickName);
 		}
+	}
+
+	/// <summary>A slot of a player's soul store: an entry of the pool, priced in soul shards (currencyType 0) or hc (1).</summary>
+	public class ServerSoulSlot
+	{
+		public const int SOUL = 0;
+		public const int HC = 1;
+
+		public string itemId;
+		public int count;
+		public int currencyType;
+		public int price;
+		public int discount;	// 0: none, else the price it sells at
+		public bool sold;
 	}
 
 	public class ServerMail

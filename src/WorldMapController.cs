@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>The world map the player picks levels on.</summary>
+public class WorldMapController : MonoBehaviour
+{
+	public static WorldMapController Instance { get; private set; }
+
+	/// <summary>The mode of the map last made: 0 the campaign.</summary>
+	public int MapMode { get; private set; }
+
+	void Awake()
+	{
+		Instance = this;
+	}
+
+	/// <summary>Makes the map of the mode (0 for the campaign), which the world map screen shows.</summary>
+	public void CreateWorldMap(int mode)
+	{
+		MapMode = mode;
+	}
+}

@@ -1,0 +1,108 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using zenmetor.Telbeto;
+using zenmetor.Telbeto.Server;
+
+namespace Game.Tests
+{
+	public class StoreTests
+	{
+		private static AccountProfile Account { get { return PlayerInfoManager.Singleton.AccountProfile; } }
+
+		// The same balance on the server and in the game, as after a sign-in's sync.
+		private static void Give(string currency, int amount)
+		{
+			int total = GameServer.AddCurrency(Gluon.Instance.playerInfo.playerId, currency, amount);
+			if (currency == "sc") Account.SoftCurrency = total;
+			else Account.HardCurrency = total;
+		}
+
+		[Fact]
+		public void TheItemStoreSellsForSoftAndHardCurrency()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.1");
+				Give("sc", 3000);
+				Give("hc", 50 - Account.HardCurrency);
+				string shown = game.Run("open Store", "wait 0.2", "show");
+				Assert.Contains("Store/_uiGrid/StoreItemsword_sale/_nameText: IDS_STORE_SWORD_SALE", shown);
+				Assert.Contains("Store/_uiGrid/StoreItemsword_sale/_sellPrice: 2400", shown);
+				Assert.Contains("Store/TopPanel/_scLabel: 3,000", shown);
+				Assert.DoesNotContain("StoreItemsc_pack_small", shown);
+
+				game.Run("send Store/_uiGrid/StoreItempotion_hp_50/_buyButton OnClick", "wait 0.1");
+				Assert.Equal(2500, Account.SoftCurrency);
+				Assert.Equal(5, Account.CurPlayerProfile._playerInventory.GetItemCount("item_potion_01"));
+
+				game.Run("send Store/_uiGrid/StoreItemarmor_hc/_buyButton OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
+				Assert.Equal(20, Account.HardCurrency);
+				Assert.Equal(1, Account.CurPlayerProfile._playerInventory.GetItemCount("item_armor_01"));
+
+				shown = game.Run("send Store/_uiGrid/StoreItemring_pack/_buyButton OnClick", "show");
+				Assert.Contains("box MessageBox", shown);
+				Assert.Equal(0, Account.CurPlayerProfile._playerInventory.GetItemCount("item_ring_02"));
+			}
+		}
+
+		[Fact]
+		public void AFilterJumpsToItsCategoryAndTheTutorialBuysOnce()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.1", "open Store", "wait 0.2");
+				UIStore store = game.Find("Store").GetComponent<UIStore>();
+				game.Run("send Store/_filterButtons4 OnClick", "wait 1");
+				Assert.True(game.Find("Store/_uiGrid").transform.localPosition != Vector3.zero || game.Find("Store/_uiDraggablePanel").transform.localPosition != Vector3.zero);
+
+				game.Run("send Store BeginStep1");
+				UIStoreItem.PreSendBuyRequest_tutorial("potion_hp_50", null);
+				game.Run("wait 0.1");
+				Assert.Equal(20, Account.CurPlayerProfile._playerInventory.GetItemCount("item_potion_01"));
+				UIStoreItem.PreSendBuyRequest_tutorial("potion_hp_50", null);
+				string shown = game.Run("wait 0.1", "show");
+				Assert.Contains("IDS_CGS_ERROR_131", shown);
+			}
+		}
+
+		[Fact]
+		public void AnAppStorePurchaseEndsUnpaidUnlessPaid()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.2");
+				int hc = Account.HardCurrency;
+				string shown = game.Run("open StoreGold", "wait 0.2", "show");
+				Assert.Contains("_sellPrice: $5.00", shown);
+				game.Run("send StoreGold/_uiGrid/StoreItemhc_60/_buyButton OnClick", "wait 0.1");
+				Assert.Equal(hc, Account.HardCurrency);
+				Assert.Contains("IDS_IAP_FAILED", game.Run("show"));
+
+				Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.CompleteNextPurchaseForTest("com.zenmetor.ewarriors3.HC_60");
+				game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "send StoreGold/_uiGrid/StoreItemhc_60/_buyButton OnClick", "wait 0.2");
+				Assert.Equal(60, Account.HardCurrency);
+				Assert.Equal(1, Account.CurPlayerProfile._playerInventory.GetItemCount("item_sword_01"));
+				Assert.False(FirstPayEventManager.Instance.CurrentEvent.IsActive);
+
+				game.Run("send StoreGold OnSCPress", "wait 0.2", "send StoreGold/_uiGrid/StoreItemsc_pack_small/_buyButton OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
+				Assert.Equal(40, Account.HardCurrency);
+				Assert.Equal(5000, Account.SoftCurrency);
+			}
+		}
+
+		[Fact]
+		public void TheFirstPayTipShowsItsTimeAndOpensTheGoldStore()
+		{
+			using (var game = new TestGame())
+			{
+				string shown = game.Run("wait 0.2", "open FirstPayEvtTip", "wait 1.1", "show");
+				Assert.Matches(@"FirstPayEvtTip/_firstPayTimeLeft: 29d \d\d:\d\d:\d\d", shown);
+				Assert.NotNull(FirstPayEventManager.Instance.GetRewardDataById("com.zenmetor.ewarriors3.HC_130"));
+				game.Run("send FirstPayEvtTip/BuyHC OnClick");
+				Assert.False(UIManager.Instance.IsUIOpened("FirstPayEvtTip"));
+				Assert.Equal("StoreGold", UIManager.Instance.CurrentUI);
+			}
+		}
+	}
+}
