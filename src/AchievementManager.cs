@@ -31,6 +31,16 @@ public class AchievementManager
 		Analytics.Record("Achievements", "load the player's achievements");
 	}
 
+	/// <summary>Raises the achievement's progress to value when value is higher (a best so far, such as a wave reached).</summary>
+	public void CheckAchievementByValue(string achievementId, int value)
+	{
+		string key = KEY_PREFIX + achievementId;
+		if (value > PlayerPrefs.GetInt(key, 0))
+		{
+			PlayerPrefs.SetInt(key, value);
+		}
+	}
+
 	/// <summary>Adds amount to the achievement's progress.</summary>
 	public void CheckAchievementByIncrement(string achievementId, int amount)
 	{

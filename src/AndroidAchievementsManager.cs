@@ -28,6 +28,14 @@ public class AndroidAchievementsManager : MonoBehaviour
 		FusionCount++;
 	}
 
+	/// <summary>The evolutions made, toward the evolution achievements.</summary>
+	public int EvolutionCount { get; private set; }
+
+	public void UpdateEvolutionCount()
+	{
+		EvolutionCount++;
+	}
+
 	/// <summary>Adds the coins gained; a loss earns nothing.</summary>
 	public void UpdateCoinsAchievements(int gain)
 	{

@@ -443,12 +443,12 @@ public class AndroidGoogleGiftingManager : MonoBehaviour
 		// player chose Yes in OnDisplayGiftingUI.
 		if( !UIMessageBoxManager.Instance.hasBoxOpening() && displayGiftingUI )
 		{
-			GameObject uiGas = UIManager.Instance.GetUI("UIGoogleGifting");
-			UIGoogleGifting googleUI = uiGas.GetComponent<UIGoogleGifting>();
 			// _townUI is set only when the pending-gift prompt was shown, and that happens before
 			// this flag can be set.
 			_townUI._aggb.SetButtonActive( true );
 			_townUI._aggb._aGoogleGifting.OnGoogleGiftingButtonClick();
+			GameObject uiGas = UIManager.Instance.GetUI("UIGoogleGifting");
+			UIGoogleGifting googleUI = uiGas.GetComponent<UIGoogleGifting>();
 			googleUI.OnViewGiftingInbox();
 			displayGiftingUI = false;
 		}

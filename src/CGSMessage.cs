@@ -11,4 +11,10 @@ public class CGSMessage
 		OP = op;
 		Table = table ?? new Hashtable();
 	}
+
+	/// <summary>The reply's value of the key, or null.</summary>
+	public object getValue(string key)
+	{
+		return Table[key];
+	}
 }

@@ -21,7 +21,17 @@ public class EWPlayerInfo
 		public int _gearScore;
 	}
 
+	/// <summary>A piece of equipment the player wears: the item and its evolution.</summary>
+	public class EquipmentIdx
+	{
+		public string _id;
+		public int _evolutionLevel;
+	}
+
 	public string _id;
+	public string Nickname;
+	/// <summary>The equipment its hero wears.</summary>
+	public List<EquipmentIdx> _equipIds = new List<EquipmentIdx>();
 	public int _class;
 	public string _guildName;
 	public DateTime _lastLoginTime;
@@ -30,6 +40,26 @@ public class EWPlayerInfo
 
 	/// <summary>The level of the class that _class names, as of the last UpdateCurrentClassData.</summary>
 	public int CurrentLevel { get; private set; }
+
+	/// <summary>
+	/// The lines of the player's card in the PvP summary: name, class, level, gear score, guild,
+	/// then the name of each piece of equipment.
+	/// </summary>
+	public static List<string> GetPlayerInformationForPVP(EWPlayerInfo info)
+	{
+		List<string> lines = new List<string>();
+		lines.Add(info.Nickname);
+		lines.Add(EW_CONST.ROLE_NAMES[info._class]);
+		lines.Add(string.Format(Localization.instance.Get("IDS_PVP_INFO_LEVEL"), info._tablePlayerProfile[info._class]._currentLevel));
+		lines.Add(string.Format(Localization.instance.Get("IDS_PVP_INFO_GS"), info.GetGearScore(info._class)));
+		lines.Add(string.Format(Localization.instance.Get("IDS_PVP_INFO_GUILD"), info._guildName));
+		foreach (EquipmentIdx equipment in info._equipIds)
+		{
+			ItemData itemData = DataManager.Instance.GetItemData(equipment._id);
+			lines.Add(itemData != null ? Localization.instance.Get(itemData._nameIds) : equipment._id);
+		}
+		return lines;
+	}
 
 	public int GetGearScore(int playerClass)
 	{

@@ -26,6 +26,44 @@ public class GachaEventManager : MonoBehaviour
 		TOWN_UI_TIP,
 	}
 
+	/// <summary>What the event does: makes some items come more often, promises a rarity to a buy of several draws, or adds free draws to one.</summary>
+	public enum GACHA_EVENT_TYPE
+	{
+		TYPE_WEIGHT,
+		TYPE_HIT,
+		TYPE_REWARD,
+	}
+
+	/// <summary>What the event does to one gacha.</summary>
+	public class GachaEventDataBase
+	{
+		public string _gachaId;
+	}
+
+	/// <summary>The items of the class (9: of every class) come more often: those of the rarity times _colorFactor, those of the part times _partFactor.</summary>
+	public class GachaEventWeightData : GachaEventDataBase
+	{
+		public int _class;
+		public EnumRareLevel _color;
+		public PART _part;
+		public float _colorFactor;
+		public float _partFactor;
+	}
+
+	/// <summary>A buy of _number draws gives at least one item of the rarity or better.</summary>
+	public class GachaEventHitData : GachaEventDataBase
+	{
+		public int _number;
+		public EnumRareLevel _color;
+	}
+
+	/// <summary>A buy of _buyCount draws gives _freeCount draws more.</summary>
+	public class GachaEventRewardData : GachaEventDataBase
+	{
+		public int _buyCount;
+		public int _freeCount;
+	}
+
 	/// <summary>The countdown to the event's end.</summary>
 	public class EventTimer
 	{
@@ -37,6 +75,17 @@ public class GachaEventManager : MonoBehaviour
 			{
 				TimeSpan left = _endTime - DateTime.UtcNow;
 				return left < TimeSpan.Zero ? TimeSpan.Zero : left;
+			}
+		}
+
+		/// <summary>Days, then hh:mm:ss, e.g. "2d 03:04:05"; hh:mm:ss alone within the last day.</summary>
+		public string TimeLeft
+		{
+			get
+			{
+				TimeSpan left = Left;
+				string time = string.Format("{0:00}:{1:00}:{2:00}", left.Hours, left.Minutes, left.Seconds);
+				return left.Days > 0 ? left.Days + "d " + time : time;
 			}
 		}
 
@@ -52,6 +101,14 @@ public class GachaEventManager : MonoBehaviour
 		public string _eventId;
 		public bool IsActive;
 		public EventTimer _eventTimer = new EventTimer();
+		public GACHA_EVENT_TYPE _gachaEventType;
+		public List<GachaEventDataBase> _gachaEventDatas = new List<GachaEventDataBase>();
+
+		/// <summary>What the event does to the gacha, or null when it leaves it as it is.</summary>
+		public GachaEventDataBase GetGachaEventDataById(string gachaId)
+		{
+			return _gachaEventDatas.Find(data => data._gachaId == gachaId);
+		}
 	}
 
 	public static GachaEventManager Instance { get; private set; }
@@ -122,12 +179,59 @@ public class GachaEventManager : MonoBehaviour
 			CurrentEvent._eventId = (string)state["event_id"];
 			CurrentEvent.IsActive = (bool)state["active"];
 			CurrentEvent._eventTimer._endTime = DateTime.UtcNow.AddSeconds(Convert.ToDouble(state["time_left"]));
+			LoadEventDatas(state);
 			if (wasActive && !CurrentEvent.IsActive)
 			{
 				Raise(GACHA_NOTIFICATION_TYPE.ON_EVENTEND);
 			}
 		}
 		Raise(answer);
+	}
+
+	// The event's type ("weight", "hit" or "reward") and what it does to each gacha ("gachas": for
+	// weight {"gacha_id", "class", "color", "part", "color_factor", "part_factor"}, for hit
+	// {"gacha_id", "number", "color"}, for reward {"gacha_id", "buy_count", "free_count"}; colors are
+	// rarities from 0, parts PART names).
+	private void LoadEventDatas(Hashtable state)
+	{
+		string type = state["event_type"] as string;
+		CurrentEvent._gachaEventType = type == "hit" ? GACHA_EVENT_TYPE.TYPE_HIT : type == "reward" ? GACHA_EVENT_TYPE.TYPE_REWARD : GACHA_EVENT_TYPE.TYPE_WEIGHT;
+		CurrentEvent._gachaEventDatas.Clear();
+		ArrayList gachas = state["gachas"] as ArrayList;
+		if (gachas == null)
+		{
+			return;
+		}
+		foreach (Hashtable entry in gachas)
+		{
+			GachaEventDataBase data;
+			switch (CurrentEvent._gachaEventType)
+			{
+				case GACHA_EVENT_TYPE.TYPE_HIT:
+					GachaEventHitData hit = new GachaEventHitData();
+					hit._number = Convert.ToInt32(entry["number"]);
+					hit._color = (EnumRareLevel)Convert.ToInt32(entry["color"]);
+					data = hit;
+					break;
+				case GACHA_EVENT_TYPE.TYPE_REWARD:
+					GachaEventRewardData reward = new GachaEventRewardData();
+					reward._buyCount = Convert.ToInt32(entry["buy_count"]);
+					reward._freeCount = Convert.ToInt32(entry["free_count"]);
+					data = reward;
+					break;
+				default:
+					GachaEventWeightData weight = new GachaEventWeightData();
+					weight._class = Convert.ToInt32(entry["class"]);
+					weight._color = (EnumRareLevel)Convert.ToInt32(entry["color"]);
+					weight._part = (PART)Enum.Parse(typeof(PART), (string)entry["part"]);
+					weight._colorFactor = Convert.ToSingle(entry["color_factor"]);
+					weight._partFactor = Convert.ToSingle(entry["part_factor"]);
+					data = weight;
+					break;
+			}
+			data._gachaId = (string)entry["gacha_id"];
+			CurrentEvent._gachaEventDatas.Add(data);
+		}
 	}
 
 	// The state is asked for once signed in; then once a second while the event runs, the

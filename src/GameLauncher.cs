@@ -8,6 +8,9 @@ public class GameLauncher : MonoBehaviour
 {
 	public static GameLauncher instance;
 
+	/// <summary>The asset that lists each world's bundles.</summary>
+	public string _bundleConfigPath = "BundlesConfig";
+
 	void Awake()
 	{
 		instance = this;
@@ -15,9 +18,9 @@ public class GameLauncher : MonoBehaviour
 		CreateManager<UIMessageBoxManager>("UIMessageBoxManager");
 		CreateManager<DataManager>("DataManager");
 		CreateManager<StoreDataManager>("StoreDataManager");
+		CreateManager<PluginManager>("PluginManager");
 		CreateManager<PlayerInfoManager>("PlayerInfoManager");
 		CreateManager<GameManager>("GameManager");
-		CreateManager<PluginManager>("PluginManager");
 		CreateManager<GluonManager>("GluonManager");
 		CreateManager<ConnectManager>("ConnectManager");
 		CreateManager<Zenmetor.Gameplay.ChatManager>("ChatManager");
@@ -42,8 +45,15 @@ public class GameLauncher : MonoBehaviour
 		CreateManager<TowerManager>("TowerManager");
 		CreateManager<MultiplayerDataManager>("MultiplayerDataManager");
 		CreateManager<WorldMapController>("WorldMapController");
+		CreateManager<EnergyManager>("EnergyManager");
+		RaidBossEventManager raidBoss = CreateManager<RaidBossEventManager>("RaidBossEventManager");
+		raidBoss.bundleGroupNames = new[] { "raidboss" };
+		raidBoss.npcIconAssetPath = "RaidBoss/Npc/";
+		raidBoss.sceneIconAssetPath = "RaidBoss/Scene/";
+		CreateManager<SoulStoreManager>("SoulStoreManager");
 		UIViews.Fill(CreateManager<UIRewardHint>("UIRewardHint"));
 		AndroidPluginsManager.Instance.Initialize();
+		AndroidGoogleGiftingManager.Instance.Initialize();
 		UIManager.Instance.OpenUI("TownHome");
 	}
 

@@ -29,4 +29,10 @@ public class GlobalConfig
 	{
 		return _values[key];
 	}
+
+	/// <summary>Sets the key's value, as the server's answer overrides the data's (e.g. "unlock_mage_price").</summary>
+	public void SetValue(IntConfigData data)
+	{
+		_values[data._id] = data._value;
+	}
 }

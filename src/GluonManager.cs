@@ -27,9 +27,24 @@ public class GluonManager : MonoBehaviour
 
 	private bool _signingIn;
 
+	/// <summary>The Facebook login the server SDK is given.</summary>
+	private readonly BasicFacebook _facebook = new BasicFacebook();
+
+	/// <summary>
+	/// The role the character selection is to show, set at sign-in: the last class played, or -1
+	/// (the three-role carousel) when none was; NotAvailable once the selection has taken it.
+	/// </summary>
+	public EnumRole SelectedRole = EnumRole.NotAvailable;
+
 	/// <summary>The player's mail box and friends on the server.</summary>
 	public Mailbox Mailbox { get; private set; }
 	public FriendManager Friends { get; private set; }
+
+	/// <summary>The signed-in player's id on the server, as leaderboards name their players.</summary>
+	public string AccountName
+	{
+		get { return Gluon.Instance.playerInfo.playerId; }
+	}
 
 	/// <summary>The server's clock; the server runs on this machine.</summary>
 	public DateTime serverTime
@@ -62,7 +77,7 @@ public class GluonManager : MonoBehaviour
 			return;
 		}
 		_signingIn = true;
-		Gluon.Instance.InitGluon(GAME_ID, new BasicFacebook(), null, OnDisconnected, null, CurEndPoint);
+		Gluon.Instance.InitGluon(GAME_ID, _facebook, null, OnDisconnected, null, CurEndPoint);
 		Gluon.Instance.AuthenticatePlayer(OnAuthenticated, 60f);
 	}
 
@@ -109,6 +124,7 @@ public class GluonManager : MonoBehaviour
 		{
 			return;
 		}
+		SelectedRole = (EnumRole)PlayerInfoManager.Singleton.AccountProfile.LastUsedRole;
 		// Signed in: the events kept on the server report their state.
 		if (StarterDailyBonusManager.Instance)
 		{
@@ -118,6 +134,34 @@ public class GluonManager : MonoBehaviour
 		{
 			TieredSpenderHcManager.Instance.CheckTieredSpenderHcState();
 		}
+		TournamentManager.Instance.RequestTournaments();
+	}
+
+	/// <summary>Tells the server the class the player now plays (op "change_character" of messageType "player", "class").</summary>
+	public void ChangeCharacter(int roleID)
+	{
+		Hashtable request = new Hashtable();
+		request["messageType"] = "player";
+		request["op_type"] = "change_character";
+		request["class"] = roleID;
+		Utils.CustomGameServerMessage(EW3Json.jsonEncode(request), GameManager.Instance.CGSID, delegate(CustomGameServerMessageMessage cgsmm)
+		{
+			if (!cgsmm.succeeded)
+			{
+				Debug.LogWarning("the server did not take the class change: " + cgsmm.response.description);
+			}
+		});
+	}
+
+	/// <summary>Logs in to Facebook; the callback hears whether it worked.</summary>
+	public void LoginFacebook(Action<bool> onLoggedIn)
+	{
+		_facebook.Login(onLoggedIn);
+	}
+
+	public void LogoutFacebook()
+	{
+		_facebook.Logout();
 	}
 
 	private void OnDisconnected(DisconnectReason reason)

@@ -19,9 +19,31 @@ public class IAPManager : MonoBehaviour
 
 	public static IAPManager Instance { get; private set; }
 
+	private bool _waitingForPlayer;
+
+	/// <summary>The signed-in player (id and nickname) the purchases are made for, once the wait for the sign-in ended.</summary>
+	public string BuyerId { get; private set; }
+	public string BuyerNickName { get; private set; }
+
 	void Awake()
 	{
 		Instance = this;
+	}
+
+	/// <summary>Waits for the sign-in to name the player the purchases are made for.</summary>
+	public void StartWaitingForNickNameAndPlayerId()
+	{
+		_waitingForPlayer = true;
+	}
+
+	void Update()
+	{
+		if (_waitingForPlayer && Gluon.Instance.IsAuthenticated())
+		{
+			_waitingForPlayer = false;
+			BuyerId = Gluon.Instance.playerInfo.playerId;
+			BuyerNickName = Gluon.Instance.playerInfo.nickName;
+		}
 	}
 
 	/// <summary>Whether purchases can be made: there is a billing service to ask.</summary>

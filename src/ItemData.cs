@@ -24,4 +24,21 @@ public class ItemData
 	public string _kontagentId;
 	/// <summary>Its attributes before any fusion; each owned item gets a copy.</summary>
 	public EquipAtt[] _attributes;
+	/// <summary>Its level, which with its rarity picks its evolution recipe.</summary>
+	public int _level;
+	/// <summary>The level (and its difficulty) where it drops; "RefreshShop" for an item of the soul store.</summary>
+	public string _levelName;
+	public int _levelDifficulty;
+
+	/// <summary>The gear score of its attributes before any fusion; 0 for an item that is not worn gear.</summary>
+	public int _equipmentScore
+	{
+		get { return ItemInventory.IsEquipment(this) ? EquipAttList.GetScore(_attributes, 1f) : 0; }
+	}
+
+	/// <summary>The asset path of its icon as the class (role) sees it.</summary>
+	public string GetIconPath(int role)
+	{
+		return "Assets/UI/bundle/Icon/" + EW_CONST.ROLE_NAMES[role] + "/" + _id + ".png";
+	}
 }

@@ -116,6 +116,12 @@ public class ItemInventory
 		return CompareText(GetMaxScore(), equipItem, equipItem == null ? 0 : equipItem.GetMaxScore());
 	}
 
+	/// <summary>How much higher its highest gear score is than the equipped item's, e.g. "+20"; an empty slot counts as 0.</summary>
+	public string GetCompareMaxScore(ItemInventory equipItem)
+	{
+		return GetSignedString(GetMaxScore() - (equipItem == null ? 0 : equipItem.GetMaxScore()));
+	}
+
 	/// <summary>The value alone when compared with itself, else the value and the signed difference.</summary>
 	private string CompareText(int value, ItemInventory equipItem, int equipValue)
 	{
@@ -277,6 +283,39 @@ public class ItemInventory
 	{
 		float maxFactor = FusionFactorAt(DataManager.Instance.GetFusionLevelCount(this));
 		return GetAttributesText(maxFactor, maxFactor);
+	}
+
+	/// <summary>A line for each stat as it is now, before an evolution, e.g. "IDS_ATT_ATTACK 46".</summary>
+	public List<string> GetAttributesForEvolution_1()
+	{
+		return GetAttributesText(FusionFactor, FusionFactor);
+	}
+
+	/// <summary>
+	/// A line for each stat as the evolution leaves it (the next evolution grade, at its first fusion
+	/// level), with what it gains, e.g. "IDS_ATT_ATTACK 50 [00FF00]+4[-]".
+	/// </summary>
+	public List<string> GetAttributesForEvolution_2()
+	{
+		ItemInventory evolved = new ItemInventory();
+		evolved._evolutionLevel = _evolutionLevel + 1;
+		evolved._fusionLevel = 0;
+		FusionData evolvedData = DataManager.Instance.GetFusionData(evolved);
+		float evolvedFactor = evolvedData == null ? FusionFactor : evolvedData._attFactor;
+		List<string> lines = new List<string>();
+		List<EquipAttType> types = new List<EquipAttType>();
+		foreach (EquipAtt att in Attributes)
+		{
+			if (types.Contains(att._type))
+			{
+				continue;
+			}
+			types.Add(att._type);
+			int value = _equipAttList.GetValue(att._type, evolvedFactor);
+			int gain = value - _equipAttList.GetValue(att._type, FusionFactor);
+			lines.Add(EquipAtt.GetName(att._type) + " " + value + (gain > 0 ? GetUpString(gain.ToString()) : string.Empty));
+		}
+		return lines;
 	}
 
 	/// <summary>Gives an item known by its id alone (no attributes yet) the attributes of its item data.</summary>

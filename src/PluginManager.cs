@@ -23,6 +23,23 @@ public class PluginManager : MonoBehaviour
 	public void ShowPlayHaven_InsufficientHC() { ShowPlayHaven("insufficient_hc"); }
 	public void ShowPlayHaven_MoreGame() { ShowPlayHaven("more_games"); }
 
+	/// <summary>Whether PlayHaven's session is open (InitPlayHaven ran).</summary>
+	public bool PlayHavenOpened { get; private set; }
+
+	/// <summary>Opens PlayHaven's session once a run; later calls change nothing.</summary>
+	public void InitPlayHaven()
+	{
+		if (PlayHavenOpened)
+		{
+			return;
+		}
+		PlayHavenOpened = true;
+		Analytics.Record("PlayHaven", "open");
+	}
+
+	/// <summary>The content of the game's launch placement, or of its return when it is not the launch.</summary>
+	public void ShowPlayHaven_LaunchGame(bool launch) { ShowPlayHaven(launch ? "game_launch" : "game_resume"); }
+
 	public void ShowPlayHaven(string placement)
 	{
 		Analytics.Record("PlayHaven", "content " + placement);

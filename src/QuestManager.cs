@@ -17,6 +17,12 @@ public class QuestManager : MonoBehaviour
 	/// <summary>Whether the quests have come from the server.</summary>
 	public bool HasSyncedWithServer { get; private set; }
 
+	/// <summary>Counts the quests as not yet come from the server, so they are taken again.</summary>
+	public void ResetSyncTime()
+	{
+		HasSyncedWithServer = false;
+	}
+
 	private readonly Dictionary<QuestTargetType, int> _progress = new Dictionary<QuestTargetType, int>();
 	private readonly List<QuestProgress> _quests = new List<QuestProgress>();
 

@@ -41,10 +41,8 @@ public class RaidBossEventInfo
 	{
 		get
 		{
-			// Active needs all three: data loaded, a running event timer, and at least one boss
-			// defeated. With defeatBossCount at zero the event reads as inactive even while its
-			// timer runs.
-			return dataValid && eventTimer.IsValid && defeatBossCount > 0;
+			// Active needs both: data loaded and a running event timer.
+			return dataValid && eventTimer.IsValid;
 		}
 	}
 

@@ -10,6 +10,14 @@ public class SoundManager : MonoBehaviour
 
 	public string LastSoundEffect { get; private set; }
 
+	private readonly System.Collections.Generic.List<string> _loopingEffects = new System.Collections.Generic.List<string>();
+
+	/// <summary>The looping effects playing, until StopSoundEffect stops them.</summary>
+	public string[] LoopingSoundEffects
+	{
+		get { return _loopingEffects.ToArray(); }
+	}
+
 	void Awake()
 	{
 		Instance = this;
@@ -20,8 +28,24 @@ public class SoundManager : MonoBehaviour
 		PlaySoundEffect(name, false);
 	}
 
+	/// <summary>Pauses the sounds playing (as a summary screen over the battle does): the looping effects stop.</summary>
+	public void Pause()
+	{
+		_loopingEffects.Clear();
+	}
+
 	public void PlaySoundEffect(string name, bool loop)
 	{
 		LastSoundEffect = name;
+		if (loop && !_loopingEffects.Contains(name))
+		{
+			_loopingEffects.Add(name);
+		}
+	}
+
+	/// <summary>Stops the looping effect of that name, if it plays.</summary>
+	public void StopSoundEffect(string name)
+	{
+		_loopingEffects.Remove(name);
 	}
 }

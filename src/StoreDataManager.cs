@@ -49,6 +49,27 @@ public class StoreDataManager : MonoBehaviour
 		return _languages.Count > 0 ? _languages[0]._storeDataList : ScriptableObject.CreateInstance<StoreDataList>();
 	}
 
+	/// <summary>The store row of that id in the current language's list, or null.</summary>
+	public StoreData GetStoreData(string storeId)
+	{
+		return GetStoreDataListByCurrentLanguage()._dataList.Find(data => data._id == storeId);
+	}
+
+	private StoreDiscountDataList _discountDataList;
+
+	/// <summary>
+	/// The discount in force now on a screen's purchases of that kind (e.g. "evolution_all"), from
+	/// Resources/StoreDiscountDataList; null when none holds (or there is no such file).
+	/// </summary>
+	public StoreDiscountData GetValidDiscountDataByUIType(string uiType)
+	{
+		if (_discountDataList == null)
+		{
+			_discountDataList = Resources.Load<StoreDiscountDataList>("StoreDiscountDataList") ?? ScriptableObject.CreateInstance<StoreDiscountDataList>();
+		}
+		return _discountDataList._dataList.Find(data => data.ui_type == uiType && data.Valid);
+	}
+
 	/// <summary>The US dollar price of an in-app purchase, 0 for an unknown one.</summary>
 	public double GetIapPriceById(string iapId)
 	{

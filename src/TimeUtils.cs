@@ -51,6 +51,24 @@ public static class TimeUtils
 		return time >= ConvertFromStringWithSplit(start, " -:,") && time < ConvertFromStringWithSplit(end, " -:,");
 	}
 
+	/// <summary>Whether now (Pacific time) lies in the window from start up to end.</summary>
+	public static bool IsBetweenTime(DateTime start, DateTime end)
+	{
+		DateTime now = GetPSTDateTime();
+		return now >= start && now < end;
+	}
+
+	/// <summary>The time left until the end, Pacific time, as hh:mm:ss counting all the hours ("50:13:07"; "00:00:00" once past).</summary>
+	public static string GetSurplusTimeString1(DateTime end)
+	{
+		TimeSpan left = end - GetPSTDateTime();
+		if (left < TimeSpan.Zero)
+		{
+			left = TimeSpan.Zero;
+		}
+		return string.Format("{0:00}:{1:00}:{2:00}", (int)left.TotalHours, left.Minutes, left.Seconds);
+	}
+
 	/// <summary>The time left until the end, Pacific time, as days and hh:mm:ss.</summary>
 	public static string GetSurplusTimeString(DateTime end)
 	{

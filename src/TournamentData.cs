@@ -8,6 +8,14 @@ public class TournamentData
 	public TournamentTypes _type;
 	public List<ActionTypes> _actions = new List<ActionTypes>();
 	public DateTime _endTime;
+	/// <summary>The web texture names of its player and guild leaderboard banners ("pl", "gl"; null when none).</summary>
+	public string _playerBanner;
+	public string _guildBanner;
+	/// <summary>The player leaderboard banner, by the name the PvP lobby reads it.</summary>
+	public string _player_lb
+	{
+		get { return _playerBanner; }
+	}
 	/// <summary>A PvP tournament's terms; null for other tournaments.</summary>
 	public TournamentPvpData _pvpData;
 }

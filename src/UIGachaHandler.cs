@@ -7,6 +7,7 @@ using System.Reflection;
 using zenmetor.Telbeto;
 using Zenmetor.Utils;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 #pragma warning disable 618
 

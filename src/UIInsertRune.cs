@@ -4,4 +4,16 @@ using UnityEngine;
 public class UIInsertRune : MonoBehaviour
 {
 	public static bool isNeedUpdateSCLabel;
+
+	/// <summary>Shows the effect (its object), which plays while it shows.</summary>
+	public static void EffectPlay(GameObject effect)
+	{
+		effect.SetActive(true);
+	}
+
+	/// <summary>Hides the effect, which stops it.</summary>
+	public static void EffectStop(GameObject effect)
+	{
+		effect.SetActive(false);
+	}
 }

@@ -42,6 +42,7 @@ public class UIInventory : MonoBehaviour
 	{
 		PREVIEW,
 		FUSION,
+		EVOLUTION,
 	}
 
 	/// <summary>The player attribute that holds the server's copy of the inventory.</summary>
@@ -54,7 +55,14 @@ public class UIInventory : MonoBehaviour
 	public UIGrid _grid;
 	public UIInventoryItem _itemPrefab;
 	public UIFusion _fusion;
+	/// <summary>The evolution panel (UIEvolution) of the item picked, and its button.</summary>
 	public GameObject _evolutionPanel;
+	public GameObject _evolutionButton;
+	/// <summary>The combine-rune popup of the rune picked, and its button.</summary>
+	public UIInventoryCombineRune _combineRune;
+	public GameObject _combineRuneButton;
+	/// <summary>The item detail panel; the evolution panel names items in its rarity colours.</summary>
+	public UIInventoryDetail _detailPanel;
 	public GameObject _fusionButton;
 	/// <summary>The currency buttons and the close button at the top, locked while a fusion plays.</summary>
 	public GameObject[] _topButtons;
@@ -111,6 +119,11 @@ public class UIInventory : MonoBehaviour
 		Wire(_selectOkButton, "OnClickSelectOK");
 		Wire(_selectCancelButton, "OnClickSelectCancel");
 		Wire(_fusionResultCloseButton, "OnClickCloseFusionResult");
+		_evolutionPanel.SetActive(false);
+		_combineRune.UIInventory = this;
+		_combineRune.gameObject.SetActive(false);
+		Wire(_evolutionButton, "OnClickEvolution");
+		Wire(_combineRuneButton, "OnClickCombineRune");
 	}
 
 	private void Wire(GameObject button, string functionName)
@@ -202,7 +215,35 @@ public class UIInventory : MonoBehaviour
 		};
 	}
 
+	/// <summary>Opens the gold store on its hard currency page; when it closes, the currencies are redrawn and onFinish runs.</summary>
+	public void OnHcButton(UIStoreGold.OnIAPFinish onFinish)
+	{
+		UIMessageBoxManager.Instance.ShowShortcutIAP(null, true);
+		UIStoreGold store = UIManager.Instance.GetUI("StoreGold").GetComponent<UIStoreGold>();
+		store.OnBuyFinishCallback = delegate
+		{
+			UpdateScAndHc();
+			if (onFinish != null)
+			{
+				onFinish();
+			}
+		};
+	}
+
 	// ---- the list ----
+
+	/// <summary>Redraws each cell from its item, for items changed in place (evolved, combined); with reposition the grid is laid out again.</summary>
+	public void UpdateScrollList(bool reposition)
+	{
+		foreach (UIInventoryItem cell in _items)
+		{
+			cell.Refresh();
+		}
+		if (reposition)
+		{
+			_grid.Reposition();
+		}
+	}
 
 	/// <summary>
 	/// Shows the profile's items in order, each at its inventory place: a cell is kept for an item
@@ -403,6 +444,57 @@ public class UIInventory : MonoBehaviour
 		}
 		_selectedItems.Clear();
 		RefreshScrollList();
+	}
+
+	// ---- evolution ----
+
+	/// <summary>Opens the evolution panel for the item picked, if it can still evolve and has a recipe.</summary>
+	void OnClickEvolution()
+	{
+		if (_currentItem == null || !_currentItem.ObservedItem.IsCanEvolution())
+		{
+			return;
+		}
+		ItemInventory item = _currentItem.ObservedItem;
+		if (DataManager.Instance.CurEvolutionDataList.FindMatch(item.ItemData._level, item.ItemData._rareLevel, item._evolutionLevel) == null)
+		{
+			return;
+		}
+		_state = STATE.EVOLUTION;
+		_evolutionPanel.SetActive(true);
+		UIEvolution evolution = _evolutionPanel.GetComponent<UIEvolution>();
+		evolution.Init(this);
+		evolution.ShowItem(_currentItem);
+	}
+
+	/// <summary>Closes the evolution panel, back to browsing.</summary>
+	public void OnEnterPreviewFromEvolution()
+	{
+		_state = STATE.PREVIEW;
+		_evolutionPanel.SetActive(false);
+	}
+
+	// ---- rune combining ----
+
+	/// <summary>Opens the combine-rune popup for the rune picked, when it combines into another and enough of it is held.</summary>
+	void OnClickCombineRune()
+	{
+		if (_currentItem == null || !_currentItem.ObservedItem.IsRune())
+		{
+			return;
+		}
+		RuneData rune = _currentItem.ObservedItem.ItemRuneData;
+		if (rune == null || string.IsNullOrEmpty(rune._successItemId) || _currentItem.ObservedItem._amount < rune._upgradeCount)
+		{
+			return;
+		}
+		_combineRune.gameObject.SetActive(true);
+		_combineRune.ShowCombineRune(_currentItem);
+	}
+
+	public void CloseCombineRunePanel()
+	{
+		_combineRune.gameObject.SetActive(false);
 	}
 
 	/// <summary>Shows what a fusion that levelled the item up did: its levels and the stats it gained.</summary>

@@ -14,6 +14,9 @@ public class UIManager : MonoBehaviour
 	/// <summary>The camera that draws the screens.</summary>
 	public Camera MainCamera { get; private set; }
 
+	/// <summary>The UI camera, which the screens' anchors follow: the one that draws the screens.</summary>
+	public Camera _UICamera { get { return MainCamera; } }
+
 	void Awake()
 	{
 		Instance = this;

@@ -96,6 +96,65 @@ public class UIMessageBoxManager : MonoBehaviour
 		return go;
 	}
 
+	/// <summary>
+	/// A box whose buttons show these captions (text ids), laid out as the message box prefab is: a
+	/// "Panel" holding "Label(Title)", "Label(Text)" and the buttons, "Button(OK)" first (OK, Yes, or
+	/// a lone Cancel) and "Button(Cancel)" second (Cancel or No), each an image button with its
+	/// caption label.
+	/// </summary>
+	public GameObject ShowMessageBox(string text, string title, string button1Text, string button2Text, MB_TYPE type, UIMessageBox.OnClickCallback callback)
+	{
+		var go = new GameObject("MessageBox");
+		go.SetActive(false);
+		go.transform.parent = transform;
+		var panel = new GameObject("Panel");
+		panel.transform.parent = go.transform;
+		var box = go.AddComponent<UIMessageBox>();
+		box._title = AddLabel(panel, "Label(Title)", title);
+		box._text = AddLabel(panel, "Label(Text)", text);
+		box._callback = callback;
+		string[] functions;
+		switch (type)
+		{
+			case MB_TYPE.MB_OKCANCEL: functions = new[] { "OnClickOK", "OnClickCancel" }; break;
+			case MB_TYPE.MB_YESNO: functions = new[] { "OnClickYes", "OnClickNo" }; break;
+			case MB_TYPE.MB_CANCEL: functions = new[] { "OnClickCancel" }; break;
+			case MB_TYPE.MB_OK: functions = new[] { "OnClickOK" }; break;
+			default: functions = new string[0]; break;
+		}
+		string[] names = { "Button(OK)", "Button(Cancel)" };
+		string[] captions = { button1Text, button2Text };
+		for (int i = 0; i < functions.Length; i++)
+		{
+			var button = new GameObject(names[i]);
+			button.transform.parent = panel.transform;
+			button.AddComponent<UIImageButton>();
+			var message = button.AddComponent<UIButtonMessage>();
+			message.target = go;
+			message.functionName = functions[i];
+			AddLabel(button, "Label", Localization.instance.Get(captions[i]));
+		}
+		_boxes.Add(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	/// <summary>A box whose two buttons (OK or Yes, then Cancel or No) show these captions.</summary>
+	public GameObject ShowMessageBox(string text, string title, string okText, string cancelText, MB_TYPE type, UIMessageBox.OnClickCallback callback, bool onTop)
+	{
+		GameObject box = ShowMessageBox(text, title, type, callback, onTop);
+		string[] captions = { okText, cancelText };
+		int index = 0;
+		foreach (Transform child in box.transform)
+		{
+			if (child.GetComponent<UIButtonMessage>() != null && index < captions.Length)
+			{
+				AddLabel(child.gameObject, "Label", captions[index++]);
+			}
+		}
+		return box;
+	}
+
 	/// <summary>The box for a custom game server error code, with the code's text.</summary>
 	public GameObject ShowCGSErrorMessageBox(string errorCode)
 	{
@@ -105,6 +164,24 @@ public class UIMessageBoxManager : MonoBehaviour
 	public GameObject ShowCGSErrorMessageBox(string errorCode, UIMessageBox.OnClickCallback callback)
 	{
 		return ShowMessageBox(Localization.instance.Get("IDS_CGS_ERROR_" + errorCode), Localization.instance.Get("IDS_MESSAGE_TITLE_GLOBAL"), MB_TYPE.MB_OK, callback, true);
+	}
+
+	/// <summary>A box with a line to type ("Input") and OK and Cancel; the callback gets the button and the text.</summary>
+	public GameObject ShowInputBox(string text, string title, MB_TYPE type, UIInputBox.OnInputCallback callback)
+	{
+		var go = new GameObject("InputBox");
+		go.SetActive(false);
+		go.transform.parent = transform;
+		var box = go.AddComponent<UIInputBox>();
+		box._title = AddLabel(go, "Title", title);
+		box._text = AddLabel(go, "Text", text);
+		box._input = AddLabel(go, "Input", string.Empty);
+		box._callback = callback;
+		AddButton(go, "OK", "OnClickOK");
+		AddButton(go, "Cancel", "OnClickCancel");
+		_boxes.Add(go);
+		go.SetActive(true);
+		return go;
 	}
 
 	/// <summary>
@@ -138,6 +215,48 @@ public class UIMessageBoxManager : MonoBehaviour
 		});
 		box.AddComponent<PvpTutorial>();
 		return box;
+	}
+
+	/// <summary>The box offering to fill the tower energy up for hc; OK asks the server to.</summary>
+	public GameObject ShowTowerBuyEnergy()
+	{
+		return ShowMessageBox(Localization.instance.Get("IDS_TOWER_BUY_ENERGY"), Localization.instance.Get("IDS_MESSAGE_TITLE_GLOBAL"), MB_TYPE.MB_OKCANCEL, delegate(ID_BUTTON button)
+		{
+			if (button == ID_BUTTON.ID_OK)
+			{
+				EnergyManager.Instance.Refill("tower", null);
+			}
+		});
+	}
+
+	/// <summary>
+	/// The survival mode's rules ("TowerTutorialText"), shown before entering a tower at the wave:
+	/// OK enters, "Close" goes back, and the "DontShowAgain" box marks the rules read.
+	/// </summary>
+	public GameObject ShowTowerTutorialText(int enterLevelIndex)
+	{
+		var go = new GameObject("TowerTutorialText");
+		go.SetActive(false);
+		go.transform.parent = transform;
+		go.AddComponent<TowerTutorialText>().EnterLevelIndex = enterLevelIndex;
+		AddLabel(go, "Title", Localization.instance.Get("IDS_TOWER_TUTORIAL_TITLE"));
+		AddLabel(go, "Text", Localization.instance.Get("IDS_TOWER_TUTORIAL_TEXT"));
+		AddButton(go, "OK", "OnClickOK");
+		AddButton(go, "Close", "Back");
+		var dontShow = new GameObject("DontShowAgain");
+		dontShow.transform.parent = go.transform;
+		var checkbox = dontShow.AddComponent<UICheckbox>();
+		checkbox.isChecked = TowerManager.Instance.IsTowerTutorialFinished();
+		checkbox.eventReceiver = go;
+		checkbox.functionName = "OnActivateWarn";
+		_boxes.Add(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	public void CloseTowerTutorialText(GameObject box)
+	{
+		CloseMessageBox(box);
 	}
 
 	/// <summary>Opens the gold store on its hard or soft currency page, to buy more.</summary>

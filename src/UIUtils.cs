@@ -16,6 +16,12 @@ public static class UIUtils
 		texture.mainTexture = LoadTexture(itemData);
 	}
 
+	/// <summary>A rune's icon, as its item shows it.</summary>
+	public static void LoadRuneTexture(UITexture texture, ItemData runeItemData)
+	{
+		LoadTexture(texture, runeItemData);
+	}
+
 	/// <summary>The art at the asset path; not in the project, so a blank texture named after the file.</summary>
 	public static void LoadTexture(UITexture texture, string path)
 	{
@@ -31,6 +37,25 @@ public static class UIUtils
 	public static void SetBorder(UISprite border, int style, bool for_pvp)
 	{
 		border.spriteName = for_pvp ? "border_pvp" : "border_" + style;
+	}
+
+	/// <summary>The border of an item cell by what the item is: PvP items have their own.</summary>
+	public static void SetBorder(UISprite border, ItemCategory category, ItemType type, bool for_pvp)
+	{
+		border.spriteName = for_pvp ? "border_pvp" : "border_" + category.ToString().ToLower() + "_" + type.ToString().ToLower();
+	}
+
+	/// <summary>A battle's time as minutes and seconds, "mm:ss" (whole seconds, the fraction dropped).</summary>
+	public static string GetBattleTimerString(float seconds)
+	{
+		int whole = Mathf.Max(0, (int)seconds);
+		return string.Format("{0:00}:{1:00}", whole / 60, whole % 60);
+	}
+
+	/// <summary>Whether the item is equipment made for PvP (it has PvP power).</summary>
+	public static bool IsPvpEquipment(ItemData itemData)
+	{
+		return itemData != null && itemData._type == ItemType.EQUIPMENT && itemData._pvpPower > 0;
 	}
 
 	/// <summary>The screen's width, which the store screens fit their lists to.</summary>

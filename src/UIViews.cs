@@ -7,7 +7,7 @@ using System.Reflection;
 /// The screens that UIManager opens, by name: each entry builds the screen as its prefab would, on an
 /// inactive root, with the prefabs its fields hold. A name with no entry is a blank placeholder.
 /// </summary>
-public static class UIViews
+public static partial class UIViews
 {
 	private static readonly Dictionary<string, Action<GameObject>> _views = new Dictionary<string, Action<GameObject>>
 	{
@@ -28,6 +28,16 @@ public static class UIViews
 		{ "StoreGold", BuildStoreGold },
 		{ "FirstPayEvtTip", BuildFirstPayTip },
 		{ "Inventory", BuildInventory },
+		{ "TownHome", BuildTownHome },
+		{ "StarterDailyBonus", BuildStarterDailyBonus },
+		{ "TierSpenderHc", BuildTierSpenderHc },
+		{ "ScoreBoard", BuildScoreBoard },
+		{ "Guild", BuildGuild },
+		{ "UITownChat", BuildTownChat },
+		{ "UIRaidBossMain", BuildRaidBossMain },
+		{ "UISelectBoss", BuildSelectBoss },
+		{ "UIRaidBossBattleSummary", BuildRaidBossBattleSummary },
+		{ "SoulStore", BuildSoulStore },
 	};
 
 	private static GameObject _prefabs;
@@ -340,6 +350,111 @@ public static class UIViews
 		fusion._fusionProgressBar.foreground = Child(fusion._fusionProgressBar.gameObject, "Foreground", typeof(UISprite)).transform;
 		Fill(inventory);
 		Button(Child(ui, "Back"), ui, "OnClose");
+	}
+
+	// The starter bonus: a group of pack items for each of the seven days, and the item detail.
+	private static void BuildStarterDailyBonus(GameObject ui)
+	{
+		var bonus = ui.AddComponent<UIStarterDailyBonus>();
+		Fill(bonus);
+		bonus._detailUICtrl.transform.parent = bonus._nodeDetail.transform;
+		ItemDetail(bonus._detailUICtrl);
+		GameObject packItem = ItemPrefab<UIStarterPackItem>("StarterPackItem").gameObject;
+		for (int day = 1; day <= 7; day++)
+		{
+			GameObject go = Child(ui, "Day" + day);
+			go.SetActive(false);
+			var group = go.AddComponent<UIStarterGroup>();
+			group._itemPrefab = packItem;
+			Fill(group);
+			group._dragPanel.gameObject.AddComponent<UIPanel>();
+			group._itemGrid.transform.parent = group._dragPanel.transform;
+			group._claimBtnObj.AddComponent<UIImageButton>();
+			Button(group._claimBtnObj, go, "OnTapCailm");
+			go.SetActive(true);
+			bonus._groupItemList.Add(group);
+		}
+		Button(Child(ui, "Back"), ui, "OnClose");
+	}
+
+	// The tiered spender campaign: its reward rows in a dragged panel, the banner and the web page.
+	private static void BuildTierSpenderHc(GameObject ui)
+	{
+		var spender = ui.AddComponent<UITierSpenderHc>();
+		var row = ItemPrefab<UITierRewardItem>("TierRewardItem");
+		row._apLabel.name = "ApLabel";
+		row._reachedColor = Color.white;
+		row._nextColor = new Color(1f, 1f, 0f);
+		row._futureColor = new Color(0.5f, 0.5f, 0.5f);
+		spender._rewardPrefab = row.gameObject;
+		Fill(spender);
+		GameObject panel = Child(ui, "RewardPanel", typeof(UIPanel), typeof(UIDraggablePanel));
+		spender._rewardGrid.transform.parent = panel.transform;
+		spender._topBanner.gameObject.AddComponent<UITexture>();
+		Button(Child(ui, "Back"), ui, "OnClose");
+	}
+
+	// The town: its counters and tips, the tool bar that slides out, and a button for each place.
+	private static void BuildTownHome(GameObject ui)
+	{
+		var town = ui.AddComponent<UITownHome>();
+		town._arrow = new GameObject[8];
+		var hud = Child(ui, "TierSpenderHcHud", typeof(UITierSpenderHcHud)).GetComponent<UITierSpenderHcHud>();
+		Fill(hud);
+		hud._lvLabelChangeEff = hud._hcLvLabel.gameObject.AddComponent<NumberIncreaseEffect>();
+		hud._lvLabelChangeEff._label = hud._hcLvLabel;
+		hud._defaultCircleSpName = "hc_circle";
+		hud._maxLvCircleSpName = "hc_circle_max";
+		town._tierSpenderHcHud = hud;
+		Fill(town);
+		Fill(Child(ui, "BattleTopBar", typeof(HUDBattleTopBar)).GetComponent<HUDBattleTopBar>());
+		Child(ui, "Anchor(left)");
+		Buttons(town._giftButton, town._monthCardButton);
+		town._contextIcon.transform.parent = Child(ui, "Context").transform;
+		Button(Child(town._contextIcon.transform.parent.gameObject, "ContextButton"), ui, "OnOpenTournament");
+		Child(town._contextIcon.gameObject, "Icon", typeof(UISprite));
+		var slide = Child(ui, "ExtendTools", typeof(MyUIButtonPlayAnimation)).GetComponent<MyUIButtonPlayAnimation>();
+		slide.target = town._offsetTransform;
+		slide.offset = new Vector3(-400f, 0f, 0f);
+		slide.eventReceiver = ui;
+		slide.callWhenFinished = "OnExtendToolsFinished";
+		// The tool bar's buttons, each with its arrow for the tutorials.
+		string[,] tools =
+		{
+			{ "Button(WorldMap)", "OnStartBattle" }, { "Button(Inventory)", "OnInventoryButton" },
+			{ "Button(Store)", "OnStoreButton" }, { "Button(Skills)", "OnOpenSkills" },
+			{ "Button(Quest)", "OnQuestButtonClick" }, { "Button(Gacha)", "OnClickGacha" },
+			{ "Button(DailyBonus)", "OnTapDailBonus" }, { "Button(Mail)", "OnOpenMailbox" },
+			{ "Button(Social)", "OnClickOpenSocial" }, { "Button(Guild)", "OnClickOpenGuild" },
+			{ "Button(Leaderboard)", "OnOpenLeaderboard" },
+		};
+		for (int i = 0; i < tools.GetLength(0); i++)
+		{
+			GameObject button = Child(town._offsetTransform.gameObject, tools[i, 0]);
+			Button(button, ui, tools[i, 1]);
+			if (i < 7)
+			{
+				town._arrow[i].transform.parent = button.transform;
+			}
+		}
+		town._arrow[7].transform.parent = town._playerNickname.transform;
+		town._guildButtonIcon.transform.parent = town._offsetTransform.Find("Button(Guild)");
+		town._leaderboardButtonIcon.transform.parent = town._offsetTransform.Find("Button(Leaderboard)");
+		town._tutorialColliderMask.transform.parent = town._tutorialPanel.transform;
+		foreach (GameObject tip in town._townTips)
+		{
+			Button(tip, ui, "OnCloseTips");
+		}
+		for (int i = 0; i < 2; i++)
+		{
+			town._tipPosList.Add(new UITownHome.EventTipPositon { _tipTf = Child(ui, "TipPosition" + i).transform });
+		}
+		Button(town._dailyBonusBtnObj, ui, "OnTapDailBonus");
+		Button(town._tierSpenderHcBtnObj, ui, "OnTapTierSpenderUI");
+		Button(town._raidBossBtnObj, ui, "OnBtnClickedRaidBoss");
+		Button(town._gachaEvtTipObj, ui, "OnOpenEventGacha");
+		Button(town._pvpModeLockIcon, ui, "OnOpenPvPMode");
+		Button(town._survivalModeLockIcon, ui, "OnOpenSurvivalMode");
 	}
 
 	private static GameObject Child(GameObject parent, string name, params Type[] components)

@@ -34,6 +34,21 @@ public static class Utils
 		}
 	}
 
+	/// <summary>The MD5 of the text (UTF-8) as 32 lowercase hex digits, the signature the server checks.</summary>
+	public static string Md5Encryt(string text)
+	{
+		using (MD5 md5 = MD5.Create())
+		{
+			byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(text));
+			StringBuilder hex = new StringBuilder();
+			foreach (byte b in hash)
+			{
+				hex.Append(b.ToString("x2"));
+			}
+			return hex.ToString();
+		}
+	}
+
 	/// <summary>
 	/// The error code of a failed custom game server reply ({"error_code": N, ...}), or an empty
 	/// string when the payload holds none.

@@ -5,6 +5,10 @@ public class WorldMapController : MonoBehaviour
 {
 	public static WorldMapController Instance { get; private set; }
 
+	/// <summary>The level picked to play next, and its difficulty (0 the first).</summary>
+	public static string LevelName;
+	public static int DifficultyLevel;
+
 	/// <summary>The mode of the map last made: 0 the campaign.</summary>
 	public int MapMode { get; private set; }
 

@@ -14,6 +14,11 @@ public class UICheckbox : MonoBehaviour
 	/// <summary>The object told of a change, set as the screen's prefab sets it; none when null.</summary>
 	public GameObject eventReceiver;
 	public string functionName = "OnActivate";
+	/// <summary>
+	/// When set, checking this box unchecks the other boxes under that root, as a row of tabs does (a
+	/// property, so that a screen's blank widgets leave it unset).
+	/// </summary>
+	public Transform radioButtonRoot { get; set; }
 
 	public bool isChecked
 	{
@@ -22,6 +27,13 @@ public class UICheckbox : MonoBehaviour
 		{
 			if (_isChecked == value) return;
 			_isChecked = value;
+			if (value && radioButtonRoot != null)
+			{
+				foreach (UICheckbox other in radioButtonRoot.GetComponentsInChildren<UICheckbox>(true))
+				{
+					if (other != this) other.isChecked = false;
+				}
+			}
 			if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
 			{
 				eventReceiver.SendMessage(functionName, _isChecked, SendMessageOptions.DontRequireReceiver);
@@ -29,9 +41,10 @@ public class UICheckbox : MonoBehaviour
 		}
 	}
 
-	// A tap turns it over.
+	// A tap turns it over; a tap on a checked box of a radio row leaves it checked.
 	void OnClick()
 	{
+		if (radioButtonRoot != null && isChecked) return;
 		isChecked = !isChecked;
 	}
 }

@@ -15,6 +15,12 @@ public abstract class UITweener : MonoBehaviour
 
 	public Method method = Method.Linear;
 	public float duration = 1f;
+	/// <summary>
+	/// The object told, by callWhenFinished, that the tween reached its end; none when null (properties,
+	/// so that a screen's blank widgets leave them unset).
+	/// </summary>
+	public GameObject eventReceiver { get; set; }
+	public string callWhenFinished { get; set; }
 	[SerializeField] private bool _forward = true;
 
 	public void Play(bool forward)
@@ -34,6 +40,10 @@ public abstract class UITweener : MonoBehaviour
 	{
 		Apply(_forward);
 		enabled = false;
+		if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
+		{
+			eventReceiver.SendMessage(callWhenFinished, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	/// <summary>Puts the target at the end value when atEnd, else at the start value.</summary>

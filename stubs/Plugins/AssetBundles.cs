@@ -4,7 +4,8 @@
 // where a downloaded bundle is a small file, named after its URL's file name, holding its hash.
 // Fetches and downloads advance frame by frame from a hidden runner script. An asset of a cached
 // bundle loads as a blank placeholder prefab (the art is not here); a ScriptableObject loads from
-// Resources/.
+// Resources/. The UI prefabs the game carries in its own bundles (widgets the screens load by path)
+// are built by the game's view registry, which hands them over with AddPrefab.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,6 +19,13 @@ namespace Zenmetor.AssetBundles
 	{
 		private static GameObject _holder;
 		private static readonly Dictionary<string, GameObject> _placeholders = new Dictionary<string, GameObject>();
+		private static readonly Dictionary<string, GameObject> _carried = new Dictionary<string, GameObject>();
+
+		/// <summary>Serves the prefab for the asset (a UI prefab the game carries, as built by its view registry).</summary>
+		public static void AddPrefab(string assetName, GameObject prefab)
+		{
+			_carried[assetName.ToLowerInvariant()] = prefab;
+		}
 
 		internal static string ServerFolder
 		{
@@ -41,8 +49,9 @@ namespace Zenmetor.AssetBundles
 		}
 
 		/// <summary>
-		/// A ScriptableObject type loads from Resources/; a prefab (GameObject) listed in a cached bundle
-		/// is a blank placeholder named after the asset; anything else (textures, missing assets) is null.
+		/// A ScriptableObject type loads from Resources/; a prefab (GameObject) the game carries is the
+		/// one handed over with AddPrefab, and one listed in a cached bundle is a blank placeholder named
+		/// after the asset; anything else (textures, missing assets) is null.
 		/// </summary>
 		public static UnityEngine.Object Load(string name, Type type)
 		{
@@ -53,6 +62,8 @@ namespace Zenmetor.AssetBundles
 				return Resources.Load(ext.Length > 0 ? name.Substring(0, name.Length - ext.Length) : name, type);
 			}
 			if (!type.IsAssignableFrom(typeof(GameObject))) return null;
+			GameObject carried;
+			if (_carried.TryGetValue(name.ToLowerInvariant(), out carried) && carried != null) return carried;
 			if (!IsInCachedBundle(name)) return null;
 			return Placeholder(name);
 		}

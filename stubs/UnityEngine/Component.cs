@@ -15,6 +15,8 @@ namespace UnityEngine
 		public GameObject gameObject { get { return _gameObject; } }
 		public Transform transform { get { return _gameObject.transform; } }
 		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
+		/// <summary>The Camera on the same GameObject, or null.</summary>
+		public Camera camera { get { return _gameObject.GetComponent<Camera>(); } }
 
 		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }

@@ -91,7 +91,13 @@ namespace UnityEngine
 			var go = obj as GameObject;
 			if (go == null)
 			{
-				var c = (Component)obj;
+				var c = obj as Component;
+				if (c == null)
+				{
+					// An asset (a texture, ...): it is gone, nothing else to do.
+					obj._destroyed = true;
+					return;
+				}
 				if (c is Transform)
 				{
 					DestroyNow(c.gameObject);
@@ -101,11 +107,28 @@ namespace UnityEngine
 				c.gameObject.Components.Remove(c);
 				return;
 			}
+			DisableTree(go);
 			foreach (Transform child in go.transform.Children.ToArray()) DestroyNow(child.gameObject);
 			foreach (Component c in go.Components.ToArray()) DestroyComponent(c);
 			go._destroyed = true;
 			go.transform.SetParentInternal(null);
 			_objects.Remove(go);
+		}
+
+		// As the engine does, a tree being destroyed is first switched off (OnDisable), parent first,
+		// while all of it is still there.
+		private static void DisableTree(GameObject go)
+		{
+			foreach (Component c in go.Components.ToArray())
+			{
+				var b = c as MonoBehaviour;
+				if (b != null && b._live)
+				{
+					b._live = false;
+					b.CallMessage("OnDisable", null);
+				}
+			}
+			foreach (Transform child in go.transform.Children.ToArray()) DisableTree(child.gameObject);
 		}
 
 		private static void DestroyComponent(Component c)

@@ -12,14 +12,15 @@ namespace Game.Tests
 	public class StartTests
 	{
 		[Fact]
-		public void TheStartOpensTheTownAsAPlaceholder()
+		public void TheStartOpensTheTown()
 		{
 			using (var game = new TestGame())
 			{
-				string shown = game.Run("show");
+				string shown = game.Run("wait 0.2", "show");
 				Assert.Contains("screen TownHome", shown);
 				Assert.Equal("TownHome", UIManager.Instance.CurrentUI);
-				Assert.Single(game.Find("TownHome").GetComponents<Component>());
+				Assert.NotNull(game.Find("TownHome").GetComponent<UITownHome>());
+				Assert.Contains("[TownHome/_offsetTransform/Button(Store)]", shown);
 			}
 		}
 

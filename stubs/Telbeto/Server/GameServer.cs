@@ -24,6 +24,7 @@ namespace zenmetor.Telbeto.Server
 			_deviceToPlayer.Clear();
 			_markedOnline.Clear();
 			ResetSocial();
+			ResetRaidBoss();
 			ResetOps();
 		}
 
@@ -60,6 +61,14 @@ namespace zenmetor.Telbeto.Server
 		{
 			ServerPlayer player;
 			return playerId != null && _players.TryGetValue(playerId, out player) ? player : null;
+		}
+
+		/// <summary>Every player, in creation order.</summary>
+		internal static List<ServerPlayer> AllPlayers()
+		{
+			List<ServerPlayer> players = new List<ServerPlayer>(_players.Values);
+			players.Sort((a, b) => a.seq.CompareTo(b.seq));
+			return players;
 		}
 
 		internal static ServerPlayer RequirePlayer(string playerId)

@@ -28,6 +28,8 @@ namespace zenmetor.Telbeto.Server
 		public DateTime createTime;
 		// Whether the store tutorial's free purchase was made.
 		public bool storeTutorialDone;
+		// Whether the player bought the mage class.
+		public bool mageUnlocked;
 		// Order ids of the app-store purchases verified for this player; the first ends the first-pay event.
 		public HashSet<string> iapOrders = new HashSet<string>();
 		// The soul store's slots (null until first drawn) and how many paid refreshes drew a new set.
@@ -42,6 +44,19 @@ namespace zenmetor.Telbeto.Server
 		// and the tiers whose reward each campaign (by id) mailed.
 		public List<KeyValuePair<DateTime, int>> hcSpent = new List<KeyValuePair<DateTime, int>>();
 		public Dictionary<string, List<int>> campaignTiersReceived = new Dictionary<string, List<int>>();
+		// Energy by type ("normal", "pvp", "tower"): the points, and when the point now filling began
+		// to fill (UTC); a type not yet here is full.
+		public Dictionary<string, int> energy = new Dictionary<string, int>();
+		public Dictionary<string, DateTime> energyTime = new Dictionary<string, DateTime>();
+		// The farthest wave cleared in each tower, by tower id.
+		public Dictionary<string, int> towerBest = new Dictionary<string, int>();
+		// PvP: the grade (0 the top one; -1 until the player's first PvP op, which puts it at the
+		// lowest), the stars won in it, the matchmaking rating, and the points (LP) in each PvP
+		// tournament, by tournament id.
+		public int pvpGroup = -1;
+		public int pvpStars;
+		public int pvpMmr;
+		public Dictionary<string, int> pvpLp = new Dictionary<string, int>();
 		internal long seq;		// creation order, so the first of equal nicknames wins
 		private Dictionary<string, int> _currencies = new Dictionary<string, int> { { HC, 0 }, { SC, 0 }, { SOUL, 0 } };
 

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>The data file of gacha groups.</summary>
+public class GachaGroupList : ScriptableObject
+{
+	public GachaGroup[] _dataList;
+}
