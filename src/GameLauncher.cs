@@ -51,6 +51,9 @@ public class GameLauncher : MonoBehaviour
 		raidBoss.npcIconAssetPath = "RaidBoss/Npc/";
 		raidBoss.sceneIconAssetPath = "RaidBoss/Scene/";
 		CreateManager<SoulStoreManager>("SoulStoreManager");
+		CreateManager<PhotonManager>("PhotonManager");
+		CreateManager<MatchPlayerManager>("MatchPlayerManager");
+		CreateManager<LoadingManager>("LoadingManager");
 		UIViews.Fill(CreateManager<UIRewardHint>("UIRewardHint"));
 		AndroidPluginsManager.Instance.Initialize();
 		AndroidGoogleGiftingManager.Instance.Initialize();

@@ -86,22 +86,24 @@ public class GluonCGSManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Draws from the gacha: count 1 or 10, or -1 for as many as its tokens held allow (10 at most),
-	/// paid as costType says (2 tokens, 4 hard currency).
+	/// Draws from the gacha for the current class: count 1 or 10, or -1 for as many as its tokens held
+	/// allow (10 at most), paid as costType says (2 tokens, 4 hard currency).
 	/// </summary>
 	public void gacha(CGSCallback callback, int count, int costType, string gachaId)
 	{
 		Hashtable request = new Hashtable();
+		request["class"] = PlayerInfoManager.Singleton.AccountProfile._curRole;
 		request["gacha_id"] = gachaId;
 		request["count"] = count;
 		request["gacha_type"] = costType;
 		Send("gacha", CGSMessageOP.gacha, request, new GachaReply(callback));
 	}
 
-	/// <summary>Buys the gacha event's offer on the gacha: its draws, for its price.</summary>
+	/// <summary>Buys the gacha event's offer on the gacha, for the current class: its draws, for its price.</summary>
 	public void gachaWithActivity(CGSCallback callback, string gachaId, string eventId)
 	{
 		Hashtable request = new Hashtable();
+		request["class"] = PlayerInfoManager.Singleton.AccountProfile._curRole;
 		request["gacha_id"] = gachaId;
 		request["event_id"] = eventId;
 		Send("gacha", CGSMessageOP.buy_event_gacha, request, new GachaReply(callback));

@@ -208,8 +208,8 @@ public class TowerManager : MonoBehaviour
 
 	/// <summary>
 	/// Tells the server a run in the tower ended with the wave the farthest cleared; done hears
-	/// whether that reached a new checkpoint, whose reward GetSavepointReward then holds (false when
-	/// the server did not take it, whose error is shown).
+	/// whether that reached a new checkpoint, whose reward GetSavepointReward then holds, listed in
+	/// GameManager's rewardItemList (false when the server did not take it, whose error is shown).
 	/// </summary>
 	public void FinishTower(string towerId, int wave, Action<bool> done)
 	{
@@ -232,6 +232,15 @@ public class TowerManager : MonoBehaviour
 				}
 				newCheckpoint = (bool)reply["new_checkpoint"];
 				_savepointReward = reply["reward"] as Hashtable;
+				// What the checkpoint gives, currencies too, is the summary's reward list.
+				GameManager.Instance.rewardItemList.Clear();
+				if (_savepointReward != null)
+				{
+					foreach (Hashtable reward in (ArrayList)_savepointReward["rewards"])
+					{
+						GameManager.Instance.rewardItemList.Add(new ItemInventory { _itemDataId = (string)reward["prop_id"], _amount = Convert.ToInt32(reward["count"]) });
+					}
+				}
 			}
 			else
 			{

@@ -12,8 +12,8 @@ public class UIGachaItem : MonoBehaviour
 	public UILabel _price;
 	/// <summary>The promotion or first-of-the-day offer, shown while one holds.</summary>
 	public UILabel _discountText;
-	public UIGacha _home;
 
+	private UIGacha _home;
 	private GachaItem _gachaItem;
 
 	public GachaItem Item

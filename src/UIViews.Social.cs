@@ -34,15 +34,15 @@ public static partial class UIViews
 		};
 		for (int i = 0; i < tabButtons.GetLength(0); i++)
 		{
-			Checkbox(Child(tabs, tabButtons[i, 0]), ui, tabButtons[i, 1], tabs.transform);
+			ScoreBoardCheckbox(Child(tabs, tabButtons[i, 0]), ui, tabButtons[i, 1], tabs.transform);
 		}
 
-		board._tabButtonRoot = Child(ui, "_tabButtonRoot", typeof(UITilePosition)).GetComponent<UITilePosition>();
+		board._tabButtonRoot = Child(ui, "_tabButtonRoot").AddComponent<UITilePosition>();
 		GameObject tile = board._tabButtonRoot.gameObject;
 		board._topPlayerButton = Child(tile, "_topPlayerButton");
-		Checkbox(board._topPlayerButton, ui, "OnTopPlayersTap", tile.transform);
+		ScoreBoardCheckbox(board._topPlayerButton, ui, "OnTopPlayersTap", tile.transform);
 		board._topGuildButton = Child(tile, "_topGuildButton");
-		Checkbox(board._topGuildButton, ui, "OnTopGuildsTap", tile.transform);
+		ScoreBoardCheckbox(board._topGuildButton, ui, "OnTopGuildsTap", tile.transform);
 		board._allTimeButton = Child(tile, "_allTimeButton");
 		Button(board._allTimeButton, ui, "OnAllTime");
 		board._tournamentButton = Child(tile, "_tournamentButton");
@@ -66,8 +66,13 @@ public static partial class UIViews
 		// A row and a title for each type, the same for both lists.
 		GameObject row = ItemPrefab<UILeaderBoardItem>("LeaderBoardItem").gameObject;
 		GameObject raidRow = ItemPrefab<UIRaidBossLeaderBoardItem>("RaidBossLeaderBoardItem").gameObject;
-		board._defaultLeaderboard = Leaderboard(ui, "_defaultLeaderboard", LeaderboardTypes.PlayerGS, row, raidRow);
-		board._tournamentLeaderboard = Leaderboard(ui, "_tournamentLeaderboard", LeaderboardTypes.PlayerTournament, row, raidRow);
+		var titles = new GameObject[ScoreBoardNames.GetLength(0)];
+		for (int i = 0; i < titles.Length; i++)
+		{
+			titles[i] = Prefab("Title(" + ScoreBoardNames[i, 0] + ")");
+		}
+		board._defaultLeaderboard = ScoreBoardList(ui, "_defaultLeaderboard", LeaderboardTypes.PlayerGS, row, raidRow, titles);
+		board._tournamentLeaderboard = ScoreBoardList(ui, "_tournamentLeaderboard", LeaderboardTypes.PlayerTournament, row, raidRow, titles);
 		board._tournamentLeaderboard.gameObject.SetActive(false);
 
 		// The banner of the tournament list: its texture, the time left, and a tap to the tournament.
@@ -82,7 +87,7 @@ public static partial class UIViews
 
 	// A checkbox telling the receiver when it changes, unchecked at the start (set before the
 	// receiver, so that it tells nothing yet), one of a radio row under root.
-	private static UICheckbox Checkbox(GameObject go, GameObject receiver, string functionName, Transform root)
+	private static UICheckbox ScoreBoardCheckbox(GameObject go, GameObject receiver, string functionName, Transform root)
 	{
 		UICheckbox box = go.GetComponent<UICheckbox>() ?? go.AddComponent<UICheckbox>();
 		box.isChecked = false;
@@ -93,10 +98,12 @@ public static partial class UIViews
 	}
 
 	// A list of ranks: the scrolled panel with its bar, the grid of rows in it, the title's place,
-	// the show-more button (parked hidden under the list), and each type's board, row and title.
-	private static UILeaderboardComponent Leaderboard(GameObject ui, string name, LeaderboardTypes defaultType, GameObject row, GameObject raidRow)
+	// the show-more button (parked hidden under the list), and each type's board, row and title (the
+	// raid boss rows are the raid screen's own).
+	private static UILeaderboardComponent ScoreBoardList(GameObject ui, string name, LeaderboardTypes defaultType, GameObject row, GameObject raidRow, GameObject[] titles)
 	{
-		var list = Child(ui, name, typeof(UILeaderboardComponent)).GetComponent<UILeaderboardComponent>();
+		// The script is added once the list is in the inactive screen, so that it wakes with its fields set.
+		var list = Child(ui, name).AddComponent<UILeaderboardComponent>();
 		list._rankList = Child(list.gameObject, "_rankList", typeof(UIPanel), typeof(UIDraggablePanel), typeof(SpringPanel));
 		UIPanel panel = list._rankList.GetComponent<UIPanel>();
 		panel.clipping = UIDrawCall.Clipping.SoftClip;
@@ -119,7 +126,7 @@ public static partial class UIViews
 			{
 				_typeName = type.ToString(),
 				_type = type,
-				_titlesPrefab = Prefab("Title(" + type + ")"),
+				_titlesPrefab = titles[i],
 				_itemPrefab = type == LeaderboardTypes.RaidBoss ? raidRow : row,
 				_scoreBoardNames = (string)ScoreBoardNames[i, 1],
 				_displayLineCount = 10,
@@ -135,9 +142,10 @@ public static partial class UIViews
 		var guild = ui.AddComponent<UIGuildManagementHandler>();
 		guild._tabs = new[] { Child(ui, "Tabs", typeof(UITabGroup)).GetComponent<UITabGroup>() };
 
-		var total = Child(ui, "_totalPanel", typeof(UIGuildTotalPanel)).GetComponent<UIGuildTotalPanel>();
+		var total = Child(ui, "_totalPanel").AddComponent<UIGuildTotalPanel>();
 		guild._totalPanel = total;
 		total._managePanel = guild;
+		total._allowApplication = Child(total.gameObject, "_allowApplication", typeof(UICheckbox)).GetComponent<UICheckbox>();
 		Fill(total);
 		foreach (Component widget in new Component[] { total._leaveButton, total._inviteButton, total._allowApplication, total._application })
 		{
@@ -154,16 +162,17 @@ public static partial class UIViews
 		total._allowApplication.eventReceiver = panel;
 		total._allowApplication.functionName = "OnChangeCheckbox";
 
-		var members = Child(ui, "_memberPanel", typeof(UIGuildMemberPanel)).GetComponent<UIGuildMemberPanel>();
+		var members = Child(ui, "_memberPanel").AddComponent<UIGuildMemberPanel>();
 		guild._memberPanel = members;
 		members._itemPrefab = ItemPrefab<UIGuildMemberItem>("GuildMemberItem");
 		members._grid = Child(members.gameObject, "_grid", typeof(UIGrid)).GetComponent<UIGrid>();
-		GameObject popupGo = Child(members.gameObject, "_popup", typeof(UIGuildMemberPopup), typeof(TweenPosition));
+		// The popup starts hidden, its tween still until the popup opens.
+		GameObject popupGo = Child(members.gameObject, "_popup");
 		popupGo.SetActive(false);
-		var popup = popupGo.GetComponent<UIGuildMemberPopup>();
+		var popup = popupGo.AddComponent<UIGuildMemberPopup>();
 		members._popup = popup;
 		popup._memberPanel = members;
-		popup._tween = popupGo.GetComponent<TweenPosition>();
+		popup._tween = popupGo.AddComponent<TweenPosition>();
 		popup._tween.enabled = false;
 		popup._tween.eventReceiver = popupGo;
 		popup._tween.callWhenFinished = "OnFinishTween";
@@ -177,7 +186,7 @@ public static partial class UIViews
 		Button(Child(popupGo, "Info"), popupGo, "OnClickEquip");
 		Button(Child(popupGo, "Hide"), popupGo, "OnClickHide");
 
-		var quests = Child(ui, "_questPanel", typeof(UIGuildQuestPanel)).GetComponent<UIGuildQuestPanel>();
+		var quests = Child(ui, "_questPanel").AddComponent<UIGuildQuestPanel>();
 		guild._questPanel = quests;
 		Fill(quests);
 		Button(quests._salaryBtn.gameObject, quests.gameObject, "onClickSalary");

@@ -38,6 +38,11 @@ public static partial class UIViews
 		{ "UISelectBoss", BuildSelectBoss },
 		{ "UIRaidBossBattleSummary", BuildRaidBossBattleSummary },
 		{ "SoulStore", BuildSoulStore },
+		{ "CharacterSelection", BuildCharacterSelection },
+		{ "UIGoogleGifting", BuildGoogleGifting },
+		{ "UIPvPEnter", BuildPvPEnter },
+		{ "UIPvPBattleSummary", BuildPvPBattleSummary },
+		{ "HUDPvP", BuildHUDPvP },
 	};
 
 	private static GameObject _prefabs;
@@ -457,10 +462,16 @@ public static partial class UIViews
 		Button(town._survivalModeLockIcon, ui, "OnOpenSurvivalMode");
 	}
 
+	// A child of that name; its scripts are added once it is under the parent, so that they wake
+	// with the screen.
 	private static GameObject Child(GameObject parent, string name, params Type[] components)
 	{
-		var child = new GameObject(name, components);
+		var child = new GameObject(name);
 		child.transform.parent = parent.transform;
+		foreach (Type component in components)
+		{
+			child.AddComponent(component);
+		}
 		return child;
 	}
 

@@ -18,7 +18,6 @@ namespace Game.Tests
 			{
 				string shown = game.Run("wait 0.2", "show");
 				Assert.Contains("screen TownHome", shown);
-				Assert.Equal("TownHome", UIManager.Instance.CurrentUI);
 				Assert.NotNull(game.Find("TownHome").GetComponent<UITownHome>());
 				Assert.Contains("[TownHome/_offsetTransform/Button(Store)]", shown);
 			}

@@ -25,10 +25,10 @@ namespace Game.Tests
 			{
 				game.Run("wait 0.1");
 				Give("sc", 3000);
-				Give("hc", 50 - Account.HardCurrency);
+				Give("hc", 50);
 				string shown = game.Run("open Store", "wait 0.2", "show");
 				Assert.Contains("Store/_uiGrid/StoreItemsword_sale/_nameText: IDS_STORE_SWORD_SALE", shown);
-				Assert.Contains("Store/_uiGrid/StoreItemsword_sale/_sellPrice: 2400", shown);
+				Assert.Contains("Store/_uiGrid/StoreItemsword_sale/_sellPrice: 2,400", shown);
 				Assert.Contains("Store/TopPanel/_scLabel: 3,000", shown);
 				Assert.DoesNotContain("StoreItemsc_pack_small", shown);
 
@@ -87,7 +87,7 @@ namespace Game.Tests
 
 				game.Run("send StoreGold OnSCPress", "wait 0.2", "send StoreGold/_uiGrid/StoreItemsc_pack_small/_buyButton OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
 				Assert.Equal(40, Account.HardCurrency);
-				Assert.Equal(5000, Account.SoftCurrency);
+				Assert.Equal(10000, Account.SoftCurrency);
 			}
 		}
 

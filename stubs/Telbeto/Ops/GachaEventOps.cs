@@ -1,6 +1,7 @@
 // Stand-in for the game's custom game server ops "event_state" and "event_config" of messageType
 // "gacha": the gacha event (stubs/Telbeto/Data/gacha_event.json), the same for every player while it
-// runs. Both answer the event's id, whether it runs now and its whole seconds left.
+// runs. Both answer the event's id, whether it runs now, its whole seconds left, its type
+// ("event_type") and what it does to each gacha ("gachas", as the data file gives them).
 using System;
 using System.Collections;
 using System.Globalization;
@@ -23,17 +24,29 @@ namespace zenmetor.Telbeto.Ops
 			Hashtable data = ServerData.Load(DataFile);
 			string id = data["event_id"] as string;
 			if (string.IsNullOrEmpty(id)) throw new InvalidOperationException(DataFile + " has no event_id");
-			DateTime start = Time(data, "start_time");
-			DateTime end = Time(data, "end_time");
-			DateTime now = DateTime.UtcNow;
-			TimeSpan left = end - now;
+			TimeSpan left = Time(data, "end_time") - DateTime.UtcNow;
 
 			Hashtable reply = new Hashtable();
 			reply["op_type"] = request.opType;
 			reply["event_id"] = id;
-			reply["active"] = now >= start && left > TimeSpan.Zero;
+			reply["active"] = IsActive(data);
 			reply["time_left"] = left > TimeSpan.Zero ? (long)Math.Ceiling(left.TotalSeconds) : 0;
+			reply["event_type"] = data["event_type"];
+			reply["gachas"] = data["gachas"];
 			return reply;
+		}
+
+		/// <summary>The event's data when it runs now, else null.</summary>
+		internal static Hashtable Running()
+		{
+			Hashtable data = ServerData.Load(DataFile);
+			return IsActive(data) ? data : null;
+		}
+
+		private static bool IsActive(Hashtable data)
+		{
+			DateTime now = DateTime.UtcNow;
+			return now >= Time(data, "start_time") && now < Time(data, "end_time");
 		}
 
 		private static DateTime Time(Hashtable data, string key)

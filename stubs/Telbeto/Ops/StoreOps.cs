@@ -1,6 +1,6 @@
-// Stand-in for the game's custom game server ops "buy" and "do_tutorial" of messageType "store": a
-// store row (stubs/Telbeto/Data/store.json) bought with hc or sc, and the store tutorial's free
-// purchase, once per player.
+// Stand-in for the game's custom game server ops "buy", "buy_items" and "do_tutorial" of messageType
+// "store": a store row (stubs/Telbeto/Data/store.json) bought with hc or sc, several rows bought at
+// once by units, and the store tutorial's free purchase, once per player.
 using System;
 using System.Collections;
 using zenmetor.Telbeto.Server;
@@ -18,6 +18,7 @@ namespace zenmetor.Telbeto.Ops
 		public override void Register()
 		{
 			GameServer.RegisterOp("store", "buy", Buy);
+			GameServer.RegisterOp("store", "buy_items", BuyItems);
 			GameServer.RegisterOp("store", "do_tutorial", DoTutorial);
 		}
 
@@ -41,6 +42,59 @@ namespace zenmetor.Telbeto.Ops
 			Hashtable reply = Reply(request, Rewards.Grant(request.player, contents));
 			reply["id"] = id;
 			return reply;
+		}
+
+		/// <summary>
+		/// Buys "amounts"[i] units of each row of "ids" in one purchase, each unit at its row's price
+		/// (as Buy), all or none. The hc total takes the discount in force on the buying screen
+		/// ("ui_type"), as the game's Resources/StoreDiscountDataList gives it: (int)(total × discount),
+		/// 1 at least.
+		/// </summary>
+		private static Hashtable BuyItems(CgsRequest request)
+		{
+			ArrayList ids = request.payload["ids"] as ArrayList;
+			ArrayList amounts = request.payload["amounts"] as ArrayList;
+			if (ids == null || amounts == null || ids.Count == 0 || ids.Count != amounts.Count) throw new CgsError(ERROR_UNKNOWN_ROW, "ids and amounts do not match");
+			int hcTotal = 0, scTotal = 0;
+			ArrayList contents = new ArrayList();
+			for (int i = 0; i < ids.Count; ++i)
+			{
+				string id = ids[i] as string;
+				Hashtable row = Find(id);
+				if (row == null) throw new CgsError(ERROR_UNKNOWN_ROW, "unknown store row " + id);
+				double units = amounts[i] is double ? (double)amounts[i] : 0;
+				if (units < 1 || units > 1000 || units != Math.Floor(units)) throw new CgsError(ERROR_UNKNOWN_ROW, "bad amount of " + id);
+				int hc = Whole(row, "hc", id);
+				int price = Whole(row, hc > 0 ? "discount_hc" : "discount_sc", id);
+				if (price <= 0) price = hc > 0 ? hc : Whole(row, "sc", id);
+				if (hc > 0) hcTotal += price * (int)units;
+				else scTotal += price * (int)units;
+				foreach (Hashtable entry in Contents(row, id))
+				{
+					contents.Add(Rewards.Entry((string)entry["prop_id"], (int)entry["count"] * (int)units));
+				}
+			}
+			double discount = Discount(request.GetString("ui_type"));
+			if (hcTotal > 0 && discount < 1) hcTotal = Math.Max(1, (int)(hcTotal * discount));
+			if (request.player.hc < hcTotal) throw new CgsError(ERROR_NOT_ENOUGH_CURRENCY, "not enough hc");
+			if (request.player.sc < scTotal) throw new CgsError(ERROR_NOT_ENOUGH_CURRENCY, "not enough sc");
+
+			if (hcTotal > 0) request.player.AddCurrency(ServerPlayer.HC, -hcTotal);
+			if (scTotal > 0) request.player.AddCurrency(ServerPlayer.SC, -scTotal);
+			return Reply(request, Rewards.Grant(request.player, contents));
+		}
+
+		// The discount (a factor of the price) of the first entry of the game's store discounts for the
+		// screen whose Pacific-time window holds now; 1 when none does.
+		private static double Discount(string uiType)
+		{
+			Hashtable data = GameFiles.Load("StoreDiscountDataList");
+			if (data == null || string.IsNullOrEmpty(uiType)) return 1;
+			foreach (Hashtable entry in (ArrayList)data["_dataList"])
+			{
+				if (entry["ui_type"] as string == uiType && GameFiles.InWindow(entry["start_time"] as string, entry["end_time"] as string)) return GameFiles.ToDouble(entry["discount"]);
+			}
+			return 1;
 		}
 
 		private static Hashtable DoTutorial(CgsRequest request)

@@ -121,7 +121,8 @@ namespace zenmetor.Telbeto.Ops
 		/// <summary>
 		/// The end of a run in "tower_id" whose farthest cleared wave was "wave_index": keeps the
 		/// player's best (and the tower's leaderboard entry). Reaching a new checkpoint grants the
-		/// tower's savepoint_reward, replied as "reward" ({"items", "hc_current", ...}).
+		/// tower's savepoint_reward, replied as "reward" ({"rewards": all it gives, "items": the items
+		/// among them, "hc_current", ...}).
 		/// </summary>
 		private static Hashtable Finish(CgsRequest request)
 		{
@@ -147,6 +148,7 @@ namespace zenmetor.Telbeto.Ops
 				ArrayList reward = Rewards.Parse(tower["savepoint_reward"]);
 				if (reward == null) throw new InvalidOperationException("bad savepoint_reward of " + towerId);
 				Hashtable given = new Hashtable();
+				given["rewards"] = reward;
 				given["items"] = Rewards.Grant(request.player, reward);
 				Rewards.AddBalances(given, request.player);
 				reply["reward"] = given;
