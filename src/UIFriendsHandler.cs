@@ -121,5 +121,6 @@ public class UIFriendsHandler : MonoBehaviour
 	void OnClickBack()
 	{
 		UIManager.Instance.CloseUI("SocialFriend");
+		UIManager.Instance.OpenUI("TownHome");
 	}
 }

@@ -66,5 +66,6 @@ public class UIGift : MonoBehaviour
 	void OnClickBack()
 	{
 		UIManager.Instance.CloseUI("UIGift");
+		UIManager.Instance.OpenUI("TownHome");
 	}
 }

@@ -46,5 +46,6 @@ public class UIMailbox : MonoBehaviour
 	void OnClickBack()
 	{
 		UIManager.Instance.CloseUI("Mailbox");
+		UIManager.Instance.OpenUI("TownHome");
 	}
 }

@@ -145,6 +145,8 @@ public static partial class UIViews
 		}
 		summary._animation = PvPPrompt(ui, "_animation");
 		summary._animation_down = PvPPrompt(ui, "_animation_down");
+		// Going down, the star lost (the old one) is the one that plays.
+		summary._animation_down._animationFirst = true;
 		GameObject more = Child(ui, "MoreFight", typeof(UIImageButton));
 		summary._matchImageButton = more.GetComponent<UIImageButton>();
 		Button(more, ui, "OnMoreFight");

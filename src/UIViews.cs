@@ -43,6 +43,10 @@ public static partial class UIViews
 		{ "UIPvPEnter", BuildPvPEnter },
 		{ "UIPvPBattleSummary", BuildPvPBattleSummary },
 		{ "HUDPvP", BuildHUDPvP },
+		{ "EnterLevel", BuildEnterLevel },
+		{ "LevelLootPreview", BuildLevelLootPreview },
+		{ "BattleSummary", BuildBattleSummary },
+		{ "UISurvivalMode", BuildSurvivalMode },
 	};
 
 	private static GameObject _prefabs;

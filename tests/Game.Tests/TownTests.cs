@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using zenmetor.Telbeto;
+using zenmetor.Telbeto.Server;
+
+namespace Game.Tests
+{
+	public class TownTests
+	{
+		[Fact]
+		public void TheTownShowsThePlayerAndItsCounters()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.2");
+				string me = Gluon.Instance.playerInfo.playerId;
+				GameServer.SetNickname(me, "Hero");
+				Gluon.Instance.playerInfo.nickName = "Hero";
+				string ann = GameServer.CreatePlayer("Ann");
+				GameServer.SendMail(ann, me, "Hi", "hello", new List<string>());
+				GameServer.SendMail(ann, me, "Again", "hello", new List<string>());
+				PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.addGachaToken(EW_CONST.k_token_names[0], 2);
+				string shown = game.Run("send TownHome/_offsetTransform/Button(Mail) OnClick", "wait 0.1", "send Mailbox/Back OnClick", "wait 0.2", "show");
+				Assert.True(shown.Contains("TownHome/_playerNickname: Hero"), shown);
+				Assert.Contains("TownHome/_mailNumber: 2", shown);
+				Assert.Contains("TownHome/_tokenNewNumber: 2", shown);
+				Assert.Contains("[TownHome/_dailyBonusBtnObj]", shown);
+			}
+		}
+
+		[Fact]
+		public void TheTownsButtonsOpenTheirScreensAndComeBack()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.2", "send TownHome/_offsetTransform/Button(Store) OnClick", "wait 0.2");
+				Assert.True(UIManager.Instance.IsUIOpened("Store"));
+				Assert.False(UIManager.Instance.IsUIOpened("TownHome"));
+				game.Run("send Store/_backButton OnClick", "wait 0.2");
+				Assert.True(UIManager.Instance.IsUIOpened("TownHome"));
+
+				// Skills is not in the project: it opens as a blank placeholder.
+				game.Run("send TownHome/_offsetTransform/Button(Skills) OnClick", "wait 0.1");
+				GameObject skills = UIManager.Instance.GetUI("Skills");
+				Assert.NotNull(skills);
+				Assert.Single(skills.GetComponents<Component>());
+
+				game.Run("open TownHome", "send TownHome/_offsetTransform/Button(Mail) OnClick", "wait 0.1");
+				Assert.True(UIManager.Instance.IsUIOpened("Mailbox"));
+			}
+		}
+
+		[Fact]
+		public void ALockedModeShowsItsUnlockMessage()
+		{
+			using (var game = new TestGame())
+			{
+				string shown = game.Run("wait 0.2", "send TownHome/_survivalModeLockIcon OnClick", "wait 0.1", "show");
+				Assert.Contains("box MessageBox", shown);
+				Assert.False(UIManager.Instance.IsUIOpened("UISurvivalMode"));
+			}
+		}
+	}
+}
