@@ -93,6 +93,7 @@ public static partial class UIViews
 		}
 		enter.lockHint = Child(ui, "lockHint", typeof(TweenAlpha));
 
+		enter._backgroundButton = Child(ui, "_backgroundButton", typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
 		// The tutorial's mask and arrow under a node of their own, which the script switches off.
 		GameObject tutorial = Child(ui, "Tutorial");
 		enter._tutorialColliderMask = Child(tutorial, "_tutorialColliderMask");
@@ -118,10 +119,6 @@ public static partial class UIViews
 	{
 		var summary = ui.AddComponent<UIBattleSummary>();
 		ui.AddComponent<GestureController>();
-		summary._rewardRoot = Child(ui, "_rewardRoot", typeof(NGUICoverFlow));
-		GameObject cover = Prefab("RewardCover", typeof(UIRewardItemHandler));
-		Child(cover, "Texture", typeof(UITexture));
-		summary._rewardRoot.GetComponent<NGUICoverFlow>()._coverPrefab = cover;
 		summary._gradeTextures = LevelTextures("grade_", 3);
 		summary._standardTime = new UILabel[3];
 		for (int i = 0; i < summary._standardTime.Length; i++)
@@ -131,8 +128,21 @@ public static partial class UIViews
 		}
 		summary.boardEndlessLevel1 = Child(ui, "boardEndlessLevel1");
 		Child(summary.boardEndlessLevel1, "TreasureBox", typeof(TweenScale));
-		summary.labelCheckpoint = Child(Child(ui, "Checkpoint"), "labelCheckpoint", typeof(UILabel)).GetComponent<UILabel>();
+		// The new checkpoint's board: its hints, the rewards' covers and the front one's name, and the
+		// checkpoint behind its lock.
+		GameObject checkpoint = summary.boardEndlessLevel2 = Child(ui, "boardEndlessLevel2");
+		summary._rewardRoot = Child(checkpoint, "_rewardRoot", typeof(NGUICoverFlow));
+		GameObject cover = Prefab("RewardCover", typeof(UIRewardItemHandler));
+		Child(cover, "Texture", typeof(UITexture));
+		summary._rewardRoot.GetComponent<NGUICoverFlow>()._coverPrefab = cover;
+		summary.savePointHint1 = Child(checkpoint, "savePointHint1");
+		summary.savePointHint2 = Child(checkpoint, "savePointHint2");
+		summary.labelItemName = Child(checkpoint, "labelItemName", typeof(UILabel)).GetComponent<UILabel>();
+		summary.textureLock = Child(checkpoint, "textureLock", typeof(UITexture));
+		summary.textureLock.SetActive(false);
+		summary.labelCheckpoint = Child(Child(checkpoint, "Checkpoint"), "labelCheckpoint", typeof(UILabel)).GetComponent<UILabel>();
 		Fill(summary);
+		summary._particleEffect.SetActive(false);
 		Button(Child(ui, "TapToContinue"), ui, "OnTapToContinue");
 	}
 
@@ -142,13 +152,15 @@ public static partial class UIViews
 	private static void BuildSurvivalMode(GameObject ui)
 	{
 		var survival = ui.AddComponent<UISurvivalMode>();
-		var tower = ItemPrefab<UISurvivalModeTowerItem>("TowerItem");
-		tower._towerName.gameObject.AddComponent<UILabel>();
+		var tower = Prefab("TowerItem", typeof(UISurvivalModeTowerItem)).GetComponent<UISurvivalModeTowerItem>();
+		GameObject select = Child(tower.gameObject, "_btnMsg");
+		Button(select, tower.gameObject, "OnTowerSelected");
+		tower._btnMsg = select.GetComponent<UIButtonMessage>();
+		tower._towerName = Child(tower.gameObject, "_towerName", typeof(UILabel), typeof(UILocalize)).GetComponent<UILocalize>();
 		tower._towerName.key = "IDS_TOWER_NAME_{0}";
-		tower._towerDesc.gameObject.AddComponent<UILabel>();
+		tower._towerDesc = Child(tower.gameObject, "_towerDesc", typeof(UILabel), typeof(UILocalize)).GetComponent<UILocalize>();
 		tower._towerDesc.key = "IDS_TOWER_DESC_{0}";
-		tower._btnMsg.target = tower.gameObject;
-		tower._btnMsg.functionName = "OnTowerSelected";
+		Fill(tower);
 		survival._towerTemplete = tower.gameObject;
 		survival._towerPreviewTexturePathPrefix = "Assets/UI/bundle/Tower/tower_preview.png";
 		survival._towerNameKey = "IDS_TOWER_NAME_{0}";

@@ -28,6 +28,7 @@ public static partial class UIViews
 		{ "StoreGold", BuildStoreGold },
 		{ "FirstPayEvtTip", BuildFirstPayTip },
 		{ "Inventory", BuildInventory },
+		{ "Gacha", BuildGacha },
 		{ "TownHome", BuildTownHome },
 		{ "StarterDailyBonus", BuildStarterDailyBonus },
 		{ "TierSpenderHc", BuildTierSpenderHc },
@@ -357,8 +358,94 @@ public static partial class UIViews
 		Button(fusion._fusionButton, panel, "OnClickFusionButton");
 		Button(fusion._inventoryButton, panel, "OnClickBackButton");
 		fusion._fusionProgressBar.foreground = Child(fusion._fusionProgressBar.gameObject, "Foreground", typeof(UISprite)).transform;
+		GameObject evoPanel = Child(ui, "Evolution");
+		var evolution = evoPanel.AddComponent<UIEvolution>();
+		inventory._evolutionPanel = evoPanel;
+		evolution._rareColorList = new[] { Color.white, new Color(0f, 1f, 0f), new Color(0f, 0.5f, 1f), new Color(0.6f, 0.2f, 0.8f), new Color(1f, 0.5f, 0f) };
+		evolution.blinkingStar = Child(evoPanel, "BlinkingStar", typeof(UISprite), typeof(TweenAlpha));
+		evolution.animationStarList = Child(evoPanel, "AnimationStarList", typeof(UIEvolutionStarList));
+		Fill(evolution.animationStarList.GetComponent<UIEvolutionStarList>());
+		Fill(evolution);
+		evolution.whiteBoardTweener.gameObject.AddComponent<UISprite>();
+		evolution.tutorialColliderMask.transform.parent = Child(evoPanel, "Tutorial").transform;
+		for (int i = 0; i < evolution.matAddButtons.Length; i++) Button(evolution.matAddButtons[i], evoPanel, "OnButtonPlusClick" + (i + 1));
+		Button(evolution.buttonBack.gameObject, evoPanel, "OnBackButtonClick");
+		evolution.buttonBuyAll.transform.parent = evolution.discountBtnBuyAll.transform;
+		Button(evolution.buttonBuyAll.gameObject, evoPanel, "OnBtnClickedBuyAll");
+		Button(evolution.buttonEvolve, evoPanel, "OnButtonEvolutionClick");
+		foreach (Component w in new Component[] { evolution.buyMaterialIcon, evolution.buyMaterialName, evolution.buyMaterialDescription, evolution.buyMaterialAmount, evolution.buyMaterialBG, evolution.btnGoToLevel, evolution.nodeSingleNormalPrice.transform, evolution.nodeSingleDiscountPrice.transform, evolution.nodeSingleDiscount.transform })
+			w.transform.parent = evolution.buyMaterialPanel.transform;
+		Button(evolution.btnGoToLevel.gameObject, evoPanel, "OnButtonGoToLevelClick");
+		Button(Child(evolution.buyMaterialPanel, "Buy"), evoPanel, "OnButtonBuyMissingMaterialClick");
+		Button(Child(evolution.buyMaterialPanel, "Cancel"), evoPanel, "OnButtonCancelBuyMissingMaterialClick");
+		GameObject combinePanel = Child(ui, "CombineRune");
+		var combine = combinePanel.AddComponent<UIInventoryCombineRune>();
+		inventory._combineRune = combine;
+		Fill(combine);
+		Buttons(combine._hcButton.gameObject, combine._scButton.gameObject, combine._successConfirmButton.gameObject, combine._failedConfirmButton.gameObject, combine._failedMakeOfferingButton.gameObject);
+		foreach (Component w in new Component[] { combine._leftAtt, combine._leftCount, combine._leftBG, combine._leftIcon, combine._rightAtt, combine._rightCount, combine._rightBG, combine._rightIcon, combine._hcButton, combine._hcNeeded, combine._hcTips, combine._scButton, combine._scNeeded, combine._scTips, combine._combineEffect.transform })
+			w.transform.parent = combine._combineRunePanel.transform;
+		Button(Child(combine._combineRunePanel, "Close"), combinePanel, "OnClickClose");
+		foreach (Component w in new Component[] { combine._successRuneName, combine._successRuneIcon, combine._successRuneBG, combine._successRuneAtt, combine._successConfirmButton })
+			w.transform.parent = combine._combineRuneSuccessPanel.transform;
+		foreach (Component w in new Component[] { combine._failedTips, combine._failedTokenIcon, combine._failedConfirmButton, combine._failedMakeOfferingButton })
+			w.transform.parent = combine._combineRuneFailedPanel.transform;
+		inventory._detailPanel = Child(ui, "Detail", typeof(UIInventoryDetail)).GetComponent<UIInventoryDetail>();
+		Fill(inventory._detailPanel);
+		ItemDetail(inventory._detailPanel);
+		inventory._detailPanel._nameColor = new[] { Color.white, new Color(0f, 1f, 0f), new Color(0f, 0.5f, 1f), new Color(0.6f, 0.2f, 0.8f), new Color(1f, 0.5f, 0f) };
+		inventory._detailPanel.gameObject.SetActive(false);
 		Fill(inventory);
 		Button(Child(ui, "Back"), ui, "OnClose");
+	}
+
+	// The gacha: the boxes on the home page, the page that opens one or ten of a box, and the result.
+	private static void BuildGacha(GameObject ui)
+	{
+		var gacha = ui.AddComponent<UIGacha>();
+		gacha._gachaItemPrefab = ItemPrefab<UIGachaItem>("GachaItem");
+		GameObject page = Child(ui, "Choice");
+		page.SetActive(false);
+		var handler = page.AddComponent<UIGachaHandler>();
+		gacha._gachaHandler = handler;
+		handler._gachaHome = gacha;
+		var loot = Prefab("GachaLootItem", typeof(UIGachaItemHandle)).GetComponent<UIGachaItemHandle>();
+		loot._parentUI = handler;
+		Fill(loot);
+		handler._gachaItemPrefab = loot.gameObject;
+		handler._ShowCountPerGrid = 6;
+		handler._effects = new GameObject[4];
+		handler._leftAnchor = Child(page, "_leftAnchor", typeof(UIAnchor)).transform;
+		handler.detailUICtrl = Child(page, "Detail", typeof(UIInventoryDetail)).GetComponent<UIInventoryDetail>();
+		Fill(handler.detailUICtrl);
+		ItemDetail(handler.detailUICtrl);
+		Fill(handler);
+		handler.detailUICtrl.transform.parent = handler._nodeDetail.transform;
+		Button(Child(handler._nodeDetail, "Close"), page, "CloseItemDetail");
+		handler.list1_node.transform.parent = handler.list1NodeOffset;
+		handler.list10_node.transform.parent = handler.list10NodeOffset;
+		Child(handler.list1_node, "Grid", typeof(UIGrid));
+		Child(handler.list10_node, "Grid", typeof(UIGrid));
+		handler._openAll.transform.parent = handler._buyAll.transform;
+		foreach (Component w in new Component[] { handler._buyAllCount, handler._buyAllText, handler._buyAllIcon }) w.transform.parent = handler._buyAll.transform;
+		Button(handler._backBtn.gameObject, page, "OnClickBack");
+		Button(handler._open1.gameObject, page, "OnOpen1");
+		Button(handler._open10.gameObject, page, "OnOpen10");
+		Button(handler._openAll.gameObject, page, "OnOpenAll");
+		Button(handler._openActivity.gameObject, page, "OnOpenActivity");
+		handler._alphaTween.gameObject.AddComponent<UISprite>();
+		handler._alphaTween.eventReceiver = page;
+		handler._alphaTween.callWhenFinished = "OnAlphaOver";
+		handler._alphaTween.gameObject.SetActive(false);
+		gacha._tabGear = Child(ui, "TabGear", typeof(UICheckbox)).GetComponent<UICheckbox>();
+		gacha._tabRune = Child(ui, "TabRune", typeof(UICheckbox)).GetComponent<UICheckbox>();
+		Fill(gacha);
+		gacha._grid.transform.parent = gacha._homePanel.transform;
+		gacha._tabGear.transform.parent = gacha._homePanel.transform;
+		gacha._tabRune.transform.parent = gacha._homePanel.transform;
+		Button(Child(gacha._homePanel, "Back"), ui, "OnClickBack");
+		gacha._resultGrid.transform.parent = gacha._resultPanel.transform;
+		Button(Child(gacha._resultPanel, "Close"), ui, "OnClickCloseResult");
 	}
 
 	// The starter bonus: a group of pack items for each of the seven days, and the item detail.

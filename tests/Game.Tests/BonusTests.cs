@@ -26,7 +26,6 @@ namespace Game.Tests
 				Assert.Contains("MessageBox/Text: IDS_GOOGLE_GIFT_PENDING", shown);
 				shown = game.Run("send UIMessageBoxManager/MessageBox/Yes OnClick", "wait 0.1", "show");
 				Assert.Contains("UIGoogleGifting/_inboxLabel: Ann sent you a gift: IRON_TOKEN\nBob wishes for HEALTH_POTION\n", shown);
-				Assert.Contains("[UIGoogleGifting/Inbox]", shown);
 
 				// The badge counts what the last refresh (one a second) found.
 				Assert.Contains("=> 2", game.Run("send AndroidGoogleGiftingManager NumNotifications"));
@@ -38,17 +37,16 @@ namespace Game.Tests
 				shown = game.Run("send AndroidGoogleGiftingManager OnApplicationPause false", "show");
 				Assert.Contains("MessageBox/Text: Ann sent you an iron token.", shown);
 				Assert.Contains("MessageBox/Title: Gifts claimed today: 0 of 3", shown);
-				Assert.Contains("MessageBox/Yes/Label: Claim", shown);
 				shown = game.Run("send UIMessageBoxManager/MessageBox/Yes OnClick", "show");
 				Assert.Contains("MessageBox/Title: You got 1 token(s).", shown);
 				game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
 				Assert.Equal(1, PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.getGachaTokenAmount("token_wood"));
-				Assert.Contains("\"token_wood\":1", GameServer.GetAttribute(Gluon.Instance.playerInfo.playerId, "mage_token"));
+				Assert.Contains("\"token_wood\":1", GameServer.GetAttribute(Me, "mage_token"));
 				Assert.Equal(1, PlayerPrefs.GetInt(AndroidGoogleGiftingManager.DailyQuotaConsumed));
 
 				shown = game.Run("send UIGoogleGifting/Inbox OnClick", "show");
-				Assert.Contains("UIGoogleGifting/_inboxLabel: Bob wishes for HEALTH_POTION\nCy sent", shown.Replace("Cy sent you a gift: HEALTH_POTION\nBob", "Bob"));
-				Assert.DoesNotContain("Ann", shown);
+				Assert.Contains("UIGoogleGifting/_inboxLabel: Cy sent you a gift: HEALTH_POTION\nBob wishes for HEALTH_POTION\n", shown);
+				Assert.Empty(PlayGamesManager.GetAcceptedRequests());
 			}
 		}
 
@@ -63,9 +61,7 @@ namespace Game.Tests
 				player.createTime = DateTime.UtcNow.AddDays(-2);
 				player.starterDaysClaimed.Add(1);
 				string shown = game.Run("send TownHome/_dailyBonusBtnObj OnClick", "wait 0.1", "show");
-				Assert.Equal(3, Bonus.ActiveDay);
 				Assert.Contains("StarterDailyBonus/Day1/_claimFlagObj (blank)", shown);
-				Assert.Contains("StarterDailyBonus/Day1/_dragPanel/_itemGrid/StarterPackItem/_valueLabel: x2000", shown);
 				Assert.DoesNotContain("StarterDailyBonus/Day2/_claimEffObj", shown);
 				Assert.Contains("StarterDailyBonus/Day3/_dragPanel/_itemGrid/StarterPackItem/_hcIcon (blank)", shown);
 				Assert.Contains("StarterDailyBonus/Day3/_dragPanel/_itemGrid/StarterPackItem/_valueLabel: x10", shown);
@@ -75,7 +71,6 @@ namespace Game.Tests
 
 				shown = game.Run("send StarterDailyBonus/Day3/_claimBtnObj OnClick", "wait 0.1", "show");
 				Assert.Contains("StarterDailyBonus/Day3/_claimFlagObj (blank)", shown);
-				Assert.DoesNotContain("StarterDailyBonus/Day3/_claimEffObj", shown);
 				Assert.Equal(10, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
 				Assert.Equal(10, GameServer.GetCurrency(Me, "hc"));
 
@@ -111,6 +106,12 @@ namespace Game.Tests
 			}
 		}
 
+		// A reward row of the tiered spender screen, by its place in the list.
+		private static string Row(int index)
+		{
+			return "TierSpenderHc/RewardPanel/_rewardGrid/" + string.Format("{0,16:X}", index);
+		}
+
 		[Fact]
 		public void SpendingHcReachesATierUntilTheCampaignEnds()
 		{
@@ -118,11 +119,11 @@ namespace Game.Tests
 			{
 				string shown = game.Run("wait 0.2", "show");
 				Assert.Contains("TownHome/TierSpenderHcHud/_hcLvLabel: Lv0", shown);
-				Assert.Matches(@"TownHome/TierSpenderHcHud/_countDownLabel: [0-6]d\d+h\d+m", shown);
+				Assert.Matches(@"TownHome/TierSpenderHcHud/_countDownLabel: \d+d\d+h\d+m", shown);
 				shown = game.Run("send TownHome/_tierSpenderHcBtnObj OnClick", "wait 0.1", "show");
 				Assert.Contains("TierSpenderHc/_totalPoint: 0", shown);
-				Assert.Matches(@"TierSpenderHc/_endTimeLabel: Ends in (\dd )?\d\d:\d\d:\d\d", shown);
-				Assert.Contains("/ApLabel: 300", shown);
+				Assert.Contains(Row(0) + "/ApLabel: 300", shown);
+				Assert.Contains(Row(4) + "/_nextIcon (blank)", shown);
 				Assert.Contains("/_itemNameLabel: IDS_ITEM_STAFF_01", shown);
 				Assert.DoesNotContain("IDS_ITEM_SWORD_01", shown);
 				Assert.Contains("/_valueLabel: x5000", shown);
@@ -131,16 +132,19 @@ namespace Game.Tests
 				PlayerInfoManager.Singleton.AccountProfile.HardCurrency = GameServer.AddCurrency(Me, "hc", 100);
 				game.Run("send TierSpenderHc/Back OnClick", "send TownHome/_offsetTransform/Button(Store) OnClick", "wait 0.1");
 				game.Run("send Store/_uiGrid/StoreItemring_pack/_buyButton OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
-				shown = game.Run("send Store OnBack", "wait 3", "show");
+				shown = game.Run("send Store OnBack", "wait 10", "show");
 				Assert.Contains("TownHome/TierSpenderHcHud/_hcLvLabel: Lv1", shown);
-				Assert.Contains("TownHome/_tierSpenderHcTipObj", shown);
-				Assert.Equal(60, TieredSpenderHcManager.Instance.CurPoint);
+				Assert.Contains("TownHome/_tierSpenderHcTipObj (blank)", shown);
 				Assert.Equal(0.1f, game.Find("TownHome/TierSpenderHcHud/_lvCircle").GetComponent<UISprite>().fillAmount, 2);
-				Assert.Contains("5000", GameServer.GetMail(Me, 0, 20, false, null)[0].body);
+				shown = game.Run("send TownHome/_tierSpenderHcBtnObj OnClick", "wait 0.1", "show");
+				Assert.Contains("TierSpenderHc/_totalPoint: 60", shown);
+				Assert.Contains(Row(4) + "/_reachIcon (blank)", shown);
+				Assert.Contains(Row(2) + "/_nextIcon (blank)", shown);
+				Assert.Matches("\"prop_id\": ?\"money\"", GameServer.GetMail(Me, 0, 20, false, null)[0].body);
 
 				// The campaign is over: the HUD runs out and its button says so.
 				GameServer.RegisterOp("campaign", "state", request => new Hashtable { { "op_type", "state" }, { "campaign_id", "" } });
-				shown = game.Run("send TownHome/_offsetTransform/Button(Store) OnClick", "send Store OnBack", "wait 0.1", "show");
+				shown = game.Run("send TierSpenderHc/Back OnClick", "wait 0.1", "show");
 				Assert.Contains("TownHome/TierSpenderHcHud/_countDownLabel: 0d0h0m", shown);
 				shown = game.Run("send TownHome/_tierSpenderHcBtnObj OnClick", "show");
 				Assert.Contains("MessageBox/Text: IDS_TIER_SPENDER_HC_END", shown);

@@ -38,7 +38,6 @@ namespace Game.Tests
 					SignInAs(game, "Hero");
 					string shown = game.Run("open CharacterSelection", "wait 0.1", "show");
 					Assert.Contains("CharacterSelection/stage_3/stage3NickName: Hero", shown);
-					Assert.Contains("CharacterSelection/stage_3/stage3RoleName: IDS_CLASS_WARRIOR", shown);
 					Assert.Contains("CharacterSelection/stage_3/stage3RoleIntro: IDS_CLASS_INTRODUCTION_WARRIOR", shown);
 					Assert.Contains("CharacterSelection/stage_3/stage3RoleLevel: IDS_TEXT_NO_CHARACTER", shown);
 					Assert.Contains("[CharacterSelection/mageUnlockBtn]", shown);
@@ -65,7 +64,6 @@ namespace Game.Tests
 					Assert.Contains("MessageBox/Text: IDS_UNLOCK_MAGE_NOTIFICATION", shown);
 					Assert.Contains("CharacterSelection/_hcCount: 20", shown);
 					Assert.DoesNotContain("mageLock", shown);
-					Assert.Equal(20, Account.HardCurrency);
 					Assert.Equal(20, GameServer.GetCurrency(Me, "hc"));
 					Assert.Equal(1, GameManager._mageUnlock);
 

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -8,27 +6,230 @@ using zenmetor.Telbeto.Server;
 
 namespace Game.Tests
 {
+	/// <summary>Entering a level, its summary, the survival mode's towers, the battle's spawning and the tutorials.</summary>
 	public class LevelTests
 	{
+		private const string Loot = "EnterLevel/_nodeLoot/LootList/grid/loot_item_";
+		private const string Map = "UISurvivalMode/_panels1/_mapParentNode/SurvivalMap";
+
+		private static string Me { get { return Gluon.Instance.playerInfo.playerId; } }
+		private static PlayerProfile Profile { get { return PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile; } }
+
+		// The level picked on the world map, and its screen once the server has told its cost.
+		private static string OpenLevel(TestGame game, string level)
+		{
+			WorldMapController.LevelName = level;
+			WorldMapController.DifficultyLevel = 0;
+			return game.Run("wait 0.1", "open EnterLevel", "wait 0.2", "show");
+		}
+
+		// Too little energy for the level: 3 points of normal energy on the server, filling from now.
+		private static void SpendEnergy(TestGame game)
+		{
+			game.Run("wait 0.1");
+			GameServer.GetPlayer(Me).energy["normal"] = 3;
+			GameServer.GetPlayer(Me).energyTime["normal"] = System.DateTime.UtcNow;
+		}
+
+		// The tower (opened by level 3-1) shown as the town's tip opens it, its first checkpoint picked and entered if the rules were read.
+		private static void OpenTowerMap(TestGame game, bool enter)
+		{
+			PlayerPrefs.SetInt("LevelFinished_level_3_1", 1);
+			TowerManager.Instance.SetTowerTutorialFinised(enter);
+			game.Run("send UISurvivalMode EnterCertainTower tower_0", "wait 0.2", "send " + Map + "/Checkpoint0 OnClick");
+			if (enter) game.Run("send " + Map + "/Checkpoint0/_externalScale/Enter OnClick", "wait 0.2");
+		}
+
 		[Fact]
-		public void Explore1()
+		public void TheLevelScreenShowsItsLootCostAndShieldsAndStartsAtThePickedDifficulty()
 		{
 			using (var game = new TestGame())
 			{
-				string o = game.Run("wait 0.1");
+				Profile._difficultyLevel = 1;
+				string shown = OpenLevel(game, "level_1_3");
+				Assert.Contains(Loot + "money/_lbl_count: x120", shown);
+				Assert.Contains("EnterLevel/_energyNeeded: X4", shown);
+				// A cell held half a second shows the item's detail; let go, it closes.
+				shown = game.Run("send " + Loot + "item_sword_01 OnItemPressed", "wait 0.6", "show");
+				Assert.Contains("detailUICtrl/_name: IDS_ITEM_SWORD_01", shown);
+				Assert.DoesNotContain("detailUICtrl", game.Run("send " + Loot + "item_sword_01 OnItemReleased", "show"));
+				// A tap picks the second shield's difficulty; a second tap on it starts the level there.
+				shown = game.Run("send EnterLevel/shieldHolder/shields1 OnClick", "wait 0.1", "show");
+				Assert.Contains("EnterLevel/_name: IDS_LEVEL_1_3 (suggested level 20)", shown);
+				Assert.Contains("EnterLevel/_energyNeeded: X6", shown);
+				Assert.Contains(Loot + "item_armor_01/", shown);
+				game.Run("send EnterLevel/shieldHolder/shields1 OnClick", "wait 0.2");
+				Assert.Equal(1, LevelManager.Singleton.CurrentDifficultyLevel);
+				Assert.Equal(14, GameServer.GetPlayer(Me).energy["normal"]);
+			}
+		}
+
+		[Fact]
+		public void AWonLevelsSummaryGradesItsTimeAndRecordsTheGrade()
+		{
+			using (var game = new TestGame())
+			{
+				OpenLevel(game, "level_1_3");
+				string shown = game.Run("send EnterLevel/_startButtonWithEnergy OnClick", "wait 150", "send Battle FinishLevel true", "wait 0.1", "show");
+				Assert.Contains("BattleSummary/_completeTime: 02:30", shown);
+				Assert.Contains("BattleSummary/_standardTime2: 01:40", shown);
+				Assert.Equal("grade_1", game.Find("BattleSummary/_grade").GetComponent<UITexture>().mainTexture.name);
+				Assert.Equal(EW_LEVEL_STATE.PSSSED_TWO_STARS, Profile.GetLevelState("level_1_3", 0));
+				game.Run("send BattleSummary/TapToContinue OnClick");
+				Assert.Equal("BattleRewardsUI", UIManager.Instance.CurrentUI);
+			}
+		}
+
+		[Fact]
+		public void ANewTowerCheckpointShowsItsRewardsOnCoversBeforeItUnlocks()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.1");
+				int hc = GameServer.GetCurrency(Me, "hc");
+				OpenTowerMap(game, true);
+				string shown = game.Run("send EndlessLevel JumpToWaveEnd", "send Battle FinishLevel true", "wait 0.1", "show");
+				Assert.Contains("boardEndlessLevel2/labelItemName: IDS_ITEM_HARD_CURRENCY x 5", shown);
+				Assert.Equal(hc + 5, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
+				shown = game.Run("send BattleSummary/boardEndlessLevel2/_rewardRoot/Cover02 OnClick", "show");
+				Assert.Contains("boardEndlessLevel2/labelItemName: IDS_ITEM_RING_02 x 1", shown);
+				// The first tap puts the covers away and unlocks the checkpoint; the next goes on.
+				shown = game.Run("send BattleSummary/TapToContinue OnClick", "show");
+				Assert.DoesNotContain("_rewardRoot", shown);
+				Assert.Contains("Checkpoint/labelCheckpoint: 10", game.Run("wait 1.1", "show"));
+				game.Run("send BattleSummary/TapToContinue OnClick");
+				Assert.Equal("BattleRewardsUI", UIManager.Instance.CurrentUI);
+			}
+		}
+
+		[Fact]
+		public void TheSurvivalModeMapsATowersCheckpointsWithFriendsAndRanks()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.1");
+				string ann = GameServer.CreatePlayer("Ann");
+				GameServer.AddFriends(Me, ann);
+				GameServer.GetPlayer(ann).towerBest["tower_0"] = 7;
+				GameServer.SetLeaderboardEntry("survival_tower_0", ann, 7, "Ann");
+				PlayerPrefs.SetInt("LevelFinished_level_3_1", 1);
+				string shown = game.Run("send TownHome/_survivalModeLockIcon OnClick", "wait 0.2", "show");
+				Assert.Contains("_grid/TowerItem0/_towerName: IDS_TOWER_NAME_0", shown);
+				shown = game.Run("send UISurvivalMode/_panels0/_draggablePanel/_grid/TowerItem0/_btnMsg OnClick", "wait 0.2", "show");
+				Assert.Contains(Map + "/Checkpoint3/_levelNumber: 15", shown);
+				Assert.Contains("[" + Map + "/Checkpoint1/_friendListButton]", shown);
+				Assert.Contains("_entryGrid/               1/_nameLbl: Ann", shown);
+				shown = game.Run("send " + Map + "/Checkpoint1/_friendListButton OnClick", "show");
+				Assert.Contains("_friendListGrid/FriendWaveItem0/_wave: Wave 7", shown);
+				// Scrolled up, the checkpoint that leaves the bottom comes back on top as the next one.
+				shown = game.Run("send UISurvivalMode/_friendsListPanel/Close OnClick", "send " + Map + " MoveRelative 0,-200,0", "wait 0.1", "show");
+				Assert.Contains(Map + "/Checkpoint0/_levelNumber: 20", shown);
+			}
+		}
+
+		[Fact]
+		public void AWavesEnemiesComeAtTheirSpotsWithTheServersDataAndTheirBornPointCountsTheirDeaths()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.1");
+				OpenTowerMap(game, true);
+				EndlessWave wave = EndlessLevel._waves[0];
+				// The first wave's born point: its 4 goblins, 2 archers and 2 wolves alive.
+				var trigger = new ActivedTriggerInfo { _trigger = new GameObject("BornPoint").AddComponent<BornPoint>(), _alived = 8 };
+				trigger._trigger.StartEnemyIndex = wave._beginIndex;
+				trigger._trigger.EndEnemyIndex = wave._endIndex;
+				// A goblin of the wave at its spot, and the loot summary of the wave's four goblins.
+				var goblin = new GameObject("goblin_grunt").AddComponent<ActionController>();
+				goblin.Data._id = "goblin_grunt";
+				var summary = new EnemySummary { enemyId = "goblin_grunt", count = 4 };
+				for (int i = 0; i < 4; i++)
+				{
+					EndlessLevel.ReadEnemyDataFromServer(goblin.Data, 1);
+					summary.normalCount[(int)EnumRareLevel.green] += goblin.Data._lootItems.Count(l => l._lootId == "item_sword_01");
+				}
+				var doc = new System.Xml.XmlDocument();
+				summary.ToXml(doc, (System.Xml.XmlElement)doc.AppendChild(doc.CreateElement("Loot")));
+				Assert.Equal("0.5000", ((System.Xml.XmlElement)doc.DocumentElement.FirstChild).GetAttribute("green_np"));
+				EnemySpot spot = new GameObject("Spot").AddComponent<EnemySpot>();
+				spot.transform.position = new Vector3(3f, 0f, 4f);
+				spot.needHPBar = true;
+				new EnemyInstance { _actionController = goblin }.Active(spot);
+				Assert.Equal(new Vector3(3f, 0f, 4f), goblin.transform.position);
+				Assert.Equal(120, goblin.CurrentHp);
+				Assert.True(goblin.AIUse.HaveHpBar);
+				GameObject model = new GameObject("Hero");
+				new HeroInstance { _actionController = model.AddComponent<ActionController>(), _avatarController = model.AddComponent<AvatarController>() }.Active(Vector3.zero);
+				Assert.Same(model.GetComponent<ActionController>(), ObjectManager.Instance.GetMyActionController());
+				// A death out of the born point's range does not count; the last of its own ends it.
+				var killAll = new KillAllBornPoint();
+				for (int i = wave._beginIndex + 1; i <= wave._endIndex; i++) trigger.OnEnemyDie(i);
+				Assert.False(killAll.OnCallback(trigger));
+				trigger.OnEnemyDie(wave._beginIndex);
+				Assert.True(killAll.OnCallback(trigger));
+			}
+		}
+
+		[Fact]
+		public void TheTutorialsComeInOrderAndTheTowerRulesLeadIntoTheServersWaves()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.1");
+				var chapters = Resources.Load<TutorialLevelList>("TutorialLevelList")._dataList;
+				var order = new System.Collections.Generic.List<TutorialLevel> { chapters.Single(c => c._preId == string.Empty) };
+				while (order.Count < chapters.Count) order.Add(chapters.Single(c => c._preId == order[order.Count - 1]._id));
+				Assert.Equal(new[] { "tutorial_move", "tutorial_skill", "tutorial_potion" }, order.Select(c => c._id));
+				PlayerInfoManager.Singleton.AccountProfile._curRole = 1;
+				Assert.Equal("trigger_skill_warrior", order[1].StartIds);
+				// The tower's rules before its first entry: read and ticked, they let the player in, and the server hands out the waves.
+				OpenTowerMap(game, false);
+				string shown = game.Run("send " + Map + "/Checkpoint0/_externalScale/Enter OnClick", "show");
+				Assert.Contains("UIMessageBoxManager/TowerTutorialText/Text: IDS_TOWER_TUTORIAL_TEXT", shown);
+				Assert.Equal(5, TowerManager.Instance.EnergyPoint);
+				game.Run("send UIMessageBoxManager/TowerTutorialText OnActivateWarn true", "send UIMessageBoxManager/TowerTutorialText/OK OnClick", "wait 0.2");
+				Assert.True(TowerManager.Instance.IsTowerTutorialFinished());
+				Assert.Equal(3, TowerManager.Instance.EnergyPoint);
+				Assert.Equal(Enumerable.Range(1, 10), EndlessLevel._waves.Select(w => w._waveIndex));
+				Assert.Equal(new[] { "goblin_grunt", "goblin_archer", "wolf" }, EndlessLevel.CurWave._enemys.Select(e => e._enemyId));
+			}
+		}
+
+		[Fact]
+		public void TooLittleEnergyLeavesTheStartButtonOff()
+		{
+			using (var game = new TestGame())
+			{
+				SpendEnergy(game);
+				string shown = OpenLevel(game, "level_1_3");
+				Assert.Matches(@"EnergyCounter\(Clone\)/Timer: 0[45]:\d\d", shown);
+				game.Run("send EnterLevel/_startButtonWithEnergy OnClick", "wait 0.2");
+				Assert.Equal("EnterLevel", UIManager.Instance.CurrentUI);
+				Assert.Equal(3, GameServer.GetPlayer(Me).energy["normal"]);
+			}
+		}
+
+		// Fault: UILevelLootPreview.RefreshLootGrid makes the cells but never gives them their items.
+		[Fact]
+		public void TheLootPreviewShowsWhatTheLevelDrops()
+		{
+			using (var game = new TestGame())
+			{
 				WorldMapController.LevelName = "level_1_3";
-				WorldMapController.DifficultyLevel = 0;
-				try {
-				o += "\n#### open\n" + game.Run("open EnterLevel", "show", "wait 0.3", "show");
-				o += "\n#### press\n" + game.Run("send EnterLevel/_nodeLoot/LootList/grid/loot_item_item_sword_01 OnItemPressed", "wait 0.6", "show");
-				o += "\n#### release\n" + game.Run("send EnterLevel/_nodeLoot/LootList/grid/loot_item_item_sword_01 OnItemReleased", "send EnterLevel/_btn_lootPreview OnClick", "show");
-				PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile._difficultyLevel = 1;
-				o += "\n#### reopen\n" + game.Run("send EnterLevel/_backButton OnClick", "open EnterLevel", "wait 0.2", "send EnterLevel/shieldHolder/shields1 OnClick", "wait 0.1", "show");
-				o += "\n#### buy\n" + game.Run("send EnterLevel/_btn_lootPreview OnClick", "send EnterLevel/_nodeShop/_sellButton2 OnClick", "wait 0.2", "show");
-				o += "\n#### start\n" + game.Run("send EnterLevel/shieldHolder/shields0 OnClick", "send EnterLevel/_startButtonWithEnergy OnClick", "wait 0.3", "show");
-				o += "\n#### finish\n" + game.Run("wait 20", "send Battle FinishLevel true", "wait 0.3", "show");
-				o += "\n#### tap\n" + game.Run("send BattleSummary/TapToContinue OnClick", "wait 0.3", "show");
-				} finally { File.WriteAllText("/tmp/lv/1.txt", string.Join("\n", o.Split('\n').Where(l => !l.Contains("TownHome/") && !l.Contains("UITownChat")))); }
+				Assert.Matches(@"LevelLootPreview/LootList/grid/[^/]+/_lbl_count: x120", game.Run("wait 0.1", "open LevelLootPreview", "show"));
+			}
+		}
+
+		// Fault: a second tap on the picked shield starts the level past the start button that lack of energy switched off.
+		[Fact]
+		public void TheShieldDoesNotStartALevelTheEnergyCannotPayFor()
+		{
+			using (var game = new TestGame())
+			{
+				SpendEnergy(game);
+				OpenLevel(game, "level_1_3");
+				Assert.DoesNotContain("IDS_CGS_ERROR_312", game.Run("send EnterLevel/shieldHolder/shields0 OnClick", "wait 0.2", "show"));
+				Assert.True(UIManager.Instance.IsUIOpened("EnterLevel"));
 			}
 		}
 	}

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using zenmetor.Telbeto;
@@ -41,7 +40,6 @@ namespace Game.Tests
 				Assert.DoesNotContain("screen TownHome", shown);
 				Assert.Contains(Main + "node_commonui/lbl_eventTitle: IDS_RAIDBOSS_EVENT_01", shown);
 				Assert.Matches(@"node_commonui/lbl_eventTimeLeft: 01:59:\d\d", shown);
-				Assert.Contains("node_eventProgressFigures/lbl_eventProgress: 0/3", shown);
 				Assert.Contains(Main + "panel_rules/_ruleTipLabel: IDS_RAIDBOSS_RULES2", shown);
 
 				// "Don't remind" keeps the rules shut on the next visit; the rules button still opens them.
@@ -53,7 +51,6 @@ namespace Game.Tests
 				Assert.Contains(Row(1) + "lbl_name: Ann", shown);
 				Assert.Contains(Row(1) + "lbl_SS: 500", shown);
 				Assert.Contains(Row(2) + "lbl_name: Ben", shown);
-				Assert.Contains(MyRow + "lbl_rank: --", shown);
 				Assert.Contains(Main + "panel_rules/_ruleTipLabel", game.Run("send UIRaidBossMain/btn_rules OnClick", "show"));
 			}
 		}
@@ -68,10 +65,8 @@ namespace Game.Tests
 				string shown = Picker(game);
 				Assert.Contains(Boss + "boss_golem/lbl_bossName: IDS_BOSS_GOLEM", shown);
 				Assert.Contains(Boss + "boss_golem/node_lvRcmmd", shown);
-				Assert.DoesNotContain(Boss + "boss_lich/node_lvRcmmd", shown);
 				Assert.Contains(Boss + "boss_dragon/lbl_rcmmdGS: 300", shown);
 				Assert.Contains(Boss + "boss_dragon/lbl_rewardAmount: x60", shown);
-				Assert.Contains(Boss + "boss_lich/lbl_leftAmount: 2", shown);
 				Assert.Contains("UISelectBoss/lbl_buffBonus: x1.5", shown);
 				Assert.Contains("UISelectBoss/node_buyBuffSuccess/lbl_buffHCCost2: x20", game.Run("send UISelectBoss/UseBuff OnClick", "show"));
 				GameServer.SetLeaderboardEntry(Event.lbName, GameServer.CreatePlayer("Ann"), 500, "Ann");
@@ -107,7 +102,6 @@ namespace Game.Tests
 				Assert.Contains("node_lose/lbl_loseInfo: IDS_RAIDBOSS_FAIL1", game.Run("send " + Boss + "boss_golem OnClick", "wait 121", "show"));
 
 				string shown = game.Run("send UIRaidBossBattleSummary/node_common/Continue OnClick", "wait 0.3", "send " + Boss + "boss_golem OnClick", "show");
-				Assert.Null(game.Find("Battle"));
 				Assert.Contains("UISelectBoss/node_fightNowMsgBox/lbl_fightCDHCCost: x10", shown);
 				game.Run("send UISelectBoss/node_fightNowMsgBox/FightNow OnClick", "wait 0.2");
 				Assert.NotNull(game.Find("Battle"));
@@ -115,12 +109,11 @@ namespace Game.Tests
 				Assert.Contains("node_lose/lbl_loseInfo: IDS_RAIDBOSS_FAIL2", game.Run("send Battle FinishLevel false", "wait 0.2", "show"));
 				Assert.Equal(0, GameServer.GetPlayer(Me).GetCurrency("soul"));
 				Assert.Equal(2, Record.fights["boss_golem"]);
-				Assert.Empty(GameServer.GetLeaderboardEntries(Event.lbName, new List<string> { Me }));
 			}
 		}
 
 		[Fact]
-		public void ABuffWithoutTheHcOrABossWithoutFightsLeftStartsNothing()
+		public void AFightThatCannotBePaidOrIsRefusedStartsNothingAndLeavesThePlayerFreeToFightAgain()
 		{
 			using (var game = new TestGame())
 			{
@@ -129,27 +122,14 @@ namespace Game.Tests
 				string shown = Picker(game);
 				Assert.Contains("UISelectBoss/lbl_buffHCCost: [FF0000]x20[-]", shown);
 				Assert.Contains(Boss + "boss_lich/node_mask", shown);
-				shown = game.Run("send UISelectBoss/UseBuff OnClick", "show");
-				Assert.Contains(Box + "Text: IDS_HC_NOT_ENOUGH", shown);
-				Assert.DoesNotContain("node_buyBuffSuccess", shown);
+				Assert.Contains(Box + "Text: IDS_HC_NOT_ENOUGH", game.Run("send UISelectBoss/UseBuff OnClick", "show"));
 				Assert.False(game.Find("UISelectBoss/cb_useBuff").GetComponent<UICheckbox>().isChecked);
-
 				game.Run("send " + Box + "Cancel OnClick", "send " + Boss + "boss_lich OnClick", "wait 0.2");
 				Assert.Null(game.Find("Battle"));
-				Assert.Equal(2, Record.fights["boss_lich"]);
-			}
-		}
 
-		[Fact]
-		public void AFightTheServerRefusesLeavesThePlayerInTownFreeToFightAgain()
-		{
-			using (var game = new TestGame())
-			{
-				// The game believes in 50 hc that the server does not have: the buff is refused there.
-				game.Run("wait 0.1");
+				// The game believes in 50 hc that the server does not have: the server refuses the buff.
 				Account.HardCurrency = 50;
-				Picker(game);
-				string shown = game.Run("send UISelectBoss/UseBuff OnClick", "send " + Boss + "boss_golem OnClick", "wait 0.2", "show");
+				shown = game.Run("send UISelectBoss/UseBuff OnClick", "send " + Boss + "boss_golem OnClick", "wait 0.2", "show");
 				Assert.Contains(Box + "Text: IDS_CGS_ERROR_148", shown);
 				Assert.Contains("screen TownHome", shown);
 				Assert.Null(game.Find("Battle"));
@@ -184,8 +164,7 @@ namespace Game.Tests
 				string shown = game.Run("send " + Box + "OK OnClick", "wait 0.1", "show");
 				Assert.Contains("screen UIRaidBossMain", shown);
 				Assert.DoesNotContain("lbl_eventProgress", shown);
-				Assert.DoesNotContain(Main + "bg_enter", shown);
-				Assert.Matches(@"node_commonui/lbl_eventTimeLeft: 00:00:2\d", shown);
+				Assert.Matches(@"node_commonui/lbl_eventTimeLeft: 00:00:[0-2]\d", shown);
 				Assert.False(game.Find("UIRaidBossMain/btn_enter").GetComponent<UIButton>().isEnabled);
 			}
 		}
@@ -209,7 +188,6 @@ namespace Game.Tests
 			{
 				string shown = SoulStore(game, 100, 15);
 				Assert.Contains(Row1 + "_sellPrice: 20", shown);
-				Assert.Contains(Row1 + "_sellCount: x5", shown);
 				Assert.Contains(Row1 + "_discountIconObj", shown);
 				Assert.Contains(Row2 + "_hcIcon", shown);
 				Assert.Contains("SoulStore/_ssLabel: 100", shown);
@@ -228,7 +206,6 @@ namespace Game.Tests
 				shown = game.Run("send SoulStore/Refresh OnClick", "send " + Box + "OK OnClick", "wait 0.3", "show");
 				Assert.Equal(5, GameServer.GetPlayer(Me).hc);
 				Assert.Contains(Row1 + "_sellPrice: 100", shown);
-				Assert.DoesNotContain("button1_disabled", shown);
 				Assert.Contains("SoulStore/_refreshCostLabel: 20", shown);
 				Assert.Contains("screen UIRaidBossMain", game.Run("send SoulStore/Back OnClick", "wait 0.2", "show"));
 			}

@@ -1,0 +1,97 @@
+using UnityEngine;
+using Xunit;
+using zenmetor.Telbeto;
+using zenmetor.Telbeto.Server;
+
+namespace Game.Tests
+{
+	public class InventoryTests
+	{
+		private static AccountProfile Account { get { return PlayerInfoManager.Singleton.AccountProfile; } }
+
+		private static PlayerInventory Inventory { get { return Account.CurPlayerProfile._playerInventory; } }
+
+		// The same balance on the server and in the game, as after a sign-in's sync.
+		private static void Give(string currency, int amount)
+		{
+			int total = GameServer.AddCurrency(Gluon.Instance.playerInfo.playerId, currency, amount);
+			if (currency == "sc") Account.SoftCurrency = total;
+			else Account.HardCurrency = total;
+		}
+
+		[Fact]
+		public void TheGachaDrawsOneAtTheFirstDayPriceAndTenAtTheFull()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.2");
+				Give("hc", 300);
+				game.Run("send TownHome/_offsetTransform/Button(Gacha) OnClick", "wait 0.3");
+				Assert.Contains("Gacha/_homePanel/_grid/Gacha00/_name: IDS_GACHA_GOLD", game.Run("show"));
+				game.Run("send Gacha/_homePanel/_grid/Gacha00 OnClick", "wait 0.3",
+					"send Gacha/Choice/_open1 OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 3");
+				Assert.Equal(285, Account.HardCurrency);
+				string shown = game.Run("show");
+				Assert.Contains("Gacha/_resultPanel/_resultGrid/Result00/_name: IDS_ITEM_", shown);
+				Assert.DoesNotContain("Result01", shown);
+				game.Run("send Gacha OnClickCloseResult", "wait 0.3",
+					"send Gacha/Choice/_open10 OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 3");
+				Assert.Equal(15, Account.HardCurrency);
+				shown = game.Run("show");
+				Assert.Contains("Gacha/_resultPanel/_resultGrid/Result09/_name: IDS_ITEM_", shown);
+				Assert.Contains("Gacha/_hcLabel: 15", shown);
+
+				game.Run("send Gacha OnClickCloseResult", "wait 0.3", "send Gacha/Choice/_open10 OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick");
+				Assert.Contains("IDS_HC_NOT_ENOUGH", game.Run("show"));
+				Assert.Equal(15, Account.HardCurrency);
+			}
+		}
+
+		[Fact]
+		public void AnItemIsFusedThenEvolvedAndARuneCombined()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.2");
+				Give("sc", 5000);
+				Give("hc", 100);
+				Inventory.AddItem("item_sword_01", 1);
+				Inventory.AddItem("item_armor_01", 1);
+				Inventory.AddItem("item_rune_attack_01", 3);
+				game.Run("send TownHome/_offsetTransform/Button(Inventory) OnClick", "wait 0.3",
+					"send Inventory/_grid/Item0000 OnClick", "send Inventory/_fusionButton OnClick", "wait 0.3",
+					"send Inventory/Fusion/_addButtons0 OnClick", "send Inventory/_grid/Item0001 OnClick");
+				Assert.Contains("Inventory/_selectXp: 60", game.Run("show"));
+				string shown = game.Run("send Inventory/_selectOkButton OnClick", "send Inventory/Fusion/_fusionButton OnClick", "wait 5", "show");
+				Assert.Contains("Inventory/Fusion/_fusionProgressValue: 60/100 XP", shown);
+				Assert.Contains("Inventory/_scLabel: 4880", shown);
+				Assert.Equal(0, Inventory.GetItemCount("item_armor_01"));
+
+				// At its top fusion level and with the materials, the sword evolves for sc.
+				Inventory._inventory[0]._fusionLevel = 3;
+				Inventory.AddItem("mat_evo_01", 2);
+				Inventory.AddItem("mat_evo_02", 1);
+				Inventory.AddItem("mat_evo_03", 1);
+				shown = game.Run("send Inventory/Fusion/_inventoryButton OnClick", "wait 0.3",
+					"send Inventory/_grid/Item0000 OnClick", "send Inventory/_evolutionButton OnClick", "wait 0.3", "show");
+				Assert.Contains("Inventory/Evolution/matAmountLabels0: [00ff00]2/2", shown);
+				Assert.Contains("Inventory/Evolution/coinsNeeded: 2000 coins", shown);
+				game.Run("send Inventory/Evolution/buttonEvolve OnClick", "wait 5");
+				Assert.Equal(1, Inventory._inventory[0]._evolutionLevel);
+				Assert.Equal(2880, Account.SoftCurrency);
+				Assert.Equal(0, Inventory.GetItemCount("mat_evo_01"));
+
+				// Three runes make one of the next for hc, which never fails.
+				shown = game.Run("send UIMessageBoxManager/MessageBox/No OnClick", "send Inventory/Evolution/buttonBack OnClick", "wait 0.5",
+					"send Inventory/_grid/Item0001 OnClick", "send Inventory/_combineRuneButton OnClick", "wait 0.3", "show");
+				Assert.Contains("Inventory/CombineRune/_combineRunePanel/_rightAtt: IDS_ATT_ATTACK +40", shown);
+				shown = game.Run("send Inventory/CombineRune/_combineRunePanel/_hcButton OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 5", "show");
+				Assert.Contains("Inventory/CombineRune/_combineRuneSuccessPanel/_successRuneName: IDS_ITEM_RUNE_ATTACK_02", shown);
+				game.Run("send Inventory/CombineRune/_combineRuneSuccessPanel/_successConfirmButton OnClick");
+				Assert.Equal(0, Inventory.GetItemCount("item_rune_attack_01"));
+				Assert.Equal(1, Inventory.GetItemCount("item_rune_attack_02"));
+				Assert.Equal(80, Account.HardCurrency);
+			}
+		}
+	}
+}
