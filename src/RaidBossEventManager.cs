@@ -791,6 +791,7 @@ public class RaidBossEventManager : MonoBehaviour
             else
             {
                 UIMessageBoxManager.Instance.ShowMessageBox(Localization.instance.Get("IDS_EQUIPMENT_ILLEGAL"), Localization.instance.Get("IDS_MESSAGE_TITLE_GLOBAL"), MB_TYPE.MB_OK);
+                requestingBattle = false;
                 GluonManager.Instance.DownloadInventoryAttributes();
 
                 if (OnEnterRaidBossBattleCGSFunc != null)

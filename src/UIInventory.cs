@@ -343,7 +343,7 @@ public class UIInventory : MonoBehaviour
 		Gluon.Instance.SetAttributes(Gluon.Instance.playerInfo.playerId, attributes, null);
 	}
 
-	/// <summary>A tap on an item: picks it while browsing, adds or takes it as a material while choosing.</summary>
+	/// <summary>A tap on an item: picks it and shows its detail while browsing, adds or takes it as a material while choosing.</summary>
 	void OnClickItem(GameObject go)
 	{
 		UIInventoryItem cell = go.GetComponent<UIInventoryItem>();
@@ -353,6 +353,8 @@ public class UIInventory : MonoBehaviour
 			{
 				_currentItem = cell;
 				RefreshMarks();
+				_detailPanel.gameObject.SetActive(true);
+				_detailPanel.Show(cell.ObservedItem);
 			}
 			return;
 		}

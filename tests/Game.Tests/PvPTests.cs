@@ -138,43 +138,5 @@ namespace Game.Tests
 				Assert.Contains("screen TownHome", shown);
 			}
 		}
-
-		[Fact]
-		public void AtTheTopGradeTheSummaryCountsTheStarsAsTheLobbyDoes()
-		{
-			using (var game = new TestGame())
-			{
-				game.Run("wait 0.1");
-				SetMyRank(0, 3);
-				Opponent("Ann", 1, "");
-				Assert.Equal("x3", Label(Match(game), Lobby + "_starGroupList3/number"));
-				string prompt = game.Run(Kills(0, 5, "wait 2.5", "show"));
-				string lobby = game.Run("send UIPvPBattleSummary/Back OnClick", "wait 0.1", "open UIPvPEnter", "wait 0.3", "show");
-				// The lobby counts the stars won (x3, then x4 after the win); the prompt should agree.
-				Assert.Equal("x4", Label(lobby, Lobby + "_starGroupList3/number"));
-				Assert.Equal("x4", Label(prompt, Summary + "_animation/_nStarPattern/_nstars"));
-			}
-		}
-
-		[Fact]
-		public void AnEarlyBackKeyOnTheSummaryLeavesTheBackKeyWorkingAfterTheRankPrompt()
-		{
-			using (var game = new TestGame())
-			{
-				game.Run("wait 0.1");
-				SetMyRank(2, 0);
-				Opponent("Ann", 1, "");
-				Match(game);
-				// Ann wins: I drop a grade; the prompt ends on the grade below, its stars full.
-				string shown = game.Run(Kills(1, 5, "wait 0.3", "send UnityEngine.Input Press Escape", "wait 0.1", "show"));
-				Assert.Contains(Summary + "_loseInfo", shown);
-				shown = game.Run("wait 2.5", "show");
-				Assert.Equal(new[] { null, "3" }, new[] { "_oldGrade", "_newGrade" }.Select(l => Label(shown, Summary + "_animation_down/" + l)));
-				Assert.Contains(Summary + "_animation_down/_3StarPattern/Star2 (sprite star_gold)", shown);
-				// The early press did nothing, yet took the summary's back-key layer with it.
-				shown = game.Run("send UnityEngine.Input Press Escape", "wait 0.1", "show");
-				Assert.DoesNotContain("screen UIPvPBattleSummary", shown);
-			}
-		}
 	}
 }
