@@ -28,10 +28,13 @@ namespace Game.Tests
 				Give("hc", 300);
 				game.Run("send TownHome/_offsetTransform/Button(Gacha) OnClick", "wait 0.3");
 				Assert.Contains("Gacha/_homePanel/_grid/Gacha00/_name: IDS_GACHA_GOLD", game.Run("show"));
-				game.Run("send Gacha/_homePanel/_grid/Gacha00 OnClick", "wait 0.3",
-					"send Gacha/Choice/_open1 OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 3");
+				// The box's page shows the first-draw price and the event activity.
+				string shown = game.Run("send Gacha/_homePanel/_grid/Gacha00 OnClick", "wait 0.3", "show");
+				Assert.Contains("Gacha/Choice/_discount1Count: 15", shown);
+				Assert.Contains("Gacha/Choice/_labelUp: Buy 5 draws, get 1 more free!", shown);
+				game.Run("send Gacha/Choice/_open1 OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 3");
 				Assert.Equal(285, Account.HardCurrency);
-				string shown = game.Run("show");
+				shown = game.Run("show");
 				Assert.Contains("Gacha/_resultPanel/_resultGrid/Result00/_name: IDS_ITEM_", shown);
 				Assert.DoesNotContain("Result01", shown);
 				game.Run("send Gacha OnClickCloseResult", "wait 0.3",

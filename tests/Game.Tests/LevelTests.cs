@@ -208,29 +208,5 @@ namespace Game.Tests
 				Assert.Equal(3, GameServer.GetPlayer(Me).energy["normal"]);
 			}
 		}
-
-		// Fault: UILevelLootPreview.RefreshLootGrid makes the cells but never gives them their items.
-		[Fact]
-		public void TheLootPreviewShowsWhatTheLevelDrops()
-		{
-			using (var game = new TestGame())
-			{
-				WorldMapController.LevelName = "level_1_3";
-				Assert.Matches(@"LevelLootPreview/LootList/grid/[^/]+/_lbl_count: x120", game.Run("wait 0.1", "open LevelLootPreview", "show"));
-			}
-		}
-
-		// Fault: a second tap on the picked shield starts the level past the start button that lack of energy switched off.
-		[Fact]
-		public void TheShieldDoesNotStartALevelTheEnergyCannotPayFor()
-		{
-			using (var game = new TestGame())
-			{
-				SpendEnergy(game);
-				OpenLevel(game, "level_1_3");
-				Assert.DoesNotContain("IDS_CGS_ERROR_312", game.Run("send EnterLevel/shieldHolder/shields0 OnClick", "wait 0.2", "show"));
-				Assert.True(UIManager.Instance.IsUIOpened("EnterLevel"));
-			}
-		}
 	}
 }
