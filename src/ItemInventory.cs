@@ -351,6 +351,20 @@ public class ItemInventory
 		ForceUpdateItemData();
 	}
 
+	/// <summary>Writes the item as LoadFromJson reads it, without its inventory place.</summary>
+	public Hashtable SaveToJson()
+	{
+		Hashtable entry = new Hashtable();
+		entry["prop_id"] = _itemDataId;
+		entry["count"] = _amount;
+		entry["fusion_level"] = _fusionLevel;
+		entry["fusion_xp"] = _fusionXp;
+		entry["evolution_level"] = _evolutionLevel;
+		entry["socket_state"] = _socketState;
+		entry["rune_id"] = _runeItemId;
+		return entry;
+	}
+
 	public void CopyDataFrom(ItemInventory target)
 	{
 		_itemDataId = target._itemDataId;

@@ -185,14 +185,7 @@ public class PlayerProfile
 		System.Collections.ArrayList list = new System.Collections.ArrayList();
 		foreach (ItemInventory item in items)
 		{
-			System.Collections.Hashtable entry = new System.Collections.Hashtable();
-			entry["prop_id"] = item._itemDataId;
-			entry["count"] = item._amount;
-			entry["fusion_level"] = item._fusionLevel;
-			entry["fusion_xp"] = item._fusionXp;
-			entry["evolution_level"] = item._evolutionLevel;
-			entry["socket_state"] = item._socketState;
-			entry["rune_id"] = item._runeItemId;
+			System.Collections.Hashtable entry = item.SaveToJson();
 			entry["pos"] = item._inventoryPos;
 			entry["is_new"] = item._isNew;
 			list.Add(entry);

@@ -325,15 +325,7 @@ public class UIInventory : MonoBehaviour
 		ArrayList items = new ArrayList();
 		foreach (ItemInventory item in Inventory)
 		{
-			Hashtable entry = new Hashtable();
-			entry["prop_id"] = item._itemDataId;
-			entry["count"] = item._amount;
-			entry["fusion_level"] = item._fusionLevel;
-			entry["fusion_xp"] = item._fusionXp;
-			entry["evolution_level"] = item._evolutionLevel;
-			entry["socket_state"] = item._socketState;
-			entry["rune_id"] = item._runeItemId;
-			items.Add(entry);
+			items.Add(item.SaveToJson());
 		}
 		Hashtable record = new Hashtable();
 		record["class"] = account._curRole;
