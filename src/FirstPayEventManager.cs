@@ -70,7 +70,7 @@ public class FirstPayEventManager : MonoBehaviour
 	public FirstPayEvent CurrentEvent = new FirstPayEvent();
 
 	private readonly Dictionary<string, RewardData> _rewards = new Dictionary<string, RewardData>();
-	private readonly Dictionary<FIRSTPAY_EVENTTYPE, Action> _handlers = new Dictionary<FIRSTPAY_EVENTTYPE, Action>();
+	private readonly EventHandlers<FIRSTPAY_EVENTTYPE> _handlers = new EventHandlers<FIRSTPAY_EVENTTYPE>();
 	private float _tick;
 	private bool _requested;
 
@@ -81,27 +81,12 @@ public class FirstPayEventManager : MonoBehaviour
 
 	public void RegisterEvent(FIRSTPAY_EVENTTYPE type, Action handler)
 	{
-		Action handlers;
-		_handlers.TryGetValue(type, out handlers);
-		_handlers[type] = handlers + handler;
+		_handlers.Register(type, handler);
 	}
 
 	public void UnRegisterEvent(FIRSTPAY_EVENTTYPE type, Action handler)
 	{
-		Action handlers;
-		if (_handlers.TryGetValue(type, out handlers))
-		{
-			_handlers[type] = handlers - handler;
-		}
-	}
-
-	private void Raise(FIRSTPAY_EVENTTYPE type)
-	{
-		Action handlers;
-		if (_handlers.TryGetValue(type, out handlers) && handlers != null)
-		{
-			handlers();
-		}
+		_handlers.UnRegister(type, handler);
 	}
 
 	/// <summary>The rewards of the app-store product, or null when it has none.</summary>
@@ -125,7 +110,7 @@ public class FirstPayEventManager : MonoBehaviour
 			OnEventState(cgsmm);
 			if (cgsmm.succeeded)
 			{
-				Raise(FIRSTPAY_EVENTTYPE.ON_GET_STATE_DATA);
+				_handlers.Raise(FIRSTPAY_EVENTTYPE.ON_GET_STATE_DATA);
 			}
 		});
 	}
@@ -150,10 +135,10 @@ public class FirstPayEventManager : MonoBehaviour
 			}
 			_rewards[data._iapId] = data;
 		}
-		Raise(FIRSTPAY_EVENTTYPE.ON_GET_REWARD_DATA);
+		_handlers.Raise(FIRSTPAY_EVENTTYPE.ON_GET_REWARD_DATA);
 		if (!CurrentEvent.IsActive)
 		{
-			Raise(FIRSTPAY_EVENTTYPE.ON_EVENTEND);
+			_handlers.Raise(FIRSTPAY_EVENTTYPE.ON_EVENTEND);
 		}
 	}
 
@@ -178,10 +163,10 @@ public class FirstPayEventManager : MonoBehaviour
 		_tick = 0f;
 		if (CurrentEvent._eventTimer.Left > TimeSpan.Zero)
 		{
-			Raise(FIRSTPAY_EVENTTYPE.ON_EVENT_TIMELEFT_UPDATED);
+			_handlers.Raise(FIRSTPAY_EVENTTYPE.ON_EVENT_TIMELEFT_UPDATED);
 			return;
 		}
 		CurrentEvent.IsActive = false;
-		Raise(FIRSTPAY_EVENTTYPE.ON_EVENTEND);
+		_handlers.Raise(FIRSTPAY_EVENTTYPE.ON_EVENTEND);
 	}
 }

@@ -116,7 +116,7 @@ public class GachaEventManager : MonoBehaviour
 	public GachaEvent CurrentEvent = new GachaEvent();
 	public GACHA_REQUEST_SOURCE GetConfigDataSource;
 
-	private readonly Dictionary<GACHA_NOTIFICATION_TYPE, Action> _handlers = new Dictionary<GACHA_NOTIFICATION_TYPE, Action>();
+	private readonly EventHandlers<GACHA_NOTIFICATION_TYPE> _handlers = new EventHandlers<GACHA_NOTIFICATION_TYPE>();
 	private float _tick;
 	private bool _requested;
 
@@ -127,27 +127,12 @@ public class GachaEventManager : MonoBehaviour
 
 	public void RegisterEvent(GACHA_NOTIFICATION_TYPE type, Action handler)
 	{
-		Action handlers;
-		_handlers.TryGetValue(type, out handlers);
-		_handlers[type] = handlers + handler;
+		_handlers.Register(type, handler);
 	}
 
 	public void UnRegisterEvent(GACHA_NOTIFICATION_TYPE type, Action handler)
 	{
-		Action handlers;
-		if (_handlers.TryGetValue(type, out handlers))
-		{
-			_handlers[type] = handlers - handler;
-		}
-	}
-
-	private void Raise(GACHA_NOTIFICATION_TYPE type)
-	{
-		Action handlers;
-		if (_handlers.TryGetValue(type, out handlers) && handlers != null)
-		{
-			handlers();
-		}
+		_handlers.UnRegister(type, handler);
 	}
 
 	/// <summary>Asks the server whether the event runs; ON_GET_STATE_DATA follows.</summary>
@@ -182,10 +167,10 @@ public class GachaEventManager : MonoBehaviour
 			LoadEventDatas(state);
 			if (wasActive && !CurrentEvent.IsActive)
 			{
-				Raise(GACHA_NOTIFICATION_TYPE.ON_EVENTEND);
+				_handlers.Raise(GACHA_NOTIFICATION_TYPE.ON_EVENTEND);
 			}
 		}
-		Raise(answer);
+		_handlers.Raise(answer);
 	}
 
 	// The event's type ("weight", "hit" or "reward") and what it does to each gacha ("gachas": for
@@ -255,10 +240,10 @@ public class GachaEventManager : MonoBehaviour
 		_tick = 0f;
 		if (CurrentEvent._eventTimer.Left > TimeSpan.Zero)
 		{
-			Raise(GACHA_NOTIFICATION_TYPE.ON_EVENT_TIMELEFT_UPDATED);
+			_handlers.Raise(GACHA_NOTIFICATION_TYPE.ON_EVENT_TIMELEFT_UPDATED);
 			return;
 		}
 		CurrentEvent.IsActive = false;
-		Raise(GACHA_NOTIFICATION_TYPE.ON_EVENTEND);
+		_handlers.Raise(GACHA_NOTIFICATION_TYPE.ON_EVENTEND);
 	}
 }
