@@ -196,25 +196,10 @@ public static partial class UIViews
 		Button(Child(ui, "BuyHC"), ui, "OnClickBuyHC");
 	}
 
-	// The tower's ranks by the farthest wave, in a scrolled list; the script is added while the screen
-	// is inactive, so that it wakes with its list set.
+	// The tower's ranks by the farthest wave.
 	private static UILeaderboardComponent SurvivalLeaderboard(GameObject ui, GameObject parent)
 	{
-		var board = Child(parent, "_globalLeaderboard").AddComponent<UILeaderboardComponent>();
-		board._rankList = Child(board.gameObject, "_rankList", typeof(UIPanel), typeof(UIDraggablePanel), typeof(SpringPanel));
-		UIPanel panel = board._rankList.GetComponent<UIPanel>();
-		panel.clipping = UIDrawCall.Clipping.SoftClip;
-		panel.clipRange = new Vector4(0f, 0f, 600f, 400f);
-		board._rankList.GetComponent<UIDraggablePanel>().scale = new Vector3(0f, 1f, 0f);
-		Child(board._rankList, "ScrollBar", typeof(UIScrollBar));
-		board._entryGrid = Child(board._rankList, "_entryGrid", typeof(UIGrid)).GetComponent<UIGrid>();
-		board._entryGrid.cellHeight = 50f;
-		board._titleAnchor = Child(board.gameObject, "_titleAnchor");
-		board._showMoreBtn = Child(board.gameObject, "_showMoreBtn");
-		Button(board._showMoreBtn, board.gameObject, "OnShowMore");
-		board._showMoreBtn.SetActive(false);
-		board._parentUIObj = ui;
-		board._defaultType = LeaderboardTypes.PlayerRankInSurvivalMode;
+		var board = RankList(ui, parent, "_globalLeaderboard", new Vector4(0f, 0f, 600f, 400f), null, LeaderboardTypes.PlayerRankInSurvivalMode);
 		board._listData = new[]
 		{
 			new UILeaderboardComponent.LeaderboardListData

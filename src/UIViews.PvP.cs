@@ -70,26 +70,10 @@ public static partial class UIViews
 		box.radioButtonRoot = row;
 	}
 
-	// The lobby's ranks: the tournament's players by rating, its guilds by points, in a scrolled
-	// list with a show-more button parked hidden under it. The script is added while the list is in
-	// the inactive screen, so that it wakes with its show-more button set.
+	// The lobby's ranks: the tournament's players by rating, its guilds by points.
 	private static UILeaderboardComponent PvPLeaderboard(GameObject ui)
 	{
-		var list = Child(ui, "_defaultLeaderboard").AddComponent<UILeaderboardComponent>();
-		list._rankList = Child(list.gameObject, "_rankList", typeof(UIPanel), typeof(UIDraggablePanel), typeof(SpringPanel));
-		UIPanel panel = list._rankList.GetComponent<UIPanel>();
-		panel.clipping = UIDrawCall.Clipping.SoftClip;
-		panel.clipRange = new Vector4(0f, 0f, 800f, 500f);
-		list._rankList.GetComponent<UIDraggablePanel>().scale = new Vector3(0f, 1f, 0f);
-		Child(list._rankList, "ScrollBar", typeof(UIScrollBar));
-		list._entryGrid = Child(list._rankList, "_entryGrid", typeof(UIGrid)).GetComponent<UIGrid>();
-		list._entryGrid.cellHeight = 50f;
-		list._titleAnchor = Child(list.gameObject, "_titleAnchor");
-		list._showMoreBtn = Child(list.gameObject, "_showMoreBtn");
-		Button(list._showMoreBtn, ui, "OnShowMore");
-		list._showMoreBtn.SetActive(false);
-		list._parentUIObj = ui;
-		list._defaultType = LeaderboardTypes.PvpPlayerTournamentMmr;
+		var list = RankList(ui, ui, "_defaultLeaderboard", new Vector4(0f, 0f, 800f, 500f), ui, LeaderboardTypes.PvpPlayerTournamentMmr);
 		GameObject row = ItemPrefab<UILeaderBoardItem>("PvPLeaderBoardItem").gameObject;
 		list._listData = new[]
 		{

@@ -97,27 +97,35 @@ public static partial class UIViews
 		return box;
 	}
 
-	// A list of ranks: the scrolled panel with its bar, the grid of rows in it, the title's place,
-	// the show-more button (parked hidden under the list), and each type's board, row and title (the
-	// raid boss rows are the raid screen's own).
-	private static UILeaderboardComponent ScoreBoardList(GameObject ui, string name, LeaderboardTypes defaultType, GameObject row, GameObject raidRow, GameObject[] titles)
+	// A list of ranks in a screen: the scrolled panel (clipped to clipRange) with its bar, the grid of
+	// rows in it, the title's place, and the show-more button parked hidden under the list, whose tap
+	// goes to showMoreTarget (the list itself when null). The script is added once the list is in the
+	// inactive screen, so that it wakes with its fields set.
+	private static UILeaderboardComponent RankList(GameObject ui, GameObject parent, string name, Vector4 clipRange, GameObject showMoreTarget, LeaderboardTypes defaultType)
 	{
-		// The script is added once the list is in the inactive screen, so that it wakes with its fields set.
-		var list = Child(ui, name).AddComponent<UILeaderboardComponent>();
+		var list = Child(parent, name).AddComponent<UILeaderboardComponent>();
 		list._rankList = Child(list.gameObject, "_rankList", typeof(UIPanel), typeof(UIDraggablePanel), typeof(SpringPanel));
 		UIPanel panel = list._rankList.GetComponent<UIPanel>();
 		panel.clipping = UIDrawCall.Clipping.SoftClip;
-		panel.clipRange = new Vector4(0f, 0f, 800f, 500f);
+		panel.clipRange = clipRange;
 		list._rankList.GetComponent<UIDraggablePanel>().scale = new Vector3(0f, 1f, 0f);
 		Child(list._rankList, "ScrollBar", typeof(UIScrollBar));
 		list._entryGrid = Child(list._rankList, "_entryGrid", typeof(UIGrid)).GetComponent<UIGrid>();
 		list._entryGrid.cellHeight = 50f;
 		list._titleAnchor = Child(list.gameObject, "_titleAnchor");
 		list._showMoreBtn = Child(list.gameObject, "_showMoreBtn");
-		Button(list._showMoreBtn, ui, "OnShowMore");
+		Button(list._showMoreBtn, showMoreTarget ?? list.gameObject, "OnShowMore");
 		list._showMoreBtn.SetActive(false);
 		list._parentUIObj = ui;
 		list._defaultType = defaultType;
+		return list;
+	}
+
+	// The leaderboard screen's list of ranks, with each type's board, row and title (the raid boss
+	// rows are the raid screen's own).
+	private static UILeaderboardComponent ScoreBoardList(GameObject ui, string name, LeaderboardTypes defaultType, GameObject row, GameObject raidRow, GameObject[] titles)
+	{
+		var list = RankList(ui, ui, name, new Vector4(0f, 0f, 800f, 500f), ui, defaultType);
 		list._listData = new UILeaderboardComponent.LeaderboardListData[ScoreBoardNames.GetLength(0)];
 		for (int i = 0; i < list._listData.Length; i++)
 		{
