@@ -78,6 +78,21 @@ public class GameManager : MonoBehaviour
 		Instance = this;
 	}
 
+	/// <summary>The currencies changed off the screens that show them: each such screen redraws them on its next frame.</summary>
+	void Update()
+	{
+		if (RefreshHcAndSc)
+		{
+			RefreshHcAndSc = false;
+			UIStore._refreshHcAndSc = UIStoreGold._refreshHcAndSc = UISoulStore._refreshHcAndSc = true;
+			GameObject inventory = UIManager.Instance.GetUI("Inventory");
+			if (inventory != null)
+			{
+				inventory.GetComponent<UIInventory>()._refreshHcAndSc = true;
+			}
+		}
+	}
+
 	/// <summary>The town screen is up: the game is at the town.</summary>
 	public void InitTownUI()
 	{
@@ -111,6 +126,7 @@ public class GameManager : MonoBehaviour
 		{
 			account.SoftCurrency = Convert.ToInt32(reward["sc_current"]);
 		}
+		RefreshHcAndSc |= reward["hc_current"] != null || reward["sc_current"] != null;
 		if (reward["soul_current"] != null)
 		{
 			account.CurPlayerProfile.SoulShard = Convert.ToInt32(reward["soul_current"]);

@@ -42,8 +42,8 @@ public class StoreData
 	public int _visibleLevelMax = 999;
 	public string _visibleStartTime = "0";
 	public string _visibleEndTime = "0";
-	/// <summary>The sale: its percentage off and its window, empty when there is none.</summary>
-	public int _discount;
+	/// <summary>The sale: its fraction off (0.2 for 20%) and its window, empty when there is none.</summary>
+	public float _discount;
 	public string _discountStartTime = string.Empty;
 	public string _discountEndTime = string.Empty;
 	public StoreNormalInfo _normalInfo = new StoreNormalInfo();
@@ -135,7 +135,7 @@ public class StoreData
 		_visibleLevelMax = ToInt(saveObject["_visibleLevelMax"], 999);
 		_visibleStartTime = saveObject["_visibleStartTime"] as string ?? "0";
 		_visibleEndTime = saveObject["_visibleEndTime"] as string ?? "0";
-		_discount = ToInt(saveObject["_discount"], 0);
+		_discount = saveObject["_discount"] == null ? 0f : Convert.ToSingle(saveObject["_discount"]);
 		_discountStartTime = saveObject["_discountStartTime"] as string ?? string.Empty;
 		_discountEndTime = saveObject["_discountEndTime"] as string ?? string.Empty;
 		Hashtable normal = saveObject["_normalInfo"] as Hashtable ?? new Hashtable();

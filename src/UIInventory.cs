@@ -160,6 +160,13 @@ public class UIInventory : MonoBehaviour
 		UIManager.Instance.CloseUI(gameObject.name);
 	}
 
+	/// <summary>Back to the town, which the inventory closed when it opened.</summary>
+	public void OnBack()
+	{
+		OnClose();
+		UIManager.Instance.OpenUI("TownHome");
+	}
+
 	public void UpdateScAndHc()
 	{
 		AccountProfile account = PlayerInfoManager.Singleton.AccountProfile;

@@ -1,9 +1,11 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Opens and closes the screens by name. Each screen is built from its entry in UIViews; a name with
-/// no entry opens as a blank placeholder. The last screen opened is the current one.
+/// no entry opens as a blank placeholder. The last screen opened is the current one. Each screen
+/// stands on a layer of its own under the UI camera; a screen whose layer or root is hidden is closed.
 /// </summary>
 public class UIManager : MonoBehaviour
 {
@@ -29,7 +31,7 @@ public class UIManager : MonoBehaviour
 		get
 		{
 			_opened.RemoveAll(ui => !ui);
-			return _opened.ToArray();
+			return _opened.Where(ui => ui.activeInHierarchy).ToArray();
 		}
 	}
 
@@ -50,18 +52,28 @@ public class UIManager : MonoBehaviour
 
 	public bool OpenUI(string name)
 	{
-		GameObject ui = GetUI(name);
-		if (ui != null)
+		GameObject ui = _opened.Find(o => o && o.name == name);
+		if (ui != null && ui.activeInHierarchy)
 		{
 			// Opening an open screen brings it to the front.
 			_opened.Remove(ui);
 			_opened.Add(ui);
 			return true;
 		}
-		// Built inactive, so that the screen's scripts wake with their fields set, as from a prefab.
-		ui = UIViews.Build(name);
-		ui.name = name;
-		ui.transform.parent = transform;
+		if (ui == null)
+		{
+			// Built inactive, so that the screen's scripts wake with their fields set, as from a prefab.
+			ui = UIViews.Build(name);
+			ui.name = name;
+			ui.transform.parent = new GameObject(name + "Layer").transform;
+			ui.transform.parent.parent = transform;
+		}
+		else
+		{
+			// A hidden screen is shown again on its layer.
+			_opened.Remove(ui);
+			ui.transform.parent.gameObject.SetActive(true);
+		}
 		_opened.Add(ui);
 		ui.SetActive(true);
 		// Each screen sets itself up for the new opening in OnInitialize.
@@ -77,7 +89,7 @@ public class UIManager : MonoBehaviour
 			return;
 		}
 		_opened.Remove(ui);
-		Destroy(ui);
+		Destroy(ui.transform.parent.gameObject);
 	}
 
 	public bool IsUIOpened(string name)

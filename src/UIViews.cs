@@ -396,7 +396,7 @@ public static partial class UIViews
 		inventory._detailPanel._nameColor = new[] { Color.white, new Color(0f, 1f, 0f), new Color(0f, 0.5f, 1f), new Color(0.6f, 0.2f, 0.8f), new Color(1f, 0.5f, 0f) };
 		inventory._detailPanel.gameObject.SetActive(false);
 		Fill(inventory);
-		Button(Child(ui, "Back"), ui, "OnClose");
+		Button(Child(ui, "Back"), ui, "OnBack");
 	}
 
 	// The gacha: the boxes on the home page, the page that opens one or ten of a box, and the result.
