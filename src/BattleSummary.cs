@@ -118,6 +118,8 @@ public class BattleSummary : MonoBehaviour
 			return;
 		}
 		PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.SetLevelState(level._level, LevelManager.Singleton.CurrentDifficultyLevel, ChangeToLevelState(LevelRank));
+		// A class that passed a level is played: the next start's selection shows it.
+		PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile._used = true;
 		LevelManager.Singleton.SetLevelFinished(level._level);
 		PlayerInfoManager.Singleton.SaveGameData();
 		UIManager.Instance.OpenUI("BattleSummary");

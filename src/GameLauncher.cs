@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The game's start: the component the first scene holds. It creates the managers on objects that
-/// live for the whole game, loads the data and opens the town.
+/// live for the whole game, loads the data and then the class selection.
 /// </summary>
 public class GameLauncher : MonoBehaviour
 {
@@ -57,7 +57,7 @@ public class GameLauncher : MonoBehaviour
 		UIViews.Fill(CreateManager<UIRewardHint>("UIRewardHint"));
 		AndroidPluginsManager.Instance.Initialize();
 		AndroidGoogleGiftingManager.Instance.Initialize();
-		UIManager.Instance.OpenUI("TownHome");
+		UIViews.LoadCharacterSelection();
 	}
 
 	private static T CreateManager<T>(string name) where T : Component

@@ -84,7 +84,7 @@ public class GameManager : MonoBehaviour
 		if (RefreshHcAndSc)
 		{
 			RefreshHcAndSc = false;
-			UIStore._refreshHcAndSc = UIStoreGold._refreshHcAndSc = UISoulStore._refreshHcAndSc = true;
+			UIStore._refreshHcAndSc = UIStoreGold._refreshHcAndSc = UISoulStore._refreshHcAndSc = CharacterSelector._refreshHcAndSc = true;
 			GameObject inventory = UIManager.Instance.GetUI("Inventory");
 			if (inventory != null)
 			{

@@ -125,6 +125,14 @@ public class GluonManager : MonoBehaviour
 			return;
 		}
 		SelectedRole = (EnumRole)PlayerInfoManager.Singleton.AccountProfile.LastUsedRole;
+		// The balances are the server's (op "currency" of messageType "player").
+		Utils.CustomGameServerMessage("{\"messageType\":\"player\",\"op_type\":\"currency\"}", GameManager.Instance.CGSID, delegate(CustomGameServerMessageMessage cgsmm)
+		{
+			if (cgsmm.succeeded)
+			{
+				GameManager.Instance.ParseCommonReward((Hashtable)EW3Json.jsonDecode(cgsmm.response.payload.ToString()), true, null);
+			}
+		});
 		// Signed in: the events kept on the server report their state.
 		if (StarterDailyBonusManager.Instance)
 		{

@@ -232,6 +232,11 @@ public class LevelManager : MonoBehaviour
 
 	private static void CloseScreens()
 	{
+		// The class selection's scene is left with its screens.
+		if (CharacterSelector.Instance)
+		{
+			Destroy(CharacterSelector.Instance.gameObject);
+		}
 		foreach (GameObject ui in UIManager.Instance.OpenedUIs)
 		{
 			UIManager.Instance.CloseUI(ui.name);

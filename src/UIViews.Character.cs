@@ -3,10 +3,16 @@ using UnityEngine;
 // The view registry's character selection and Google gifting screens.
 public static partial class UIViews
 {
-	// The class selection: the single-class stage (1) and the three-class carousel (3), each turning
-	// on its axis with a dummy for each class's model, the mage's lock and unlock, and Facebook.
-	private static void BuildCharacterSelection(GameObject ui)
+	/// <summary>
+	/// The class selection's scene, as it holds its selector: the single-class stage (1) and the
+	/// three-class carousel (3), each turning on its axis with a dummy for each class's model, the
+	/// mage's lock and unlock, and Facebook. The selector opens and closes the "CharacterSelection"
+	/// and "GameStart" screens itself.
+	/// </summary>
+	public static void LoadCharacterSelection()
 	{
+		var ui = new GameObject("CharacterSelector");
+		ui.SetActive(false);
 		var selector = ui.AddComponent<CharacterSelector>();
 		// The models in Resources/Characters/, by class: 0 mage, 1 warrior, 2 monk.
 		selector.defaultRoleLabels = new[] { "mage_selection", "warrior_selection", "monk_selection" };
@@ -38,6 +44,7 @@ public static partial class UIViews
 		Button(selector._UIButtonFacebookLogin, ui, "OnFacebookLogin");
 		Button(selector._UIButtonFacebookLogout, ui, "OnFacebookLogout");
 		Button(selector.stage3NickName.gameObject, ui, "OnNicknamePress");
+		ui.SetActive(true);
 	}
 
 	private static void BuildGoogleGifting(GameObject ui)

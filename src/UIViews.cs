@@ -39,7 +39,6 @@ public static partial class UIViews
 		{ "UISelectBoss", BuildSelectBoss },
 		{ "UIRaidBossBattleSummary", BuildRaidBossBattleSummary },
 		{ "SoulStore", BuildSoulStore },
-		{ "CharacterSelection", BuildCharacterSelection },
 		{ "UIGoogleGifting", BuildGoogleGifting },
 		{ "UIPvPEnter", BuildPvPEnter },
 		{ "UIPvPBattleSummary", BuildPvPBattleSummary },

@@ -41,7 +41,7 @@ namespace Game.Tests
 				Assert.Contains("MessageBox/Title: You got 1 token(s).", shown);
 				game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
 				Assert.Equal(1, PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.getGachaTokenAmount("token_wood"));
-				Assert.Contains("\"token_wood\":1", GameServer.GetAttribute(Me, "mage_token"));
+				Assert.Contains("\"token_wood\":1", GameServer.GetAttribute(Me, "warrior_token"));
 				Assert.Equal(1, PlayerPrefs.GetInt(AndroidGoogleGiftingManager.DailyQuotaConsumed));
 
 				shown = game.Run("send UIGoogleGifting/Inbox OnClick", "show");
@@ -71,13 +71,13 @@ namespace Game.Tests
 
 				shown = game.Run("send StarterDailyBonus/Day3/_claimBtnObj OnClick", "wait 0.1", "show");
 				Assert.Contains("StarterDailyBonus/Day3/_claimFlagObj (blank)", shown);
-				Assert.Equal(10, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
-				Assert.Equal(10, GameServer.GetCurrency(Me, "hc"));
+				Assert.Equal(15, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
+				Assert.Equal(15, GameServer.GetCurrency(Me, "hc"));
 
 				// A second claim the same day: the server refuses and the game shows why.
 				shown = game.Run("send StarterDailyBonusManager ClaimBonus", "wait 0.1", "show");
 				Assert.Contains("MessageBox/Text: IDS_CGS_ERROR_601", shown);
-				Assert.Equal(10, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
+				Assert.Equal(15, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
 			}
 		}
 
@@ -124,12 +124,12 @@ namespace Game.Tests
 				Assert.Contains("TierSpenderHc/_totalPoint: 0", shown);
 				Assert.Contains(Row(0) + "/ApLabel: 300", shown);
 				Assert.Contains(Row(4) + "/_nextIcon (blank)", shown);
-				Assert.Contains("/_itemNameLabel: IDS_ITEM_STAFF_01", shown);
-				Assert.DoesNotContain("IDS_ITEM_SWORD_01", shown);
+				Assert.Contains("/_itemNameLabel: IDS_ITEM_SWORD_01", shown);
+				Assert.DoesNotContain("IDS_ITEM_STAFF_01", shown);
 				Assert.Contains("/_valueLabel: x5000", shown);
 
 				// Hard currency spent in the store counts toward the tiers.
-				PlayerInfoManager.Singleton.AccountProfile.HardCurrency = GameServer.AddCurrency(Me, "hc", 100);
+				game.Give("hc", 100);
 				game.Run("send TierSpenderHc/Back OnClick", "send TownHome/_offsetTransform/Button(Store) OnClick", "wait 0.1");
 				game.Run("send Store/_uiGrid/StoreItemring_pack/_buyButton OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
 				shown = game.Run("send Store OnBack", "wait 10", "show");

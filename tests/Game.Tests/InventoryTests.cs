@@ -11,21 +11,13 @@ namespace Game.Tests
 
 		private static PlayerInventory Inventory { get { return Account.CurPlayerProfile._playerInventory; } }
 
-		// The same balance on the server and in the game, as after a sign-in's sync.
-		private static void Give(string currency, int amount)
-		{
-			int total = GameServer.AddCurrency(Gluon.Instance.playerInfo.playerId, currency, amount);
-			if (currency == "sc") Account.SoftCurrency = total;
-			else Account.HardCurrency = total;
-		}
-
 		[Fact]
 		public void TheGachaDrawsOneAtTheFirstDayPriceAndTenAtTheFull()
 		{
 			using (var game = new TestGame())
 			{
 				game.Run("wait 0.2");
-				Give("hc", 300);
+				game.Give("hc", 300);
 				game.Run("send TownHome/_offsetTransform/Button(Gacha) OnClick", "wait 0.3");
 				Assert.Contains("Gacha/_homePanel/_grid/Gacha00/_name: IDS_GACHA_GOLD", game.Run("show"));
 				// The box's page shows the first-draw price and the event activity.
@@ -33,20 +25,20 @@ namespace Game.Tests
 				Assert.Contains("Gacha/Choice/_discount1Count: 15", shown);
 				Assert.Contains("Gacha/Choice/_labelUp: Buy 5 draws, get 1 more free!", shown);
 				game.Run("send Gacha/Choice/_open1 OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 3");
-				Assert.Equal(285, Account.HardCurrency);
+				Assert.Equal(290, Account.HardCurrency);
 				shown = game.Run("show");
 				Assert.Contains("Gacha/_resultPanel/_resultGrid/Result00/_name: IDS_ITEM_", shown);
 				Assert.DoesNotContain("Result01", shown);
 				game.Run("send Gacha OnClickCloseResult", "wait 0.3",
 					"send Gacha/Choice/_open10 OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 3");
-				Assert.Equal(15, Account.HardCurrency);
+				Assert.Equal(20, Account.HardCurrency);
 				shown = game.Run("show");
 				Assert.Contains("Gacha/_resultPanel/_resultGrid/Result09/_name: IDS_ITEM_", shown);
-				Assert.Contains("Gacha/_hcLabel: 15", shown);
+				Assert.Contains("Gacha/_hcLabel: 20", shown);
 
 				game.Run("send Gacha OnClickCloseResult", "wait 0.3", "send Gacha/Choice/_open10 OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick");
 				Assert.Contains("IDS_HC_NOT_ENOUGH", game.Run("show"));
-				Assert.Equal(15, Account.HardCurrency);
+				Assert.Equal(20, Account.HardCurrency);
 			}
 		}
 
@@ -56,8 +48,8 @@ namespace Game.Tests
 			using (var game = new TestGame())
 			{
 				game.Run("wait 0.2");
-				Give("sc", 5000);
-				Give("hc", 100);
+				game.Give("sc", 5000);
+				game.Give("hc", 100);
 				Inventory.AddItem("item_sword_01", 1);
 				Inventory.AddItem("item_armor_01", 1);
 				Inventory.AddItem("item_rune_attack_01", 3);
@@ -87,7 +79,7 @@ namespace Game.Tests
 				Assert.Contains("Inventory/Evolution/singleNormalPrice: 10", shown);
 				game.Run("send Inventory/Evolution/buyMaterialPanel/Buy OnClick", "wait 1");
 				Assert.Equal(1, Inventory.GetItemCount("mat_evo_03"));
-				Assert.Equal(90, Account.HardCurrency);
+				Assert.Equal(95, Account.HardCurrency);
 				game.Run("send Inventory/Evolution/buttonEvolve OnClick", "wait 5");
 				Assert.Equal(1, Inventory._inventory[0]._evolutionLevel);
 				Assert.Equal(2880, Account.SoftCurrency);
@@ -104,7 +96,7 @@ namespace Game.Tests
 				game.Run("send Inventory/CombineRune/_combineRuneSuccessPanel/_successConfirmButton OnClick");
 				Assert.Equal(0, Inventory.GetItemCount("item_rune_attack_01"));
 				Assert.Equal(1, Inventory.GetItemCount("item_rune_attack_02"));
-				Assert.Equal(70, Account.HardCurrency);
+				Assert.Equal(75, Account.HardCurrency);
 			}
 		}
 	}

@@ -135,12 +135,12 @@ namespace Game.Tests
 				Assert.Contains("UIGift/_grid/gift_warrior/_price: 120", shown);
 
 				game.Run("send UIGift/_grid/gift_starter OnBuy", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
-				Assert.Equal(10, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
+				Assert.Equal(15, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
 				Assert.Equal(3, PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile._playerInventory.GetItemCount("item_potion_01"));
 
 				shown = game.Run("send UIGift/_grid/gift_warrior OnBuy", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1", "show");
 				Assert.Contains("IDS_CGS_ERROR_148", shown);
-				Assert.Equal(10, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
+				Assert.Equal(15, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
 			}
 		}
 	}

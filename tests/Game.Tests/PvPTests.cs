@@ -68,8 +68,8 @@ namespace Game.Tests
 				Assert.Equal("pvp_grade_3", game.Find(Lobby + "_portrait").GetComponent<UITexture>().mainTexture.name);
 				Assert.Contains(Lobby + "_starGroupList0/Star0 (sprite star_gold)", shown);
 				Assert.Equal("5/5", Label(shown, Lobby + "_energyBar/_energyLabel"));
-				// The steps' rewards for the mage (the class played), none reached yet.
-				Assert.Equal(new[] { "30AP:", "x500", "IDS_ITEM_STAFF_01" }, new[] { Row(0) + "/_apLabel", Row(0) + "/_valueLabel", Row(2) + "/_itemNameLabel" }.Select(l => Label(shown, Grid + l)));
+				// The steps' rewards for the warrior (the class played), none reached yet.
+				Assert.Equal(new[] { "30AP:", "x500", "IDS_ITEM_SWORD_01" }, new[] { Row(0) + "/_apLabel", Row(0) + "/_valueLabel", Row(2) + "/_itemNameLabel" }.Select(l => Label(shown, Grid + l)));
 
 				// Match: the search's box, then Ann's peer joins the room and the game starts.
 				shown = game.Run("send UIPvPEnter/_matchButton OnClick", "show");

@@ -61,7 +61,7 @@ namespace Game.Tests
 			using (var game = new TestGame())
 			{
 				game.Run("wait 0.1");
-				Account.HardCurrency = GameServer.AddCurrency(Me, "hc", 50);
+				game.Give("hc", 50);
 				string shown = Picker(game);
 				Assert.Contains(Boss + "boss_golem/lbl_bossName: IDS_BOSS_GOLEM", shown);
 				Assert.Contains(Boss + "boss_golem/node_lvRcmmd", shown);
@@ -73,8 +73,8 @@ namespace Game.Tests
 
 				game.Run("send UISelectBoss/node_buyBuffSuccess/OK OnClick", "send " + Boss + "boss_golem OnClick", "wait 0.2");
 				Assert.NotNull(game.Find("Battle"));
-				Assert.Equal(30, GameServer.GetPlayer(Me).hc);
-				Assert.Equal(30, Account.HardCurrency);
+				Assert.Equal(35, GameServer.GetPlayer(Me).hc);
+				Assert.Equal(35, Account.HardCurrency);
 				Assert.True(RaidBossEventManager.Instance.BuffData.useBuff);
 				Assert.Contains("UIRaidBossBattleSummary/node_win/lbl_rewardCount: 30", game.Run("send Battle FinishLevel true", "wait 0.2", "show"));
 				Assert.Equal(30, GameServer.GetPlayer(Me).GetCurrency("soul"));
@@ -97,7 +97,7 @@ namespace Game.Tests
 			using (var game = new TestGame())
 			{
 				game.Run("wait 0.1");
-				Account.HardCurrency = GameServer.AddCurrency(Me, "hc", 10);
+				game.Give("hc", 10);
 				Picker(game);
 				Assert.Contains("node_lose/lbl_loseInfo: IDS_RAIDBOSS_FAIL1", game.Run("send " + Boss + "boss_golem OnClick", "wait 121", "show"));
 
@@ -105,7 +105,7 @@ namespace Game.Tests
 				Assert.Contains("UISelectBoss/node_fightNowMsgBox/lbl_fightCDHCCost: x10", shown);
 				game.Run("send UISelectBoss/node_fightNowMsgBox/FightNow OnClick", "wait 0.2");
 				Assert.NotNull(game.Find("Battle"));
-				Assert.Equal(0, GameServer.GetPlayer(Me).hc);
+				Assert.Equal(5, GameServer.GetPlayer(Me).hc);
 				Assert.Contains("node_lose/lbl_loseInfo: IDS_RAIDBOSS_FAIL2", game.Run("send Battle FinishLevel false", "wait 0.2", "show"));
 				Assert.Equal(0, GameServer.GetPlayer(Me).GetCurrency("soul"));
 				Assert.Equal(2, Record.fights["boss_golem"]);
@@ -176,8 +176,8 @@ namespace Game.Tests
 		private static string SoulStore(TestGame game, int soul, int hc)
 		{
 			game.Run("wait 0.1");
-			Account.CurPlayerProfile.SoulShard = GameServer.AddCurrency(Me, "soul", soul);
-			Account.HardCurrency = GameServer.AddCurrency(Me, "hc", hc);
+			GameServer.AddCurrency(Me, "soul", soul);
+			game.Give("hc", hc);
 			return game.Run("send RaidBossEventManager RequestEventInfo", "wait 0.2", "send UIRaidBossMain/btn_store OnClick", "wait 0.3", "show");
 		}
 
@@ -204,7 +204,7 @@ namespace Game.Tests
 				Assert.DoesNotContain("_itemDetailObj", game.Run("send SoulStore/List/Row2/SoulStoreItem OnItemReleased", "show"));
 
 				shown = game.Run("send SoulStore/Refresh OnClick", "send " + Box + "OK OnClick", "wait 0.3", "show");
-				Assert.Equal(5, GameServer.GetPlayer(Me).hc);
+				Assert.Equal(10, GameServer.GetPlayer(Me).hc);
 				Assert.Contains(Row1 + "_sellPrice: 100", shown);
 				Assert.Contains("SoulStore/_refreshCostLabel: 20", shown);
 				Assert.Contains("screen UIRaidBossMain", game.Run("send SoulStore/Back OnClick", "wait 0.2", "show"));

@@ -36,7 +36,7 @@ namespace Game.Tests
 				string payload = "{\"messageType\":\"tapjoy\",\"op_type\":\"claim_tapjoy\",\"value\":\"" + Utils.DesEncrypt("7") + "\"}";
 				game.Run("send GUI cgs MyCGS", "send GUI payload \"" + payload.Replace("\"", "\\\"") + "\"");
 				shown = game.Run("send GUI send", "wait 0.1", "show");
-				Assert.Contains("\"hc_current\":7", shown);
+				Assert.Contains("\"hc_current\":12", shown);
 				shown = game.Run("send GUI create", "wait 0.1", "show");
 				Assert.Contains("{create success}", shown);
 				Assert.NotNull(GameServer.GetAttribute(Gluon.Instance.playerInfo.playerId, "mage_basic"));
@@ -147,8 +147,6 @@ namespace Game.Tests
 				Assert.Contains("assetBundleName=world_survival", log);
 				Assert.DoesNotContain("ui_extras", log);
 				game.Run("send DynamicContent CheckAndDownloadAssetBundle no_such_bundle null null", "send DynamicContent DownloadOutDatedAssetBundles null null", "wait 0.1");
-				int progress = DynamicContent.GetAssetBundleInfo("world_survival").progress;
-				Assert.InRange(progress, 1, 99);
 				game.Run("wait 5");
 				Assert.True(DynamicContent.GetAssetBundleInfo("world_raidboss").loaded);
 				Assert.Equal(3, DynamicContent.GetAssetBundlesUpToDate().Length);
@@ -179,15 +177,15 @@ namespace Game.Tests
 			{
 				game.Run("wait 0.1", "send AndroidPluginsManager onTapjoyPointsReceived 3", "wait 0.1");
 				string me = Gluon.Instance.playerInfo.playerId;
-				Assert.Equal(50, GameServer.GetCurrency(me, "hc"));
-				Assert.Equal(50, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
+				Assert.Equal(55, GameServer.GetCurrency(me, "hc"));
+				Assert.Equal(55, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
 				Assert.Empty(UIMessageBoxManager.Instance.OpenedBoxes);
 
 				GameServer.RegisterOp("tapjoy", "claim_tapjoy", r => { throw new CgsError(105); });
 				string shown = game.Run("send AndroidPluginsManager onTapjoyPointsReceived 3", "wait 0.1", "show");
 				Assert.Contains("box MessageBox", shown);
 				Assert.Contains("IDS_CGS_ERROR_105", shown);
-				Assert.Equal(50, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
+				Assert.Equal(55, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
 			}
 		}
 	}

@@ -10,22 +10,14 @@ namespace Game.Tests
 	{
 		private static AccountProfile Account { get { return PlayerInfoManager.Singleton.AccountProfile; } }
 
-		// The same balance on the server and in the game, as after a sign-in's sync.
-		private static void Give(string currency, int amount)
-		{
-			int total = GameServer.AddCurrency(Gluon.Instance.playerInfo.playerId, currency, amount);
-			if (currency == "sc") Account.SoftCurrency = total;
-			else Account.HardCurrency = total;
-		}
-
 		[Fact]
 		public void TheItemStoreSellsForSoftAndHardCurrency()
 		{
 			using (var game = new TestGame())
 			{
 				game.Run("wait 0.1");
-				Give("sc", 3000);
-				Give("hc", 50);
+				game.Give("sc", 3000);
+				game.Give("hc", 50);
 				string shown = game.Run("open Store", "wait 0.2", "show");
 				Assert.Contains("Store/_uiGrid/StoreItemsword_sale/_nameText: IDS_STORE_SWORD_SALE", shown);
 				Assert.Contains("Store/_uiGrid/StoreItemsword_sale/_sellPrice: 2,400", shown);
@@ -37,7 +29,7 @@ namespace Game.Tests
 				Assert.Equal(5, Account.CurPlayerProfile._playerInventory.GetItemCount("item_potion_01"));
 
 				game.Run("send Store/_uiGrid/StoreItemarmor_hc/_buyButton OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
-				Assert.Equal(20, Account.HardCurrency);
+				Assert.Equal(25, Account.HardCurrency);
 				Assert.Equal(1, Account.CurPlayerProfile._playerInventory.GetItemCount("item_armor_01"));
 
 				shown = game.Run("send Store/_uiGrid/StoreItemring_pack/_buyButton OnClick", "show");
@@ -81,12 +73,12 @@ namespace Game.Tests
 
 				Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.CompleteNextPurchaseForTest("com.zenmetor.ewarriors3.HC_60");
 				game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "send StoreGold/_uiGrid/StoreItemhc_60/_buyButton OnClick", "wait 0.2");
-				Assert.Equal(60, Account.HardCurrency);
+				Assert.Equal(65, Account.HardCurrency);
 				Assert.Equal(1, Account.CurPlayerProfile._playerInventory.GetItemCount("item_sword_01"));
 				Assert.False(FirstPayEventManager.Instance.CurrentEvent.IsActive);
 
 				game.Run("send StoreGold OnSCPress", "wait 0.2", "send StoreGold/_uiGrid/StoreItemsc_pack_small/_buyButton OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
-				Assert.Equal(40, Account.HardCurrency);
+				Assert.Equal(45, Account.HardCurrency);
 				Assert.Equal(10000, Account.SoftCurrency);
 			}
 		}

@@ -16,17 +16,52 @@ namespace Game.Tests
 		/// <summary>The data folder of this run; a later run given it starts on the same device.</summary>
 		public readonly string DataPath;
 
-		public TestGame() : this(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"))) { }
-
-		public TestGame(string dataPath)
+		/// <summary>
+		/// Starts the game on the data folder (a new one when none is given; a later run given it starts
+		/// on the same device) and, unless told not to, plays its start to the town (EnterTown).
+		/// </summary>
+		public TestGame(string dataPath = null, bool enterTown = true)
 		{
 			PlayerLoop.Reset();
 			zenmetor.Telbeto.Server.GameServer.Reset();
 			zenmetor.Telbeto.Gluon.Reset();
-			DataPath = dataPath;
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+			// As in a new process: the last test's tower run is over.
+			EndlessLevel._isEndlessLevel = false;
+			DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
 			Console.SetOut(_out);
 			Program.Start();
+			if (enterTown) EnterTown();
+		}
+
+		/// <summary>
+		/// The start as a player plays it: after the sign-in the selection shows the class last played,
+		/// whose start enters the town, or the carousel, whose warrior starts in the village level; won,
+		/// its summary leads to the town.
+		/// </summary>
+		public void EnterTown()
+		{
+			Run("wait 0.1");
+			if (PlayerInfoManager.Singleton.IsPlayerUsed())
+			{
+				Run("send CharacterSelector/stage_1/buttonStart1 OnClick", "wait 2");
+				return;
+			}
+			Run("send CharacterSelector/stage_3/buttonStart3 OnClick", "wait 2", "send Battle FinishLevel true", "wait 1", "send LevelManager ExitLevel", "wait 0.1");
+		}
+
+		/// <summary>Signs in again, as after a lost connection: the server's balances come with it.</summary>
+		public void SignInAgain()
+		{
+			zenmetor.Telbeto.Gluon.Instance.Disconnect();
+			Run("send GluonManager CheckLogin", "wait 0.1");
+		}
+
+		/// <summary>The server grants the player "hc", "sc" or "soul", as another device's purchase would; a sign-in brings it.</summary>
+		public void Give(string currency, int amount)
+		{
+			zenmetor.Telbeto.Server.GameServer.AddCurrency(zenmetor.Telbeto.Gluon.Instance.playerInfo.playerId, currency, amount);
+			SignInAgain();
 		}
 
 		/// <summary>Runs host commands, a line each, and returns what they printed.</summary>

@@ -58,7 +58,8 @@ namespace zenmetor.Telbeto.Server
 		public int pvpMmr;
 		public Dictionary<string, int> pvpLp = new Dictionary<string, int>();
 		internal long seq;		// creation order, so the first of equal nicknames wins
-		private Dictionary<string, int> _currencies = new Dictionary<string, int> { { HC, 0 }, { SC, 0 }, { SOUL, 0 } };
+		// A new player holds the hc that a new account holds in the game.
+		private Dictionary<string, int> _currencies = new Dictionary<string, int> { { HC, 5 }, { SC, 0 }, { SOUL, 0 } };
 
 		public int hc { get { return GetCurrency(HC); } }
 		public int sc { get { return GetCurrency(SC); } }
