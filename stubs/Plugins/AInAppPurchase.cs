@@ -1,9 +1,13 @@
 // Stand-in for the maker's in-app purchase plugin (Zenmetor.Plugins.AInAppPurchase, the store's
 // billing): there is no store here, so every purchase ends unpaid and grants nothing; the answer comes
 // on the next frame, to the request's callback and to PurchaseFinished. Only a test's own call
-// (CompleteNextPurchaseForTest) makes the next request for a product end paid.
+// (CompleteNextPurchaseForTest, internal: out of the host's reach) makes the next request for a
+// product end paid; the server stand-in's verify grants only such a paid order, once.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Game.Tests")]
 
 namespace Zenmetor.Plugins.AInAppPurchase
 {
@@ -38,6 +42,8 @@ namespace Zenmetor.Plugins.AInAppPurchase
 	{
 		private static readonly Dictionary<string, int> _paidForTest = new Dictionary<string, int>();
 		private static int _orders;
+		// Paid orders not yet verified: order id -> product id.
+		private static readonly Dictionary<string, string> _paidOrders = new Dictionary<string, string>();
 
 		/// <summary>Raised for every request that ends, paid or not, after its callback.</summary>
 		public static event Action<PurchaseResult> PurchaseFinished;
@@ -52,6 +58,7 @@ namespace Zenmetor.Plugins.AInAppPurchase
 				else _paidForTest[productId] = marks - 1;
 				_orders++;
 				result = new PurchaseResult(productId, itemType, true, "test-order-" + _orders, null);
+				_paidOrders[result.orderId] = productId;
 			}
 			else
 			{
@@ -62,11 +69,20 @@ namespace Zenmetor.Plugins.AInAppPurchase
 		}
 
 		/// <summary>Test hook: the next request for this product ends paid (each call marks one request).</summary>
-		public static void CompleteNextPurchaseForTest(string productId)
+		internal static void CompleteNextPurchaseForTest(string productId)
 		{
 			int marks;
 			_paidForTest.TryGetValue(productId, out marks);
 			_paidForTest[productId] = marks + 1;
+		}
+
+		/// <summary>True once for an order that ended paid for this product; the order is then used up.</summary>
+		internal static bool TakePaidOrder(string orderId, string productId)
+		{
+			string paidFor;
+			if (orderId == null || !_paidOrders.TryGetValue(orderId, out paidFor) || paidFor != productId) return false;
+			_paidOrders.Remove(orderId);
+			return true;
 		}
 
 		private static void Finish(PurchaseResult result, Action<PurchaseResult> callback)

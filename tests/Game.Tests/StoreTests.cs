@@ -92,6 +92,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AMadeUpOrderIsRefusedAndTheFirstPayEventRuns()
+		{
+			using (var game = new TestGame())
+			{
+				string playerId = Gluon.Instance.playerInfo.playerId;
+				int hc = GameServer.GetCurrency(playerId, "hc");
+				game.Run("open CGS", "wait 0.1", "send GUI cgs MyCGS");
+				// Types the payload into the CGS screen, sends it and shows the reply.
+				System.Func<string, string> send = payload => game.Run("send GUI payload \"" + payload.Replace("\"", "\\\"") + "\"", "send GUI send", "wait 0.1", "show");
+
+				string shown = send("{\"messageType\":\"iap\",\"op_type\":\"verify\",\"iap_id\":\"com.zenmetor.ewarriors3.HC_130\",\"order_id\":\"made-up-1\"}");
+				Assert.Contains("\"error_code\":143", shown);
+				Assert.Equal(hc, GameServer.GetCurrency(playerId, "hc"));
+				Assert.Contains("\"active\":true", send("{\"messageType\":\"firstpay\",\"op_type\":\"state\"}"));
+			}
+		}
+
+		[Fact]
 		public void TheFirstPayTipShowsItsTimeAndOpensTheGoldStore()
 		{
 			using (var game = new TestGame())
