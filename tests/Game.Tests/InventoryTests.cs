@@ -97,6 +97,10 @@ namespace Game.Tests
 				Assert.Equal(0, Inventory.GetItemCount("item_rune_attack_01"));
 				Assert.Equal(1, Inventory.GetItemCount("item_rune_attack_02"));
 				Assert.Equal(75, Account.HardCurrency);
+				Assert.Contains("Inventory/_hcLabel: 75", game.Run("show"));
+
+				Assert.Contains("screen TownHome", game.Run("send Inventory/Back OnClick", "wait 0.1", "show"));
+				Assert.False(UIManager.Instance.IsUIOpened("Inventory"));
 			}
 		}
 	}

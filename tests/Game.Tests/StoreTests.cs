@@ -39,6 +39,34 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheGoldStoreOpensFromTheStoreExchangesHcForGoldAndGoesBack()
+		{
+			using (var game = new TestGame())
+			{
+				game.Give("hc", 50);
+				string shown = game.Run("send TownHome/_offsetTransform/Button(Store) OnClick", "wait 0.2", "send Store/TopPanel/_hcButton OnClick", "wait 0.3", "show");
+				Assert.DoesNotContain("Exception", shown);
+				Assert.Contains("StoreGold/_uiGrid/StoreItemhc_60/_sellPrice: $5.00", shown);
+				Assert.Contains("StoreGold/_uiGrid/StoreItemhc_60/_firstPayGrid/FirstPayReward/_valueLabel: x5000", shown);
+				Assert.Contains("StoreGold/TopPanel/_hcLabel: 55", shown);
+
+				shown = game.Run("send StoreGold/_tokenButton OnClick", "wait 0.2", "send StoreGold/_uiGrid/StoreItemsc_pack_small/_buyButton OnClick",
+					"send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.2", "show");
+				Assert.Contains("StoreGold/TopPanel/_hcLabel: 35", shown);
+				Assert.Contains("Store/TopPanel/_hcLabel: 35", shown);
+				Assert.Contains("Store/TopPanel/_scLabel: 5,000", shown);
+
+				shown = game.Run("send StoreGold/_backButton OnClick", "wait 0.2", "show");
+				Assert.Equal("Store", UIManager.Instance.CurrentUI);
+				Assert.DoesNotContain("screen StoreGold", shown);
+				Assert.Contains("Store/_uiGrid/StoreItemsword_sale/_discountText: 20% IDS_SALE_OFF", shown);
+				shown = game.Run("send Store/TopPanel/_hcButton OnClick", "wait 0.3", "show");
+				Assert.DoesNotContain("Exception", shown);
+				Assert.Contains("StoreGold/_uiGrid/StoreItemhc_60/_sellPrice: $5.00", shown);
+			}
+		}
+
+		[Fact]
 		public void AFilterJumpsToItsCategoryAndTheTutorialBuysOnce()
 		{
 			using (var game = new TestGame())

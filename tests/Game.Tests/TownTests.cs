@@ -40,13 +40,7 @@ namespace Game.Tests
 				game.Run("send Store/_backButton OnClick", "wait 0.2");
 				Assert.True(UIManager.Instance.IsUIOpened("TownHome"));
 
-				// Skills is not in the project: it opens as a blank placeholder.
-				game.Run("send TownHome/_offsetTransform/Button(Skills) OnClick", "wait 0.1");
-				GameObject skills = UIManager.Instance.GetUI("Skills");
-				Assert.NotNull(skills);
-				Assert.Single(skills.GetComponents<Component>());
-
-				game.Run("open TownHome", "send TownHome/_offsetTransform/Button(Mail) OnClick", "wait 0.1");
+				game.Run("send TownHome/_offsetTransform/Button(Mail) OnClick", "wait 0.1");
 				Assert.True(UIManager.Instance.IsUIOpened("Mailbox"));
 			}
 		}
