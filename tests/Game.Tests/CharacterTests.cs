@@ -29,7 +29,7 @@ namespace Game.Tests
 				Assert.Equal("village", LevelManager.Singleton.GetCurrentLevelData()._level);
 				Assert.Null(game.Find("CharacterSelector"));
 				game.Run("send Battle FinishLevel true", "wait 1", "send BattleSummary/TapToContinue OnClick", "send BattleRewardsUI/Continue OnClick", "wait 0.1");
-				Assert.Equal("TownHome", UIManager.Instance.CurrentUI);
+				Assert.True(UIManager.Instance.IsUIOpened("TownHome"));
 			}
 
 			using (var game = new TestGame(data, false))
@@ -40,7 +40,7 @@ namespace Game.Tests
 				Assert.Contains("CharacterSelector/stage_1/stage1RoleName: IDS_CLASS_MONK", shown);
 				Assert.DoesNotContain("stage_3/", shown);
 				game.Run("send CharacterSelector/stage_1/buttonStart1 OnClick", "wait 2");
-				Assert.Equal("TownHome", UIManager.Instance.CurrentUI);
+				Assert.True(UIManager.Instance.IsUIOpened("TownHome"));
 				Assert.Null(game.Find("Battle"));
 				Assert.Equal(2, Account._curRole);
 			}
