@@ -2,8 +2,9 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The town's tutorial steps (buying in the store, ...): which are finished, kept in the save data,
-/// and the step the town shows, with its arrow and tip, until the player does it.
+/// The town's tutorial steps (buying in the store, ...): each step's state on the class's profile, kept
+/// in the save data (1 under way, which the step's screen reads to begin its own tutorial; 2 done), and
+/// the step the town shows, with its arrow and tip, until the player does it.
 /// </summary>
 public class TutorialTownManager : MonoBehaviour
 {
@@ -36,14 +37,19 @@ public class TutorialTownManager : MonoBehaviour
 		Instance = this;
 	}
 
+	private static Dictionary<string, int> States
+	{
+		get { return PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile._tutorialStates; }
+	}
+
 	private bool IsFinished(string step)
 	{
-		return PlayerPrefs.GetInt("tutorial_" + step, 0) == 1;
+		return PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.GetTutorialState(step) == 2;
 	}
 
 	public void TryFinishTutorialTown(string step)
 	{
-		PlayerPrefs.SetInt("tutorial_" + step, 1);
+		States[step] = 2;
 	}
 
 	public bool IfAllTutorialHaveFinish()
@@ -83,6 +89,7 @@ public class TutorialTownManager : MonoBehaviour
 			{
 				_activeTutorial = step;
 				_inTutorialFlag = true;
+				States[step] = 1;
 				_uITownHome.DoStartTutorialTown(step);
 				return;
 			}
@@ -118,6 +125,6 @@ public class TutorialTownManager : MonoBehaviour
 
 	public void SaveAfterCompleteTutorial()
 	{
-		PlayerPrefs.Save();
+		PlayerInfoManager.Singleton.SaveGameData();
 	}
 }

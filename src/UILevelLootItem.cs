@@ -148,7 +148,8 @@ public class UILevelLootItem : MonoBehaviour
 
     void OnItemPressed()
     {
-        pressed = true;
+        // A cell with no level screen over it (the loot preview's) has no detail to show.
+        pressed = parentUI != null;
         pressPos = transform.position;
     }
 
@@ -160,7 +161,7 @@ public class UILevelLootItem : MonoBehaviour
         pressed = false;
         pressTime = 0;
 
-        if(parentUI.detailOpen)
+        if(parentUI != null && parentUI.detailOpen)
             parentUI.CloseLootItemDetail();
     }
     #endregion

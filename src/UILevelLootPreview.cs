@@ -80,6 +80,8 @@ public class UILevelLootPreview : MonoBehaviour
             
             GameObject lootItemObj = NGUITools.AddChild(grid.gameObject, lootItemPrefab, true);
             UILevelLootItem lootItem = lootItemObj.GetComponent<UILevelLootItem>();
+            lootItemObj.name = "loot_item_" + levelLootItemData.itemID;
+            lootItem.SetData(levelLootItemData, null);
         }
 
         grid.Reposition();

@@ -404,6 +404,11 @@ public class UIStore : MonoBehaviour
             UIStoreItem uiStoreItem = storeItemG.GetComponent<UIStoreItem>();
             uiStoreItem.MyUIStore = this;
             uiStoreItem.MyStoreData = storeData;
+            // The tutorial's first step points at the HP potion, whose purchase is the tutorial's.
+            if (this._tutorialStep == 1 && storeData._id == UIStore.GetHpStoreId())
+            {
+                uiStoreItem.BeginStep1();
+            }
             if (storeData.IsIAP)
             {
                 this._iapStoreItems.Add(uiStoreItem);
@@ -594,12 +599,15 @@ public class UIStore : MonoBehaviour
     }
 
     /// <summary>
-    /// Always closes the tutorial, so it never starts from here; BeginStep1 is the only place that
-    /// starts it.
+    /// Closes the tutorial, then begins it while the town's store step is under way.
     /// </summary>
     public void TryStartTutorial()
     {
         this.CloseTutorial();
+        if (PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.GetTutorialState(TutorialTownManager._town_buy_20) == 1)
+        {
+            this.BeginStep1();
+        }
     }
 
     public void BeginStep1()

@@ -648,7 +648,12 @@ public class UIStoreItem : MonoBehaviour
 
     void OnBuy()
     {
-        if(_myStoreData.IsIAP)
+        // The store tutorial's purchase is the server's free one, whose answer ends the town's step.
+        if (_tutorialFlag)
+        {
+            PreSendBuyRequest_tutorial(_myStoreData._id, BuyResult);
+        }
+        else if(_myStoreData.IsIAP)
         {
             if (IAPManager.Instance.IsTurnedOn())
             {
@@ -1194,6 +1199,7 @@ public class UIStoreItem : MonoBehaviour
     {
         if (_tutorialFlag)
         {
+            _tutorialFlag = false;
             CloseTutorial();
             MyUIStore.BeginStep2();
         }
@@ -1203,6 +1209,7 @@ public class UIStoreItem : MonoBehaviour
     {
         if (_itemType == STORE_ITEM_TYPE.STORE)
         {
+            _tutorialFlag = true;
             _tutorialArrow.SetActive(true);
 
             // The collider two levels up is moved forward so the tutorial arrow's item takes

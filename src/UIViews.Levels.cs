@@ -1,7 +1,7 @@
 using UnityEngine;
 using Zenmetor.AssetBundles;
 
-/// <summary>The levels' screens: entering a level, its loot, the battle's summary and the survival mode.</summary>
+/// <summary>The levels' screens: the world map, entering a level, its loot, the battle's summary and rewards, and the survival mode.</summary>
 public static partial class UIViews
 {
 	private const string EnergyCounterPath = "Assets/UI/prefab/EnergyCounter.prefab";
@@ -34,6 +34,19 @@ public static partial class UIViews
 	private static GameObject LevelLootItemPrefab()
 	{
 		return ItemPrefab<UILevelLootItem>("LevelLootItem").gameObject;
+	}
+
+	// The world map: a cell for each level (a tap enters it), with its name, its state and a loot button.
+	private static void BuildWorldMapHome(GameObject ui)
+	{
+		var map = ui.AddComponent<WorldMapHome>();
+		map._levelPrefab = Prefab("Level");
+		Button(map._levelPrefab, ui, "OnLevelClick");
+		Child(map._levelPrefab, "Name", typeof(UILabel));
+		Child(map._levelPrefab, "State", typeof(UILabel));
+		Button(Child(map._levelPrefab, "Loot"), ui, "OnLootClick");
+		map._grid = Child(ui, "Levels", typeof(UIGrid)).GetComponent<UIGrid>();
+		Button(Child(ui, "Back"), ui, "OnBack");
 	}
 
 	// The level's screen: its name and pictures, a shield for each difficulty (a tap selects it, a
@@ -92,6 +105,7 @@ public static partial class UIViews
 			enter.shields[i] = shield;
 		}
 		enter.lockHint = Child(ui, "lockHint", typeof(TweenAlpha));
+		Child(enter.lockHint, "Text", typeof(UILabel), typeof(UILocalize)).GetComponent<UILocalize>().key = "IDS_LEVEL_LOCKED";
 
 		enter._backgroundButton = Child(ui, "_backgroundButton", typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
 		// The tutorial's mask and arrow under a node of their own, which the script switches off.
@@ -144,6 +158,12 @@ public static partial class UIViews
 		Fill(summary);
 		summary._particleEffect.SetActive(false);
 		Button(Child(ui, "TapToContinue"), ui, "OnTapToContinue");
+	}
+
+	// The rewards after the summary: its continue leaves the level, whichever it was, for the town.
+	private static void BuildBattleRewards(GameObject ui)
+	{
+		Button(Child(ui, "Continue"), LevelManager.Singleton.gameObject, "ExitLevel");
 	}
 
 	// The survival mode: the towers (a tap on an open one shows its map), then the tower's map of

@@ -44,9 +44,11 @@ public static partial class UIViews
 		{ "UIPvPEnter", BuildPvPEnter },
 		{ "UIPvPBattleSummary", BuildPvPBattleSummary },
 		{ "HUDPvP", BuildHUDPvP },
+		{ "WorldMapHome", BuildWorldMapHome },
 		{ "EnterLevel", BuildEnterLevel },
 		{ "LevelLootPreview", BuildLevelLootPreview },
 		{ "BattleSummary", BuildBattleSummary },
+		{ "BattleRewardsUI", BuildBattleRewards },
 		{ "UISurvivalMode", BuildSurvivalMode },
 	};
 
@@ -265,6 +267,8 @@ public static partial class UIViews
 		item._firstPayEvtPrefab = ItemPrefab<UIFirstPayRewardItem>("FirstPayReward").gameObject;
 		Fill(item);
 		Buttons(item._buyButton);
+		// The tutorial's arrow lies two levels under its row, whose collider the row moves to the front.
+		item._tutorialArrow.transform.parent = Child(prefab, "Tutorial").transform;
 		return prefab;
 	}
 

@@ -11,6 +11,8 @@ namespace Game.Tests
 	{
 		private const string Loot = "EnterLevel/_nodeLoot/LootList/grid/loot_item_";
 		private const string Map = "UISurvivalMode/_panels1/_mapParentNode/SurvivalMap";
+		private const string Levels = "WorldMapHome/Levels/";
+		private const string WorldMap = "send TownHome/_offsetTransform/Button(WorldMap) OnClick";
 
 		private static string Me { get { return Gluon.Instance.playerInfo.playerId; } }
 		private static PlayerProfile Profile { get { return PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile; } }
@@ -65,6 +67,50 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheWorldMapsPickedLevelStartsAndItsWinLeadsBackToTheTown()
+		{
+			using (var game = new TestGame())
+			{
+				string shown = game.Run("wait 0.1", WorldMap, "show");
+				Assert.Contains(Levels + "level_1_3/State: NEW_UNLOCK", shown);
+				Assert.Contains(Levels + "level_3_1/State: LOCKED", shown);
+				Assert.DoesNotContain("raid_1", shown);
+				shown = game.Run("send " + Levels + "level_1_3 OnClick", "wait 0.2", "show");
+				Assert.Contains(Loot + "money/_lbl_count: x120", shown);
+				Assert.Contains("EnterLevel/_energyNeeded: X4", shown);
+				game.Run("send EnterLevel/_startButtonWithEnergy OnClick", "wait 60", "send Battle FinishLevel true", "wait 0.1");
+				game.Run("send BattleSummary/TapToContinue OnClick", "send BattleRewardsUI/Continue OnClick", "wait 0.1");
+				Assert.Equal(new[] { "TownHome" }, UIManager.Instance.OpenedUIs.Select(ui => ui.name).Where(n => n != "UITownChat" && n != "UIBundleDownload"));
+				shown = game.Run(WorldMap, "show");
+				Assert.Contains(Levels + "level_1_3/State: PSSSED_THREE_STARS", shown);
+				Assert.Contains(Levels + "level_3_1/State: NEW_UNLOCK", shown);
+			}
+		}
+
+		[Fact]
+		public void TheWorldMapRefusesALockedLevelAndPreviewsALevelsLoot()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.1", WorldMap, "send " + Levels + "level_3_1 OnClick", "wait 0.2");
+				string shown = game.Run("send EnterLevel/_startButtonWithEnergy OnClick", "wait 0.2", "show");
+				Assert.Contains("EnterLevel/lockHint/Text: IDS_LEVEL_LOCKED", shown);
+				Assert.Null(game.Find("Battle"));
+				game.Run("send EnterLevel/_backButton OnClick");
+				Assert.Equal("WorldMapHome", UIManager.Instance.CurrentUI);
+				shown = game.Run("send " + Levels + "level_1_3/Loot OnClick", "show");
+				Assert.Contains("LevelLootPreview/LootList/grid/loot_item_money/_lbl_count: x120", shown);
+				Assert.Contains("LevelLootPreview/LootList/grid/loot_item_item_sword_01/_bg_itemRarity (sprite bg_green)", shown);
+				// A cell held there has no level screen to show its detail on.
+				const string sword = "send LevelLootPreview/LootList/grid/loot_item_item_sword_01 ";
+				Assert.DoesNotContain("Error", game.Run(sword + "OnItemPressed", "wait 0.6", sword + "OnItemReleased"));
+				game.Run("send LevelLootPreview/Back OnClick", "send WorldMapHome/Back OnClick");
+				Assert.True(UIManager.Instance.IsUIOpened("TownHome"));
+				Assert.False(UIManager.Instance.IsUIOpened("WorldMapHome"));
+			}
+		}
+
+		[Fact]
 		public void AWonLevelsSummaryGradesItsTimeAndRecordsTheGrade()
 		{
 			using (var game = new TestGame())
@@ -97,8 +143,9 @@ namespace Game.Tests
 				shown = game.Run("send BattleSummary/TapToContinue OnClick", "show");
 				Assert.DoesNotContain("_rewardRoot", shown);
 				Assert.Contains("Checkpoint/labelCheckpoint: 10", game.Run("wait 1.1", "show"));
-				game.Run("send BattleSummary/TapToContinue OnClick");
-				Assert.Equal("BattleRewardsUI", UIManager.Instance.CurrentUI);
+				game.Run("send BattleSummary/TapToContinue OnClick", "send BattleRewardsUI/Continue OnClick", "wait 0.1");
+				Assert.True(UIManager.Instance.IsUIOpened("TownHome"));
+				Assert.Null(game.Find("Battle"));
 			}
 		}
 
@@ -113,6 +160,8 @@ namespace Game.Tests
 				GameServer.GetPlayer(ann).towerBest["tower_0"] = 7;
 				GameServer.SetLeaderboardEntry("survival_tower_0", ann, 7, "Ann");
 				PlayerPrefs.SetInt("LevelFinished_level_3_1", 1);
+				// The first tap finds the survival world's bundles missing and downloads them.
+				Assert.Contains("Download of Survival finished", game.Run("send TownHome/_survivalModeLockIcon OnClick", "wait 2"));
 				string shown = game.Run("send TownHome/_survivalModeLockIcon OnClick", "wait 0.2", "show");
 				Assert.Contains("_grid/TowerItem0/_towerName: IDS_TOWER_NAME_0", shown);
 				shown = game.Run("send UISurvivalMode/_panels0/_draggablePanel/_grid/TowerItem0/_btnMsg OnClick", "wait 0.2", "show");

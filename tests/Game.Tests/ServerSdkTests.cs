@@ -164,7 +164,7 @@ namespace Game.Tests
 				Assert.Equal(new[] { "LevelCounter(Clone)" }, parent.transform.Cast<Transform>().Select(t => t.name));
 
 				var config = Resources.Load<BundlesConfig>("BundlesConfig");
-				Assert.Equal("world_survival", config.GetBundlesByWorld("survival")._bundles[0]);
+				Assert.Equal("world_survival", config.GetBundlesByWorld("Survival")._bundles[0]);
 				Assert.Null(config.GetBundlesByWorld("atlantis"));
 			}
 		}

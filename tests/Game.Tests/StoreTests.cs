@@ -32,9 +32,12 @@ namespace Game.Tests
 				Assert.Contains("Store/TopPanel/_scLabel: 3,000", shown);
 				Assert.DoesNotContain("StoreItemsc_pack_small", shown);
 
+				// A new player's first potion is the store tutorial's free purchase; the next is paid.
+				game.Run("send Store/_uiGrid/StoreItempotion_hp_50/_buyButton OnClick", "wait 0.1");
+				Assert.Equal(3000, Account.SoftCurrency);
 				game.Run("send Store/_uiGrid/StoreItempotion_hp_50/_buyButton OnClick", "wait 0.1");
 				Assert.Equal(2500, Account.SoftCurrency);
-				Assert.Equal(5, Account.CurPlayerProfile._playerInventory.GetItemCount("item_potion_01"));
+				Assert.Equal(25, Account.CurPlayerProfile._playerInventory.GetItemCount("item_potion_01"));
 
 				game.Run("send Store/_uiGrid/StoreItemarmor_hc/_buyButton OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
 				Assert.Equal(20, Account.HardCurrency);
@@ -63,6 +66,30 @@ namespace Game.Tests
 				UIStoreItem.PreSendBuyRequest_tutorial("potion_hp_50", null);
 				string shown = game.Run("wait 0.1", "show");
 				Assert.Contains("IDS_CGS_ERROR_131", shown);
+			}
+		}
+
+		[Fact]
+		public void TheTownsStoreStepRunsTheStoresTutorialAndEndsWithItsPurchase()
+		{
+			string dataPath;
+			using (var game = new TestGame())
+			{
+				Assert.Contains("TownHome/_tutorialTip: IDS_TU_TOWN_BUY_20", game.Run("wait 0.1", "show"));
+				string shown = game.Run("send TownHome/_offsetTransform/Button(Store) OnClick", "wait 0.2", "show");
+				Assert.Contains("Store/_tutorialTips0/Text: IDS_TU_BUY_STEP_1", shown);
+				Assert.Contains("StoreItempotion_hp_50/Tutorial/_tutorialArrow", shown);
+				// With no sc, the tutorial's potion is the server's free purchase.
+				shown = game.Run("send Store/_uiGrid/StoreItempotion_hp_50/_buyButton OnClick", "wait 0.1", "show");
+				Assert.Contains("Store/_tutorialTips1/Text: IDS_TU_BUY_STEP_2", shown);
+				Assert.Equal(20, Account.CurPlayerProfile._playerInventory.GetItemCount("item_potion_01"));
+				shown = game.Run("send Store/_backButton OnClick", "wait 0.1", "show");
+				Assert.Contains("TownHome/_tutorialTip: IDS_TU_TOWN_FUSION_60", shown);
+				dataPath = game.DataPath;
+			}
+			using (var game = new TestGame(dataPath))
+			{
+				Assert.DoesNotContain("IDS_TU_BUY_STEP_1", game.Run("wait 0.1", "open Store", "wait 0.2", "show"));
 			}
 		}
 
