@@ -37,7 +37,7 @@ namespace Game.Tests
 		/// <summary>
 		/// The start as a player plays it: after the sign-in the selection shows the class last played,
 		/// whose start enters the town, or the carousel, whose warrior starts in the village level; won,
-		/// its summary leads to the town.
+		/// its summary and rewards lead to the town.
 		/// </summary>
 		public void EnterTown()
 		{
@@ -47,7 +47,8 @@ namespace Game.Tests
 				Run("send CharacterSelector/stage_1/buttonStart1 OnClick", "wait 2");
 				return;
 			}
-			Run("send CharacterSelector/stage_3/buttonStart3 OnClick", "wait 2", "send Battle FinishLevel true", "wait 1", "send LevelManager ExitLevel", "wait 0.1");
+			Run("send CharacterSelector/stage_3/buttonStart3 OnClick", "wait 2", "send Battle FinishLevel true", "wait 1",
+				"send BattleSummary/TapToContinue OnClick", "send BattleRewardsUI/Continue OnClick", "wait 0.1");
 		}
 
 		/// <summary>Signs in again, as after a lost connection: the server's balances come with it.</summary>
