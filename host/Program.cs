@@ -13,7 +13,7 @@ public static class Program
 	public static void Main()
 	{
 		Start();
-		Console.WriteLine("commands: open NAME | send PATH METHOD [ARG...] | wait SECONDS | show | quit");
+		Console.WriteLine("commands: open NAME | send PATH METHOD [ARG...] | wait SECONDS | show | pause | resume | quit");
 		string line;
 		while (!Application.isQuitting && (line = Console.ReadLine()) != null)
 		{
@@ -57,6 +57,12 @@ public static class Program
 				break;
 			case "show":
 				Show();
+				break;
+			case "pause":
+			case "resume":
+				// The game goes to the background or comes back, as the engine tells every script.
+				PlayerLoop.Broadcast("OnApplicationPause", words[0] == "pause");
+				PlayerLoop.Frame();
 				break;
 			case "quit":
 				Application.Quit();
@@ -187,11 +193,12 @@ public static class Program
 			Console.WriteLine("box " + box.name);
 			ShowTree(box, "UIMessageBoxManager/" + box.name);
 		}
-		foreach (GameObject go in PlayerLoop.Roots)
+		foreach (GameObject go in PlayerLoop.SceneRoots)
 		{
-			if (go.activeSelf && go.GetComponents<Component>().Length == 1 && go.transform.childCount == 0)
+			if (go.activeSelf)
 			{
 				Console.WriteLine("object " + go.name + " at " + go.transform.position);
+				ShowTree(go, go.name);
 			}
 		}
 		foreach (string line in GUI.Lines)

@@ -200,6 +200,11 @@ public class AndroidPluginsManager : MonoBehaviour
 
 			ANotificationManager.ClearActiveNotifications();
 			ANotificationManager.ClearScheduledNotifications();
+
+			// The events' reminders, scheduled anew each time the game leaves
+			StarterDailyBonusManager.Instance.AddLocalPushNotication();
+			TieredSpenderHcManager.Instance.AddLocalPushNotication();
+			RaidBossEventManager.Instance.AddLocalPushNotication();
 		}
 		else
 		{

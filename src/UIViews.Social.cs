@@ -202,9 +202,17 @@ public static partial class UIViews
 		Button(Child(ui, "Back"), ui, "OnClickBack");
 	}
 
-	// The town's chat bar: the channel it talks on.
+	// A guild member's info, over the guild screen.
+	private static void BuildTownPlayer(GameObject ui)
+	{
+		Fill(ui.AddComponent<UITownPlayer>());
+		Button(Child(ui, "Back"), ui, "OnClickBack");
+	}
+
+	// The town's chat bar: the channel it talks on, the messages, the typed line and its send button.
 	private static void BuildTownChat(GameObject ui)
 	{
 		Fill(ui.AddComponent<UIChatHandler>());
+		Button(Child(ui, "Send"), ui, "OnClickSend");
 	}
 }

@@ -35,6 +35,7 @@ public static partial class UIViews
 		{ "ScoreBoard", BuildScoreBoard },
 		{ "Guild", BuildGuild },
 		{ "UITownChat", BuildTownChat },
+		{ "TownPlayer", BuildTownPlayer },
 		{ "UIRaidBossMain", BuildRaidBossMain },
 		{ "UISelectBoss", BuildSelectBoss },
 		{ "UIRaidBossBattleSummary", BuildRaidBossBattleSummary },

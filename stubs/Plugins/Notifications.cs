@@ -1,6 +1,6 @@
 // Stand-in for the local notification plugins (ANotificationManager, PluginPushNotifications) and the
 // push server registration: nothing reaches a phone; the notifications the game schedules are kept in
-// a list with their due time, until cleared.
+// a list with their due time, until cleared, and each is written to the console as it is scheduled.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -69,6 +69,7 @@ public static class ANotificationManager
 	{
 		if (!_enabled) return;
 		_notifications.Add(new LocalNotification(text, delaySeconds));
+		Debug.Log("local notification in " + delaySeconds + " s: " + text);
 	}
 }
 

@@ -11,6 +11,7 @@ namespace UnityEngine
 	{
 		[NonSerialized] private string _name;
 		[NonSerialized] internal bool _destroyed;
+		[NonSerialized] internal bool _kept;
 
 		public virtual string name { get { return _name; } set { _name = value; } }
 
@@ -32,8 +33,13 @@ namespace UnityEngine
 			if (obj) PlayerLoop.DestroyLater(obj, t);
 		}
 
-		// Objects live until destroyed; there are no scene loads to survive here.
-		public static void DontDestroyOnLoad(Object target) { }
+		// Objects live until destroyed; there are no scene loads to survive here. The object is only
+		// marked as kept, apart from the scene's own (PlayerLoop.SceneRoots).
+		public static void DontDestroyOnLoad(Object target)
+		{
+			Component component = target as Component;
+			(component != null ? component.gameObject : target)._kept = true;
+		}
 
 		public static Object Instantiate(Object original)
 		{

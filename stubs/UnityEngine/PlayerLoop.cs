@@ -18,6 +18,12 @@ namespace UnityEngine
 			get { return _objects.FindAll(g => !g._destroyed && g.transform.parent == null).ToArray(); }
 		}
 
+		/// <summary>The roots of the scene loaded: those that DontDestroyOnLoad did not keep.</summary>
+		public static GameObject[] SceneRoots
+		{
+			get { return Array.FindAll(Roots, g => !g._kept); }
+		}
+
 		internal static void Register(GameObject go) { _objects.Add(go); }
 
 		internal static void Register(Component c)
@@ -58,10 +64,10 @@ namespace UnityEngine
 			for (int i = 0; i < frames; i++) Frame();
 		}
 
-		/// <summary>Sends a message to every live script, as the engine does for application events.</summary>
-		public static void Broadcast(string methodName)
+		/// <summary>Sends a message, with the value if one is given, to every live script, as the engine does for application events.</summary>
+		public static void Broadcast(string methodName, object value = null)
 		{
-			foreach (MonoBehaviour b in _behaviours.ToArray()) if (b._live) b.CallMessage(methodName, null);
+			foreach (MonoBehaviour b in _behaviours.ToArray()) if (b._live) b.CallMessage(methodName, value);
 		}
 
 		/// <summary>Names the scene that is loaded, as the first scene's start does.</summary>

@@ -106,6 +106,22 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void GoingToTheBackgroundSchedulesTheEventsReminders()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.1", "send TownHome/_dailyBonusBtnObj OnClick", "wait 0.1");
+				string shown = game.Run("pause");
+				Assert.Contains(": IDS_LOCAL_NOTICE_PACK_AVAILABLE", shown);
+				Assert.Contains(": IDS_LOCAL_NOTICE_TIERD_SPENDER_HC_1", shown);
+				// Going again schedules them anew, in place of the old ones.
+				int count = ANotificationManager.Notifications.Count;
+				game.Run("resume", "wait 0.1", "pause");
+				Assert.Equal(count, ANotificationManager.Notifications.Count);
+			}
+		}
+
 		// A reward row of the tiered spender screen, by its place in the list.
 		private static string Row(int index)
 		{

@@ -100,9 +100,9 @@ namespace Game.Tests
 				Assert.Equal("hello", whisper.GetLatestMessage().message);
 
 				GameServer.SendPrivateMessage(peer, Gluon.Instance.playerInfo.playerId, "hi back");
-				whisper.SetNewMessageFlag(false);
 				game.Run("wait 0.1");
-				Assert.True(whisper.HasNewMessage());
+				// The town's chat bar has shown the peer's messages, which clears the new-message flag.
+				Assert.False(whisper.HasNewMessage());
 				whisper.SortMessagesByStamptime();
 				Assert.Equal(new[] { "hello", "hi back" }, whisper.GetMessages().Select(m => m.message));
 

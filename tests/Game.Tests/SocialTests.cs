@@ -178,10 +178,14 @@ namespace Game.Tests
 				Assert.Contains("[" + Popup + "_upBtn]", shown);
 				Assert.DoesNotContain("_upToGuildBtn", shown);
 
-				game.Run("send " + Popup + "Info OnClick", "wait 0.2");
-				Assert.True(UIManager.Instance.IsUIOpened("TownPlayer"));
-				Assert.Equal("Ben", UITownPlayer._activePlayerInfo.Nickname);
-				Assert.Equal(1, UITownPlayer._openShowPlayerClass);
+				// Ben's info opens on his strongest class; back returns to the guild.
+				shown = game.Run("send " + Popup + "Info OnClick", "wait 0.2", "show");
+				Assert.Contains("TownPlayer/_nickname: Ben", shown);
+				Assert.Contains("TownPlayer/_class: Warrior", shown);
+				Assert.Contains("TownPlayer/_level: 9", shown);
+				shown = game.Run("send TownPlayer/Back OnClick", "wait 0.1", "show");
+				Assert.DoesNotContain("screen TownPlayer", shown);
+				Assert.Equal("Guild", UIManager.Instance.CurrentUI);
 
 				shown = game.Run("send " + Popup + "_friendBtn OnClick", "wait 0.1", "show");
 				Assert.Contains(Me, GameServer.GetPlayer(ben).friendRequestsFrom);
@@ -211,6 +215,15 @@ namespace Game.Tests
 				Assert.DoesNotContain("screen Guild", shown);
 				Assert.Contains("UITownChat/_channelLabel: Ann", shown);
 				Assert.Equal(ann, Zenmetor.Gameplay.ChatManager.Instance.CurrentPeerInfo.playerId);
+
+				// A whisper to her and two from her show in order; an empty line sends nothing.
+				game.Run("send UITownChat/Send OnClick", "send UITownChat OnInput \"Hi Ann\"", "send UITownChat/Send OnClick", "wait 0.1");
+				GameServer.SendPrivateMessage(ann, Me, "Hello!");
+				game.Run("wait 0.1");
+				GameServer.SendPrivateMessage(ann, Me, "How are you?");
+				shown = game.Run("wait 0.1", "show");
+				Assert.Contains("UITownChat/_messagesLabel: " + Gluon.Instance.playerInfo.nickName + ": Hi Ann\nAnn: Hello!\nAnn: How are you?\n", shown);
+				Assert.Contains("UITownChat/_input: \n", shown);
 			}
 		}
 

@@ -115,10 +115,10 @@ namespace Game.Tests
 		{
 			using (var game = new TestGame())
 			{
-				game.Run("open AllocateTest", "send AllocateTest SpawnBox 7 1,2,3");
-				GameObject box = PlayerLoop.Roots.Single(g => g.name == "Cube(Clone)");
-				Assert.Equal(new Vector3(1, 2, 3), box.transform.position);
-				Assert.Equal(7, box.GetComponent<PhotonView>().viewID);
+				string shown = game.Run("open AllocateTest", "send AllocateTest SpawnBox 7 1,2,3", "show");
+				Assert.Contains("object Cube(Clone) at (1.0, 2.0, 3.0)\n  Cube(Clone) PhotonView viewID=7", shown);
+				// The managers, kept across scenes, are not the scene's objects.
+				Assert.DoesNotContain("object DataManager", shown);
 			}
 		}
 
