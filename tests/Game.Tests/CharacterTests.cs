@@ -67,9 +67,10 @@ namespace Game.Tests
 					Assert.Contains("MessageBox/Text: IDS_HC_NOT_ENOUGH", shown);
 					game.Run("send UIMessageBoxManager/MessageBox/Cancel OnClick");
 
+					// The sign-in that brings the hc shows the carousel afresh.
 					game.Give("hc", 120);
 					Assert.Contains("CharacterSelector/_hcCount: 125", game.Run("show"));
-					game.Run("send CharacterSelector/mageUnlockPayBtn OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
+					game.Run("send CharacterSelector/mageUnlockBtn OnClick", "send CharacterSelector/mageUnlockPayBtn OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
 					shown = game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "show");
 					Assert.Contains("CharacterSelector/_hcCount: 25", shown);
 					Assert.DoesNotContain("mageLock", shown);
