@@ -45,11 +45,20 @@ public class UIGrid : UIWidgetContainer
 
 /// <summary>
 /// Keeps its object at a side or corner of the screen as the camera sees it. There is no screen, so
-/// the object stays where it is put; the camera is kept for the scripts that set it.
+/// the object stays where it is put; the camera is kept for the scripts that set it, and at the start
+/// an anchor with none takes the camera that draws it (the nearest one above it).
 /// </summary>
 public class UIAnchor : MonoBehaviour
 {
 	public Camera uiCamera;
+
+	void Start()
+	{
+		for (Transform t = transform; uiCamera == null && t != null; t = t.parent)
+		{
+			uiCamera = t.GetComponent<Camera>();
+		}
+	}
 }
 
 /// <summary>
