@@ -26,11 +26,6 @@ public class ActionController : MonoBehaviour
 	/// <summary>The health left; full (the data's total) when the character is activated.</summary>
 	public int CurrentHp;
 
-	public bool IsDead
-	{
-		get { return CurrentHp <= 0; }
-	}
-
 	/// <summary>
 	/// Takes hp of health: whole when it ignores defense, else lessened by the physical resist (a
 	/// percentage). A hit that may not kill (canKill false) leaves at least 1. The hit's looks

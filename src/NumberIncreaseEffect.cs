@@ -16,11 +16,6 @@ public class NumberIncreaseEffect : MonoBehaviour
 	private float _timer;
 	private bool _running;
 
-	public bool IsRunning
-	{
-		get { return _running; }
-	}
-
 	void Awake()
 	{
 		if (_label == null)

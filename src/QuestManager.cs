@@ -71,10 +71,4 @@ public class QuestManager : MonoBehaviour
 	{
 		return _quests.FindAll(quest => !quest.viewed).Count;
 	}
-
-	public int GetProgress(QuestTargetType type)
-	{
-		int progress;
-		return _progress.TryGetValue(type, out progress) ? progress : 0;
-	}
 }

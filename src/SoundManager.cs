@@ -12,12 +12,6 @@ public class SoundManager : MonoBehaviour
 
 	private readonly System.Collections.Generic.List<string> _loopingEffects = new System.Collections.Generic.List<string>();
 
-	/// <summary>The looping effects playing, until StopSoundEffect stops them.</summary>
-	public string[] LoopingSoundEffects
-	{
-		get { return _loopingEffects.ToArray(); }
-	}
-
 	void Awake()
 	{
 		Instance = this;

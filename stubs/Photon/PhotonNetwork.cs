@@ -118,7 +118,6 @@ public class PhotonStream
 	}
 
 	public bool isWriting { get; private set; }
-	public bool isReading { get { return !isWriting; } }
 	public int Count { get { return _data.Count; } }
 
 	public void Serialize(ref int value)

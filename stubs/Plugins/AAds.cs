@@ -1,8 +1,7 @@
 // Stand-in for the maker's ads and offers plugin (Zenmetor.Plugins.AAds: Tapjoy, PlayHaven,
 // ChartBoost, SponsorPay, video ads, gifting): there is no ad network on this machine, so no ad or
-// offer is shown and the stand-in grants nothing by itself; each call is recorded in
-// Analytics.Events. A network's answer arrives only through the test hooks below (ReceivePoints,
-// MakePurchase, ReceiveRewards, Award), as the network's callback would.
+// offer is shown and no network answers, so nothing is granted; each call is recorded in
+// Analytics.Events.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,12 +36,6 @@ namespace Zenmetor.Plugins.AAds
 			{
 				Analytics.Record("Tapjoy", "Launch (no offerwall on this machine)");
 			}
-
-			/// <summary>Test hook: Tapjoy reports points earned (onTapjoyPointsReceived to the Init object).</summary>
-			public static bool ReceivePoints(int points)
-			{
-				return PluginRunner.SendToObject(_listener, "onTapjoyPointsReceived", points.ToString());
-			}
 		}
 
 		/// <summary>PlayHaven's content units; its answers go as messages to the object named at Init.</summary>
@@ -59,12 +52,6 @@ namespace Zenmetor.Plugins.AAds
 			public static void ReportResolution(string productId, int quantity, string resolution)
 			{
 				Analytics.Record("PlayHaven", "ReportResolution " + productId + " " + quantity + " " + resolution);
-			}
-
-			/// <summary>Test hook: a PlayHaven content unit asks for a purchase (onPlayHavenShouldMakePurchase).</summary>
-			public static bool MakePurchase(string productId)
-			{
-				return PluginRunner.SendToObject(_listener, "onPlayHavenShouldMakePurchase", productId);
 			}
 		}
 
@@ -92,13 +79,6 @@ namespace Zenmetor.Plugins.AAds
 		{
 			Analytics.Record("SponsorPay", "QueryRewards (no SponsorPay service: no rewards)");
 		}
-
-		/// <summary>Test hook: SponsorPay delivers rewards (raises RewardsReceived).</summary>
-		public static void ReceiveRewards(RewardsReceivedEventArgs e)
-		{
-			EventHandler<RewardsReceivedEventArgs> handler = RewardsReceived;
-			if (handler != null) handler(null, e);
-		}
 	}
 
 	/// <summary>The video ad networks (AdColony, Flurry...).</summary>
@@ -109,13 +89,6 @@ namespace Zenmetor.Plugins.AAds
 		public static void Init()
 		{
 			Analytics.Record("VideoAds", "Init (no video ads on this machine)");
-		}
-
-		/// <summary>Test hook: a video ad network awards the player (raises VideoAdsAwarded).</summary>
-		public static void Award(VideoAdsAwardEventArgs e)
-		{
-			EventHandler<VideoAdsAwardEventArgs> handler = VideoAdsAwarded;
-			if (handler != null) handler(null, e);
 		}
 	}
 
@@ -128,13 +101,6 @@ namespace Zenmetor.Plugins.AAds
 		{
 			Analytics.Record("Gifting", "Init");
 		}
-
-		/// <summary>Test hook: the gifting network delivers rewards (raises RewardsReceived).</summary>
-		public static void ReceiveRewards(RewardsReceivedEventArgs e)
-		{
-			EventHandler<RewardsReceivedEventArgs> handler = RewardsReceived;
-			if (handler != null) handler(null, e);
-		}
 	}
 
 	/// <summary>A reward an offer network delivers: the game credits it, then confirms it so it is not sent again.</summary>
@@ -143,42 +109,6 @@ namespace Zenmetor.Plugins.AAds
 		int Amount { get; }
 		string Type { get; }
 		void Confirm();
-	}
-
-	/// <summary>A reward as a test (the network's side) delivers it.</summary>
-	public class OfferReward : IReward
-	{
-		private readonly string _type;
-		private readonly int _amount;
-		private bool _confirmed;
-
-		public OfferReward(string type, int amount)
-		{
-			_type = type;
-			_amount = amount;
-		}
-
-		public int Amount
-		{
-			get { return _amount; }
-		}
-
-		public string Type
-		{
-			get { return _type; }
-		}
-
-		/// <summary>True once the game confirmed it.</summary>
-		public bool Confirmed
-		{
-			get { return _confirmed; }
-		}
-
-		public void Confirm()
-		{
-			_confirmed = true;
-			Analytics.Record("Rewards", "Confirm " + _type + " " + _amount);
-		}
 	}
 
 	public class RewardsReceivedEventArgs : EventArgs

@@ -173,11 +173,6 @@ namespace UnityEngine
 		{
 			_invokes.RemoveAll(p => p.Value == methodName);
 		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return _invokes.Exists(p => p.Value == methodName);
-		}
 	}
 
 	public class YieldInstruction { }

@@ -25,23 +25,11 @@ namespace UnityEngine
 
 	public enum KeyCode { None, Alpha1, Alpha2, E, G, H, I, Escape }
 
-	/// <summary>The keys pressed this frame; the host presses them, as a keyboard would.</summary>
+	/// <summary>The keys pressed this frame: there is no keyboard here, so no key ever is.</summary>
 	public static class Input
 	{
-		private static readonly HashSet<KeyCode> _pressed = new HashSet<KeyCode>(), _down = new HashSet<KeyCode>();
-
-		public static void Press(KeyCode key) { _pressed.Add(key); }
-
-		internal static void NextFrame()
-		{
-			_down.Clear();
-			_down.UnionWith(_pressed);
-			_pressed.Clear();
-		}
-
-		public static bool GetKeyDown(KeyCode key) { return _down.Contains(key); }
-		// A key pressed and let go within the frame.
-		public static bool GetKeyUp(KeyCode key) { return _down.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return false; }
 	}
 
 	public static class Screen

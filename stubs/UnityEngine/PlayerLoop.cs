@@ -39,7 +39,6 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.Advance();
-			Input.NextFrame();
 			MonoBehaviour[] all = _behaviours.ToArray();
 			foreach (MonoBehaviour b in all) b.RunStart();
 			foreach (MonoBehaviour b in all) if (b._live && b._started) b.CallMessage("Update", null);

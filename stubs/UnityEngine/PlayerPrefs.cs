@@ -39,8 +39,6 @@ namespace UnityEngine
 		internal static void Forget() { _values = null; }
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue)
@@ -63,7 +61,6 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Values[key] = "i:" + value.ToString(CultureInfo.InvariantCulture); }
-		public static void SetFloat(string key, float value) { Values[key] = "f:" + value.ToString("R", CultureInfo.InvariantCulture); }
 		public static void SetString(string key, string value) { Values[key] = "s:" + value; }
 
 		public static void Save()

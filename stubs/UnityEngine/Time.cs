@@ -7,7 +7,6 @@ namespace UnityEngine
 		private static int _frames, _levelFrame;
 
 		public static float deltaTime { get { return Step; } }
-		public static int frameCount { get { return _frames; } }
 		public static float time { get { return _frames * Step; } }
 		public static float realtimeSinceStartup { get { return _frames * Step; } }
 		public static float timeSinceLevelLoad { get { return (_frames - _levelFrame) * Step; } }

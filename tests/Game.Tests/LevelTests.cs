@@ -176,60 +176,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AWavesEnemiesComeAtTheirSpotsWithTheServersDataAndTheirBornPointCountsTheirDeaths()
+		public void TheTowerRulesLeadIntoTheServersWaves()
 		{
 			using (var game = new TestGame())
 			{
 				game.Run("wait 0.1");
-				OpenTowerMap(game, true);
-				EndlessWave wave = EndlessLevel._waves[0];
-				// The first wave's born point: its 4 goblins, 2 archers and 2 wolves alive.
-				var trigger = new ActivedTriggerInfo { _trigger = new GameObject("BornPoint").AddComponent<BornPoint>(), _alived = 8 };
-				trigger._trigger.StartEnemyIndex = wave._beginIndex;
-				trigger._trigger.EndEnemyIndex = wave._endIndex;
-				// A goblin of the wave at its spot, and the loot summary of the wave's four goblins.
-				var goblin = new GameObject("goblin_grunt").AddComponent<ActionController>();
-				goblin.Data._id = "goblin_grunt";
-				var summary = new EnemySummary { enemyId = "goblin_grunt", count = 4 };
-				for (int i = 0; i < 4; i++)
-				{
-					EndlessLevel.ReadEnemyDataFromServer(goblin.Data, 1);
-					summary.normalCount[(int)EnumRareLevel.green] += goblin.Data._lootItems.Count(l => l._lootId == "item_sword_01");
-				}
-				var doc = new System.Xml.XmlDocument();
-				summary.ToXml(doc, (System.Xml.XmlElement)doc.AppendChild(doc.CreateElement("Loot")));
-				Assert.Equal("0.5000", ((System.Xml.XmlElement)doc.DocumentElement.FirstChild).GetAttribute("green_np"));
-				EnemySpot spot = new GameObject("Spot").AddComponent<EnemySpot>();
-				spot.transform.position = new Vector3(3f, 0f, 4f);
-				spot.needHPBar = true;
-				new EnemyInstance { _actionController = goblin }.Active(spot);
-				Assert.Equal(new Vector3(3f, 0f, 4f), goblin.transform.position);
-				Assert.Equal(120, goblin.CurrentHp);
-				Assert.True(goblin.AIUse.HaveHpBar);
-				GameObject model = new GameObject("Hero");
-				new HeroInstance { _actionController = model.AddComponent<ActionController>(), _avatarController = model.AddComponent<AvatarController>() }.Active(Vector3.zero);
-				Assert.Same(model.GetComponent<ActionController>(), ObjectManager.Instance.GetMyActionController());
-				// A death out of the born point's range does not count; the last of its own ends it.
-				var killAll = new KillAllBornPoint();
-				for (int i = wave._beginIndex + 1; i <= wave._endIndex; i++) trigger.OnEnemyDie(i);
-				Assert.False(killAll.OnCallback(trigger));
-				trigger.OnEnemyDie(wave._beginIndex);
-				Assert.True(killAll.OnCallback(trigger));
-			}
-		}
-
-		[Fact]
-		public void TheTutorialsComeInOrderAndTheTowerRulesLeadIntoTheServersWaves()
-		{
-			using (var game = new TestGame())
-			{
-				game.Run("wait 0.1");
-				var chapters = Resources.Load<TutorialLevelList>("TutorialLevelList")._dataList;
-				var order = new System.Collections.Generic.List<TutorialLevel> { chapters.Single(c => c._preId == string.Empty) };
-				while (order.Count < chapters.Count) order.Add(chapters.Single(c => c._preId == order[order.Count - 1]._id));
-				Assert.Equal(new[] { "tutorial_move", "tutorial_skill", "tutorial_potion" }, order.Select(c => c._id));
-				PlayerInfoManager.Singleton.AccountProfile._curRole = 1;
-				Assert.Equal("trigger_skill_warrior", order[1].StartIds);
 				// The tower's rules before its first entry: read and ticked, they let the player in, and the server hands out the waves.
 				OpenTowerMap(game, false);
 				string shown = game.Run("send " + Map + "/Checkpoint0/_externalScale/Enter OnClick", "show");

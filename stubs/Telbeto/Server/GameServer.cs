@@ -116,13 +116,6 @@ namespace zenmetor.Telbeto.Server
 			return RequirePlayer(playerId).AddCurrency(currency, amount);
 		}
 
-		/// <summary>The player's soul store slots, in order (empty until the store is first listed).</summary>
-		public static List<ServerSoulSlot> GetSoulStore(string playerId)
-		{
-			List<ServerSoulSlot> slots = RequirePlayer(playerId).soulStore;
-			return slots == null ? new List<ServerSoulSlot>() : new List<ServerSoulSlot>(slots);
-		}
-
 		/// <summary>Marks another player online or offline (the device's player is online while signed in).</summary>
 		public static void SetOnline(string playerId, bool online)
 		{

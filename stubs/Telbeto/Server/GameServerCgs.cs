@@ -135,13 +135,5 @@ namespace zenmetor.Telbeto.Server
 			reply["op_type"] = opType ?? string.Empty;
 			return new ServerError(errorType, description, EW3Json.jsonEncode(reply));
 		}
-
-		/// <summary>Sends a custom game server notification (JSON text) to the player, if signed in on the device.</summary>
-		public static void PushCustomGameServerNotification(string playerId, string payload)
-		{
-			CustomGameServerNotification notification = new CustomGameServerNotification();
-			notification.payload = payload;
-			Push(playerId, notification);
-		}
 	}
 }
