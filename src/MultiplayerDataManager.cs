@@ -107,10 +107,15 @@ public class MultiplayerDataManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>The Photon server the player picked, -1 before the first pick.</summary>
+	/// <summary>The Photon server the player picked (a PHOTON_SERVER_LIST value), -1 before the first pick.</summary>
 	public int PhotonServerSelectIndex
 	{
 		get { return PlayerPrefs.GetInt(PHOTON_SERVER_KEY, -1); }
+		set
+		{
+			PlayerPrefs.SetInt(PHOTON_SERVER_KEY, value);
+			PlayerPrefs.Save();
+		}
 	}
 
 	/// <summary>Whether the player has been through the PvP tutorial.</summary>

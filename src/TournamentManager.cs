@@ -77,6 +77,8 @@ public class TournamentManager : MonoBehaviour
 			}
 			_tournaments.Add(tournament);
 		}
+		// The town's PvP lock follows the new list.
+		UITownHome._refreshPvPLockIcon = true;
 	}
 
 	/// <summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-/// <summary>The PvP screens: the lobby, the battle's summary, and the battle's HUD.</summary>
+/// <summary>The PvP screens: the server pick, the lobby, the battle's summary, and the battle's HUD.</summary>
 public static partial class UIViews
 {
 	// The lobby: the match, back, server and banner buttons (their scripts set their targets), the
@@ -57,6 +57,17 @@ public static partial class UIViews
 		enter._starGroupList[3] = Child(ui, "_starGroupList3");
 		Child(enter._starGroupList[3], "number", typeof(UILabel));
 		Fill(enter);
+	}
+
+	// The Photon server pick: a button for each server listed, and back.
+	private static void BuildPhotonServerSelect(GameObject ui)
+	{
+		ui.AddComponent<UIPhotonServerSelect>();
+		for (PHOTON_SERVER_LIST server = 0; server < PHOTON_SERVER_LIST.Count; server++)
+		{
+			Button(Child(ui, server.ToString()), ui, "OnSelectServer");
+		}
+		Button(Child(ui, "Back"), ui, "OnBack");
 	}
 
 	// A tab of a radio row telling the receiver when it changes, unchecked at the start (set before

@@ -42,6 +42,7 @@ public static partial class UIViews
 		{ "CharacterSelection", BuildCharacterSelection },
 		{ "UIGoogleGifting", BuildGoogleGifting },
 		{ "UIPvPEnter", BuildPvPEnter },
+		{ "PhotonServerSelect", BuildPhotonServerSelect },
 		{ "UIPvPBattleSummary", BuildPvPBattleSummary },
 		{ "HUDPvP", BuildHUDPvP },
 		{ "EnterLevel", BuildEnterLevel },
@@ -549,8 +550,17 @@ public static partial class UIViews
 		Button(town._tierSpenderHcBtnObj, ui, "OnTapTierSpenderUI");
 		Button(town._raidBossBtnObj, ui, "OnBtnClickedRaidBoss");
 		Button(town._gachaEvtTipObj, ui, "OnOpenEventGacha");
-		Button(town._pvpModeLockIcon, ui, "OnOpenPvPMode");
-		Button(town._survivalModeLockIcon, ui, "OnOpenSurvivalMode");
+		// The PvP and survival buttons, each under its lock icon, which takes the tap while it shows.
+		ModeButton(ui, "Button(PvP)", town._pvpModeLockIcon, "OnOpenPvPMode");
+		ModeButton(ui, "Button(Survival)", town._survivalModeLockIcon, "OnOpenSurvivalMode");
+	}
+
+	private static void ModeButton(GameObject ui, string name, GameObject lockIcon, string functionName)
+	{
+		GameObject button = Child(ui, name);
+		Button(button, ui, functionName);
+		Button(lockIcon, ui, functionName);
+		lockIcon.transform.parent = button.transform;
 	}
 
 	// A child of that name; its scripts are added once it is under the parent, so that they wake

@@ -113,7 +113,7 @@ namespace Game.Tests
 				GameServer.GetPlayer(ann).towerBest["tower_0"] = 7;
 				GameServer.SetLeaderboardEntry("survival_tower_0", ann, 7, "Ann");
 				PlayerPrefs.SetInt("LevelFinished_level_3_1", 1);
-				string shown = game.Run("send TownHome/_survivalModeLockIcon OnClick", "wait 0.2", "show");
+				string shown = game.Run("send TownHome/Button(Survival) OnClick", "wait 0.2", "show");
 				Assert.Contains("_grid/TowerItem0/_towerName: IDS_TOWER_NAME_0", shown);
 				shown = game.Run("send UISurvivalMode/_panels0/_draggablePanel/_grid/TowerItem0/_btnMsg OnClick", "wait 0.2", "show");
 				Assert.Contains(Map + "/Checkpoint3/_levelNumber: 15", shown);

@@ -82,6 +82,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheTownsPvPButtonPicksAServerForTheLobbyWhoseListRanksThePlayersByRating()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.2");
+				GameServer.SetNickname(Me, "Me");
+				GameServer.CreatePlayer("Ann");
+				// With the tournament in, the lock is off; the tutorial's box first, then the server pick,
+				// whose back leads to the town.
+				Assert.DoesNotContain("_pvpModeLockIcon", game.Run("show"));
+				Assert.Equal("IDS_PVP_TUTORIAL", Label(game.Run("send TownHome/Button(PvP) OnClick", "show"), "UIMessageBoxManager/MessageBox/Text"));
+				string shown = game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "send TownHome/Button(PvP) OnClick", "show");
+				Assert.Contains("[PhotonServerSelect/Asia]\n  [PhotonServerSelect/Europe]\n  [PhotonServerSelect/US]", shown);
+				Assert.DoesNotContain("[PhotonServerSelect/Count]", shown);
+				game.Run("send PhotonServerSelect/Back OnClick");
+				Assert.True(UIManager.Instance.IsUIOpened("TownHome"));
+				game.Run("send TownHome/Button(PvP) OnClick", "send PhotonServerSelect/Europe OnClick", "wait 0.3");
+				Assert.True(UIManager.Instance.IsUIOpened("UIPvPEnter"));
+				Assert.Equal((int)PHOTON_SERVER_LIST.Europe, MultiplayerDataManager.Instance.PhotonServerSelectIndex);
+				game.Run("send UIPvPEnter/_matchButton OnClick", "wait 0.3");
+
+				// I beat Ann; then Ben, new and matched first (the nearest rating), beats us both. The button
+				// leads straight to the lobby now.
+				game.Run(Kills(0, 5, "wait 2.5", "send UIPvPBattleSummary/_animation/Close OnClick", "send UIPvPBattleSummary/Back OnClick", "wait 0.1"));
+				GameServer.CreatePlayer("Ben");
+				game.Run("send TownHome/Button(PvP) OnClick", "wait 0.3", "send UIPvPEnter/_matchButton OnClick", "wait 0.3");
+				shown = game.Run(Kills(1, 5, "wait 2.5", "send UIPvPBattleSummary/Back OnClick", "wait 0.1", "send TownHome/Button(PvP) OnClick", "wait 0.3", "show"));
+				string list = Lobby + "_defaultLeaderboard/_rankList/_entryGrid/";
+				Assert.Equal(new[] { "Ben", "x1020", "Me", "x1000", "Ann", "x960" }, new[] { 1, 2, 3 }.SelectMany(r => new[] { Label(shown, list + Row(r) + "/_nameLbl"), Label(shown, list + Row(r) + "/_totalLbl") }));
+				Assert.Equal("3", Label(shown, list + Row(1) + "/_pvpRankLbl"));
+			}
+		}
+
+		[Fact]
 		public void WhenTheTournamentEndsTheLobbyAndTheTownSayThereIsNone()
 		{
 			using (var game = new TestGame())
@@ -95,7 +129,7 @@ namespace Game.Tests
 				Assert.DoesNotContain("screen UIPvPEnter", shown);
 				Assert.Contains("screen TownHome", shown);
 
-				shown = game.Run("send TownHome/_pvpModeLockIcon OnClick", "wait 0.1", "show");
+				shown = game.Run("send TownHome/Button(PvP)/_pvpModeLockIcon OnClick", "wait 0.1", "show");
 				Assert.Equal("IDS_PVP_NO_TOURNAMENT", Label(shown, "UIMessageBoxManager/MessageBox/Text"));
 			}
 		}

@@ -52,11 +52,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OnceUnlockedTheSurvivalAndPvPButtonsShowWithoutTheirLocksAndOpenTheirModes()
+		{
+			using (var game = new TestGame())
+			{
+				// Level 3-1 finished opens the tower; the PvP tournament asks for no gear score.
+				game.Run("wait 0.2", "send LevelManager SetLevelFinished level_3_1",
+					"send TownHome/_offsetTransform/Button(Leaderboard) OnClick", "wait 0.2", "send ScoreBoard/Back OnClick", "wait 0.2");
+				string shown = game.Run("show");
+				Assert.Contains("[TownHome/Button(PvP)]\n  [TownHome/Button(Survival)]\n", shown);
+				Assert.DoesNotContain("LockIcon", shown);
+				game.Run("send TownHome/Button(Survival) OnClick", "wait 0.3");
+				Assert.True(UIManager.Instance.IsUIOpened("UISurvivalMode"));
+			}
+		}
+
+		[Fact]
 		public void ALockedModeShowsItsUnlockMessage()
 		{
 			using (var game = new TestGame())
 			{
-				string shown = game.Run("wait 0.2", "send TownHome/_survivalModeLockIcon OnClick", "wait 0.1", "show");
+				string shown = game.Run("wait 0.2", "send TownHome/Button(Survival)/_survivalModeLockIcon OnClick", "wait 0.1", "show");
 				Assert.Contains("box MessageBox", shown);
 				Assert.False(UIManager.Instance.IsUIOpened("UISurvivalMode"));
 			}
