@@ -135,6 +135,8 @@ public class GluonManager : MonoBehaviour
 			TieredSpenderHcManager.Instance.CheckTieredSpenderHcState();
 		}
 		TournamentManager.Instance.RequestTournaments();
+		// The server's copy of the inventory, whose worn items give the gear score.
+		UIInventory.UploadInventory();
 	}
 
 	/// <summary>Tells the server the class the player now plays (op "change_character" of messageType "player", "class").</summary>

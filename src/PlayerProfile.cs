@@ -16,7 +16,7 @@ public class PlayerProfile
 	public int _soulShard;
 	/// <summary>The highest difficulty the class has opened (0 the first).</summary>
 	public int _difficultyLevel;
-	/// <summary>The items it wears, one per part.</summary>
+	/// <summary>The items it wears, one per part; each is an entry of its inventory too.</summary>
 	public List<ItemInventory> _equipment = new List<ItemInventory>();
 	public List<string> _items = new List<string>();
 	public PlayerInventory _playerInventory = new PlayerInventory();
@@ -78,6 +78,33 @@ public class PlayerProfile
 			_equipment.Add(CreateItem(DataManager.Instance.GetItemData(itemId)));
 		}
 		_items = new List<string>(items ?? new string[0]);
+		LinkEquipment();
+	}
+
+	/// <summary>Whether the profile wears the item (that very entry of its inventory).</summary>
+	public bool IsWorn(ItemInventory item)
+	{
+		return _equipment.Contains(item);
+	}
+
+	// Each worn item is taken as the inventory's entry of the same item in the same state (any such
+	// entry is as good), or else put in the inventory.
+	private void LinkEquipment()
+	{
+		List<ItemInventory> inventory = _playerInventory._inventory;
+		for (int i = 0; i < _equipment.Count; i++)
+		{
+			string worn = Zenmetor.Utils.EW3Json.jsonEncode(_equipment[i].SaveToJson());
+			ItemInventory entry = inventory.Find(item => !_equipment.Contains(item) && Zenmetor.Utils.EW3Json.jsonEncode(item.SaveToJson()) == worn);
+			if (entry != null)
+			{
+				_equipment[i] = entry;
+			}
+			else if (!inventory.Contains(_equipment[i]))
+			{
+				inventory.Add(_equipment[i]);
+			}
+		}
 	}
 
 	/// <summary>One new piece of an item, with the attributes of its data.</summary>
@@ -178,6 +205,7 @@ public class PlayerProfile
 		if (table["_gachaTokens"] != null) _gachaTokens = LoadCounts((System.Collections.Hashtable)table["_gachaTokens"]);
 		if (table["_tutorialStates"] != null) _tutorialStates = LoadCounts((System.Collections.Hashtable)table["_tutorialStates"]);
 		if (table["_levelStates"] != null) _levelStates = LoadCounts((System.Collections.Hashtable)table["_levelStates"]);
+		LinkEquipment();
 	}
 
 	private static System.Collections.ArrayList SaveItems(List<ItemInventory> items)
@@ -264,6 +292,7 @@ public class PlayerProfile
 		_gachaTokens = new Dictionary<string, int>(target._gachaTokens);
 		_playerInventory = new PlayerInventory();
 		_playerInventory._inventory = CopyItems(target._playerInventory._inventory);
+		LinkEquipment();
 	}
 
 	private static List<ItemInventory> CopyItems(List<ItemInventory> items)

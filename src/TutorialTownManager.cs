@@ -116,8 +116,10 @@ public class TutorialTownManager : MonoBehaviour
 		ResetActiveTutorial();
 	}
 
+	/// <summary>Saves after a step that changed the game: the tutorials' states, and the account (with its upload).</summary>
 	public void SaveAfterCompleteTutorial()
 	{
 		PlayerPrefs.Save();
+		PlayerInfoManager.Singleton.SaveGameData();
 	}
 }

@@ -94,8 +94,6 @@ public class UIInventory : MonoBehaviour
 	private UIInventoryItem _currentItem;
 	private int _selectTotalXp;
 	private int _selectTotalSc;
-	/// <summary>Set while the server's copy waits for the player to be signed in.</summary>
-	private bool _uploadPending;
 
 	public GameObject EvolutionPanel
 	{
@@ -148,16 +146,17 @@ public class UIInventory : MonoBehaviour
 			_refreshHcAndSc = false;
 			UpdateScAndHc();
 		}
-		if (_uploadPending)
-		{
-			UploadInventory();
-		}
 	}
 
+	/// <summary>Closes the screen, back to the town, which its button closed.</summary>
 	public void OnClose()
 	{
 		_isMovingOut = true;
 		UIManager.Instance.CloseUI(gameObject.name);
+		if (!UIManager.Instance.IsUIOpened("TownHome"))
+		{
+			UIManager.Instance.OpenUI("TownHome");
+		}
 	}
 
 	public void UpdateScAndHc()
@@ -311,13 +310,13 @@ public class UIInventory : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Writes the list to the server's copy: {"class", "gs", "items": [items as LoadFromJson reads
-	/// them]}; before the player is signed in, once signed in.
+	/// Writes the list to the server's copy: {"class", "items": [items as LoadFromJson reads them,
+	/// "equipped" when worn]}, from which the server works out the gear score; only when signed in
+	/// (the sign-in writes it too).
 	/// </summary>
-	private void UploadInventory()
+	public static void UploadInventory()
 	{
-		_uploadPending = !Gluon.Instance.IsAuthenticated();
-		if (_uploadPending)
+		if (!Gluon.Instance.IsAuthenticated())
 		{
 			return;
 		}
@@ -325,11 +324,12 @@ public class UIInventory : MonoBehaviour
 		ArrayList items = new ArrayList();
 		foreach (ItemInventory item in Inventory)
 		{
-			items.Add(item.SaveToJson());
+			Hashtable entry = item.SaveToJson();
+			entry["equipped"] = account.CurPlayerProfile.IsWorn(item);
+			items.Add(entry);
 		}
 		Hashtable record = new Hashtable();
 		record["class"] = account._curRole;
-		record["gs"] = account.GetCurrentGS();
 		record["items"] = items;
 		List<PlayerAttribute> attributes = new List<PlayerAttribute> { new PlayerAttribute(ATTR_INVENTORY, EW3Json.jsonEncode(record)) };
 		Gluon.Instance.SetAttributes(Gluon.Instance.playerInfo.playerId, attributes, null);
@@ -354,7 +354,7 @@ public class UIInventory : MonoBehaviour
 		{
 			_selectedItems.Remove(cell);
 		}
-		else if (cell != _fusion.CurrentItem && cell.ObservedItem.ItemData._defaultXp > 0 && _selectedItems.Count < MAX_FUSION_ITEMS)
+		else if (cell != _fusion.CurrentItem && cell.ObservedItem.ItemData._defaultXp > 0 && !PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.IsWorn(cell.ObservedItem) && _selectedItems.Count < MAX_FUSION_ITEMS)
 		{
 			_selectedItems.Add(cell);
 		}

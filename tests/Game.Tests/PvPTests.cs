@@ -116,6 +116,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AfterAGameThePointsBoardListsThePlayersAndTheirGuilds()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.2");
+				GameServer.SetNickname(Me, "Me");
+				string ann = GameServer.CreatePlayer("Ann");
+				GameServer.CreateGroup("Knights", "clan", ann);
+				GameServer.SetGroupMember("Knights", Me, "member");
+				Match(game);
+				game.Run(Kills(0, 5, "wait 2.5", "send UIPvPBattleSummary/_animation/Close OnClick", "send UIPvPBattleSummary/Back OnClick", "wait 0.1"));
+				// All time: my 55 points of the win, Ann's 10 of the loss; the guild has both.
+				string list = "ScoreBoard/_defaultLeaderboard/_rankList/_entryGrid/";
+				string shown = game.Run("send TownHome/_offsetTransform/Button(Leaderboard) OnClick", "wait 0.2", "send ScoreBoard/TabGroup/ArenaTabButton OnClick", "wait 0.2",
+					"send ScoreBoard/_tabButtonRoot/_allTimeButton OnClick", "wait 0.2", "show");
+				Assert.Equal(new[] { "Me", "55", "Ann", "10" }, new[] { 1, 2 }.SelectMany(r => new[] { Label(shown, list + Row(r) + "/_nameLbl"), Label(shown, list + Row(r) + "/_totalLbl") }));
+				shown = game.Run("send ScoreBoard/_tabButtonRoot/_topGuildButton OnClick", "wait 0.2", "show");
+				Assert.Equal(new[] { "Knights", "65" }, new[] { Label(shown, list + Row(1) + "/_nameLbl"), Label(shown, list + Row(1) + "/_totalLbl") });
+			}
+		}
+
+		[Fact]
 		public void WhenTheTournamentEndsTheLobbyAndTheTownSayThereIsNone()
 		{
 			using (var game = new TestGame())

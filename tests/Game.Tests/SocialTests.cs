@@ -103,6 +103,52 @@ namespace Game.Tests
 			}
 		}
 
+		// Another player's device writes its copy of the inventory: the one item, worn, at its fusion level.
+		private static string Wearing(string name, int heroClass, string itemId, int fusionLevel)
+		{
+			string id = GameServer.CreatePlayer(name);
+			GameServer.SetAttribute(id, "inventory", "{\"class\":" + heroClass + ",\"items\":[{\"prop_id\":\"" + itemId + "\",\"fusion_level\":" + fusionLevel + ",\"equipped\":true}]}");
+			return id;
+		}
+
+		[Fact]
+		public void TheGearScoreBoardRanksMeByMyWornGearWhichAFusionRaisesAndMyGuildByItsMembers()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.2");
+				GameServer.SetNickname(Me, "Me");
+				string ann = Wearing("Ann", 1, "item_sword_01", 0);
+				Wearing("Ben", 2, "item_ring_02", 3);
+				GameServer.CreateGroup("Knights", "clan", ann);
+				GameServer.SetGroupMember("Knights", Me, "member");
+				GameServer.SendMail(null, Me, "Gift", "{\"subject\":\"Gift\",\"from\":\"System\",\"content\":\"\",\"attachments\":[{\"prop_id\":\"money\",\"count\":1000},{\"prop_id\":\"item_armor_01\",\"count\":2}]}", new List<string> { "SystemGift" });
+				// The gift claimed, its armours show in the inventory after the worn staff, which the game
+				// writes to the server's copy.
+				game.Run("send TownHome/_offsetTransform/Button(Mail) OnClick", "wait 0.1", "send Mailbox/_grid/Mail00 OnClick", "send ReadMail_Friend/_systemButtons/_giftClaimBtn OnClick", "wait 0.1", "send Mailbox/Back OnClick", "wait 0.1",
+					"send TownHome/_offsetTransform/Button(Inventory) OnClick", "wait 0.3", "send Inventory/Back OnClick", "wait 0.1");
+
+				// The mage's staff: 35 attack and 50 mp make 80, short of the ring at its top fusion level.
+				string shown = game.Run("send TownHome/_offsetTransform/Button(Leaderboard) OnClick", "wait 0.2", "send ScoreBoard/_myRankBtn OnClick", "wait 0.2", "show");
+				Assert.Contains(List + Row(3) + "/_nameLbl: Me", shown);
+				Assert.Contains(List + Row(3) + "/_mageLbl: 80", shown);
+				Assert.Contains(List + Row(2) + "/_totalLbl: 82", shown);
+
+				// The staff takes the two armours: its next fusion level, which the board and the game show.
+				game.Run("send ScoreBoard/Back OnClick", "wait 0.1", "send TownHome/_offsetTransform/Button(Inventory) OnClick", "wait 0.3", "send Inventory/_grid/Item0000 OnClick",
+					"send Inventory/_fusionButton OnClick", "wait 0.3", "send Inventory/Fusion/_addButtons0 OnClick", "send Inventory/_grid/Item0001 OnClick", "send Inventory/_grid/Item0002 OnClick",
+					"send Inventory/_selectOkButton OnClick", "send Inventory/Fusion/_fusionButton OnClick", "wait 5", "send Inventory/Back OnClick", "wait 0.1");
+				Assert.Equal(84, PlayerInfoManager.Singleton.AccountProfile.GetCurrentGS());
+				shown = game.Run("send TownHome/_offsetTransform/Button(Leaderboard) OnClick", "wait 0.2", "show");
+				Assert.Contains(List + Row(2) + "/_nameLbl: Me", shown);
+				Assert.Contains(List + Row(2) + "/_totalLbl: 84", shown);
+				// The guild's: Ann's 95 and my 84.
+				shown = game.Run("send ScoreBoard/_tabButtonRoot/_topGuildButton OnClick", "wait 0.2", "show");
+				Assert.Contains(List + Row(1) + "/_nameLbl: Knights", shown);
+				Assert.Contains(List + Row(1) + "/_totalLbl: 179", shown);
+			}
+		}
+
 		private const string Manager = "Guild/_totalPanel/_manager/";
 		private const string Popup = "Guild/_memberPanel/_popup/";
 

@@ -1,10 +1,10 @@
 // Stand-in for the game's custom game server ops "do_fusion" and "do_tutorial" of messageType
 // "fusion": feeding materials to an item raises its fusion XP and level, for sc. Items are named by
 // their place in the server's copy of the player's inventory, the player attribute "inventory"
-// ({"class", "gs", "items": [{"prop_id", "count", "fusion_level", "fusion_xp", "evolution_level",
-// ...}]}), which the game's inventory screen writes. The XP and prices come from the game's own data
-// files (Resources/FusionDataList.json, ItemDataList.json, UpgradeConfigData.json), so the server
-// counts as the game's fusion screen shows.
+// ({"class", "items": [{"prop_id", "count", "fusion_level", "fusion_xp", "evolution_level",
+// "equipped", ...}]}), which the game writes (InventoryRecord). The XP and prices come from the
+// game's own data files (Resources/FusionDataList.json, ItemDataList.json, UpgradeConfigData.json),
+// so the server counts as the game's fusion screen shows.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,8 +36,8 @@ namespace zenmetor.Telbeto.Ops
 		}
 
 		/// <summary>
-		/// Feeds the items at "MaterialItemPosList" (1 to 6 places, each once, not the target) to the
-		/// item at "FusionItemPos". Each material gives round(its level's output_xp × its default XP);
+		/// Feeds the items at "MaterialItemPosList" (1 to 6 places, each once, not the target nor worn) to
+		/// the item at "FusionItemPos". Each material gives round(its level's output_xp × its default XP);
 		/// the sum costs (int)(sum × the target level's need_sc × its part's factor) sc. One of each
 		/// material leaves the inventory (and the server's item count, where it keeps one). A
 		/// "vp_action" scores nothing: this server runs no tournaments.
@@ -92,15 +92,15 @@ namespace zenmetor.Telbeto.Ops
 			return Reply(request, record, target, targetPos, xp);
 		}
 
-		// {"op_type", "gs" (the player's gear score, which a fusion of an unworn item leaves as it is),
-		// "xp_sum", "items": [the fused item with its "pos"], balances}.
+		// {"op_type", "gs" (the gear score of the worn items, which a fusion of an unworn item leaves as
+		// it is), "xp_sum", "items": [the fused item with its "pos"], balances}.
 		private static Hashtable Reply(CgsRequest request, Hashtable record, Hashtable target, int pos, int xp)
 		{
 			Hashtable item = (Hashtable)target.Clone();
 			item["pos"] = pos;
 			Hashtable reply = new Hashtable();
 			reply["op_type"] = request.opType;
-			reply["gs"] = ToInt(record["gs"]);
+			reply["gs"] = InventoryRecord.GearScore(record);
 			reply["xp_sum"] = xp;
 			reply["items"] = new ArrayList { item };
 			Rewards.AddBalances(reply, request.player);
@@ -170,6 +170,7 @@ namespace zenmetor.Telbeto.Ops
 				if (d < 0 || d >= items.Count || d != Math.Floor(d)) throw new CgsError(ERROR_BAD_MATERIALS, "no item at " + value);
 				int pos = (int)d;
 				if (pos == targetPos || places.Contains(pos)) throw new CgsError(ERROR_BAD_MATERIALS, "the material at " + pos + " is the target or named twice");
+				if (InventoryRecord.IsWorn((Hashtable)items[pos])) throw new CgsError(ERROR_BAD_MATERIALS, "the item at " + pos + " is worn");
 				if (ToInt(ItemData((Hashtable)items[pos])["_defaultXp"]) <= 0) throw new CgsError(ERROR_BAD_MATERIALS, "the item at " + pos + " gives no XP");
 				places.Add(pos);
 			}

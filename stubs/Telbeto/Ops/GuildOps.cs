@@ -61,6 +61,7 @@ namespace zenmetor.Telbeto.Ops
 				if (group.members.Count >= MaxSize(group)) throw new CgsError(ERROR_GUILD_FULL, "guild " + guildId + " is full");
 				GameServer.SetGroupMember(group.name, request.player.id, "member");
 				GameServer.SetAttribute(request.player.id, "guildName", group.name);
+				Boards.Guild(group.name);
 			}
 			Hashtable reply = new Hashtable();
 			reply["guild_name"] = request.GetString("guild_name") ?? guildId;
@@ -174,6 +175,7 @@ namespace zenmetor.Telbeto.Ops
 			else
 			{
 				GameServer.RemoveGroupMember(group.name, request.player.id);
+				Boards.Guild(group.name);
 			}
 			request.player.attributes.Remove(GuildNameAttribute);
 			return new Hashtable();
@@ -278,6 +280,7 @@ namespace zenmetor.Telbeto.Ops
 			}
 			GameServer.RemoveGroupMember(group.name, memberId);
 			GameServer.GetPlayer(memberId).attributes.Remove(GuildNameAttribute);
+			Boards.Guild(group.name);
 			Hashtable notice = new Hashtable();
 			notice["name"] = group.name;
 			GameServer.SendMail(request.player.id, memberId, "GuildFire", EW3Json.jsonEncode(notice), new List<string> { "g_fire" });

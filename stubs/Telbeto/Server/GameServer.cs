@@ -87,7 +87,10 @@ namespace zenmetor.Telbeto.Server
 
 		public static void SetAttribute(string playerId, string name, string value)
 		{
-			RequirePlayer(playerId).attributes[name] = value;
+			ServerPlayer player = RequirePlayer(playerId);
+			player.attributes[name] = value;
+			// A new copy of the inventory may change the player's gear score, and so its rows.
+			if (name == zenmetor.Telbeto.Ops.InventoryRecord.Attribute) zenmetor.Telbeto.Ops.Boards.OnInventory(player);
 		}
 
 		/// <summary>The attribute's value, or null when the player has none of that name.</summary>
