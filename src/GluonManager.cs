@@ -143,6 +143,11 @@ public class GluonManager : MonoBehaviour
 			TieredSpenderHcManager.Instance.CheckTieredSpenderHcState();
 		}
 		TournamentManager.Instance.RequestTournaments();
+		// The server's copy of the played class's inventory, whose worn items give the gear score.
+		if (PlayerInfoManager.Singleton.IsPlayerUsed())
+		{
+			UIInventory.UploadInventory();
+		}
 	}
 
 	/// <summary>Tells the server the class the player now plays (op "change_character" of messageType "player", "class").</summary>

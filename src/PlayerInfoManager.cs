@@ -85,11 +85,12 @@ public class PlayerInfoManager : MonoBehaviour
 		return AccountProfile.LastUsedRole >= 0;
 	}
 
-	/// <summary>Makes the class (0 mage, 1 warrior, 2 monk) the one played, and saves.</summary>
+	/// <summary>Makes the class (0 mage, 1 warrior, 2 monk) the one played, and saves; the server's inventory copy is now the class's.</summary>
 	public void SelectCharacter(int roleID)
 	{
 		AccountProfile._curRole = roleID;
 		SaveGameData();
+		UIInventory.UploadInventory();
 	}
 
 	/// <summary>

@@ -123,6 +123,7 @@ public class TutorialTownManager : MonoBehaviour
 		ResetActiveTutorial();
 	}
 
+	/// <summary>Saves the account after a step, the tutorials' states with it (and its upload).</summary>
 	public void SaveAfterCompleteTutorial()
 	{
 		PlayerInfoManager.Singleton.SaveGameData();

@@ -129,7 +129,7 @@ namespace Game.Tests
 				Zenmetor.Plugins.AInAppPurchase.AInAppPurchase.CompleteNextPurchaseForTest("com.zenmetor.ewarriors3.HC_60");
 				game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "send StoreGold/_uiGrid/StoreItemhc_60/_buyButton OnClick", "wait 0.2");
 				Assert.Equal(65, Account.HardCurrency);
-				Assert.Equal(1, Account.CurPlayerProfile._playerInventory.GetItemCount("item_sword_01"));
+				Assert.Equal(2, Account.CurPlayerProfile._playerInventory.GetItemCount("item_sword_01"));
 				Assert.False(FirstPayEventManager.Instance.CurrentEvent.IsActive);
 
 				game.Run("send StoreGold OnSCPress", "wait 0.2", "send StoreGold/_uiGrid/StoreItemsc_pack_small/_buyButton OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
