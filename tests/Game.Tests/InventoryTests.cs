@@ -48,30 +48,30 @@ namespace Game.Tests
 			using (var game = new TestGame())
 			{
 				game.Run("wait 0.2");
-				game.Give("sc", 5000);
 				game.Give("hc", 100);
-				Inventory.AddItem("item_sword_01", 1);
-				Inventory.AddItem("item_armor_01", 1);
-				Inventory.AddItem("item_rune_attack_01", 3);
-				// The staff worn comes first.
-				string shown = game.Run("send TownHome/_offsetTransform/Button(Inventory) OnClick", "wait 0.3", "send Inventory/_grid/Item0001 OnClick", "show");
+				game.ClaimGift("money", 5000, "item_armor_01", 1, "item_ring_02", 6, "mat_evo_01", 2, "mat_evo_02", 1, "item_rune_attack_01", 3);
+				// The sword worn comes first.
+				string shown = game.Run("send TownHome/_offsetTransform/Button(Inventory) OnClick", "wait 0.3", "send Inventory/_grid/Item0000 OnClick", "show");
 				Assert.Contains("Inventory/Detail/_name: IDS_ITEM_SWORD_01", shown);
 				Assert.Contains("Inventory/Detail/_fusionLevelValue: 0/3", shown);
 				Assert.Contains("Inventory/Detail/Stars/_stars0 (sprite star_white)", shown);
 				game.Run("send Inventory/_fusionButton OnClick", "wait 0.3",
-					"send Inventory/Fusion/_addButtons0 OnClick", "send Inventory/_grid/Item0002 OnClick");
+					"send Inventory/Fusion/_addButtons0 OnClick", "send Inventory/_grid/Item0001 OnClick");
 				Assert.Contains("Inventory/_selectXp: 60", game.Run("show"));
 				shown = game.Run("send Inventory/_selectOkButton OnClick", "send Inventory/Fusion/_fusionButton OnClick", "wait 5", "show");
 				Assert.Contains("Inventory/Fusion/_fusionProgressValue: 60/100 XP", shown);
 				Assert.Contains("Inventory/_scLabel: 4880", shown);
 				Assert.Equal(0, Inventory.GetItemCount("item_armor_01"));
 
-				// At its top fusion level and with the materials, the sword evolves for sc.
-				Inventory._inventory[1]._fusionLevel = 3;
-				Inventory.AddItem("mat_evo_01", 2);
-				Inventory.AddItem("mat_evo_02", 1);
+				// Six rings take the sword to its top fusion level; with the materials, it evolves for sc.
+				game.Run("send Inventory/Fusion/_addButtons0 OnClick", "send Inventory/_grid/Item0001 OnClick", "send Inventory/_grid/Item0002 OnClick", "send Inventory/_grid/Item0003 OnClick",
+					"send Inventory/_grid/Item0004 OnClick", "send Inventory/_grid/Item0005 OnClick", "send Inventory/_grid/Item0006 OnClick");
+				Assert.Contains("Inventory/_selectXp: 480", game.Run("show"));
+				game.Run("send Inventory/_selectOkButton OnClick", "send Inventory/Fusion/_fusionButton OnClick", "wait 15");
+				Assert.Equal(3, Inventory._inventory[0]._fusionLevel);
+				Assert.Equal(3920, Account.SoftCurrency);
 				shown = game.Run("send Inventory/Fusion/_inventoryButton OnClick", "wait 0.3",
-					"send Inventory/_grid/Item0001 OnClick", "send Inventory/_evolutionButton OnClick", "wait 0.3", "show");
+					"send Inventory/_grid/Item0000 OnClick", "send Inventory/_evolutionButton OnClick", "wait 0.3", "show");
 				Assert.Contains("Inventory/Evolution/matAmountLabels0: [00ff00]2/2", shown);
 				Assert.Contains("Inventory/Evolution/coinsNeeded: 2000 coins", shown);
 				// Short of the third material it does not evolve; the material is bought from the panel for hc.
@@ -82,15 +82,15 @@ namespace Game.Tests
 				Assert.Equal(1, Inventory.GetItemCount("mat_evo_03"));
 				Assert.Equal(95, Account.HardCurrency);
 				game.Run("send Inventory/Evolution/buttonEvolve OnClick", "wait 5");
-				Assert.Equal(1, Inventory._inventory[1]._evolutionLevel);
-				Assert.Equal(2880, Account.SoftCurrency);
+				Assert.Equal(1, Inventory._inventory[0]._evolutionLevel);
+				Assert.Equal(1920, Account.SoftCurrency);
 				Assert.Equal(0, Inventory.GetItemCount("mat_evo_01"));
 
 				// Three runes make one of the next for hc, which never fails.
 				shown = game.Run("send UIMessageBoxManager/MessageBox/No OnClick", "send Inventory/Evolution/buttonBack OnClick", "wait 0.5",
-					"send Inventory/_grid/Item0001 OnClick", "show");
+					"send Inventory/_grid/Item0000 OnClick", "show");
 				Assert.Contains("Inventory/Detail/Stars/_stars0 (sprite star_gold)", shown);
-				shown = game.Run("send Inventory/_grid/Item0002 OnClick", "send Inventory/_combineRuneButton OnClick", "wait 0.3", "show");
+				shown = game.Run("send Inventory/_grid/Item0001 OnClick", "send Inventory/_combineRuneButton OnClick", "wait 0.3", "show");
 				Assert.Contains("Inventory/CombineRune/_combineRunePanel/_rightAtt: IDS_ATT_ATTACK +40", shown);
 				shown = game.Run("send Inventory/CombineRune/_combineRunePanel/_hcButton OnClick", "send UIMessageBoxManager/MessageBox/OK OnClick", "wait 5", "show");
 				Assert.Contains("Inventory/CombineRune/_combineRuneSuccessPanel/_successRuneName: IDS_ITEM_RUNE_ATTACK_02", shown);

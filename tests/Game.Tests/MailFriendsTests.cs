@@ -74,6 +74,23 @@ namespace Game.Tests
 				Assert.Contains("IDS_CGS_ERROR_204", shown);
 			}
 		}
+
+		[Fact]
+		public void AGuildInviteInAMailIsAcceptedAndTheGuildOpensWithItsMembers()
+		{
+			using (var game = new TestGame())
+			{
+				string ann = GameServer.CreatePlayer("Ann");
+				GameServer.CreateGroup("Knights", "clan", ann);
+				GameServer.SendGuildInvite(ann, Me, "Knights");
+				string shown = game.Run("send TownHome/_offsetTransform/Button(Mail) OnClick", "wait 0.1", "send Mailbox/_grid/Mail00 OnClick", "show");
+				Assert.Contains("ReadMail_Friend/_content: You are invited to join Knights.", shown);
+				game.Run("send ReadMail_Friend/_guildButtons/_guildYes OnClick", "wait 0.2", "send UIMessageBoxManager/MessageBox/OK OnClick");
+				Assert.Equal("Knights", GameServer.GroupOf(Me, "clan"));
+				shown = game.Run("send Mailbox/Back OnClick", "send TownHome/_offsetTransform/Button(Guild) OnClick", "wait 0.2", "show");
+				Assert.Contains("Guild/_memberPanel/_grid/000/_nameLabel: Ann", shown);
+			}
+		}
 	}
 
 	public class FriendsTests

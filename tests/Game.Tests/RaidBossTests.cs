@@ -127,8 +127,9 @@ namespace Game.Tests
 				game.Run("send " + Box + "Cancel OnClick", "send " + Boss + "boss_lich OnClick", "wait 0.2");
 				Assert.Null(game.Find("Battle"));
 
-				// The game believes in 50 hc that the server does not have: the server refuses the buff.
-				Account.HardCurrency = 50;
+				// Another device spent the 50 hc that the game still counts: the server refuses the buff.
+				game.Give("hc", 45);
+				GameServer.AddCurrency(Me, "hc", -50);
 				shown = game.Run("send UISelectBoss/UseBuff OnClick", "send " + Boss + "boss_golem OnClick", "wait 0.2", "show");
 				Assert.Contains(Box + "Text: IDS_CGS_ERROR_148", shown);
 				Assert.Contains("screen TownHome", shown);
@@ -222,8 +223,10 @@ namespace Game.Tests
 				Assert.Contains("Text: IDS_HC_NOT_ENOUGH", game.Run("send " + Box + "OK OnClick", "send " + Row2 + "_buyBtn OnClick", "show"));
 				Assert.Contains("Text: IDS_HC_NOT_ENOUGH", game.Run("send " + Box + "Cancel OnClick", "send SoulStore/Refresh OnClick", "show"));
 
-				// The game believes in soul shards that the server does not have: the server refuses.
-				Account.CurPlayerProfile.SoulShard = 500;
+				// Another device spent the soul shards that the game still counts: the server refuses.
+				GameServer.AddCurrency(Me, "soul", 490);
+				game.SignInAgain();
+				GameServer.AddCurrency(Me, "soul", -490);
 				string shown = game.Run("send " + Box + "Cancel OnClick", "send " + Row1 + "_buyBtn OnClick", "send " + Box + "OK OnClick", "wait 0.3", "show");
 				Assert.Contains("IDS_CGS_ERROR_148", shown);
 				Assert.Equal(10, GameServer.GetPlayer(Me).GetCurrency("soul"));

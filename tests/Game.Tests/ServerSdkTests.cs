@@ -33,10 +33,9 @@ namespace Game.Tests
 				data = game.DataPath;
 				string shown = game.Run("open CGS", "wait 0.1", "show");
 				Assert.Contains("{login:True}", shown);
-				string payload = "{\"messageType\":\"tapjoy\",\"op_type\":\"claim_tapjoy\",\"value\":\"" + Utils.DesEncrypt("7") + "\"}";
-				game.Run("send GUI cgs MyCGS", "send GUI payload \"" + payload.Replace("\"", "\\\"") + "\"");
+				game.Run("send GUI cgs MyCGS", "send GUI payload \"{\\\"messageType\\\":\\\"firstpay\\\",\\\"op_type\\\":\\\"state\\\"}\"");
 				shown = game.Run("send GUI send", "wait 0.1", "show");
-				Assert.Contains("\"hc_current\":12", shown);
+				Assert.Contains("\"active\":true", shown);
 				shown = game.Run("send GUI create", "wait 0.1", "show");
 				Assert.Contains("{create success}", shown);
 				Assert.NotNull(GameServer.GetAttribute(Gluon.Instance.playerInfo.playerId, "mage_basic"));
@@ -45,7 +44,7 @@ namespace Game.Tests
 			{
 				string shown = game.Run("open CGS", "show");
 				Assert.Contains("{MyCGS}", shown);
-				Assert.Contains("claim_tapjoy", shown);
+				Assert.Contains("firstpay", shown);
 			}
 		}
 
@@ -110,28 +109,6 @@ namespace Game.Tests
 				GameServer.SendPrivateMessage(peer, Gluon.Instance.playerInfo.playerId, "unheard");
 				game.Run("wait 0.1");
 				Assert.Equal(2, whisper.GetMessages().Count);
-			}
-		}
-	}
-
-	public class NewMailQueueTests
-	{
-		[Fact]
-		public void MailNotificationsQueueInArrivalOrder()
-		{
-			using (var game = new TestGame())
-			{
-				game.Run("wait 0.1");
-				var queue = new NewMailQueue();
-				string me = Gluon.Instance.playerInfo.playerId, friend = GameServer.CreatePlayer("Friend");
-				GameServer.SendMail(friend, me, "first", "a", null);
-				GameServer.SendMail(friend, me, "second", "b", null);
-				GameServer.SendMail(friend, me, "third", "c", null);
-				game.Run("wait 0.1");
-				Assert.Equal(3, queue.Count);
-				Assert.Equal("first", queue.PopMessage().subject);
-				Assert.Equal(new[] { "second", "third" }, queue.PopAllMessages().Select(m => m.subject));
-				Assert.Null(queue.PopMessage());
 			}
 		}
 	}

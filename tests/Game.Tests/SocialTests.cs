@@ -122,11 +122,10 @@ namespace Game.Tests
 				Wearing("Ben", 2, "item_ring_02", 3);
 				GameServer.CreateGroup("Knights", "clan", ann);
 				GameServer.SetGroupMember("Knights", Me, "member");
-				GameServer.SendMail(null, Me, "Gift", "{\"subject\":\"Gift\",\"from\":\"System\",\"content\":\"\",\"attachments\":[{\"prop_id\":\"money\",\"count\":1000},{\"prop_id\":\"item_armor_01\",\"count\":2}]}", new List<string> { "SystemGift" });
 				// The gift claimed, its armours show in the inventory after the worn sword, which the game
 				// writes to the server's copy.
-				game.Run("send TownHome/_offsetTransform/Button(Mail) OnClick", "wait 0.1", "send Mailbox/_grid/Mail00 OnClick", "send ReadMail_Friend/_systemButtons/_giftClaimBtn OnClick", "wait 0.1", "send Mailbox/Back OnClick", "wait 0.1",
-					"send TownHome/_offsetTransform/Button(Inventory) OnClick", "wait 0.3", "send Inventory/Back OnClick", "wait 0.1");
+				game.ClaimGift("money", 1000, "item_armor_01", 2);
+				game.Run("send TownHome/_offsetTransform/Button(Inventory) OnClick", "wait 0.3", "send Inventory/Back OnClick", "wait 0.1");
 
 				// The warrior's sword makes 95, short of Ann's at its second fusion level.
 				string shown = game.Run("send TownHome/_offsetTransform/Button(Leaderboard) OnClick", "wait 0.2", "send ScoreBoard/_myRankBtn OnClick", "wait 0.2", "show");

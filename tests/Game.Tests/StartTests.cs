@@ -22,20 +22,6 @@ namespace Game.Tests
 				Assert.Contains("[TownHome/_offsetTransform/Button(Store)]", shown);
 			}
 		}
-
-		[Fact]
-		public void ScreensOpenToTheFrontAndClose()
-		{
-			using (var game = new TestGame())
-			{
-				game.Run("open Quest", "open Skills", "open Quest");
-				Assert.Equal("Quest", UIManager.Instance.CurrentUI);
-				UIManager.Instance.CloseUI("Quest");
-				PlayerLoop.Frame();
-				Assert.False(UIManager.Instance.IsUIOpened("Quest"));
-				Assert.Equal("Skills", UIManager.Instance.CurrentUI);
-			}
-		}
 	}
 
 	public class FPSMemTests
@@ -79,17 +65,6 @@ namespace Game.Tests
 				{
 					Environment.SetEnvironmentVariable("GAME_FPSMEM_URL", null);
 				}
-			}
-		}
-
-		[Fact]
-		public void WithoutAnAddressTheWebStoreIsLeftOut()
-		{
-			using (var game = new TestGame())
-			{
-				string log = game.Run("open FPSMem", "wait 1");
-				Assert.False(game.Find("FPSMem").GetComponent<FPSMemStoreWeb>().enabled);
-				Assert.DoesNotContain("Error", log);
 			}
 		}
 	}

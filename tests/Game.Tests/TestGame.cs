@@ -65,6 +65,16 @@ namespace Game.Tests
 			SignInAgain();
 		}
 
+		/// <summary>A gift mail from the system with items by id and count ("money" is sc), claimed through the town's mail box.</summary>
+		public void ClaimGift(params object[] idsAndCounts)
+		{
+			var attachments = new System.Collections.Generic.List<string>();
+			for (int i = 0; i < idsAndCounts.Length; i += 2) attachments.Add("{\"prop_id\":\"" + idsAndCounts[i] + "\",\"count\":" + idsAndCounts[i + 1] + "}");
+			zenmetor.Telbeto.Server.GameServer.SendMail(null, zenmetor.Telbeto.Gluon.Instance.playerInfo.playerId, "Gift",
+				"{\"subject\":\"Gift\",\"from\":\"System\",\"content\":\"\",\"attachments\":[" + string.Join(",", attachments) + "]}", new System.Collections.Generic.List<string> { "SystemGift" });
+			Run("send TownHome/_offsetTransform/Button(Mail) OnClick", "wait 0.1", "send Mailbox/_grid/Mail00 OnClick", "send ReadMail_Friend/_systemButtons/_giftClaimBtn OnClick", "wait 0.1", "send Mailbox/Back OnClick", "wait 0.1");
+		}
+
 		/// <summary>Runs host commands, a line each, and returns what they printed.</summary>
 		public string Run(params string[] lines)
 		{

@@ -16,7 +16,7 @@ namespace Game.Tests
 				game.Run("wait 0.2");
 				string me = Gluon.Instance.playerInfo.playerId;
 				GameServer.SetNickname(me, "Hero");
-				Gluon.Instance.playerInfo.nickName = "Hero";
+				game.SignInAgain();
 				string ann = GameServer.CreatePlayer("Ann");
 				GameServer.SendMail(ann, me, "Hi", "hello", new List<string>());
 				GameServer.SendMail(ann, me, "Again", "hello", new List<string>());
