@@ -22,6 +22,7 @@ namespace Game.Tests
 				Assert.Contains("CharacterSelector/stage_3/stage3RoleIntro: IDS_CLASS_INTRODUCTION_WARRIOR", shown);
 				Assert.Contains("CharacterSelector/stage_3/stage3RoleLevel: IDS_TEXT_NO_CHARACTER", shown);
 				Assert.Contains("CharacterSelector/_hcCount: 5", shown);
+				Assert.Equal(5, GameServer.GetCurrency(Me, "hc"));
 
 				shown = game.Run("send CharacterSelector/stage_3/Next OnClick", "wait 1", "show");
 				Assert.Contains("CharacterSelector/stage_3/stage3RoleIntro: IDS_CLASS_INTRODUCTION_MONK", shown);

@@ -58,6 +58,7 @@ namespace Game.Tests
 				Assert.Contains("StoreGold/TopPanel/_hcLabel: 35", shown);
 				Assert.Contains("Store/TopPanel/_hcLabel: 35", shown);
 				Assert.Contains("Store/TopPanel/_scLabel: 5,000", shown);
+				Assert.Equal(35, GameServer.GetCurrency(Gluon.Instance.playerInfo.playerId, "hc"));
 
 				shown = game.Run("send StoreGold/_backButton OnClick", "wait 0.2", "show");
 				Assert.Equal("Store", UIManager.Instance.CurrentUI);
