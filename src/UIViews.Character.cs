@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// The view registry's character selection and Google gifting screens.
+// The class selection's scene, and the view registry's Google gifting screen.
 public static partial class UIViews
 {
 	/// <summary>
