@@ -71,7 +71,6 @@ public class FirstPayEventManager : MonoBehaviour
 
 	private readonly Dictionary<string, RewardData> _rewards = new Dictionary<string, RewardData>();
 	private readonly EventHandlers<FIRSTPAY_EVENTTYPE> _handlers = new EventHandlers<FIRSTPAY_EVENTTYPE>();
-	private float _tick;
 	private bool _requested;
 
 	void Awake()
@@ -151,22 +150,10 @@ public class FirstPayEventManager : MonoBehaviour
 			_requested = true;
 			RequestEventState();
 		}
-		if (!CurrentEvent.IsActive)
+		if (CurrentEvent.IsActive && _handlers.TimeIsOut(CurrentEvent._eventTimer.Left, FIRSTPAY_EVENTTYPE.ON_EVENT_TIMELEFT_UPDATED))
 		{
-			return;
+			CurrentEvent.IsActive = false;
+			_handlers.Raise(FIRSTPAY_EVENTTYPE.ON_EVENTEND);
 		}
-		_tick += Time.deltaTime;
-		if (_tick < 1f)
-		{
-			return;
-		}
-		_tick = 0f;
-		if (CurrentEvent._eventTimer.Left > TimeSpan.Zero)
-		{
-			_handlers.Raise(FIRSTPAY_EVENTTYPE.ON_EVENT_TIMELEFT_UPDATED);
-			return;
-		}
-		CurrentEvent.IsActive = false;
-		_handlers.Raise(FIRSTPAY_EVENTTYPE.ON_EVENTEND);
 	}
 }

@@ -117,7 +117,6 @@ public class GachaEventManager : MonoBehaviour
 	public GACHA_REQUEST_SOURCE GetConfigDataSource;
 
 	private readonly EventHandlers<GACHA_NOTIFICATION_TYPE> _handlers = new EventHandlers<GACHA_NOTIFICATION_TYPE>();
-	private float _tick;
 	private bool _requested;
 
 	void Awake()
@@ -228,22 +227,10 @@ public class GachaEventManager : MonoBehaviour
 			_requested = true;
 			RequestEventState();
 		}
-		if (!CurrentEvent.IsActive)
+		if (CurrentEvent.IsActive && _handlers.TimeIsOut(CurrentEvent._eventTimer.Left, GACHA_NOTIFICATION_TYPE.ON_EVENT_TIMELEFT_UPDATED))
 		{
-			return;
+			CurrentEvent.IsActive = false;
+			_handlers.Raise(GACHA_NOTIFICATION_TYPE.ON_EVENTEND);
 		}
-		_tick += Time.deltaTime;
-		if (_tick < 1f)
-		{
-			return;
-		}
-		_tick = 0f;
-		if (CurrentEvent._eventTimer.Left > TimeSpan.Zero)
-		{
-			_handlers.Raise(GACHA_NOTIFICATION_TYPE.ON_EVENT_TIMELEFT_UPDATED);
-			return;
-		}
-		CurrentEvent.IsActive = false;
-		_handlers.Raise(GACHA_NOTIFICATION_TYPE.ON_EVENTEND);
 	}
 }
