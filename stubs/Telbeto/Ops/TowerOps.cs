@@ -84,9 +84,8 @@ namespace zenmetor.Telbeto.Ops
 		/// </summary>
 		private static Hashtable EnterLevel(CgsRequest request)
 		{
-			string towerId = request.GetString("tower_id") ?? string.Empty;
-			Hashtable tower = Towers()[towerId] as Hashtable;
-			if (tower == null || towerId.StartsWith("_")) throw new CgsError(ERROR_UNKNOWN_TOWER, "unknown tower");
+			string towerId;
+			Hashtable tower = Tower(request, out towerId);
 			int start = request.GetInt("wave_index", ERROR_BAD_WAVE);
 			int interval = ToInt(tower["checkpoint_interval"]);
 			if (start < 1 || (start - 1) % interval != 0) throw new CgsError(ERROR_BAD_WAVE, "wave_index is not a checkpoint's first wave");
@@ -126,9 +125,8 @@ namespace zenmetor.Telbeto.Ops
 		/// </summary>
 		private static Hashtable Finish(CgsRequest request)
 		{
-			string towerId = request.GetString("tower_id") ?? string.Empty;
-			Hashtable tower = Towers()[towerId] as Hashtable;
-			if (tower == null || towerId.StartsWith("_")) throw new CgsError(ERROR_UNKNOWN_TOWER, "unknown tower");
+			string towerId;
+			Hashtable tower = Tower(request, out towerId);
 			int wave = request.GetInt("wave_index", ERROR_BAD_WAVE);
 			if (wave < 0) throw new CgsError(ERROR_BAD_WAVE, "wave_index below 0");
 			int interval = ToInt(tower["checkpoint_interval"]);
@@ -262,6 +260,15 @@ namespace zenmetor.Telbeto.Ops
 		}
 
 		// The data file beside the sources: the folder above Resources/, else a folder above the program.
+		// The tower named by the request's "tower_id"; CgsError when there is none of that id.
+		private static Hashtable Tower(CgsRequest request, out string towerId)
+		{
+			towerId = request.GetString("tower_id") ?? string.Empty;
+			Hashtable tower = Towers()[towerId] as Hashtable;
+			if (tower == null || towerId.StartsWith("_")) throw new CgsError(ERROR_UNKNOWN_TOWER, "unknown tower");
+			return tower;
+		}
+
 		private static Hashtable Towers()
 		{
 			if (_towers != null) return _towers;
