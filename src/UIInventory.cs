@@ -47,6 +47,8 @@ public class UIInventory : MonoBehaviour
 
 	/// <summary>The player attribute that holds the server's copy of the inventory.</summary>
 	public const string ATTR_INVENTORY = "inventory";
+	/// <summary>The player attribute that holds the gear scores the server works out: {"mage", "warrior", "monk"}.</summary>
+	public const string ATTR_GEAR_SCORE = "gearscore";
 	/// <summary>The most materials one fusion takes: the fusion panel's slots.</summary>
 	public const int MAX_FUSION_ITEMS = 6;
 
@@ -313,8 +315,8 @@ public class UIInventory : MonoBehaviour
 
 	/// <summary>
 	/// Writes the list to the server's copy: {"class", "items": [items as LoadFromJson reads them,
-	/// "equipped" when worn]}, from which the server works out the gear score; only when signed in
-	/// (the sign-in writes it too).
+	/// "equipped" when worn]}, from which the server works out the gear score (ATTR_GEAR_SCORE), which
+	/// becomes the class's own; only when signed in (the sign-in writes it too).
 	/// </summary>
 	public static void UploadInventory()
 	{
@@ -334,7 +336,21 @@ public class UIInventory : MonoBehaviour
 		record["class"] = account._curRole;
 		record["items"] = items;
 		List<PlayerAttribute> attributes = new List<PlayerAttribute> { new PlayerAttribute(ATTR_INVENTORY, EW3Json.jsonEncode(record)) };
-		Gluon.Instance.SetAttributes(Gluon.Instance.playerInfo.playerId, attributes, null);
+		int role = account._curRole;
+		Gluon.Instance.SetAttributes(Gluon.Instance.playerInfo.playerId, attributes, delegate(SetAttributesMessage saved)
+		{
+			Gluon.Instance.GetAttributes(Gluon.Instance.playerInfo.playerId, new List<string> { ATTR_GEAR_SCORE }, delegate(GetAttributesMessage message)
+			{
+				Hashtable scores = message.succeeded && message.response.attributes.Count > 0 ? EW3Json.jsonDecode(message.response.attributes[0].value) as Hashtable : null;
+				object score = scores == null ? null : scores[EW_CONST.ROLE_NAMES[role].ToLower()];
+				if (score != null && account._playerGS[role] != System.Convert.ToInt32(score))
+				{
+					// What others see of the class is saved with its new score.
+					account._playerGS[role] = System.Convert.ToInt32(score);
+					PlayerInfoManager.Singleton.SaveGameData();
+				}
+			});
+		});
 	}
 
 	/// <summary>A tap on an item: picks it and shows its detail while browsing, adds or takes it as a material while choosing.</summary>

@@ -31,6 +31,8 @@ namespace Game.Tests
 				Assert.Null(game.Find("CharacterSelector"));
 				game.Run("send Battle FinishLevel true", "wait 1", "send BattleSummary/TapToContinue OnClick", "send BattleRewardsUI/Continue OnClick", "wait 0.1");
 				Assert.True(UIManager.Instance.IsUIOpened("TownHome"));
+				// Others see the monk's gear score as the server works it out.
+				Assert.Contains("\"gs\":94", GameServer.GetAttribute(Me, "playerProfile"));
 			}
 
 			using (var game = new TestGame(data, false))
@@ -44,6 +46,7 @@ namespace Game.Tests
 				Assert.True(UIManager.Instance.IsUIOpened("TownHome"));
 				Assert.Null(game.Find("Battle"));
 				Assert.Equal(2, Account._curRole);
+				Assert.Contains("\"gs\":94", GameServer.GetAttribute(Me, "playerProfile"));
 			}
 		}
 

@@ -186,6 +186,9 @@ namespace Game.Tests
 				shown = game.Run("send UIPvPBattleSummary/_otherPlayerCards2 OnClick", "show");
 				Assert.Equal("Guild: Order", Label(shown, Summary + "_playerInfo/_attList4"));
 				Assert.Equal("IDS_ITEM_SWORD_01", Label(shown, Summary + "_playerInfo/_attList5"));
+				// My own card: the server's score of my sword.
+				shown = game.Run("send UIPvPBattleSummary/_playerInfo/_closeObj OnClick", "send UIPvPBattleSummary/_playerCard OnClick", "show");
+				Assert.Equal("GS 95", Label(shown, Summary + "_playerInfo/_attList3"));
 				// The rank prompt: the second star of the grade comes in.
 				shown = game.Run("send UIPvPBattleSummary/_playerInfo/_closeObj OnClick", "wait 2.2", "show");
 				Assert.Contains(Summary + "_animation/_3StarPattern/Star0 (sprite star_gold)\n  " + Summary + "_animation/_3StarPattern/Star1 (sprite star_bg)\n  " + Summary + "_animation/_3StarPattern/Anim1 (blank)", shown);

@@ -41,6 +41,8 @@ namespace Game.Tests
 				Assert.Contains(Main + "node_commonui/lbl_eventTitle: IDS_RAIDBOSS_EVENT_01", shown);
 				Assert.Matches(@"node_commonui/lbl_eventTimeLeft: 01:59:\d\d", shown);
 				Assert.Contains(Main + "panel_rules/_ruleTipLabel: IDS_RAIDBOSS_RULES2", shown);
+				// The server's score of the warrior's worn sword.
+				Assert.Contains(Main + "node_commonui/lbl_myGS: 95", shown);
 
 				// "Don't remind" keeps the rules shut on the next visit; the rules button still opens them.
 				game.Run("send UIRaidBossMain/panel_rules/checkBoxRemind OnClick", "send UIRaidBossMain/panel_rules/OK OnClick", "send UIRaidBossMain/node_commonui/btn_back OnClick", "wait 0.1");
