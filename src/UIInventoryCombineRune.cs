@@ -342,9 +342,7 @@ public class UIInventoryCombineRune : MonoBehaviour
 		
 		UIManager.Instance.OpenUI("Gacha");
 		
-		// Looks up the gacha screen by scene path right after OpenUI, so it must exist under
-		// "Camera/UIGacha" at that point.
-		UIGacha uiGacha = UIManager.Instance.transform.FindChild("Camera/UIGacha").GetComponent<UIGacha>();
+		UIGacha uiGacha = UIManager.Instance.GetUI("Gacha").GetComponent<UIGacha>();
 		uiGacha._tabGear.isChecked = false;
 		uiGacha._tabRune.isChecked = true;
 	}

@@ -104,5 +104,22 @@ namespace Game.Tests
 				Assert.False(UIManager.Instance.IsUIOpened("Inventory"));
 			}
 		}
+
+		[Fact]
+		public void AFailedRuneCombinesOfferingOpensTheGachasRuneTab()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.2");
+				game.ClaimGift("money", 1000, "item_rune_attack_01", 3);
+				// The server's first combine for sc fails.
+				game.Run("send TownHome/_offsetTransform/Button(Inventory) OnClick", "wait 0.3", "send Inventory/_grid/Item0001 OnClick", "send Inventory/_combineRuneButton OnClick", "wait 0.3",
+					"send Inventory/CombineRune/_combineRunePanel/_scButton OnClick", "wait 5");
+				string shown = game.Run("send Inventory/CombineRune/_combineRuneFailedPanel/_failedMakeOfferingButton OnClick", "wait 0.3", "show");
+				Assert.DoesNotContain("Exception", shown);
+				Assert.True(UIManager.Instance.IsUIOpened("Gacha"));
+				Assert.True(game.Find("Gacha").GetComponent<UIGacha>()._tabRune.isChecked);
+			}
+		}
 	}
 }
