@@ -46,10 +46,10 @@ public class GluonManager : MonoBehaviour
 		get { return Gluon.Instance.playerInfo.playerId; }
 	}
 
-	/// <summary>The server's clock; the server runs on this machine.</summary>
+	/// <summary>The server's clock, in Pacific time as its timestamps are read (TimeUtils.ConvertFromUnixTimestamp); the server runs on this machine.</summary>
 	public DateTime serverTime
 	{
-		get { return DateTime.Now; }
+		get { return TimeUtils.GetPSTDateTime(); }
 	}
 
 	void Awake()

@@ -18,10 +18,10 @@ public static class TimeUtils
 		return new DateTime(n[0], n[1], n[2], n[3], n[4], n[5]);
 	}
 
-	/// <summary>The local time of a Unix timestamp in seconds.</summary>
+	/// <summary>The Pacific time (GetPSTDateTime's clock) of a Unix timestamp in seconds, whatever the machine's time zone.</summary>
 	public static DateTime ConvertFromUnixTimestamp(double timestamp)
 	{
-		return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(timestamp).ToLocalTime();
+		return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(timestamp).AddHours(-8);
 	}
 
 	/// <summary>How long ago a player was last in the game, in minutes, hours or days.</summary>

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Globalization;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 using zenmetor.Telbeto;
@@ -107,18 +109,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void GoingToTheBackgroundSchedulesTheEventsReminders()
+		public void GoingToTheBackgroundSchedulesTheEventsRemindersOnThePacificDayWhateverTheMachinesZone()
 		{
-			using (var game = new TestGame())
+			string zone = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", "America/Los_Angeles");
+			TimeZoneInfo.ClearCachedData();
+			try
 			{
-				game.Run("wait 0.1", "send TownHome/_dailyBonusBtnObj OnClick", "wait 0.1");
-				string shown = game.Run("pause");
-				Assert.Contains(": IDS_LOCAL_NOTICE_PACK_AVAILABLE", shown);
-				Assert.Contains(": IDS_LOCAL_NOTICE_TIERD_SPENDER_HC_1", shown);
-				// Going again schedules them anew, in place of the old ones.
-				int count = ANotificationManager.Notifications.Count;
-				game.Run("resume", "wait 0.1", "pause");
-				Assert.Equal(count, ANotificationManager.Notifications.Count);
+				using (var game = new TestGame())
+				{
+					game.Run("wait 0.1", "send TownHome/_dailyBonusBtnObj OnClick", "wait 0.1");
+					DateTime pacific = DateTime.UtcNow.AddHours(-8);
+					string shown = game.Run("pause");
+					// The next pack comes at the end of the Pacific day.
+					double delay = double.Parse(Regex.Match(shown, @"in ([\d.]+) s: IDS_LOCAL_NOTICE_PACK_AVAILABLE").Groups[1].Value, CultureInfo.InvariantCulture);
+					Assert.InRange(delay, (pacific.Date.AddDays(1) - pacific).TotalSeconds - 10, (pacific.Date.AddDays(1) - pacific).TotalSeconds);
+					Assert.Contains(": IDS_LOCAL_NOTICE_TIERD_SPENDER_HC_1", shown);
+					// Going again schedules them anew, in place of the old ones.
+					int count = ANotificationManager.Notifications.Count;
+					game.Run("resume", "wait 0.1", "pause");
+					Assert.Equal(count, ANotificationManager.Notifications.Count);
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", zone);
+				TimeZoneInfo.ClearCachedData();
 			}
 		}
 

@@ -3,8 +3,8 @@
 // event a player has a few fights against each boss, waits cd_seconds after a fight unless paying
 // cd_price hc, may buy the buff for buff_price hc, and wins soul shards from the bosses it beats. The
 // soul shards won in the event are the player's score on the event's leaderboard ("raidboss_" and
-// the event's id; extra info: the nickname). Times go out as the Pacific wall clock (UTC-8, the clock
-// of TimeUtils.GetPSTDateTime) written as Unix seconds, as TimeUtils.ConvertFromUnixTimestamp reads.
+// the event's id; extra info: the nickname). Times go out as Unix seconds, which the game reads on
+// the Pacific clock (UTC-8) of TimeUtils.GetPSTDateTime with TimeUtils.ConvertFromUnixTimestamp.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -257,10 +257,10 @@ namespace zenmetor.Telbeto.Ops
 			return record != null && record["items"] is ArrayList ? (ArrayList)record["items"] : new ArrayList();
 		}
 
-		// A UTC time as the Pacific wall clock in whole Unix seconds.
+		// A UTC time in whole Unix seconds.
 		private static long Unix(DateTime utc)
 		{
-			return (long)Math.Floor((utc.AddHours(-8) - new DateTime(1970, 1, 1)).TotalSeconds);
+			return (long)Math.Floor((utc - new DateTime(1970, 1, 1)).TotalSeconds);
 		}
 
 		private static bool Flag(Hashtable battle, string key)

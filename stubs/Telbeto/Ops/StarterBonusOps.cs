@@ -1,8 +1,8 @@
 // Stand-in for the game's custom game server ops of messageType "starter": the starter daily bonus
 // (stubs/Telbeto/Data/starter_bonus.json). Day 1 is the day the player was made, on the Pacific
 // clock (UTC-8, the clock of the game's events: TimeUtils.GetPSTDateTime), and each of the 7 days'
-// packs can be claimed on its own day only; from day 8 on the bonus is over. Times go out as the
-// Pacific wall clock written as Unix seconds, which the game reads with TimeUtils.ConvertFromUnixTimestamp.
+// packs can be claimed on its own day only; from day 8 on the bonus is over. Times go out as Unix
+// seconds, which the game reads on the Pacific clock with TimeUtils.ConvertFromUnixTimestamp.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -94,10 +94,10 @@ namespace zenmetor.Telbeto.Ops
 			return utc.AddHours(-8);
 		}
 
-		/// <summary>A wall clock time written as whole Unix seconds, as the game's time fields are.</summary>
+		/// <summary>A Pacific wall clock time as whole Unix seconds, as the game's time fields are.</summary>
 		internal static long UnixSeconds(DateTime wallClock)
 		{
-			return (long)Math.Floor((wallClock - new DateTime(1970, 1, 1)).TotalSeconds);
+			return (long)Math.Floor((wallClock.AddHours(8) - new DateTime(1970, 1, 1)).TotalSeconds);
 		}
 
 		private static Hashtable Day(int day)

@@ -4,7 +4,7 @@
 // own; the hc a player spends within one (ServerPlayer.hcSpent) counts toward its tiers, and each
 // tier reached mails the player its rewards once, as a "SystemGift" mail whose attachments the mail
 // ops give. The reaching is settled whenever the player asks for the campaign. end_time goes out as
-// the Pacific wall clock written as Unix seconds.
+// Unix seconds.
 using System;
 using System.Collections;
 using System.Collections.Generic;
