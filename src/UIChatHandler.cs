@@ -19,10 +19,9 @@ public class UIChatHandler : MonoBehaviour
 	public void SelectPrivateChannel(PlayerInfo playerInfo)
 	{
 		ChatManager.Instance.CurrentPeerInfo = playerInfo;
-		_channelLabel.text = playerInfo.nickName;
 	}
 
-	// Shows the current peer's messages again when the peer changes or a message comes.
+	// Shows the current peer and its messages again when the peer changes, the bar opens or a message comes.
 	void Update()
 	{
 		PlayerInfo peer = ChatManager.Instance.CurrentPeerInfo;
@@ -32,6 +31,7 @@ public class UIChatHandler : MonoBehaviour
 			return;
 		}
 		_shownPeer = peer;
+		_channelLabel.text = peer.nickName;
 		whisper.SortMessagesByStamptime();
 		List<string> lines = new List<string>();
 		foreach (ChatMessage message in whisper.GetMessages() ?? new List<ChatMessage>())

@@ -269,6 +269,9 @@ namespace Game.Tests
 				shown = game.Run("wait 0.1", "show");
 				Assert.Contains("UITownChat/_messagesLabel: " + Gluon.Instance.playerInfo.nickName + ": Hi Ann\nAnn: Hello!\nAnn: How are you?\n", shown);
 				Assert.Contains("UITownChat/_input: \n", shown);
+				// The town opens the chat bar afresh after the guild, still with her.
+				shown = game.Run("send TownHome/_offsetTransform/Button(Guild) OnClick", "wait 0.2", "send Guild/Back OnClick", "wait 0.1", "show");
+				Assert.Contains("UITownChat/_channelLabel: Ann", shown);
 			}
 		}
 
