@@ -268,8 +268,10 @@ public static partial class UIViews
 		item._firstPayEvtPrefab = ItemPrefab<UIFirstPayRewardItem>("FirstPayReward").gameObject;
 		Fill(item);
 		Buttons(item._buyButton);
-		// The tutorial's arrow lies two levels under its row, whose collider the row moves to the front.
+		// The tutorial's arrow lies two levels under its row, whose collider the row moves to the front;
+		// it shows when the tutorial points at the row.
 		item._tutorialArrow.transform.parent = Child(prefab, "Tutorial").transform;
+		item._tutorialArrow.SetActive(false);
 		return prefab;
 	}
 

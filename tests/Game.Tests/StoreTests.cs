@@ -52,6 +52,7 @@ namespace Game.Tests
 				Assert.Contains("StoreGold/_uiGrid/StoreItemhc_60/_sellPrice: $5.00", shown);
 				Assert.Contains("StoreGold/_uiGrid/StoreItemhc_60/_firstPayGrid/FirstPayReward/_valueLabel: x5000", shown);
 				Assert.Contains("StoreGold/TopPanel/_hcLabel: 55", shown);
+				Assert.DoesNotMatch(@"StoreGold/\S*_tutorialArrow", shown);
 
 				shown = game.Run("send StoreGold/_tokenButton OnClick", "wait 0.2", "send StoreGold/_uiGrid/StoreItemsc_pack_small/_buyButton OnClick",
 					"send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.2", "show");
@@ -77,8 +78,11 @@ namespace Game.Tests
 			{
 				game.Run("wait 0.1", "open Store", "wait 0.2");
 				UIStore store = game.Find("Store").GetComponent<UIStore>();
-				game.Run("send Store/_filterButtons4 OnClick", "wait 1");
-				Assert.True(game.Find("Store/_uiGrid").transform.localPosition != Vector3.zero || game.Find("Store/_uiDraggablePanel").transform.localPosition != Vector3.zero);
+				// The vanity items lie past the first rows; the potions come first.
+				game.Run("send Store/_filterButtons4 OnClick", "wait 1.5");
+				Assert.InRange(store._scrollBar.scrollValue, 0.01f, 1f);
+				game.Run("send Store/_filterButtons0 OnClick", "wait 1.5");
+				Assert.Equal(0f, store._scrollBar.scrollValue);
 
 				game.Run("send Store BeginStep1");
 				UIStoreItem.PreSendBuyRequest_tutorial("potion_hp_50", null);

@@ -67,7 +67,7 @@ namespace Game.Tests
 			using (var game = new TestGame())
 			{
 				string shown = game.Run("wait 0.2", "send TownHome/Button(Survival)/_survivalModeLockIcon OnClick", "wait 0.1", "show");
-				Assert.Contains("box MessageBox", shown);
+				Assert.Contains("MessageBox/Text: IDS_ENDLESS_MODE_UNLOCK_DESC", shown);
 				Assert.False(UIManager.Instance.IsUIOpened("UISurvivalMode"));
 			}
 		}
