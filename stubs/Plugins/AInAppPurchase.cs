@@ -1,6 +1,6 @@
 // Stand-in for the maker's in-app purchase plugin (Zenmetor.Plugins.AInAppPurchase, the store's
 // billing): there is no store here, so every purchase ends unpaid and grants nothing; the answer comes
-// on the next frame, to the request's callback and to PurchaseFinished. Only a test's own call
+// on the next frame, to the request's callback. Only a test's own call
 // (CompleteNextPurchaseForTest, internal: out of the host's reach) makes the next request for a
 // product end paid; the server stand-in's verify grants only such a paid order, once.
 using System;
@@ -45,9 +45,6 @@ namespace Zenmetor.Plugins.AInAppPurchase
 		// Paid orders not yet verified: order id -> product id.
 		private static readonly Dictionary<string, string> _paidOrders = new Dictionary<string, string>();
 
-		/// <summary>Raised for every request that ends, paid or not, after its callback.</summary>
-		public static event Action<PurchaseResult> PurchaseFinished;
-
 		public static void RequestPurchase(string productId, ItemType itemType, Action<PurchaseResult> callback)
 		{
 			PurchaseResult result;
@@ -65,7 +62,7 @@ namespace Zenmetor.Plugins.AInAppPurchase
 				result = new PurchaseResult(productId, itemType, false, null, "billing unavailable: no store on this machine");
 			}
 			Analytics.Record("AInAppPurchase", "RequestPurchase " + productId + (result.paid ? " paid " + result.orderId : " unpaid"));
-			PluginRunner.Post(() => Finish(result, callback));
+			PluginRunner.Post(() => { if (callback != null) callback(result); });
 		}
 
 		/// <summary>Test hook: the next request for this product ends paid (each call marks one request).</summary>
@@ -83,13 +80,6 @@ namespace Zenmetor.Plugins.AInAppPurchase
 			if (orderId == null || !_paidOrders.TryGetValue(orderId, out paidFor) || paidFor != productId) return false;
 			_paidOrders.Remove(orderId);
 			return true;
-		}
-
-		private static void Finish(PurchaseResult result, Action<PurchaseResult> callback)
-		{
-			if (callback != null) callback(result);
-			Action<PurchaseResult> handler = PurchaseFinished;
-			if (handler != null) handler(result);
 		}
 	}
 }
