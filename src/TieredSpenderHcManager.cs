@@ -250,7 +250,7 @@ public class TieredSpenderHcManager : MonoBehaviour
             return;
 
         _lastSyncRealTime = Time.realtimeSinceStartup;
-        _curCampaignId = (string)ht["campaign_id"].ToString();
+        _curCampaignId = ht["campaign_id"] != null ? ht["campaign_id"].ToString() : null;
         // With no campaign id, the fields below keep their previous values.
         if(string.IsNullOrEmpty(_curCampaignId)) {
             _isActive = false;

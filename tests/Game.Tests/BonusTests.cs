@@ -174,8 +174,8 @@ namespace Game.Tests
 				Assert.Contains(Row(2) + "/_nextIcon (blank)", shown);
 				Assert.Matches("\"prop_id\": ?\"money\"", GameServer.GetMail(Me, 0, 20, false, null)[0].body);
 
-				// The campaign is over: the HUD runs out and its button says so.
-				GameServer.RegisterOp("campaign", "state", request => new Hashtable { { "op_type", "state" }, { "campaign_id", "" } });
+				// The campaign is over, and the server names none: the HUD runs out and its button says so.
+				GameServer.RegisterOp("campaign", "state", request => new Hashtable { { "op_type", "state" } });
 				shown = game.Run("send TierSpenderHc/Back OnClick", "wait 0.1", "show");
 				Assert.Contains("TownHome/TierSpenderHcHud/_countDownLabel: 0d0h0m", shown);
 				shown = game.Run("send TownHome/_tierSpenderHcBtnObj OnClick", "show");
