@@ -720,7 +720,7 @@ public class AccountProfile
     /// <summary>
     /// Returns true when no time is stored for the current role. Otherwise limitTime counts seconds
     /// from server time to the stored moment, and a moment already past gives a negative value.
-    /// With a config value of 2 the threshold is 120, so 300 seconds left gives true and 60 gives
+    /// With a config value of 2 the threshold is 7200, so 9000 seconds left gives true and 300 gives
     /// false.
     /// </summary>
     public bool checkGachaDiscount( bool isBuy1)
@@ -736,7 +736,7 @@ public class AccountProfile
         {
             TimeSpan diffTime = TimeUtils.ConvertFromStringWithSplit(timeStr, " -:") - GluonManager.Instance.serverTime;
             int limitTime = (int)diffTime.TotalSeconds;
-            if (limitTime > ((int)DataManager.Instance.CurGlobalConfig.getConfig("gacha_discount_cooldown_hour")*60))
+            if (limitTime > ((int)DataManager.Instance.CurGlobalConfig.getConfig("gacha_discount_cooldown_hour")*3600))
             {
                 showIsBuy = true;
             }

@@ -117,6 +117,8 @@ public class UIFirstPayRewardItem : MonoBehaviour
 
         // Every branch reads item fields, so "money" and "hard_currency" also need item data.
         ItemData item = DataManager.Instance.GetItemData(itemId);
+        _itemIcon.gameObject.SetActive(true);
+        _valueLabel.gameObject.SetActive(true);
 
         if (tokenFound || item._type == ItemType.Drill || item._type == ItemType.Rune)
         {

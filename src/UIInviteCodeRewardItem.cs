@@ -63,6 +63,7 @@ public class UIInviteCodeRewardItem : MonoBehaviour
 
 		_icon_current.gameObject.SetActive(false);
 		_icon_complete.gameObject.SetActive(false);
+		_lbl_count.gameObject.SetActive(true);
 
 		                
 		_lbl_desc.text = Localization.instance.Get(rewardInfo.Desc);
@@ -105,8 +106,6 @@ public class UIInviteCodeRewardItem : MonoBehaviour
 			}
 			else
 			{
-				// Hiding the count label is never undone by this method, so a row reused for a
-				// count above 1 keeps its label hidden.
 				_lbl_count.gameObject.SetActive(false);
 			}
 			// _rareLevel indexes _colorSprites directly and must be within that array.

@@ -73,7 +73,7 @@ public class UISoulStore : MonoBehaviour
 		this._defaultPanelPos = this._panel.transform.localPosition;
 	}
 
-	private void OnDestory()
+	private void OnDestroy()
 	{
 		this.ClearStoreItem();
 	}

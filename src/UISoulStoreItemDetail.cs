@@ -150,7 +150,10 @@ public class UISoulStoreItemDetail : MonoBehaviour
 		if (!itemInventory.IsEquipment())
 		{
 			this._description.text = Localization.instance.Get(itemData._descriptionIds);
-			this._description_rune.text = Localization.instance.Get(itemData._descriptionIds);
+			if (this._description_rune != null)
+			{
+				this._description_rune.text = Localization.instance.Get(itemData._descriptionIds);
+			}
 			this._typeIcon.gameObject.SetActive(false);
 			this._progressBar.gameObject.SetActive(false);
 			this._scoreIcon.gameObject.SetActive(false);

@@ -136,7 +136,7 @@ public class UIStore : MonoBehaviour
     /// width minus 160, less soft-clip edges on both sides. The scrollable extent is the row count
     /// minus the number of cells that fit on screen. For example, 40 rows with 10 visible cells and
     /// a category starting at row 15 gives 15/30 = 0.5. The target is clamped to 1, because rows
-    /// near the end cannot scroll to the left edge.
+    /// near the end cannot scroll to the left edge, and to 0 when all rows fit on screen.
     /// </summary>
     public void OnFilter(StoreItemType storeType)
     {
@@ -152,6 +152,11 @@ public class UIStore : MonoBehaviour
         if (this._scrollTarget > 1f)
         {
             this._scrollTarget = 1f;
+        }
+        else if (!(this._scrollTarget > 0f))
+        {
+            // Fewer rows than fit on screen leave nothing to scroll (a negative or NaN target).
+            this._scrollTarget = 0f;
         }
         this._scrollTimer = 0f;
         this._scrollFlag = true;

@@ -240,7 +240,7 @@ public class UIStoreGold : MonoBehaviour
     {
         // Grid
         int width = UIUtils.GetScreenWidth();
-        int panelWidth = (int)_panel.clipRange.w;
+        int panelWidth = (int)_panel.clipRange.z;
         Vector4 clip = _panel.clipRange;
         clip.x = 0;
         _panel.clipRange = clip;
@@ -294,12 +294,12 @@ public class UIStoreGold : MonoBehaviour
         {
             return;
         }
-        // Existing children are destroyed before the token items are built; _iapStoreItems is not
-        // cleared here, so HC items stay in it.
+        // Existing children are destroyed before the token items are built.
         foreach (Transform child in _uiGrid.gameObject.transform)
         {
             Destroy(child.gameObject);
         }
+        _iapStoreItems.Clear();
         StartCoroutine(InitStoreItems(_storeDataTokenList));
         selectPage(1);
     }

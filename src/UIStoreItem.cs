@@ -239,6 +239,10 @@ public class UIStoreItem : MonoBehaviour
                 StartCoroutine(CountDownTimeLimitDiscount());
             }                    
         }
+        else
+        {
+            _inDiscountTimeLimit = false;
+        }
     }
 
     public void SetTimelimitInfo()
@@ -1246,11 +1250,9 @@ public class UIStoreItem : MonoBehaviour
             return;
         }
 
-        // StopCoroutine by string name only stops coroutines started by name, and this one is
-        // started from an IEnumerator. So a second call can leave an earlier setup still running
-        // alongside the new one.
+        // Started by name, so that a second call stops an earlier setup still running.
         StopCoroutine("SetupFirstPayEvtUI");
-        StartCoroutine(SetupFirstPayEvtUI(rd));
+        StartCoroutine("SetupFirstPayEvtUI", rd);
     }
 
     private IEnumerator SetupFirstPayEvtUI(FirstPayEventManager.RewardData rd)

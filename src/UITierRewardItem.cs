@@ -52,6 +52,8 @@ public class UITierRewardItem : MonoBehaviour
         ItemData item = DataManager.Instance.GetItemData(tr._rewardItemId);
         // The item data is looked up before the id checks, so money and hard_currency also need an
         // entry.
+        _itemIcon.gameObject.SetActive(true);
+        _valueLabel.gameObject.SetActive(true);
         if (_isToken || item._type == ItemType.Drill || item._type == ItemType.Rune)
         {
             //Drills/Rune

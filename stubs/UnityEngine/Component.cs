@@ -155,8 +155,18 @@ namespace UnityEngine
 			return c;
 		}
 
-		// Only stops coroutines started by name, as the engine does; no script here starts one so.
-		public void StopCoroutine(string methodName) { }
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			Coroutine c = StartCoroutine((IEnumerator)FindMethod(GetType(), methodName, true).Invoke(this, new[] { value }));
+			c.name = methodName;
+			return c;
+		}
+
+		// Only stops coroutines started by name, as the engine does.
+		public void StopCoroutine(string methodName)
+		{
+			foreach (Coroutine c in _coroutines) if (c.name == methodName) c.done = true;
+		}
 
 		public void StopAllCoroutines()
 		{
@@ -189,6 +199,7 @@ namespace UnityEngine
 		private float _wakeTime = -1f;
 		private Coroutine _waitFor;
 		internal bool done;
+		internal string name;
 
 		internal Coroutine(IEnumerator routine) { _stack.Push(routine); }
 
