@@ -194,7 +194,7 @@ public class CgsTest : MonoBehaviour
 			xmlEnemy.SetAttribute("iceResist", iceResist.ToString());
 			xmlEnemy.SetAttribute("fireDamage", fireDamage.ToString());
 			xmlEnemy.SetAttribute("fireResist", fireResist.ToString());
-			xmlEnemy.SetAttribute("thunderInitializeInitializeDamage", thunderDamage.ToString());
+			xmlEnemy.SetAttribute("thunderDamage", thunderDamage.ToString());
 			xmlEnemy.SetAttribute("thunderResist", thunderResist.ToString());
 			xmlEnemy.SetAttribute("poisonDamage", poisonDamage.ToString());
 			xmlEnemy.SetAttribute("poisonResist", poisonResist.ToString());
@@ -415,7 +415,7 @@ public class CgsTest : MonoBehaviour
 	{
 		// Sends every message in the list, then checks _stop once per round. A stop click
 		// therefore takes effect only after the current round has been sent.
-		for (int i = 0; i < number; i++)
+		for (int i = 0; i < count; i++)
 		{
 			foreach (string command in list)
 			{
@@ -689,6 +689,7 @@ public class CgsTest : MonoBehaviour
 		_waveList.Clear();
 		_timeOutResponseCount = 0;
 		_successResponseCount = 0;
+		_failResponseCount = 0;
 		_waveCount = int.Parse(_waveCountString);
 		_startTime = Time.time;
 
@@ -776,17 +777,23 @@ public class CgsTest : MonoBehaviour
 
 				CheckBatchEnd();
 			}
+			else
+			{
+				_failResponseCount++;
+
+				CheckBatchEnd();
+			}
 		}
 	}
 
 	/// <summary>
 	/// The counters are cumulative across the whole run and _batchEnd is an absolute wave count, so
-	/// the two can be compared directly. Only successes and timeouts move the total. With 250 waves
+	/// the two can be compared directly. Successes, timeouts and other errors move the total. With 250 waves
 	/// in batches of 100, the batch ends fall at totals of 100, 200 and 250.
 	/// </summary>
 	void CheckBatchEnd()
 	{
-		if (_successResponseCount + _timeOutResponseCount == _batchEnd)
+		if (_successResponseCount + _timeOutResponseCount + _failResponseCount == _batchEnd)
 		{
 			_batchEnded = true;
 			

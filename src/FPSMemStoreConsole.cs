@@ -17,7 +17,7 @@ public class FPSMemStoreConsole : FPSMemStoreAbstract {
 		{
 			str += pair.Key + ": " + pair.Value.ToString() + ", ";
 		}
-		// Cuts the trailing ", " left by the loop; one line per record.
-		Debug.Log (str.Substring(0, str.Length-2));
+		// Cuts the trailing ", " left by the loop, if any; one line per record.
+		Debug.Log (str.Length > 0 ? str.Substring(0, str.Length-2) : str);
 	}
 }

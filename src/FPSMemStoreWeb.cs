@@ -20,9 +20,10 @@ public class FPSMemStoreWeb : FPSMemStoreAbstract {
 	{
 		var wc = CreateWebClient();
 		var postParams = CreateParams(record);
-		// Each record goes out on its own client without waiting for the reply; the new GUID only
-		// tags the async call. WebStoreAddress must be an absolute URI or the Uri constructor
-		// throws.
+		// Each record goes out on its own client without waiting for the reply, and the client is
+		// released once the upload completes; the new GUID only tags the async call.
+		// WebStoreAddress must be an absolute URI or the Uri constructor throws.
+		wc.UploadValuesCompleted += (sender, e) => wc.Dispose();
 		wc.UploadValuesAsync(new Uri(WebStoreAddress), "POST", postParams, Guid.NewGuid().ToString());
 
 	}

@@ -77,6 +77,8 @@ namespace Game.Tests
 					GameServer.RegisterOp("tower", "tower_wave_test", r => { throw new CgsError(301); });
 					string shown = game.Run("wait 2", "send GUI \"Start test\"", "wait 1", "show");
 					Assert.Contains("error_code", shown);
+					// Refused waves end their batch too, and the test can be started again.
+					Assert.Contains("[Start test]", shown);
 				}
 			}
 			finally
