@@ -480,9 +480,9 @@ public class RaidBossEventManager : MonoBehaviour
             }
 
             FakeLeaderBoardInfo();
-            if (this.eventOnEventInfoUpdated != null)
+            if (this.eventOnLeaderBoardUpdated != null)
             {
-                this.eventOnEventInfoUpdated();
+                this.eventOnLeaderBoardUpdated();
             }
         }
     }

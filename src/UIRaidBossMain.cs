@@ -136,7 +136,12 @@ public class UIRaidBossMain : MonoBehaviour
         }
 
         // Boss info is only requested by the Enter button, so its arrival means this screen hands
-        // over to the boss picker.
+        // over to the boss picker, leaving the back-key stack as it found it.
+        if (BackKeyManager.Instance)
+        {
+            BackKeyManager.Instance.Pop();
+            _initializedButNotPopped = false;
+        }
         UIManager.Instance.CloseUI("UIRaidBossMain");
         UIManager.Instance.OpenUI("UISelectBoss");
     }
@@ -174,7 +179,7 @@ public class UIRaidBossMain : MonoBehaviour
         }
 
         // The flag keeps repeated initializes, such as after each event info update, from pushing
-        // this screen onto the back-key stack more than once; only OnBtnClickedBack clears it.
+        // this screen onto the back-key stack more than once; the handlers that close it clear it.
         if (BackKeyManager.Instance && !_initializedButNotPopped)
         {
             BackKeyManager.Instance.Push(this, gameObject, OnBtnClickedBack, MethodBase.GetCurrentMethod().Name, new StackFrame(0, true).GetFileLineNumber());
@@ -307,7 +312,12 @@ public class UIRaidBossMain : MonoBehaviour
     void OnBtnClickedStore()
     {
         // The open source is set before opening so the store knows it was reached from the raid
-        // screen.
+        // screen; this screen's back-key entry goes before the store pushes its own.
+        if (BackKeyManager.Instance)
+        {
+            BackKeyManager.Instance.Pop();
+            _initializedButNotPopped = false;
+        }
         UISoulStore._openSource = UISoulStore.OpenSourceType.OpenSourceRaidBoss;
         UIManager.Instance.OpenUI("SoulStore");
         UIManager.Instance.CloseUI("UIRaidBossMain");

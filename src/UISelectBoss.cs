@@ -48,6 +48,7 @@ public class UISelectBoss : MonoBehaviour
     }
 
     private bool needRefreshData = false;
+    private bool _initializedButNotPopped;
     private RaidBossEventManager RaidBossMgr
     {
         get
@@ -202,11 +203,12 @@ public class UISelectBoss : MonoBehaviour
         SetData();
         RefreshUI();
 
-        if (BackKeyManager.Instance)
+        if (BackKeyManager.Instance && !_initializedButNotPopped)
         {
-            // Unlike the lobby there is no guard flag, so each boss info update pushes this screen
-            // onto the back-key stack again.
+            // As on the lobby, the flag keeps each boss info update from pushing this screen onto
+            // the back-key stack again.
             BackKeyManager.Instance.Push(this, gameObject, OnBtnClickedBack, MethodBase.GetCurrentMethod().Name, new StackFrame(0, true).GetFileLineNumber());
+            _initializedButNotPopped = true;
         }
     }
 
@@ -326,6 +328,7 @@ public class UISelectBoss : MonoBehaviour
         if (BackKeyManager.Instance)
         {
             BackKeyManager.Instance.Pop();
+            _initializedButNotPopped = false;
         }
 
         // When a break ended while on this screen, the lobby is reached through the

@@ -48,6 +48,8 @@ namespace Game.Tests
 				game.Run("send UIRaidBossMain/panel_rules/checkBoxRemind OnClick", "send UIRaidBossMain/panel_rules/OK OnClick", "send UIRaidBossMain/node_commonui/btn_back OnClick", "wait 0.1");
 				GameServer.SetLeaderboardEntry(Event.lbName, GameServer.CreatePlayer("Ann"), 500, "Ann");
 				GameServer.SetLeaderboardEntry(Event.lbName, GameServer.CreatePlayer("Ben"), 200, "Ben");
+				// The board's rows tell the board's listeners, not the event's: the town stays.
+				Assert.Contains("screen TownHome", game.Run("send RaidBossEventManager RequestLeaderBoardInfo 1 10", "wait 0.1", "show"));
 				shown = game.Run("send TownHome/_raidBossBtnObj OnClick", "wait 0.2", "show");
 				Assert.DoesNotContain("panel_rules", shown);
 				Assert.Contains(Row(1) + "lbl_name: Ann", shown);
@@ -150,6 +152,37 @@ namespace Game.Tests
 				Picker(game);
 				game.Run("send " + Boss + "boss_dragon OnClick", "wait 0.2");
 				Assert.NotNull(game.Find("Battle"));
+			}
+		}
+
+		// The device's back key: the newest layer's handler, as BackKeyManager runs it on Escape.
+		private static void BackKey(TestGame game)
+		{
+			BackKeyManager.Instance.Top()._onBack();
+			game.Run("wait 0.2");
+		}
+
+		[Fact]
+		public void TheBackKeyLeadsFromThePickerThroughTheLobbyToTheTownAndTheStoreHoldsItsOwnLayerOnly()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.1");
+				int town = BackKeyManager.Instance.Depth;
+				game.Run("send RaidBossEventManager RequestEventInfo", "wait 0.2");
+				// The wait for the next fight ends while the picker shows, and the bosses come again.
+				Record.cooldownUntil = DateTime.UtcNow.AddSeconds(1);
+				Assert.Contains("UISelectBoss/node_fightCD", Picker(game));
+				System.Threading.Thread.Sleep(1100);
+				Assert.Contains("UISelectBoss/node_fightNoCD", game.Run("wait 0.2", "show"));
+				BackKey(game);
+				Assert.True(UIManager.Instance.IsUIOpened("UIRaidBossMain"));
+				BackKey(game);
+				Assert.True(UIManager.Instance.IsUIOpened("TownHome"));
+				Assert.Equal(town, BackKeyManager.Instance.Depth);
+
+				game.Run("send RaidBossEventManager RequestEventInfo", "wait 0.2", "send UIRaidBossMain/btn_store OnClick", "wait 0.3");
+				Assert.Equal(town + 1, BackKeyManager.Instance.Depth);
 			}
 		}
 
