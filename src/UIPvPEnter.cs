@@ -140,14 +140,17 @@ public class UIPvPEnter : UIPvpCGS
             OnClose();
         }
 
-        // The banner button is disabled during loading and nothing here enables it again, except
-        // Awake.
+        // The banner button is disabled during loading and enabled again once it is over.
         if (LoadingManager.Instance.IsLoading)
         {
             if (_tournamentBannerButton != null)
             {
                 (_tournamentBannerButton.GetComponent<UIButtonMessage>() as Behaviour).enabled = false;
             }
+        }
+        else if (_tournamentBannerButton != null)
+        {
+            (_tournamentBannerButton.GetComponent<UIButtonMessage>() as Behaviour).enabled = true;
         }
     }
 

@@ -386,6 +386,7 @@ public class UIPvpCGS : MonoBehaviour
 			    UIMessageBoxManager.Instance.ShowCGSErrorMessageBox(errorCode);
 			}
 			
+			MatchState = MatchStates.Adle;
 			_buttonEnabled = true;
 		}
 	}
@@ -459,6 +460,9 @@ public class UIPvpCGS : MonoBehaviour
 			{
             	ConnectManager.Instance.SendACK(SendCheckBaseInfo, true, errorCode, msg.response.errorType.ToString(), msg.response.description);
 			    UIMessageBoxManager.Instance.ShowCGSErrorMessageBox(errorCode);
+				// The refusal ends the search: its box closes and the match button comes back.
+				MatchState = MatchStates.Adle;
+				CloseFindingMatchBox();
 			}
 		}
     }

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Linq;
 using Xunit;
 using zenmetor.Telbeto;
+using zenmetor.Telbeto.Ops;
 using zenmetor.Telbeto.Server;
 
 namespace Game.Tests
@@ -153,6 +154,28 @@ namespace Game.Tests
 
 				shown = game.Run("send TownHome/Button(PvP)/_pvpModeLockIcon OnClick", "wait 0.1", "show");
 				Assert.Equal("IDS_PVP_NO_TOURNAMENT", Label(shown, "UIMessageBoxManager/MessageBox/Text"));
+			}
+		}
+
+		[Fact]
+		public void WhenTheServerRefusesTheLobbysDataOrItsCheckTheMatchButtonComesBack()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.1");
+				// The server's season is over before the game knows it.
+				GameServer.RegisterOp("pvp", "get_pvp_data", r => { throw new CgsError(PvpOps.ERROR_NO_TOURNAMENT); });
+				Assert.Equal("IDS_CGS_ERROR_401", Label(game.Run("open UIPvPEnter", "wait 0.3", "show"), "UIMessageBoxManager/MessageBox/Text"));
+				game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
+				Assert.True(game.Find(Lobby + "_matchButton").GetComponent<UIImageButton>().isEnabled);
+
+				// The check of level and gear breaks down on the server: the search's box goes with it.
+				GameServer.RegisterOp("player", "base_info", r => { throw new CgsError(GameServer.ERROR_OP_FAILED); });
+				string shown = game.Run("send UIPvPEnter/_matchButton OnClick", "wait 0.1", "show");
+				Assert.Equal("IDS_CGS_ERROR_3", Label(shown, "UIMessageBoxManager/MessageBox/Text"));
+				Assert.DoesNotContain("IDS_PVP_FINDING_MATCH", shown);
+				game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "wait 0.1");
+				Assert.True(game.Find(Lobby + "_matchButton").GetComponent<UIImageButton>().isEnabled);
 			}
 		}
 
