@@ -50,6 +50,9 @@ public class UIPVPPromptAnimation : MonoBehaviour
         // Grades index _icons directly, so _icons needs an entry for every grade passed in.
         _oldIcon.mainTexture = _icons[oldLv];
         _newIcon.mainTexture = _icons[newLv];
+        // A prompt played before may have ended a grade change, which hid the old icon and grade.
+        _oldIcon.gameObject.SetActive(true);
+        _oldGrade.gameObject.SetActive(true);
         _newIcon.gameObject.SetActive(false);
         if (!string.IsNullOrEmpty(_starSfx))
         {

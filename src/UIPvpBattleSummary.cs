@@ -228,14 +228,14 @@ public class UIPvPBattleSummary : UIPvpCGS
 	
 	private void OnBack()
 	{
-        // The level is only exited once buttons are enabled, but the back-key entry is popped
-        // either way.
+        // The level is only exited once buttons are enabled, and only then is the back-key entry
+        // popped.
         if (_buttonEnabled)
 		{
 			DoClose();
         }
 
-        if (BackKeyManager.Instance)
+        if (_buttonEnabled && BackKeyManager.Instance)
         {
             BackKeyManager.Instance.Pop();
         }
@@ -303,16 +303,14 @@ public class UIPvPBattleSummary : UIPvpCGS
             }
             else
             {
-                // Players beyond the number of opponent card slots are not shown. Because this is
-                // a break, later players are also not checked for a win.
-                if (otherPlayerIndex >= _otherPlayerCards.Length)
+                // Players beyond the number of opponent card slots are not shown, but are still
+                // checked for a win.
+                if (otherPlayerIndex < _otherPlayerCards.Length)
                 {
-                    break;
+					_otherPlayerCards[otherPlayerIndex].Setup(curPlayerInfo._class, curPlayerInfo.Nickname, playerSummaryData, MultiplayerDataManager.Instance.PlayerIndicatorColors[i]);
+					_otherPlayerCards[otherPlayerIndex].SetMatchPlayerIndex(this, i);
+					otherPlayerIndex++;
                 }
-
-				_otherPlayerCards[otherPlayerIndex].Setup(curPlayerInfo._class, curPlayerInfo.Nickname, playerSummaryData, MultiplayerDataManager.Instance.PlayerIndicatorColors[i]);
-				_otherPlayerCards[otherPlayerIndex].SetMatchPlayerIndex(this, i);
-				otherPlayerIndex++;
             }
 
 			// A draw holds only when no player's result is "win". The last winner found is the one
