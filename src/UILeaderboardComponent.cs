@@ -444,13 +444,14 @@ public class UILeaderboardComponent : MonoBehaviour
 		if (_startIndex > 1 && scrollBar.scrollValue < 0.00001f)
 		{	
 				// Dragging back near the top while earlier ranks exist loads the previous page.
-				// Dragging is paused, and the load is only started when no request is pending.
+				// The load is only started when no request is pending, and dragging is paused while
+				// it runs: its Stop-mode load enables the panel again.
 				if (_rankList.transform.localPosition.y < panelHeight/4)
 				{	
-						draggablePanel.enabled = false;
-						_rankList.GetComponent<SpringPanel>().enabled = false;
 						if (!IsShowing)
 						{
+							draggablePanel.enabled = false;
+							_rankList.GetComponent<SpringPanel>().enabled = false;
 							_targetIndex = _startIndex;
 							ShowUp(ScrollRollType.Stop);
 						}
