@@ -171,9 +171,9 @@ namespace Game.Tests
 				int town = BackKeyManager.Instance.Depth;
 				game.Run("send RaidBossEventManager RequestEventInfo", "wait 0.2");
 				// The wait for the next fight ends while the picker shows, and the bosses come again.
-				Record.cooldownUntil = DateTime.UtcNow.AddSeconds(1);
+				Record.cooldownUntil = DateTime.UtcNow.AddSeconds(2);
 				Assert.Contains("UISelectBoss/node_fightCD", Picker(game));
-				System.Threading.Thread.Sleep(1100);
+				System.Threading.Thread.Sleep(2100);
 				Assert.Contains("UISelectBoss/node_fightNoCD", game.Run("wait 0.2", "show"));
 				BackKey(game);
 				Assert.True(UIManager.Instance.IsUIOpened("UIRaidBossMain"));
