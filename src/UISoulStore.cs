@@ -152,6 +152,11 @@ public class UISoulStore : MonoBehaviour
 		SoulStoreManager.Instance._onBuySuccess -= new SoulStoreManager.FUNCTION_VOID(this.OnBuyStoreItemSuccess);
 		this.RaidBossMgr.DeregisterEvent(RAIDBOSS_EVENTTYPE.BREAKTIMELEFT_UPDATED, new Action(this.OnUpdateBreakTimeLeft));
 		this.RaidBossMgr.DeregisterEvent(RAIDBOSS_EVENTTYPE.BREAK_END, new Action(this.OnBreakEnd));
+		// The store's own back-key entry goes before the screen it returns to pushes its own.
+		if (BackKeyManager.Instance)
+		{
+			BackKeyManager.Instance.Pop();
+		}
 		// Where the store returns to depends on the static _openSource, which callers set before
 		// opening the store.
 		if (UISoulStore._openSource == UISoulStore.OpenSourceType.OpenSourceRaidBoss)
@@ -166,10 +171,6 @@ public class UISoulStore : MonoBehaviour
 			{
 				this.RefreshEvolutionMaterials();
 			}
-		}
-		if (BackKeyManager.Instance)
-		{
-			BackKeyManager.Instance.Pop();
 		}
 	}
 

@@ -163,7 +163,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheBackKeyLeadsFromThePickerThroughTheLobbyToTheTownAndTheStoreHoldsItsOwnLayerOnly()
+		public void TheBackKeyLeadsFromThePickerAndTheStoreThroughTheLobbyToTheTown()
 		{
 			using (var game = new TestGame())
 			{
@@ -183,6 +183,11 @@ namespace Game.Tests
 
 				game.Run("send RaidBossEventManager RequestEventInfo", "wait 0.2", "send UIRaidBossMain/btn_store OnClick", "wait 0.3");
 				Assert.Equal(town + 1, BackKeyManager.Instance.Depth);
+				BackKey(game);
+				Assert.True(UIManager.Instance.IsUIOpened("UIRaidBossMain"));
+				BackKey(game);
+				Assert.True(UIManager.Instance.IsUIOpened("TownHome"));
+				Assert.Equal(town, BackKeyManager.Instance.Depth);
 			}
 		}
 
