@@ -275,7 +275,7 @@ public class AndroidPluginsManager : MonoBehaviour
 	{
 		int Sum = e.Sum;
 
-		AAdsAmount = 50;
+		AAdsAmount = 0;
 
 		foreach(VideoAdsReward reward in e.Rewards) 
 		{
@@ -336,6 +336,8 @@ public class AndroidPluginsManager : MonoBehaviour
 	{
 		if ( AAdsAmount <= 0 || string.IsNullOrEmpty(AAdsName) )
 		{
+			// Nothing to claim: the request ends here, and its waiting box closes.
+			ConnectManager.Instance.SendACK(ServerClaimBonus);
 			return ;
 		}
 
@@ -352,8 +354,6 @@ public class AndroidPluginsManager : MonoBehaviour
 		Debug.Log("payload = " + message);
 	
 		Utils.CustomGameServerMessage(message, GameManager.Instance.CGSID, OnClaimBonus);
-
-		AAdsAmount = 0;
 	}
 
 	/// <summary>
@@ -378,6 +378,7 @@ public class AndroidPluginsManager : MonoBehaviour
 				showTapjoyPopUp(AAdsAmount);
 				AAds.Tapjoy.ClearPoints();
 			}
+			AAdsAmount = 0;
 		}
 		else
 		{
@@ -397,6 +398,7 @@ public class AndroidPluginsManager : MonoBehaviour
 				{
 					ConnectManager.Instance.SendACK (ServerClaimBonus, true, error);
 					UIMessageBoxManager.Instance.ShowCGSErrorMessageBox(error);
+					AAdsAmount = 0;
 				}
 			}
 		}
@@ -499,7 +501,7 @@ public class AndroidPluginsManager : MonoBehaviour
 			return;
 		}
 
-		AAdsAmount = 50;
+		AAdsAmount = 0;
 
 		foreach(IReward reward in e.Rewards)
 		{

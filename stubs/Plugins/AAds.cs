@@ -90,6 +90,12 @@ namespace Zenmetor.Plugins.AAds
 		{
 			Analytics.Record("VideoAds", "Init (no video ads on this machine)");
 		}
+
+		/// <summary>Test hook: the networks award these rewards, as when the player has watched their ads.</summary>
+		public static void AwardForTest(params VideoAdsReward[] rewards)
+		{
+			if (VideoAdsAwarded != null) VideoAdsAwarded(null, new VideoAdsAwardEventArgs(rewards));
+		}
 	}
 
 	/// <summary>The gifting network's rewards.</summary>

@@ -158,13 +158,23 @@ namespace Game.Tests
 				string me = Gluon.Instance.playerInfo.playerId;
 				Assert.Equal(55, GameServer.GetCurrency(me, "hc"));
 				Assert.Equal(55, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
+				Assert.Contains("MessageBox/Text: You got 50 gems!", game.Run("show"));
+
+				// A video ad's award claims what the networks awarded, no more.
+				game.Run("send UIMessageBoxManager/MessageBox/OK OnClick");
+				Zenmetor.Plugins.AAds.VideoAds.AwardForTest(new Zenmetor.Plugins.AAds.VideoAdsReward("adcolony", "hc", 3), new Zenmetor.Plugins.AAds.VideoAdsReward("flurry", "hc", 2));
+				game.Run("wait 0.1");
+				Assert.Equal(60, GameServer.GetCurrency(me, "hc"));
+				// An award of nothing claims nothing and leaves no waiting box.
+				Zenmetor.Plugins.AAds.VideoAds.AwardForTest();
+				game.Run("wait 0.1");
 				Assert.Empty(UIMessageBoxManager.Instance.OpenedBoxes);
 
 				GameServer.RegisterOp("tapjoy", "claim_tapjoy", r => { throw new CgsError(105); });
 				string shown = game.Run("send AndroidPluginsManager onTapjoyPointsReceived 3", "wait 0.1", "show");
 				Assert.Contains("box MessageBox", shown);
 				Assert.Contains("IDS_CGS_ERROR_105", shown);
-				Assert.Equal(55, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
+				Assert.Equal(60, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
 			}
 		}
 	}
