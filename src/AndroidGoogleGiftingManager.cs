@@ -146,19 +146,19 @@ public class AndroidGoogleGiftingManager : MonoBehaviour
 		if( _dailyQuota >= DAILY_QUOTA_MAX )
 		{
 			// At or over the daily limit, every accepted request is consumed without granting
-			// anything. The number of gifts lost this way is counted only when Kontagent is
-			// initialized, so the excess message appears only then.
+			// anything, and the gifts lost this way are counted for the excess message.
 			if (acceptedGR != null)
 			{
 				for( int i=0; i<acceptedGR.Count; ++i )
 				{
 					acceptedGR[i].AcceptRequest();
+					if( acceptedGR[i].Type == RequestType.GIFT_REQUEST )
+						++badGifts;
 					
 					if(Kontagent.Initialized)
 					{
 						if( acceptedGR[i].Type == RequestType.GIFT_REQUEST )
 						{
-							++badGifts;
 							Kontagent.LogEvent("Reject",new KontagentEvent().St1("GoogleGifting").St2("ExcessRequest").St3("Gift"));
 						}
 						else
@@ -266,7 +266,7 @@ public class AndroidGoogleGiftingManager : MonoBehaviour
 		int playerLevel = PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.CurrentLevel;
 		PLevelData playerlevelData = DataManager.Instance.GetCurrentClassLevelData(playerLevel);
 		
-		if(numHP > 0 && numHP >= _numItemsToGift)
+		if(_numItemsToGift > 0)
 		{
 			ItemData potion_hp = DataManager.Instance.GetItemData("potion_hp");
 		    EquipAttList attLists = EquipAttList.CreateInstance<EquipAttList>();
@@ -277,8 +277,7 @@ public class AndroidGoogleGiftingManager : MonoBehaviour
 		// update the potion qtys
 		PlayerInfoManager.Singleton.CheatSaveGameData();
 		
-		// The request is consumed and the quota raised after the save, whether or not items were
-		// added above.
+		// The request is consumed and the quota raised after the save.
 		_pendingAcceptedGR.AcceptRequest();
 		
 		// Kontagent
@@ -326,7 +325,7 @@ public class AndroidGoogleGiftingManager : MonoBehaviour
 		int playerLevel = PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.CurrentLevel;
 		PLevelData playerlevelData = DataManager.Instance.GetCurrentClassLevelData(playerLevel);
 		
-		if(numMP > 0 && numMP >= _numItemsToGift)
+		if(_numItemsToGift > 0)
 		{
 			ItemData potion_mp = DataManager.Instance.GetItemData("potion_mp");
 			EquipAttList attLists = EquipAttList.CreateInstance<EquipAttList>();

@@ -31,7 +31,7 @@ namespace Game.Tests
 
 				// The badge counts what the last refresh (one a second) found.
 				Assert.Contains("=> 2", game.Run("send AndroidGoogleGiftingManager NumNotifications"));
-				PlayGamesManager.ReceiveRequestForTest(RequestType.GIFT_REQUEST, "cy-play", "Cy", "HEALTH_POTION");
+				GameRequest potion = PlayGamesManager.ReceiveRequestForTest(RequestType.GIFT_REQUEST, "cy-play", "Cy", "HEALTH_POTION");
 				Assert.Contains("=> 2", game.Run("send AndroidGoogleGiftingManager NumNotifications"));
 				Assert.Contains("=> 3", game.Run("wait 1.1", "send AndroidGoogleGiftingManager NumNotifications"));
 
@@ -49,6 +49,17 @@ namespace Game.Tests
 				shown = game.Run("send UIGoogleGifting/Inbox OnClick", "show");
 				Assert.Contains("UIGoogleGifting/_inboxLabel: Cy sent you a gift: HEALTH_POTION\nBob wishes for HEALTH_POTION\n", shown);
 				Assert.Empty(PlayGamesManager.GetAcceptedRequests());
+
+				// A potion gift claimed by a player who has none of that potion.
+				PlayerInventory inventory = PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile._playerInventory;
+				PlayGamesManager.AcceptInInboxForTest(potion);
+				PlayGamesManager.AcceptInInboxForTest(PlayGamesManager.ReceiveRequestForTest(RequestType.GIFT_REQUEST, "dee-play", "Dee", "ENERGY_POTION"));
+				string claim = "send AndroidGoogleGiftingManager OnApplicationPause false|send UIMessageBoxManager/MessageBox/Yes OnClick|send UIMessageBoxManager/MessageBox/OK OnClick";
+				game.Run(claim.Split('|'));
+				Assert.Equal(1, inventory.GetItemCount("potion_hp"));
+				game.Run(claim.Split('|'));
+				Assert.Equal(1, inventory.GetItemCount("potion_mp"));
+				Assert.Equal(3, PlayerPrefs.GetInt(AndroidGoogleGiftingManager.DailyQuotaConsumed));
 			}
 		}
 
