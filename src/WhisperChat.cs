@@ -115,19 +115,20 @@ public class WhisperChat : IChatChannel
     }
 
     /// <summary>
-    /// Sends to whichever peer is current at call time; the response also files the message under
-    /// the peer current when it arrives.
+    /// Sends to whichever peer is current at call time; the response files the message under that
+    /// same peer.
     /// </summary>
     public override void SendMessage(string message)
     {
-        string toPlayerId = ChatManager.Instance.CurrentPeerInfo.playerId;
-        Gluon.Instance.SendPrivateMessage(toPlayerId, message, OnSendPrivateMessageResponse);
+        PlayerInfo peerInfo = ChatManager.Instance.CurrentPeerInfo;
+        string toPlayerId = peerInfo.playerId;
+        Gluon.Instance.SendPrivateMessage(toPlayerId, message, delegate(SendPrivateMessageMessage response) { OnSendPrivateMessageResponse(response, peerInfo); });
     }
 
     /// <summary>
     /// A failed send adds nothing, so the local history holds only messages the server accepted.
     /// </summary>
-    private void OnSendPrivateMessageResponse(SendPrivateMessageMessage sendPrivateMessageMessage)
+    private void OnSendPrivateMessageResponse(SendPrivateMessageMessage sendPrivateMessageMessage, PlayerInfo peerInfo)
     {
         if (sendPrivateMessageMessage.response.status != GluonResponseStatus.SUCCESS)
         {
@@ -143,10 +144,8 @@ public class WhisperChat : IChatChannel
 
         if (notification.message != null)
         {
-            // Filed under the current peer on arrival; if the user switched peers in between, it
-            // lands in the wrong conversation.
-            AddMessage(notification, ChatManager.Instance.CurrentPeerInfo);
-            SetNewMessageFlag(ChatManager.Instance.CurrentPeerInfo, true);
+            AddMessage(notification, peerInfo);
+            SetNewMessageFlag(peerInfo, true);
         }
     }
 

@@ -111,6 +111,14 @@ namespace Game.Tests
 				GameServer.SendPrivateMessage(peer, Gluon.Instance.playerInfo.playerId, "unheard");
 				game.Run("wait 0.1");
 				Assert.Equal(2, whisper.GetMessages().Count);
+
+				// The player turns to another peer before the server answers: the whisper stays with its peer.
+				ChatManager.Instance.SendWhisper("bye");
+				ChatManager.Instance.SetCurrentPeer(GameServer.CreatePlayer("Other"));
+				game.Run("wait 0.1");
+				Assert.Null(whisper.GetMessages());
+				game.Run("send ChatManager SetCurrentPeer " + peer);
+				Assert.Equal("bye", whisper.GetLatestMessage().message);
 			}
 		}
 	}
