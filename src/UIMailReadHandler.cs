@@ -144,10 +144,14 @@ public class UIMailReadHandler : MonoBehaviour, CGSCallback
 	
 	void setupGift(MailBody mb)
 	{
-		// Reset the invite tracking state, since this component is reused for the next mail.
+		// Reset the invite tracking state and the rewards, since this component is reused for the
+		// next mail.
 		giftType = GIFTTYPE.NONE;
 		inviteCount = 0;
 		inviteLv = 0;
+		_items = null;
+		_totalSc = 0;
+		_totalHc = 0;
         _titleIcon.spriteName = "mail_gift";
         object obj = mb.getValue("attachments");
         // With no attachments entry, the attachment panel and claim or delete buttons keep the
@@ -273,7 +277,8 @@ public class UIMailReadHandler : MonoBehaviour, CGSCallback
 	}
 	
 	/// <summary>
-	/// Both buttons are disabled until the server replies; OnCGSError re-enables them.
+	/// Both buttons are disabled until the server replies; OnCGSError and OnCGSLogicError re-enable
+	/// them.
 	/// </summary>
 	void OnClickAcceptGuild()
 	{
@@ -336,6 +341,8 @@ public class UIMailReadHandler : MonoBehaviour, CGSCallback
     public void OnCGSLogicError(string opType, int errorCode)
     {
         UIMessageBoxManager.Instance.ShowCGSErrorMessageBox(errorCode.ToString(), null);
+        _guildYes.isEnabled = true;
+        _guildNo.isEnabled = true;
     }
     #endregion
 

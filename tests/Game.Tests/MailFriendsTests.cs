@@ -83,7 +83,18 @@ namespace Game.Tests
 				string ann = GameServer.CreatePlayer("Ann");
 				GameServer.CreateGroup("Knights", "clan", ann);
 				GameServer.SendGuildInvite(ann, Me, "Knights");
-				string shown = game.Run("send TownHome/_offsetTransform/Button(Mail) OnClick", "wait 0.1", "send Mailbox/_grid/Mail00 OnClick", "show");
+				// An invite from a guild that is gone: the server refuses, and the invite can still be declined.
+				string cal = GameServer.CreatePlayer("Cal");
+				GameServer.CreateGroup("Dragons", "clan", cal);
+				GameServer.SendGuildInvite(cal, Me, "Dragons");
+				GameServer.DeleteGroup("Dragons");
+				string shown = game.Run("send TownHome/_offsetTransform/Button(Mail) OnClick", "wait 0.1", "send Mailbox/_grid/Mail00 OnClick",
+					"send ReadMail_Friend/_guildButtons/_guildYes OnClick", "wait 0.2", "show");
+				Assert.Contains("IDS_CGS_ERROR_502", shown);
+				game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "send ReadMail_Friend/_guildButtons/_guildNo OnClick", "wait 0.2");
+				Assert.Single(GluonManager.Instance.Mailbox.mailList);
+
+				shown = game.Run("send Mailbox/_grid/Mail00 OnClick", "show");
 				Assert.Contains("ReadMail_Friend/_content: You are invited to join Knights.", shown);
 				game.Run("send ReadMail_Friend/_guildButtons/_guildYes OnClick", "wait 0.2", "send UIMessageBoxManager/MessageBox/OK OnClick");
 				Assert.Equal("Knights", GameServer.GroupOf(Me, "clan"));
