@@ -161,9 +161,8 @@ public class UIGuildTotalPanel : MonoBehaviour,CGSCallback
 	
 	private void setupManager()
 	{
-		// Always reset to checked when shown, not read from the stored allow_application
-		// attribute, so a later toggle may send a value the server already has.
-		_allowApplication.isChecked = true;
+		// Shows the stored allow_application attribute.
+		_allowApplication.isChecked = (int)GuildManager.Instance.getAttribute("allow_application") == 1;
 
 		// With _clientCheck on, the owner cannot leave while other members remain. A guild of one
 		// can be left.

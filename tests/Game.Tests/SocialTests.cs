@@ -191,6 +191,11 @@ namespace Game.Tests
 
 				game.Run("send " + Manager + "_allowApplication OnClick", "wait 0.1");
 				Assert.Equal(0, Convert.ToInt32(GameServer.GetGroup("Knights").attributes["allow_application"]));
+				// Shown again, the box keeps the guild's setting, and a tap turns it back on.
+				game.Run("send Guild/Back OnClick", "wait 0.1", "send TownHome/_offsetTransform/Button(Guild) OnClick", "wait 0.2");
+				Assert.False(game.Find(Manager + "_allowApplication").GetComponent<UICheckbox>().isChecked);
+				game.Run("send " + Manager + "_allowApplication OnClick", "wait 0.1");
+				Assert.Equal(1, Convert.ToInt32(GameServer.GetGroup("Knights").attributes["allow_application"]));
 
 				shown = game.Run("send " + Manager + "_inviteButton OnClick", "send UIMessageBoxManager/InputBox OnInput Cal",
 					"send UIMessageBoxManager/InputBox/OK OnClick", "wait 0.1", "show");
