@@ -308,13 +308,12 @@ public class FriendManager
    }
    
    /// <summary>
-   /// The nickname is put into the JSON with no escaping, so a quote or backslash in it breaks the
-   /// message.
+   /// The nickname goes into the JSON as an encoded string, so a quote or backslash in it stays text.
    /// </summary>
    private void SendFriendRequestOp()
    {
-        string messageData = "{\"messageType\":\"friend\", \"op_type\": \"SendFriendRequest\", \"nickname\": " + "\"" + 
-			_friendNicknameBySendFriendRequest + "\"" + ", \"app_id\": " + "\"" + AppID + "\"}";
+        string messageData = "{\"messageType\":\"friend\", \"op_type\": \"SendFriendRequest\", \"nickname\": " + 
+			EW3Json.jsonEncode(_friendNicknameBySendFriendRequest) + ", \"app_id\": " + "\"" + AppID + "\"}";
         
         Utils.CustomGameServerMessage(messageData, GameManager.Instance.CGSID, OnAddFriendResponse);
    }
@@ -551,7 +550,7 @@ public class FriendManager
         
         private void SendUseInviteCodeOp( string inviteCode )
         {
-            string messageData = "{\"messageType\":\"invite\", \"op_type\": \"enter_invite_code\", \"code\": " + "\"" + inviteCode + "\"" +
+            string messageData = "{\"messageType\":\"invite\", \"op_type\": \"enter_invite_code\", \"code\": " + EW3Json.jsonEncode(inviteCode) +
 			", \"app_id\": " + "\"" + AppID + "\"}";
             Utils.CustomGameServerMessage(messageData, GameManager.Instance.CGSID, OnUseInviteCodeResponse);
         }
@@ -565,9 +564,8 @@ public class FriendManager
                 if(flagNode != null)
                 {
                     bool flag = (int.Parse(flagNode.ToString()) == 1) ? true : false;
-                    // Both branches use the same keys, so success and failure show the same text.
-                    string title = flag ? Localization.instance.Get("IDS_CONGRATULATION") : Localization.instance.Get("IDS_CONGRATULATION");
-                    string content = flag ? Localization.instance.Get("IDS_ENTER_CODE_SUCCEED") : Localization.instance.Get("IDS_ENTER_CODE_SUCCEED");
+                    string title = flag ? Localization.instance.Get("IDS_CONGRATULATION") : Localization.instance.Get("IDS_MESSAGE_TITLE_GLOBAL");
+                    string content = flag ? Localization.instance.Get("IDS_ENTER_CODE_SUCCEED") : Localization.instance.Get("IDS_ENTER_CODE_FAILED");
                     UIMessageBoxManager.Instance.ShowMessageBox(content, title, MB_TYPE.MB_OK);
                 }
 

@@ -145,6 +145,11 @@ namespace Game.Tests
 				Assert.Contains("IDS_CGS_ERROR_211", shown);
 				shown = game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "send SocialFriend EnterInviteCode " + annCode, "wait 0.1", "show");
 				Assert.Contains("IDS_ENTER_CODE_SUCCEED", shown);
+
+				// The server answers that the code was not taken.
+				GameServer.RegisterOp("invite", "enter_invite_code", r => new System.Collections.Hashtable { { "success", 0 }, { "pid", ann } });
+				shown = game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "send SocialFriend EnterInviteCode " + annCode, "wait 0.1", "show");
+				Assert.Contains("Title: IDS_MESSAGE_TITLE_GLOBAL\n  UIMessageBoxManager/MessageBox/Text: IDS_ENTER_CODE_FAILED", shown);
 			}
 		}
 	}
