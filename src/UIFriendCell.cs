@@ -91,6 +91,7 @@ public class UIFriendCell : MonoBehaviour
 		}
 		
 		_friend._ewPlayerInfo._class = originClass;
+		_friend._ewPlayerInfo.UpdateCurrentClassData();
 	}
 
 	public string Nickname 

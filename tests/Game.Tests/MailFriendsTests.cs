@@ -122,6 +122,7 @@ namespace Game.Tests
 				Assert.Contains("SocialFriend/_grid/Ann/labelNickname: Ann", shown);
 				Assert.Contains("SocialFriend/_grid/Ann/labelGuildName: <Knights>", shown);
 				Assert.Contains("friendCellInfos2/labelLevel: 12", shown);
+				Assert.Equal(12, GluonManager.Instance.Friends.GetFriend(ann)._ewPlayerInfo.CurrentLevel);
 
 				shown = game.Run("send SocialFriend AddFriend Ben", "wait 0.1", "show");
 				Assert.Contains("Friend request sent to Ben.", shown);
