@@ -115,6 +115,7 @@ public class UIGuildMemberPopup : MonoBehaviour,CGSCallback
     	// Must use the same test as setup so the button shown matches the action taken; the
     	// leadership case asks for confirmation first.
     	if(GuildManager.Instance.OwnerMember == GuildManager.Instance.SelfMember 
+    	&& GuildManager.Instance.SelfMember != _memberItem._member
     	&& (int)_memberItem._member._attrs["role"] >= GuildManager.RANKS[2])
     	{
     		string message = string.Format(Localization.instance.Get("IDS_GUILD_PROMOTION_TO_LEADER"),_memberItem._member._name);

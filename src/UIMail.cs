@@ -134,10 +134,11 @@ using System.Collections.Generic;
 					}
 					else
 					{
-						// Hidden mails are removed from both counts, whether or not they were
-						// read, so unreadMailCount can drop below zero.
+						// Hidden mails are removed from the total, and from the unread count
+						// when unread.
 						totalMailCount--;
-						unreadMailCount--;
+						if (!body.isRead)
+							unreadMailCount--;
 					}
                 }
                 Changed = true;
@@ -256,7 +257,7 @@ using System.Collections.Generic;
         
         private void OnDeleteMailResponse(zenmetor.Telbeto.DeleteMailMessage deleteMailMessage)
         {
-            if (deleteMailMessage.response.status == zenmetor.Telbeto.DeleteMailStatus.OK)
+            if (deleteMailMessage.succeeded && deleteMailMessage.response.status == zenmetor.Telbeto.DeleteMailStatus.OK)
             {
                 DeleteMessageWithId(deleteMailMessage.response.id);
             }
@@ -266,12 +267,14 @@ using System.Collections.Generic;
 		public void DeleteMessageWithId(string id)
 		{
 			_changed = true;
-			// Only the first match from the end is removed, and totalMailCount drops only when a
-			// mail was found. unreadMailCount is left as is even for an unread mail.
+			// Only the first match from the end is removed, and the counts drop only when a mail
+			// was found; unreadMailCount only for an unread mail.
 			for (int i = mailList.Count - 1; i >= 0; i--)
 			{
 				if (mailList[i].id == id)
 				{
+					if (!mailList[i].isRead)
+						unreadMailCount--;
 					mailList.RemoveAt(i);
 					totalMailCount--;
 					return;
