@@ -310,7 +310,7 @@ public class CharacterSelector : MonoBehaviour
         {
             stage_3_axis.RotateAround(stage_3_axis.position, Vector3.up, 120);
         }
-        else if (_selectedRoleID > 0 )
+        else if (_selectedRoleID < 1 )
         {
             stage_3_axis.RotateAround(stage_3_axis.position, Vector3.up, -120);
         }
@@ -625,6 +625,7 @@ public class CharacterSelector : MonoBehaviour
                 {
                     EW3DownloadManager.Instance.AddNewDownload(worldBundle);
                     worldBundleDownloaded = false;
+                    break;
                 }
             }
 

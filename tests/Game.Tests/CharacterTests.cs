@@ -23,9 +23,13 @@ namespace Game.Tests
 				Assert.Contains("CharacterSelector/stage_3/stage3RoleLevel: IDS_TEXT_NO_CHARACTER", shown);
 				Assert.Contains("CharacterSelector/_hcCount: 5", shown);
 				Assert.Equal(5, GameServer.GetCurrency(Me, "hc"));
+				// The warrior's dummy faces the camera where the stage rests; the monk's a turn on.
+				Transform stage = game.Find("CharacterSelector").GetComponent<CharacterSelector>().stage_3_axis;
+				Assert.Equal(0, Mathf.RoundToInt(stage.localEulerAngles.y) % 360);
 
 				shown = game.Run("send CharacterSelector/stage_3/Next OnClick", "wait 1", "show");
 				Assert.Contains("CharacterSelector/stage_3/stage3RoleIntro: IDS_CLASS_INTRODUCTION_MONK", shown);
+				Assert.Equal(240, Mathf.RoundToInt(stage.localEulerAngles.y) % 360);
 				game.Run("send CharacterSelector/stage_3/buttonStart3 OnClick", "wait 2");
 				Assert.Equal("village", LevelManager.Singleton.GetCurrentLevelData()._level);
 				Assert.Null(game.Find("CharacterSelector"));
