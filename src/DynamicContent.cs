@@ -117,13 +117,17 @@ public class DynamicContent : MonoBehaviour {
 			yield return null;
 		}
 
-		// On success one entry is appended per bundle in the index; both callbacks get the index
-		// file name without extension, e.g. "content" for "a/b/content.idx".
+		// On success one entry is appended per bundle in the index not listed yet; both callbacks
+		// get the index file name without extension, e.g. "content" for "a/b/content.idx".
 		if(indexInfo.state == Zenmetor.AssetBundles.IndexInfo.State.Succeeded)
 		{
 			_indexInfo = indexInfo;
 			foreach(var abv in indexInfo.assetBundleVersion)
 			{
+				if(GetAssetBundleByName(abv.name) != null)
+				{
+					continue;
+				}
 				var abd = new AssetBundleDownload();
 				abd.info = default(AssetBundleInfo);
 				abd.info.assetBundleName = abv.name;

@@ -130,7 +130,9 @@ namespace Game.Tests
 		{
 			using (var game = new TestGame())
 			{
-				string log = game.Run("send DynamicContent CheckIndex content null null", "wait 0.5", "send DynamicContent GetAssetBundlesByRegex world_.*");
+				string log = game.Run("send DynamicContent CheckIndex content null null", "wait 0.5", "send DynamicContent CheckIndex content null null", "wait 0.5",
+					"send DynamicContent GetAssetBundlesByRegex world_.*");
+				Assert.Single(DynamicContent.GetAssetBundlesByRegex("world_survival"));
 				Assert.Contains("assetBundleName=world_survival", log);
 				Assert.DoesNotContain("ui_extras", log);
 				game.Run("send DynamicContent CheckAndDownloadAssetBundle no_such_bundle null null", "send DynamicContent DownloadOutDatedAssetBundles null null", "wait 0.1");
