@@ -185,6 +185,7 @@ public class UIEnterLevel : MonoBehaviour
         // _showTutorial is static, so it is cleared here to keep it from carrying over to the next
         // instance.
         _showTutorial = false;
+        PlayerInfoManager.Singleton.AccountProfile._OnHardCurrencyChanged -= OnHardCurrencyChanged;
     }
 
     public void LoadTextureIcon(GameObject sellObj, string path)
@@ -299,8 +300,9 @@ public class UIEnterLevel : MonoBehaviour
             _energyNeeded.text = "X" + label;
             GetEnergyCounter(info.energyType[_selectedDifficultyLevel]);
             // The start button is enabled only when the current counter already holds at least the
-            // cost. Update re-evaluates this every frame as energy regenerates.
-            _startButtonWithEnergy.GetComponent<UIImageButton>().isEnabled = _energyCounterInfo.energy_value >= label;
+            // cost; with no counter for the type there is none. Update re-evaluates this every frame
+            // as energy regenerates.
+            _startButtonWithEnergy.GetComponent<UIImageButton>().isEnabled = _energyCounterInfo != null && _energyCounterInfo.energy_value >= label;
         }
 
         // This closes the waiting box opened in OnInitialize. Re-entry from SetDifficultyLevel
@@ -771,9 +773,8 @@ public class UIEnterLevel : MonoBehaviour
             var text = Localization.instance.Get(tip);
             _hcNotEnough = UIMessageBoxManager.Instance.ShowMessageBox(text, string.Empty, MB_TYPE.MB_OKCANCEL, OnMessageboxCallback);
             
-            // Only the hard-currency message is pushed on the back-key stack, so the soft-currency
-            // box gets no back-key entry.
-            if (BackKeyManager.Instance && tip == "IDS_HC_NOT_ENOUGH")
+            // The message is pushed on the back-key stack, which the box's callback pops.
+            if (BackKeyManager.Instance)
                 BackKeyManager.Instance.Push(this, _hcNotEnough, OnCloseHCNotEnough, System.Reflection.MethodBase.GetCurrentMethod().Name, new System.Diagnostics.StackFrame(0, true).GetFileLineNumber());
         }        
     }
@@ -809,6 +810,10 @@ public class UIEnterLevel : MonoBehaviour
 
     void OnMessageboxCallback(ID_BUTTON buttonId)
     {
+        // The box's entry is popped before the shop opens and pushes its own.
+        if (BackKeyManager.Instance)
+            BackKeyManager.Instance.Pop();
+
         if (buttonId == ID_BUTTON.ID_OK)
         {
             // Failing to buy the HP potion opens the shop in whichever currency that potion uses.
@@ -819,8 +824,6 @@ public class UIEnterLevel : MonoBehaviour
                 UIMessageBoxManager.Instance.ShowShortcutIAP(null, isHc);
 
                 KontagentManager.Instance.TrackEnterIAP(isHc, false);
-                // This branch returns before the pop below, so the pushed back-key entry is not
-                // removed here.
                 return;
             }
             else
@@ -839,9 +842,6 @@ public class UIEnterLevel : MonoBehaviour
             if (cost._hardCurrency > 0)
                 PluginManager.Instance.ShowPlayHaven_InsufficientHC();
         }
-
-        if (BackKeyManager.Instance)
-            BackKeyManager.Instance.Pop();
     }
 
     public void BeginStep1()

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -96,8 +97,9 @@ namespace Game.Tests
 				string shown = game.Run("send EnterLevel/_startButtonWithEnergy OnClick", "wait 0.2", "show");
 				Assert.Contains("EnterLevel/lockHint/Text: IDS_LEVEL_LOCKED", shown);
 				Assert.Null(game.Find("Battle"));
-				game.Run("send EnterLevel/_backButton OnClick");
+				game.Run("send EnterLevel/_backButton OnClick", "wait 0.1");
 				Assert.Equal("WorldMapHome", UIManager.Instance.CurrentUI);
+				Assert.Null(PlayerInfoManager.Singleton.AccountProfile._OnHardCurrencyChanged);
 				shown = game.Run("send " + Levels + "level_1_3/Loot OnClick", "show");
 				Assert.Contains("LevelLootPreview/LootList/grid/loot_item_money/_lbl_count: x120", shown);
 				Assert.Contains("LevelLootPreview/LootList/grid/loot_item_item_sword_01/_bg_itemRarity (sprite bg_green)", shown);
@@ -205,6 +207,28 @@ namespace Game.Tests
 				game.Run("send EnterLevel/_startButtonWithEnergy OnClick", "wait 0.2");
 				Assert.Equal("EnterLevel", UIManager.Instance.CurrentUI);
 				Assert.Equal(3, GameServer.GetPlayer(Me).energy["normal"]);
+
+				// A level costing an energy that the player has no counter of can't start either.
+				GameServer.RegisterOp("energy", "level_info", r => new Hashtable { { "level", new Hashtable {
+					{ "energy_type", new ArrayList { "event", "event", "event" } }, { "energy_cost", new ArrayList { 1, 1, 1 } } } } });
+				shown = game.Run("send EnterLevel/_backButton OnClick", "wait 0.1", "open EnterLevel", "wait 0.2", "send EnterLevel/_startButtonWithEnergy OnClick", "wait 0.2", "show");
+				Assert.DoesNotContain("box MessageBox", shown);
+				Assert.Equal("EnterLevel", UIManager.Instance.CurrentUI);
+			}
+		}
+
+		[Fact]
+		public void APotionThePlayerCantAffordLeavesTheLevelScreenOnTheBackKey()
+		{
+			using (var game = new TestGame())
+			{
+				OpenLevel(game, "level_1_3");
+				GameObject screen = game.Find("EnterLevel");
+				// The HP potion costs more coins than a new player has; the box's Cancel leaves the screen as it was.
+				string shown = game.Run("send EnterLevel/_btn_lootPreview OnClick", "send EnterLevel/_btn_lootPreview OnClick", "send EnterLevel/_nodeShop/_sellButton4 OnClick", "show");
+				Assert.Contains("MessageBox/Text: IDS_SC_NOT_ENOUGH", shown);
+				game.Run("send UIMessageBoxManager/MessageBox/Cancel OnClick");
+				Assert.Same(screen, BackKeyManager.Instance.Top()?._go);
 			}
 		}
 	}
