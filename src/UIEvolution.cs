@@ -564,10 +564,10 @@ public class UIEvolution : MonoBehaviour
             yield return null;
         }
 
-        // On failure the controls hidden above are shown again and no animation plays.
-        // _blockBackKey stays true here, so the back key stays ignored after a failed request.
+        // On failure the controls hidden above and the back key work again and no animation plays.
         if (GameManager.Instance.CGSStatus == EnumCGSStatus.result_error)
         {
+            _blockBackKey = false;
             KontagentManager.Instance.TrackUpdateItem("EVOLUTION_EVOLUTION_FAILED", _currentInventoryItem.ObservedItem._evolutionLevel, _currentInventoryItem.ObservedItem.ItemData._kontagentId, _currentInventoryItem.ObservedItem._evolutionLevel);
             buttonEvolve.SetActive(true);
             buttonBack.gameObject.SetActive(true);
@@ -770,13 +770,6 @@ public class UIEvolution : MonoBehaviour
 
     private void ShowBuyMaterialWindow(int matIndex)
     {
-        // The back-key entry is pushed before the inventory check. If the check returns early,
-        // this entry stays on the stack with no buy panel open.
-        if (BackKeyManager.Instance)
-        {
-            BackKeyManager.Instance.Push(this, gameObject, OnButtonCancelBuyMissingMaterialClick, System.Reflection.MethodBase.GetCurrentMethod().Name, new System.Diagnostics.StackFrame(0, true).GetFileLineNumber());
-        }
-        
         if (CheckIfInventoryFull())
         {
             return;
@@ -859,6 +852,11 @@ public class UIEvolution : MonoBehaviour
                 lblSIngleDiscount.text = string.Format(Localization.instance.Get("IDS_GACHA_PROMOTION_DISCOUNT"), discountEvo.RemainTimeStr, Mathf.RoundToInt(discountEvo.discount * 100f) + "%");
 		    }
 		    
+            // The back-key entry is pushed only when the buy panel opens.
+            if (BackKeyManager.Instance)
+            {
+                BackKeyManager.Instance.Push(this, gameObject, OnButtonCancelBuyMissingMaterialClick, System.Reflection.MethodBase.GetCurrentMethod().Name, new System.Diagnostics.StackFrame(0, true).GetFileLineNumber());
+            }
 		    buyMaterialPanel.SetActive(true);
             bgBlack.SetActive(true);
 
@@ -871,7 +869,9 @@ public class UIEvolution : MonoBehaviour
 
     private void OnButtonCancelBuyMissingMaterialClick()
     {
-        if (BackKeyManager.Instance)
+        // Pops the buy panel's own entry only: a purchase's click has popped it already, and Buy
+        // All opens no panel.
+        if (BackKeyManager.Instance && BackKeyManager.Instance.Top()._onBack == (BackKeyManager.BackDelegate)OnButtonCancelBuyMissingMaterialClick)
         {
             BackKeyManager.Instance.Pop();
         }

@@ -106,6 +106,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MissingEvolutionMaterialsBoughtOneOrAllLeaveTheScreensBackKey()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.2");
+				game.Give("hc", 100);
+				game.Run("send TownHome/_offsetTransform/Button(Inventory) OnClick", "wait 0.3", "send Inventory/_grid/Item0000 OnClick", "send Inventory/_evolutionButton OnClick", "wait 0.3");
+				int depth = BackKeyManager.Instance.Depth;
+				game.Run("send Inventory/Evolution/matAddButtons2 OnClick", "send Inventory/Evolution/buyMaterialPanel/Buy OnClick", "wait 1");
+				Assert.Equal(1, Inventory.GetItemCount("mat_evo_03"));
+				Assert.Equal(depth, BackKeyManager.Instance.Depth);
+				game.Run("send Inventory/Evolution/discountBtnBuyAll/buttonBuyAll OnClick", "send UIMessageBoxManager/MessageBox/Yes OnClick", "wait 1");
+				Assert.Equal(2, Inventory.GetItemCount("mat_evo_01"));
+				Assert.Equal(depth, BackKeyManager.Instance.Depth);
+			}
+		}
+
+		[Fact]
 		public void AFailedRuneCombinesOfferingOpensTheGachasRuneTab()
 		{
 			using (var game = new TestGame())
