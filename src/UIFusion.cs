@@ -876,6 +876,9 @@ public class UIFusion : MonoBehaviour
 			}
 			else
 			{
+				// The refused request is over: the fusion button and the back key work again.
+				this._isFusing = false;
+				this._blockBackKey = false;
 				ConnectManager.Instance.SendACK(new ConnectManager.sourceAPIDelegate(this.DoSendFusionRequest), true, cGSErrorCode, cgsmm.response.errorType.ToString(), cgsmm.response.description);
 				UIMessageBoxManager.Instance.ShowCGSErrorMessageBox(cGSErrorCode, null);
 				GluonManager.Instance.DownloadInventoryAttributes();

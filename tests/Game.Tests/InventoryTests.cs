@@ -106,6 +106,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFusionTheServerRefusesCanBeTriedAgain()
+		{
+			using (var game = new TestGame())
+			{
+				game.Run("wait 0.2");
+				game.ClaimGift("money", 5000, "item_armor_01", 1);
+				game.Run("send TownHome/_offsetTransform/Button(Inventory) OnClick", "wait 0.3", "send Inventory/_grid/Item0000 OnClick", "send Inventory/_fusionButton OnClick", "wait 0.3",
+					"send Inventory/Fusion/_addButtons0 OnClick", "send Inventory/_grid/Item0001 OnClick", "send Inventory/_selectOkButton OnClick");
+				// The coins were spent on another device: the server refuses.
+				string me = Gluon.Instance.playerInfo.playerId;
+				int sc = GameServer.GetCurrency(me, "sc");
+				GameServer.AddCurrency(me, "sc", -sc);
+				Assert.Contains("IDS_CGS_ERROR_148", game.Run("send Inventory/Fusion/_fusionButton OnClick", "wait 0.5", "show"));
+				GameServer.AddCurrency(me, "sc", sc);
+				game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "send Inventory/Fusion/_fusionButton OnClick", "wait 5");
+				Assert.Equal(0, Inventory.GetItemCount("item_armor_01"));
+			}
+		}
+
+		[Fact]
 		public void MissingEvolutionMaterialsBoughtOneOrAllLeaveTheScreensBackKey()
 		{
 			using (var game = new TestGame())
