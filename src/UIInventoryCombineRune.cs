@@ -439,12 +439,16 @@ public class UIInventoryCombineRune : MonoBehaviour
 		{
 			string CGS_errorCode = Utils.GetCGSErrorCode(cgsmm.response.payload);
 			// With no CGS error code the ACK is sent as not handled under code "99999". With a
-			// code it is acknowledged, an error box is shown and the inventory attributes are
-			// downloaded again.
+			// code it is acknowledged, the effect stops, both buttons work again, an error box is
+			// shown and the inventory attributes are downloaded again.
 			if(string.IsNullOrEmpty(CGS_errorCode)){
 				ConnectManager.Instance.SendACK(new ConnectManager.sourceAPIDelegate(DoSendUpgradeRuneRequest), false, "99999", cgsmm.response.errorType.ToString(), cgsmm.response.description);
 			}
 			else {
+				_isUpgrading = false;
+				StopAnimation(false);
+				_hcButton.isEnabled = true;
+				_scButton.isEnabled = true;
 				ConnectManager.Instance.SendACK(new ConnectManager.sourceAPIDelegate(DoSendUpgradeRuneRequest), true, CGS_errorCode, cgsmm.response.errorType.ToString(), cgsmm.response.description);
 				UIMessageBoxManager.Instance.ShowCGSErrorMessageBox(CGS_errorCode, null);
 				GluonManager.Instance.DownloadInventoryAttributes();

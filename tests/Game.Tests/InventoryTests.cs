@@ -106,12 +106,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AFusionTheServerRefusesCanBeTriedAgain()
+		public void AFusionOrRuneCombineTheServerRefusesCanBeTriedAgain()
 		{
 			using (var game = new TestGame())
 			{
 				game.Run("wait 0.2");
-				game.ClaimGift("money", 5000, "item_armor_01", 1);
+				game.ClaimGift("money", 5000, "item_armor_01", 1, "item_rune_attack_01", 3);
 				game.Run("send TownHome/_offsetTransform/Button(Inventory) OnClick", "wait 0.3", "send Inventory/_grid/Item0000 OnClick", "send Inventory/_fusionButton OnClick", "wait 0.3",
 					"send Inventory/Fusion/_addButtons0 OnClick", "send Inventory/_grid/Item0001 OnClick", "send Inventory/_selectOkButton OnClick");
 				// The coins were spent on another device: the server refuses.
@@ -122,6 +122,14 @@ namespace Game.Tests
 				GameServer.AddCurrency(me, "sc", sc);
 				game.Run("send UIMessageBoxManager/MessageBox/OK OnClick", "send Inventory/Fusion/_fusionButton OnClick", "wait 5");
 				Assert.Equal(0, Inventory.GetItemCount("item_armor_01"));
+
+				sc = GameServer.GetCurrency(me, "sc");
+				GameServer.AddCurrency(me, "sc", -sc);
+				game.Run("send Inventory/Fusion/_inventoryButton OnClick", "wait 0.3", "send Inventory/_grid/Item0001 OnClick", "send Inventory/_combineRuneButton OnClick", "wait 0.3",
+					"send Inventory/CombineRune/_combineRunePanel/_scButton OnClick", "wait 2", "send UIMessageBoxManager/MessageBox/OK OnClick");
+				Assert.False(game.Find("Inventory/CombineRune/_combineRunePanel/_combineEffect").activeSelf);
+				GameServer.AddCurrency(me, "sc", sc);
+				Assert.Contains("_combineRuneFailedPanel/_failedTips", game.Run("send Inventory/CombineRune/_combineRunePanel/_scButton OnClick", "wait 5", "show"));
 			}
 		}
 
