@@ -134,6 +134,7 @@ public class UILevelLootItem : MonoBehaviour
             _bg_itemRarity.color = UIGlobalSettings.Instance.GetColorByEnum(itemData._rareLevel);
             _bg_itemRarity.gameObject.SetActive(true);           
             _lbl_desc.text = Localization.instance.Get(itemData._descriptionIds);
+            _lbl_desc.gameObject.SetActive(true);
 
             UIUtils.SetBorder(_border, ItemCategory.Gear, itemData._type, UIUtils.IsPvpEquipment(itemData));
         }

@@ -51,6 +51,7 @@ namespace Game.Tests
 				Profile._difficultyLevel = 1;
 				string shown = OpenLevel(game, "level_1_3");
 				Assert.Contains(Loot + "money/_lbl_count: x120", shown);
+				Assert.Contains(Loot + "item_sword_01/_lbl_desc: IDS_ITEM_SWORD_01_DES", shown);
 				Assert.Contains("EnterLevel/_energyNeeded: X4", shown);
 				// A cell held half a second shows the item's detail; let go, it closes.
 				shown = game.Run("send " + Loot + "item_sword_01 OnItemPressed", "wait 0.6", "show");
