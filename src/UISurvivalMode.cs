@@ -374,8 +374,9 @@ public class UISurvivalMode : MonoBehaviour {
 
 	public static void EnterLevel(int index)
 	{
-		UIManager.Instance.OpenUI( "TownHome" ); 
-		UIManager.Instance.CloseUI( "UISurvivalMode" );
+		// The screen closes through its close handler, which also lets go of its back-key entry,
+		// the hc change and the map.
+		UIManager.Instance.GetUI( "UISurvivalMode" ).GetComponent<UISurvivalMode>().OnClose();
 		
 		EndlessLevel._isEndlessLevel = true;
 		RaidBossEventManager.Instance.IsRaidBoss = false;

@@ -137,6 +137,9 @@ namespace Game.Tests
 				game.Run("wait 0.1");
 				int hc = GameServer.GetCurrency(Me, "hc");
 				OpenTowerMap(game, true);
+				// The map closed as its back button closes it.
+				Assert.Equal(0, BackKeyManager.Instance.Depth);
+				Assert.Null(PlayerInfoManager.Singleton.AccountProfile._OnHardCurrencyChanged);
 				string shown = game.Run("send EndlessLevel JumpToWaveEnd", "send Battle FinishLevel true", "wait 0.1", "show");
 				Assert.Contains("boardEndlessLevel2/labelItemName: IDS_ITEM_HARD_CURRENCY x 5", shown);
 				Assert.Equal(hc + 5, PlayerInfoManager.Singleton.AccountProfile.HardCurrency);
