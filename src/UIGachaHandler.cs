@@ -327,12 +327,12 @@ public class UIGachaHandler : MonoBehaviour, CGSCallback
             }
             // Walks the loot list counting only entries the current role can receive. Equipment
             // for another class is stepped over without raising the count, so the loop stops on
-            // the (index+1)-th usable entry. No bound on lIndex is checked here.
+            // the (index+1)-th usable entry; past the list's end the walk starts over at its first.
             int size = 0;
             int lIndex = 0;
             while (size <= index)
             {
-                item = DataManager.Instance.GetItemData(group._lootList[lIndex]._itemId);
+                item = DataManager.Instance.GetItemData(group._lootList[lIndex % group._lootList.Count]._itemId);
                 if (item._type == ItemType.EQUIPMENT && item._class != PlayerInfoManager.Singleton.AccountProfile._curRole)
                     size--;
 
@@ -829,12 +829,11 @@ public class UIGachaHandler : MonoBehaviour, CGSCallback
                 item._icon.mainTexture = null;
             }
         }
-        // Fills every grid up to _ShowCountPerGrid items, indexing _datas directly. The list must
-        // hold at least grids × per-grid entries.
+        // Fills every grid up to _ShowCountPerGrid items while _datas has entries left.
         int i = 0;
         for (int row = 0; row < _uiGrids.Length; ++row)
         {            
-            for (int idx = 0; idx < _ShowCountPerGrid; ++idx)
+            for (int idx = 0; idx < _ShowCountPerGrid && i < _datas.Count; ++idx)
             {                
                 GameObject itemGo = NGUITools.AddChild(_uiGrids[row].gameObject, _gachaItemPrefab, true);
                 UIGachaItemHandle item = itemGo.GetComponent<UIGachaItemHandle>();
