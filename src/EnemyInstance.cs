@@ -23,7 +23,7 @@ public class EnemyInstance : CharacterInstance
 		_actionController.AIUse.LockByCamera = _enemySpot.needCameraLock;
 		_actionController.AIUse.HaveEnergyBar = false;
 		
-		base.Active(_enemySpot.gameObject.transform.position, 0f);
+		base.Active(_enemySpot.gameObject.transform.position, rotationY);
 		
 		_actived = true;
 	}
