@@ -327,10 +327,11 @@ public class UIGachaHandler : MonoBehaviour, CGSCallback
             }
             // Walks the loot list counting only entries the current role can receive. Equipment
             // for another class is stepped over without raising the count, so the loop stops on
-            // the (index+1)-th usable entry; past the list's end the walk starts over at its first.
+            // the (index+1)-th usable entry; past the list's end the walk starts over at its first,
+            // once it has found a usable entry.
             int size = 0;
             int lIndex = 0;
-            while (size <= index)
+            while (size <= index && (lIndex < group._lootList.Count || size > 0))
             {
                 item = DataManager.Instance.GetItemData(group._lootList[lIndex % group._lootList.Count]._itemId);
                 if (item._type == ItemType.EQUIPMENT && item._class != PlayerInfoManager.Singleton.AccountProfile._curRole)
