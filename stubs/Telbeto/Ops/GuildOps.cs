@@ -60,7 +60,7 @@ namespace zenmetor.Telbeto.Ops
 				if (group == null || group.type != GuildType) throw new CgsError(ERROR_NO_GUILD, "no guild " + guildId);
 				if (group.members.Count >= MaxSize(group)) throw new CgsError(ERROR_GUILD_FULL, "guild " + guildId + " is full");
 				GameServer.SetGroupMember(group.name, request.player.id, "member");
-				GameServer.SetAttribute(request.player.id, "guildName", group.name);
+				GameServer.SetAttribute(request.player.id, GuildNameAttribute, group.name);
 				Boards.Guild(group.name);
 			}
 			Hashtable reply = new Hashtable();
