@@ -259,7 +259,6 @@ namespace zenmetor.Telbeto.Ops
 			return (int)Math.Round(Convert.ToDouble(value));
 		}
 
-		// The data file beside the sources: the folder above Resources/, else a folder above the program.
 		// The tower named by the request's "tower_id"; CgsError when there is none of that id.
 		private static Hashtable Tower(CgsRequest request, out string towerId)
 		{
@@ -269,6 +268,7 @@ namespace zenmetor.Telbeto.Ops
 			return tower;
 		}
 
+		// The data file beside the sources: the folder above Resources/, else a folder above the program.
 		private static Hashtable Towers()
 		{
 			if (_towers != null) return _towers;
