@@ -28,8 +28,8 @@ public class CgsTest : MonoBehaviour
 
 			foreach (string key in ht.Keys)
 			{
-				Hashtable hashtable = ht[key] as Hashtable;
-				Enemy enemy = new Enemy(key, hashtable);
+				Hashtable enemyHash = ht[key] as Hashtable;
+				Enemy enemy = new Enemy(key, enemyHash);
 
 				// actualTotalScore adds score × count for each enemy, for example 3 enemies at 10
 				// points plus 2 at 25 points gives 80. It is reported next to total_score, the
@@ -168,9 +168,9 @@ public class CgsTest : MonoBehaviour
 
 			// loots
 			ArrayList loot = ht["loot"] as ArrayList;
-			foreach (object obj in loot)
+			foreach (object entry in loot)
 			{
-				Hashtable oneHash = obj as Hashtable;
+				Hashtable oneHash = entry as Hashtable;
 				Loot l = new Loot(oneHash);
 				lootList.Add(l);
 			}		
@@ -363,8 +363,8 @@ public class CgsTest : MonoBehaviour
 			// Builds a single claim message. SendCommand sends it repeatedly.
 			Hashtable hashT = new Hashtable();
 			Get_Command_Tapjoy(hashT, 1);
-			string command1 = EW3Json.jsonEncode(hashT);
-			list.Add(command1);
+			string command = EW3Json.jsonEncode(hashT);
+			list.Add(command);
 
 			StartCoroutine(SendCommand(list, number));
 		}
@@ -437,7 +437,7 @@ public class CgsTest : MonoBehaviour
 		//success;
 		if (cgsmm.succeeded)
 		{
-			Hashtable responseChashtable = (Hashtable)EW3Json.jsonDecode(cgsmm.response.payload.ToString());
+			Hashtable responseHashT = (Hashtable)EW3Json.jsonDecode(cgsmm.response.payload.ToString());
 			_successResponseCount++;
 			
 		}
