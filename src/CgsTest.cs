@@ -527,7 +527,7 @@ public class CgsTest : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Enum.Parse throws unless the server text exactly matches a zenmetor.Gluon.Endpoint name.
+	/// Enum.Parse throws unless the server text exactly matches a zenmetor.Telbeto.Endpoint name.
 	/// ProcessSettings upper-cases the field for that reason.
 	/// </summary>
 	void Initialize()
