@@ -30,8 +30,7 @@ public class FPSMemStoreWeb : FPSMemStoreAbstract {
 
 	private WebClient CreateWebClient()
 	{
-		var wc = new WebClient();
-		return wc;
+		return new WebClient();
 	}
 	
 	private NameValueCollection CreateParams(FPSMemRecord record)
