@@ -140,15 +140,15 @@ public class UIStore : MonoBehaviour
     /// </summary>
     public void OnFilter(StoreItemType storeType)
     {
-        int num = (int)storeType;
-        int num2 = this._filterPositions[num];
-        float num3 = (float)(UIUtils.GetScreenWidth() - 160);
+        int typeIndex = (int)storeType;
+        int firstRow = this._filterPositions[typeIndex];
+        float visibleWidth = (float)(UIUtils.GetScreenWidth() - 160);
         if (this._panel.clipping == UIDrawCall.Clipping.SoftClip)
         {
-            num3 -= this._panel.clipSoftness.x * 2f;
+            visibleWidth -= this._panel.clipSoftness.x * 2f;
         }
-        float num4 = (float)this._storeDataList.Count - num3 / this._uiGrid.cellWidth;
-        this._scrollTarget = (float)num2 / num4;
+        float scrollableRows = (float)this._storeDataList.Count - visibleWidth / this._uiGrid.cellWidth;
+        this._scrollTarget = (float)firstRow / scrollableRows;
         if (this._scrollTarget > 1f)
         {
             this._scrollTarget = 1f;
@@ -302,9 +302,9 @@ public class UIStore : MonoBehaviour
         PluginManager.Instance.ShowPlayHaven_CloseStore();
         // Destroy is deferred, so removing children while enumerating the transform is allowed
         // here.
-        foreach (Transform transform in this._uiGrid.gameObject.transform)
+        foreach (Transform child in this._uiGrid.gameObject.transform)
         {
-            UnityEngine.Object.Destroy(transform.gameObject);
+            UnityEngine.Object.Destroy(child.gameObject);
         }
         UIManager.Instance.CloseUI("Store");
     }
@@ -325,30 +325,30 @@ public class UIStore : MonoBehaviour
     /// </summary>
     public static string GetHpStoreId()
     {
-        DateTime pSTDateTime = TimeUtils.GetPSTDateTime();
-        StoreDataList storeDataListByCurrentLanguage = StoreDataManager.Instance.GetStoreDataListByCurrentLanguage();
-        bool flag = UIStore.IsHCPotionHp();
+        DateTime dtNow = TimeUtils.GetPSTDateTime();
+        StoreDataList storeDataList = StoreDataManager.Instance.GetStoreDataListByCurrentLanguage();
+        bool isHcPotion = UIStore.IsHCPotionHp();
         UIStore.IsCorrectPotionHp isCorrectPotionHp = new UIStore.IsCorrectPotionHp(UIStore.IsPotionHpSC);
         string result = "potion_hp_50";
-        if (flag)
+        if (isHcPotion)
         {
             isCorrectPotionHp = new UIStore.IsCorrectPotionHp(UIStore.IsPotionHpHC);
             result = "potion_hp_hc";
         }
         int currentLevel = PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.CurrentLevel;
-        foreach (StoreData current in storeDataListByCurrentLanguage._dataList)
+        foreach (StoreData storeData in storeDataList._dataList)
         {
-            bool flag2 = false;
-            bool flag3 = false;
+            bool isVisibleTimeLimit = false;
+            bool inTimeLimit = false;
             // A value of "0" in either time bound means the row has no time window.
-            if (current._visibleStartTime != "0" && current._visibleEndTime != "0")
+            if (storeData._visibleStartTime != "0" && storeData._visibleEndTime != "0")
             {
-                flag2 = true;
-                flag3 = TimeUtils.IsBetweenTime(pSTDateTime, current._visibleStartTime, current._visibleEndTime);
+                isVisibleTimeLimit = true;
+                inTimeLimit = TimeUtils.IsBetweenTime(dtNow, storeData._visibleStartTime, storeData._visibleEndTime);
             }
-            if (current._isVisibleOnStore && (flag3 || !flag2) && currentLevel >= current._visibleLevelMin && currentLevel <= current._visibleLevelMax && isCorrectPotionHp(current._id))
+            if (storeData._isVisibleOnStore && (inTimeLimit || !isVisibleTimeLimit) && currentLevel >= storeData._visibleLevelMin && currentLevel <= storeData._visibleLevelMax && isCorrectPotionHp(storeData._id))
             {
-                return current._id;
+                return storeData._id;
             }
         }
         return result;
@@ -438,10 +438,10 @@ public class UIStore : MonoBehaviour
 
     public void RefreshOwnedCount()
     {
-        UIStoreItem[] componentsInChildren = ((Component)this._uiGrid).GetComponentsInChildren<UIStoreItem>();
-        foreach (UIStoreItem uIStoreItem in componentsInChildren)
+        UIStoreItem[] storeItems = ((Component)this._uiGrid).GetComponentsInChildren<UIStoreItem>();
+        foreach (UIStoreItem storeItem in storeItems)
         {
-            uIStoreItem.SetOwnCountInfo();
+            storeItem.SetOwnCountInfo();
         }
     }
 
@@ -453,17 +453,15 @@ public class UIStore : MonoBehaviour
     /// <summary>
     /// Sorts ascending by _order; equal orders compare as 0, and List.Sort is not stable for them.
     /// </summary>
-    private int StoreDataCompare(StoreData item1, StoreData item2)
+    private int StoreDataCompare(StoreData left, StoreData right)
     {
-        int num = 0;
-        int num2 = 0;
-        num = item1._order;
-        num2 = item2._order;
-        if (num > num2)
+        int leftOrder = left._order;
+        int rightOrder = right._order;
+        if (leftOrder > rightOrder)
         {
             return 1;
         }
-        if (num == num2)
+        if (leftOrder == rightOrder)
         {
             return 0;
         }
@@ -477,28 +475,28 @@ public class UIStore : MonoBehaviour
     /// </summary>
     private void RefreshFilterPosition()
     {
-        int num = 7;
-        for (int i = 0; i < num; i++)
+        int typeCount = 7;
+        for (int i = 0; i < typeCount; i++)
         {
             this._filterPositions[i] = -1;
         }
-        int num2 = 0;
-        foreach (StoreData current in this._storeDataList)
+        int row = 0;
+        foreach (StoreData storeData in this._storeDataList)
         {
-            int num3 = (int)current._storeType;
-            if (this._filterPositions[num3] == -1)
+            int typeIndex = (int)storeData._storeType;
+            if (this._filterPositions[typeIndex] == -1)
             {
-                this._filterPositions[num3] = num2;
+                this._filterPositions[typeIndex] = row;
             }
-            num2++;
+            row++;
         }
-        for (int j = num - 1; j >= 0; j--)
+        for (int j = typeCount - 1; j >= 0; j--)
         {
             if (this._filterPositions[j] == -1)
             {
-                if (j == num - 1)
+                if (j == typeCount - 1)
                 {
-                    this._filterPositions[j] = num2;
+                    this._filterPositions[j] = row;
                 }
                 else
                 {
@@ -550,9 +548,9 @@ public class UIStore : MonoBehaviour
 
     public void RefreshIAPPrice()
     {
-        foreach (UIStoreItem current in this._iapStoreItems)
+        foreach (UIStoreItem storeItem in this._iapStoreItems)
         {
-            current.SetIAPPrice();
+            storeItem.SetIAPPrice();
         }
     }
 
@@ -562,10 +560,10 @@ public class UIStore : MonoBehaviour
     /// </summary>
     private void InitFreeGemsButtons()
     {
-        bool flag = TutorialTownManager.Instance.IfAllTutorialHaveFinish();
-        this._ad1.SetActive(flag);
-        this._ad2.SetActive(flag);
-        this._moreGame.SetActive(flag);
+        bool allTutorialsFinished = TutorialTownManager.Instance.IfAllTutorialHaveFinish();
+        this._ad1.SetActive(allTutorialsFinished);
+        this._ad2.SetActive(allTutorialsFinished);
+        this._moreGame.SetActive(allTutorialsFinished);
         if (Integrity.IsJailbroken() || EW3DownloadManager.ServerSelection == EW3DownloadManager.ServerSelectionType.SST_China)
         {
             this._ad1.SetActive(false);
@@ -657,8 +655,8 @@ public class UIStore : MonoBehaviour
         GameObject[] tutorialTips = this._tutorialTips;
         for (int i = 0; i < tutorialTips.Length; i++)
         {
-            GameObject gameObject = tutorialTips[i];
-            gameObject.SetActive(false);
+            GameObject tip = tutorialTips[i];
+            tip.SetActive(false);
         }
         this._tutorialColliderMask.SetActive(false);
         this._backArrow.SetActive(false);
