@@ -438,7 +438,7 @@ public class UIStore : MonoBehaviour
 
     public void RefreshOwnedCount()
     {
-        UIStoreItem[] storeItems = ((Component)this._uiGrid).GetComponentsInChildren<UIStoreItem>();
+        UIStoreItem[] storeItems = this._uiGrid.GetComponentsInChildren<UIStoreItem>();
         foreach (UIStoreItem storeItem in storeItems)
         {
             storeItem.SetOwnCountInfo();
