@@ -39,7 +39,7 @@ public class UIStore : MonoBehaviour
     /// Holds the index of the first row of each category, with one slot for each of the 7 filter
     /// types; it is filled by RefreshFilterPosition.
     /// </summary>
-    private int[] _filterPositions = new int[7];
+    private int[] _filterPositions = new int[(int)StoreItemType.MAX];
 
     private UITopPanel _uiTopPanel;
 
@@ -475,7 +475,7 @@ public class UIStore : MonoBehaviour
     /// </summary>
     private void RefreshFilterPosition()
     {
-        int typeCount = 7;
+        int typeCount = (int)StoreItemType.MAX;
         for (int i = 0; i < typeCount; i++)
         {
             this._filterPositions[i] = -1;
