@@ -181,27 +181,27 @@ public class UISoulStore : MonoBehaviour
 
 	private void RefreshEvolutionMaterials()
 	{
-		GameObject uI = UIManager.Instance.GetUI("Inventory");
-		if (uI == null)
+		GameObject inventoryUI = UIManager.Instance.GetUI("Inventory");
+		if (inventoryUI == null)
 		{
 			return;
 		}
-		UIInventory component = uI.GetComponent<UIInventory>();
-		if (component == null)
+		UIInventory inventory = inventoryUI.GetComponent<UIInventory>();
+		if (inventory == null)
 		{
 			return;
 		}
-		GameObject evolutionPanel = component.EvolutionPanel;
+		GameObject evolutionPanel = inventory.EvolutionPanel;
 		if (evolutionPanel == null)
 		{
 			return;
 		}
-		UIEvolution component2 = evolutionPanel.GetComponent<UIEvolution>();
-		if (component2 == null)
+		UIEvolution evolution = evolutionPanel.GetComponent<UIEvolution>();
+		if (evolution == null)
 		{
 			return;
 		}
-		component2.UpdateMaterialsDisplay();
+		evolution.UpdateMaterialsDisplay();
 	}
 
 	public void OnRefrshItems()
@@ -309,8 +309,8 @@ public class UISoulStore : MonoBehaviour
 		{
 			yield break;
 		}
-		int refreshCount = SoulStoreManager.Instance._refreshHC;
-		this._refreshCostLabel.text = Utils.GetSplitNumberString(refreshCount);
+		int refreshCost = SoulStoreManager.Instance._refreshHC;
+		this._refreshCostLabel.text = Utils.GetSplitNumberString(refreshCost);
 		// Items per grid: quotient plus remainder, so the first grids take the overflow and the
 		// inner loop's break stops the last one early. With 7 items and 2 grids this gives 4,
 		// filling 4 then 3; with 7 items and 3 grids it gives 3, filling 3, 3 and 1.
@@ -376,9 +376,9 @@ public class UISoulStore : MonoBehaviour
 		this._uiSoulStoreItems.Clear();
 		for (int i = 0; i < this._uiGrids.Length; i++)
 		{
-			foreach (Transform transform in this._uiGrids[i].gameObject.transform)
+			foreach (Transform child in this._uiGrids[i].gameObject.transform)
 			{
-				UnityEngine.Object.Destroy(transform.gameObject);
+				UnityEngine.Object.Destroy(child.gameObject);
 			}
 		}
 	}
@@ -397,11 +397,11 @@ public class UISoulStore : MonoBehaviour
 		AccountProfile accountProfile = PlayerInfoManager.Singleton.AccountProfile;
 		// Both balances are capped at MAX_CURRENCY_VALUE_FOR_DISPLAY for the labels only; the real
 		// values are not changed.
-		int num = (accountProfile.HardCurrency <= EW_CONST.MAX_CURRENCY_VALUE_FOR_DISPLAY) ? accountProfile.HardCurrency : EW_CONST.MAX_CURRENCY_VALUE_FOR_DISPLAY;
-		int num2 = accountProfile.CurPlayerProfile.SoulShard;
-		num2 = ((num2 <= EW_CONST.MAX_CURRENCY_VALUE_FOR_DISPLAY) ? num2 : EW_CONST.MAX_CURRENCY_VALUE_FOR_DISPLAY);
-		this._hcLabel.text = Utils.GetSplitNumberString(num);
-		this._ssLabel.text = Utils.GetSplitNumberString(num2);
+		int hc = (accountProfile.HardCurrency <= EW_CONST.MAX_CURRENCY_VALUE_FOR_DISPLAY) ? accountProfile.HardCurrency : EW_CONST.MAX_CURRENCY_VALUE_FOR_DISPLAY;
+		int soulShard = accountProfile.CurPlayerProfile.SoulShard;
+		soulShard = ((soulShard <= EW_CONST.MAX_CURRENCY_VALUE_FOR_DISPLAY) ? soulShard : EW_CONST.MAX_CURRENCY_VALUE_FOR_DISPLAY);
+		this._hcLabel.text = Utils.GetSplitNumberString(hc);
+		this._ssLabel.text = Utils.GetSplitNumberString(soulShard);
 	}
 
 	/// <summary>

@@ -62,15 +62,15 @@ public class UISoulStoreItem : MonoBehaviour
 		int count = item._count;
 		int currencyType = item._currencyType;
 		// Shown price is the discount price when one is set, otherwise the list price.
-		int num = (item._discount > 0) ? item._discount : item._prize;
-		bool flag = false;
+		int price = (item._discount > 0) ? item._discount : item._prize;
+		bool isToken = false;
 		string[] k_token_names = EW_CONST.k_token_names;
 		for (int i = 0; i < k_token_names.Length; i++)
 		{
 			string tokenName = k_token_names[i];
 			if (this._itemId == tokenName)
 			{
-				flag = true;
+				isToken = true;
 				break;
 			}
 		}
@@ -90,9 +90,9 @@ public class UISoulStoreItem : MonoBehaviour
 		{
 			this._discountIconObj.SetActive(true);
 		}
-		this._sellPrice.text = Utils.GetSplitNumberString(num);
+		this._sellPrice.text = Utils.GetSplitNumberString(price);
 		// Tokens and consumable-like types get border style 4; everything else gets 0.
-		if (flag || itemData._type == ItemType.Drill || itemData._type == ItemType.Rune || itemData._type == ItemType.Gem || itemData._type == ItemType.Drug)
+		if (isToken || itemData._type == ItemType.Drill || itemData._type == ItemType.Rune || itemData._type == ItemType.Gem || itemData._type == ItemType.Drug)
 		{
 			UIUtils.SetBorder(this._itemBorder, 4, itemData._pvpPower > 0f);
 		}
@@ -218,15 +218,15 @@ public class UISoulStoreItem : MonoBehaviour
 	private bool HaveEnoughSsAndHc(SoulStoreItem item)
 	{
 		AccountProfile accountProfile = PlayerInfoManager.Singleton.AccountProfile;
-		int num = (item._discount > 0) ? item._discount : item._prize;
+		int price = (item._discount > 0) ? item._discount : item._prize;
 		if (item._currencyType == 0)
 		{
-			if (accountProfile.CurPlayerProfile.SoulShard >= num)
+			if (accountProfile.CurPlayerProfile.SoulShard >= price)
 			{
 				return true;
 			}
 		}
-		else if (item._currencyType == 1 && accountProfile.HardCurrency >= num)
+		else if (item._currencyType == 1 && accountProfile.HardCurrency >= price)
 		{
 			return true;
 		}

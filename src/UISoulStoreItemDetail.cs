@@ -173,11 +173,11 @@ public class UISoulStoreItemDetail : MonoBehaviour
 			}
 			if (itemInventory.IsRune())
 			{
-				List<string> list = new List<string>();
-				ItemInventory.AddRuneAttributeString(list, itemInventory.ItemRuneData);
+				List<string> runeLines = new List<string>();
+				ItemInventory.AddRuneAttributeString(runeLines, itemInventory.ItemRuneData);
 				// Only the first rune attribute line is shown, so this assumes
 				// AddRuneAttributeString adds at least one entry.
-				this._attributes[0].text = list[0];
+				this._attributes[0].text = runeLines[0];
 				this._description.gameObject.SetActive(false);
 				if (this._description_rune != null)
 				{
@@ -186,17 +186,17 @@ public class UISoulStoreItemDetail : MonoBehaviour
 			}
 			else if (itemInventory.IsVanityOrPet())
 			{
-				List<string> list2 = itemInventory.GetCompareAttributeTextWithSelf();
+				List<string> attributeLines = itemInventory.GetCompareAttributeTextWithSelf();
 				if (itemInventory.ItemData._pvpPower > 0f)
 				{
 					string pvpPowerText = itemInventory.GetPvpPowerText();
-					list2.Add(pvpPowerText);
+					attributeLines.Add(pvpPowerText);
 				}
 				// Shows the plain description only when there are no attribute lines to draw.
-				this._description.gameObject.SetActive(list2.Count == 0);
-				if (list2.Count > 0)
+				this._description.gameObject.SetActive(attributeLines.Count == 0);
+				if (attributeLines.Count > 0)
 				{
-					UIUtils.DrawTextChangeLine(this._attributes, list2);
+					UIUtils.DrawTextChangeLine(this._attributes, attributeLines);
 				}
 				if (this._description_rune != null)
 				{
@@ -226,15 +226,15 @@ public class UISoulStoreItemDetail : MonoBehaviour
 			this._progressBar.gameObject.SetActive(true);
 			this._scoreIcon.gameObject.SetActive(true);
 			UIFusion.UpdateFusionLevelInfo(itemInventory, this._currentValue, this._progressBar);
-			UISprite component = this._progressBar.foreground.GetComponent<UISprite>();
+			UISprite barSprite = this._progressBar.foreground.GetComponent<UISprite>();
 			// Uses a different bar sprite when the item is already at its highest fusion level.
 			if (itemInventory._fusionLevel == DataManager.Instance.GetFusionLevelCount(itemInventory))
 			{
-				component.spriteName = "fusion_level_bg_blue";
+				barSprite.spriteName = "fusion_level_bg_blue";
 			}
 			else
 			{
-				component.spriteName = "fusion_level_2";
+				barSprite.spriteName = "fusion_level_2";
 			}
 			this._typeIcon.spriteName = global::UIInventory.GetFilterTypeIconName(itemInventory);
 			this._typeIcon.MakePixelPerfect();
@@ -272,13 +272,13 @@ public class UISoulStoreItemDetail : MonoBehaviour
 			// Starts the fade loop at 1s, during the title hold phase, so the fusion title is
 			// fully visible right away.
 			this._time = 1f;
-			List<string> list3 = itemInventory.GetCompareAttributeTextWithSelf();
+			List<string> attributeLines = itemInventory.GetCompareAttributeTextWithSelf();
 			if (itemInventory.ItemData._pvpPower > 0f)
 			{
 				string pvpPowerText = itemInventory.GetPvpPowerText();
-				list3.Add(pvpPowerText);
+				attributeLines.Add(pvpPowerText);
 			}
-			UIUtils.DrawTextChangeLine(this._attributes, list3);
+			UIUtils.DrawTextChangeLine(this._attributes, attributeLines);
 			UIUtils.RefreshRune(itemInventory, this._socket, this._runeIcon, null);
 			// Socket state 2 shows the socketed rune's attributes and 1 shows the empty-socket
 			// text; any other value leaves the label blank.
@@ -304,19 +304,19 @@ public class UISoulStoreItemDetail : MonoBehaviour
 	{
 		ItemData itemData = DataManager.Instance.GetItemData(item._itemid);
 		int count = item._count;
-		int num = item._currencyType;
+		int currencyType = item._currencyType;
 		// A positive discount replaces the price instead of being subtracted from it, e.g. price
 		// 500 with discount 350 charges 350.
-		int prize = (item._discount <= 0) ? item._prize : item._discount;
+		int price = (item._discount <= 0) ? item._prize : item._discount;
 		string itemid = item._itemid;
-		bool flag = false;
+		bool isToken = false;
 		// Token items are matched by id against a fixed name list, because their item type alone
 		// is not used for the border choice.
-		foreach (string text in EW_CONST.k_token_names)
+		foreach (string tokenName in EW_CONST.k_token_names)
 		{
-			if (itemid == text)
+			if (itemid == tokenName)
 			{
-				flag = true;
+				isToken = true;
 				break;
 			}
 		}
@@ -325,11 +325,11 @@ public class UISoulStoreItemDetail : MonoBehaviour
 		this._ssIcon.SetActive(false);
 		// Currency type 0 shows the soul shard icon and 1 the hard currency icon; any other value
 		// shows neither.
-		if (num == 0)
+		if (currencyType == 0)
 		{
 			this._ssIcon.SetActive(true);
 		}
-		else if (num == 1)
+		else if (currencyType == 1)
 		{
 			this._hcIcon.SetActive(true);
 		}
@@ -338,8 +338,8 @@ public class UISoulStoreItemDetail : MonoBehaviour
 		{
 			this._sellPrice.color = this._discountPriceColor;
 		}
-		this._sellPrice.text = Utils.GetSplitNumberString(prize);
-		if (flag || itemData._type == ItemType.Drill || itemData._type == ItemType.Rune || itemData._type == ItemType.Gem || itemData._type == ItemType.Drug)
+		this._sellPrice.text = Utils.GetSplitNumberString(price);
+		if (isToken || itemData._type == ItemType.Drill || itemData._type == ItemType.Rune || itemData._type == ItemType.Gem || itemData._type == ItemType.Drug)
 		{
 			UIUtils.SetBorder(this._itemBorder, 4, itemData._pvpPower > 0f);
 		}
@@ -428,16 +428,15 @@ public class UISoulStoreItemDetail : MonoBehaviour
 	private bool HaveEnoughSsAndHc(SoulStoreItem item)
 	{
 		AccountProfile accountProfile = PlayerInfoManager.Singleton.AccountProfile;
-		int num = 0;
-		num = ((item._discount <= 0) ? item._prize : item._discount);
+		int price = (item._discount <= 0) ? item._prize : item._discount;
 		if (item._currencyType == 0)
 		{
-			if (accountProfile.CurPlayerProfile.SoulShard >= num)
+			if (accountProfile.CurPlayerProfile.SoulShard >= price)
 			{
 				return true;
 			}
 		}
-		else if (item._currencyType == 1 && accountProfile.HardCurrency >= num)
+		else if (item._currencyType == 1 && accountProfile.HardCurrency >= price)
 		{
 			return true;
 		}
@@ -451,8 +450,8 @@ public class UISoulStoreItemDetail : MonoBehaviour
 	private void OnBuyStoreItemSuccess()
 	{
 		ItemData itemData = DataManager.Instance.GetItemData(this._item._itemid);
-		int num = (this._item._discount <= 0) ? this._item._prize : this._item._discount;
-		KontagentManager.Instance.TrackECO("TC_SINK", itemData._type.ToString(), itemData._kontagentId, num, null);
+		int price = (this._item._discount <= 0) ? this._item._prize : this._item._discount;
+		KontagentManager.Instance.TrackECO("TC_SINK", itemData._type.ToString(), itemData._kontagentId, price, null);
 		if (this._uiSoulStorePanel != null)
 		{
 			this._uiSoulStorePanel.CloseItemDetailPanel();
