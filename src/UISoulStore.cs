@@ -262,12 +262,12 @@ public class UISoulStore : MonoBehaviour
 		// A positive _discount replaces the list price; the same rule is used for display, the
 		// balance check and the buy request.
 		int price = (this._curBuyItem._discount > 0) ? this._curBuyItem._discount : this._curBuyItem._prize;
-		if (this._curBuyItem._currencyType == 0)
+		if (this._curBuyItem._currencyType == (int)SOUL_STORE_CURRENCY_TYPE.SOUL_SLICE)
 		{
 			int shard = PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.SoulShard;
 			KontagentManager.Instance.TrackSsECO("TC_SINK", itemData._type.ToString(), itemData._kontagentId, price, shard);
 		}
-		else if (this._curBuyItem._currencyType == 1)
+		else if (this._curBuyItem._currencyType == (int)SOUL_STORE_CURRENCY_TYPE.HC)
 		{
 			KontagentManager.Instance.TrackECO("HC_SINK", "army_store", itemData._kontagentId, new int?(price), null);
 			TieredSpenderHcManager.Instance.CheckTieredSpenderHcState();

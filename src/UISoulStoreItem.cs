@@ -77,11 +77,11 @@ public class UISoulStoreItem : MonoBehaviour
 		this._itemIcon.mainTexture = UIUtils.LoadTexture(itemData);
 		this._hcIcon.SetActive(false);
 		this._ssIcon.SetActive(false);
-		if (currencyType == 0)
+		if (currencyType == (int)SOUL_STORE_CURRENCY_TYPE.SOUL_SLICE)
 		{
 			this._ssIcon.SetActive(true);
 		}
-		else if (currencyType == 1)
+		else if (currencyType == (int)SOUL_STORE_CURRENCY_TYPE.HC)
 		{
 			this._hcIcon.SetActive(true);
 		}
@@ -219,14 +219,14 @@ public class UISoulStoreItem : MonoBehaviour
 	{
 		AccountProfile accountProfile = PlayerInfoManager.Singleton.AccountProfile;
 		int price = (item._discount > 0) ? item._discount : item._prize;
-		if (item._currencyType == 0)
+		if (item._currencyType == (int)SOUL_STORE_CURRENCY_TYPE.SOUL_SLICE)
 		{
 			if (accountProfile.CurPlayerProfile.SoulShard >= price)
 			{
 				return true;
 			}
 		}
-		else if (item._currencyType == 1 && accountProfile.HardCurrency >= price)
+		else if (item._currencyType == (int)SOUL_STORE_CURRENCY_TYPE.HC && accountProfile.HardCurrency >= price)
 		{
 			return true;
 		}
@@ -238,12 +238,12 @@ public class UISoulStoreItem : MonoBehaviour
 	/// </summary>
 	public void ShowNotEnoughPopup(SoulStoreItem item)
 	{
-		if (item._currencyType == 0)
+		if (item._currencyType == (int)SOUL_STORE_CURRENCY_TYPE.SOUL_SLICE)
 		{
 			this.ShowSsHotEnough();
 			return;
 		}
-		if (item._currencyType == 1)
+		if (item._currencyType == (int)SOUL_STORE_CURRENCY_TYPE.HC)
 		{
 			this.ShowHcHotEnough();
 		}

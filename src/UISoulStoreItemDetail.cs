@@ -325,11 +325,11 @@ public class UISoulStoreItemDetail : MonoBehaviour
 		this._ssIcon.SetActive(false);
 		// Currency type 0 shows the soul shard icon and 1 the hard currency icon; any other value
 		// shows neither.
-		if (currencyType == 0)
+		if (currencyType == (int)SOUL_STORE_CURRENCY_TYPE.SOUL_SLICE)
 		{
 			this._ssIcon.SetActive(true);
 		}
-		else if (currencyType == 1)
+		else if (currencyType == (int)SOUL_STORE_CURRENCY_TYPE.HC)
 		{
 			this._hcIcon.SetActive(true);
 		}
@@ -360,7 +360,7 @@ public class UISoulStoreItemDetail : MonoBehaviour
 		this._buyBtn.isEnabled = true;
 		// Only soul shard items disable the button when funds are short; hard currency items stay
 		// pressable so BuyItem can offer the purchase prompt.
-		if (this._item._currencyType == 0 && !this.HaveEnoughSsAndHc(this._item))
+		if (this._item._currencyType == (int)SOUL_STORE_CURRENCY_TYPE.SOUL_SLICE && !this.HaveEnoughSsAndHc(this._item))
 		{
 			this._buyBtn.isEnabled = false;
 		}
@@ -370,14 +370,14 @@ public class UISoulStoreItemDetail : MonoBehaviour
 	{
 		// Short soul shard funds return silently, since the button is already disabled for that
 		// case.
-		if (this._item._currencyType == 0)
+		if (this._item._currencyType == (int)SOUL_STORE_CURRENCY_TYPE.SOUL_SLICE)
 		{
 			if (!this.HaveEnoughSsAndHc(this._item))
 			{
 				return;
 			}
 		}
-		else if (this._item._currencyType == 1 && !this.HaveEnoughSsAndHc(this._item))
+		else if (this._item._currencyType == (int)SOUL_STORE_CURRENCY_TYPE.HC && !this.HaveEnoughSsAndHc(this._item))
 		{
 			string text = Localization.instance.Get("IDS_SS_NOT_ENOUGH");
 			UIMessageBoxManager.Instance.ShowMessageBox(text, string.Empty, MB_TYPE.MB_OKCANCEL, new UIMessageBox.OnClickCallback(this.HcHotEnoughCallBack), true);
@@ -429,14 +429,14 @@ public class UISoulStoreItemDetail : MonoBehaviour
 	{
 		AccountProfile accountProfile = PlayerInfoManager.Singleton.AccountProfile;
 		int price = (item._discount <= 0) ? item._prize : item._discount;
-		if (item._currencyType == 0)
+		if (item._currencyType == (int)SOUL_STORE_CURRENCY_TYPE.SOUL_SLICE)
 		{
 			if (accountProfile.CurPlayerProfile.SoulShard >= price)
 			{
 				return true;
 			}
 		}
-		else if (item._currencyType == 1 && accountProfile.HardCurrency >= price)
+		else if (item._currencyType == (int)SOUL_STORE_CURRENCY_TYPE.HC && accountProfile.HardCurrency >= price)
 		{
 			return true;
 		}
