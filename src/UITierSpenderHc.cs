@@ -72,19 +72,19 @@ public class UITierSpenderHc : MonoBehaviour
 	{
 		// Children are copied out first because unparenting them while iterating the transform
 		// would disturb the enumeration.
-		List<Transform> list = new List<Transform>();
-		foreach (Transform transform in this._rewardGrid.transform)
+		List<Transform> rows = new List<Transform>();
+		foreach (Transform child in this._rewardGrid.transform)
 		{
-			list.Add(transform);
+			rows.Add(child);
 		}
-		foreach (Transform transform2 in list)
+		foreach (Transform row in rows)
 		{
 			// Detaching keeps a row out of the grid's children even if its destruction is
 			// deferred.
-			transform2.parent = null;
-			NGUITools.Destroy(transform2.gameObject);
+			row.parent = null;
+			NGUITools.Destroy(row.gameObject);
 		}
-		list.Clear();
+		rows.Clear();
 	}
 
 	public void UpdateReward(int point)
@@ -125,30 +125,30 @@ public class UITierSpenderHc : MonoBehaviour
 		int highlightSpend = 0;
 		// Ends as the _hcSpend of the last tier, in list order, still above point. It stays 0 when
 		// every tier is reached.
-		foreach (TieredSpenderHcManager.TieredSpenderHcRewardData tieredSpenderHcRewardData in TieredSpenderHcManager.Instance.RewardDataList)
+		foreach (TieredSpenderHcManager.TieredSpenderHcRewardData tier in TieredSpenderHcManager.Instance.RewardDataList)
 		{
-			if (point < tieredSpenderHcRewardData._hcSpend)
+			if (point < tier._hcSpend)
 			{
-				highlightSpend = tieredSpenderHcRewardData._hcSpend;
+				highlightSpend = tier._hcSpend;
 			}
 		}
 		int pendingCount = 0;
-		foreach (TieredSpenderHcManager.TieredSpenderHcRewardData tieredSpenderHcRewardData2 in TieredSpenderHcManager.Instance.RewardDataList)
+		foreach (TieredSpenderHcManager.TieredSpenderHcRewardData tier in TieredSpenderHcManager.Instance.RewardDataList)
 		{
 			bool isFirstItem = true;
-			using (List<TieredSpenderHcManager.TieredSpenderHcRewardItem>.Enumerator itemEnumerator = tieredSpenderHcRewardData2._rewardItemList.GetEnumerator())
+			using (List<TieredSpenderHcManager.TieredSpenderHcRewardItem>.Enumerator itemEnumerator = tier._rewardItemList.GetEnumerator())
 			{
 				while (itemEnumerator.MoveNext())
 				{
 					TieredSpenderHcManager.TieredSpenderHcRewardItem data = itemEnumerator.Current;
 					// Counts unreached items, not tiers. The scroll target below depends on it.
-					if (point < tieredSpenderHcRewardData2._hcSpend)
+					if (point < tier._hcSpend)
 					{
 						pendingCount++;
 					}
 					GameObject rewardObject = NGUITools.AddChild(this._rewardGrid.gameObject, this._rewardPrefab, true);
 					UITierRewardItem rewardItem = rewardObject.GetComponent<UITierRewardItem>();
-					rewardItem.SetData(isFirstItem, point >= tieredSpenderHcRewardData2._hcSpend, highlightSpend == tieredSpenderHcRewardData2._hcSpend, tieredSpenderHcRewardData2._hcSpend, data, itemIndex++);
+					rewardItem.SetData(isFirstItem, point >= tier._hcSpend, highlightSpend == tier._hcSpend, tier._hcSpend, data, itemIndex++);
 					if (isFirstItem)
 					{
 						isFirstItem = false;
