@@ -310,8 +310,8 @@ public class TieredSpenderHcManager : MonoBehaviour
 
         int _curRole = (int)PlayerInfoManager.Singleton.AccountProfile._curRole;
 
-        _webPageUrl = (string)ht["web_page"].ToString();
-        _webTexName = (string)ht["banner"].ToString();
+        _webPageUrl = ht["web_page"].ToString();
+        _webTexName = ht["banner"].ToString();
         _curPoint = (int)(double)ht["consume_hc"];
 
         ArrayList dataList = (ArrayList)ht["campaign_reward_data"];
@@ -330,7 +330,7 @@ public class TieredSpenderHcManager : MonoBehaviour
                 string rewardRoleClz = EW_CONST.ROLE_NAMES[_curRole].ToLower();
                 if(rewardClz == "all" || rewardClz == rewardRoleClz) {
                     TieredSpenderHcRewardItem ritem = new TieredSpenderHcRewardItem();
-                    ritem._rewardItemId = (string)arrht["itemId"].ToString();
+                    ritem._rewardItemId = arrht["itemId"].ToString();
                     ritem._amount = (int)(double)arrht["itemCount"];
                     data._rewardItemList.Add(ritem);
                 }

@@ -161,7 +161,7 @@ public class UITierSpenderHc : MonoBehaviour
 		float viewHeight = draggablePanel.bounds.size.y;
 		// With cellHeight 100, pendingCount 3 and a view height of 400, the list springs 100*4 -
 		// 200 = 200 units up.
-		float scrollOffset = (float)this._rewardGrid.cellHeight * (float)(pendingCount + 1) - viewHeight / 2f;
+		float scrollOffset = this._rewardGrid.cellHeight * (float)(pendingCount + 1) - viewHeight / 2f;
 		SpringPanel.Begin(draggablePanel.gameObject, draggablePanel.transform.localPosition + Vector3.up * scrollOffset, 13f);
 		draggablePanel.GetComponent<SpringPanel>().onFinished = new SpringPanel.OnFinished(this.OnRewardListSpringFinished);
 	}
