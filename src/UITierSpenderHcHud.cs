@@ -272,8 +272,7 @@ public class UITierSpenderHcHud : MonoBehaviour
 		// 1.5 / 0.01 gives 150 steps of about 0.0067. At most one step runs per frame, so at 60
 		// fps a full ring takes 2.5 s.
 		float stepCount = this._fillFullDuration / this._updateInterval;
-		float result = 1f / stepCount;
-		return result;
+		return 1f / stepCount;
 	}
 
 	private void UpdateCountDown()
