@@ -59,7 +59,7 @@ public class UIStarterDailyBonus : MonoBehaviour {
         foreach (var groupItem in _groupItemList) {
             var info = bonusMgr.GetConfigData(groupIndex);
             // This HasClaimed result is passed on as the group's hasClaim argument.
-            bool canClaim = bonusMgr.HasClaimed(groupIndex);
+            bool hasClaimed = bonusMgr.HasClaimed(groupIndex);
             bool bonusReady = false;
             int activeDay = bonusMgr.ActiveDay;
             // At most one group is marked ready: the one whose index equals ActiveDay, and only
@@ -67,7 +67,7 @@ public class UIStarterDailyBonus : MonoBehaviour {
             if (bonusMgr.IsBonusReady && activeDay == groupIndex) {
                 bonusReady = true;
             }
-            groupItem.SetupItem(info, canClaim, bonusReady, groupIndex, this);
+            groupItem.SetupItem(info, hasClaimed, bonusReady, groupIndex, this);
             groupIndex++;
         }
     }
@@ -80,13 +80,13 @@ public class UIStarterDailyBonus : MonoBehaviour {
         var bonusMgr = StarterDailyBonusManager.Instance;
         int groupIndex = 1;
         foreach (var groupItem in _groupItemList) {
-            bool canClaim = bonusMgr.HasClaimed(groupIndex);
+            bool hasClaimed = bonusMgr.HasClaimed(groupIndex);
             bool bonusReady = false;
             int activeDay = bonusMgr.ActiveDay;
             if (bonusMgr.IsBonusReady && activeDay == groupIndex) {
                 bonusReady = true;
             }
-            groupItem.RefreshPackState(canClaim, bonusReady);
+            groupItem.RefreshPackState(hasClaimed, bonusReady);
             groupIndex++;
         }
     }
