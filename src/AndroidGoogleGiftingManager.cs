@@ -232,23 +232,23 @@ public class AndroidGoogleGiftingManager : MonoBehaviour
 	{
 		_numItemsToGift = numHealthPotions;
 		_pendingAcceptedGR = acceptedGR;
-		string text = Localization.instance.Get("IDS_GOOGLE_PROCESS_HEALTH_POTION");
-		string s1 = string.Format(text, _pendingAcceptedGR.SenderDisplayName);
-		string s2 = Localization.instance.Get("IDS_GOOGLE_CLAIM_AMOUNT");
+		string processFormat = Localization.instance.Get("IDS_GOOGLE_PROCESS_HEALTH_POTION");
+		string processText = string.Format(processFormat, _pendingAcceptedGR.SenderDisplayName);
+		string claimFormat = Localization.instance.Get("IDS_GOOGLE_CLAIM_AMOUNT");
 		// Shows claims used so far against the daily limit, e.g. "1" of "3".
-		string s = string.Format(s2, _dailyQuota, DAILY_QUOTA_MAX);
-		UIMessageBoxManager.Instance.ShowMessageBox( s1, s, "Claim", "Dismiss", MB_TYPE.MB_YESNO, OnPromptHealthPotion, true );
+		string claimText = string.Format(claimFormat, _dailyQuota, DAILY_QUOTA_MAX);
+		UIMessageBoxManager.Instance.ShowMessageBox( processText, claimText, "Claim", "Dismiss", MB_TYPE.MB_YESNO, OnPromptHealthPotion, true );
 	}
 	
 	void OnPromptHealthPotion(ID_BUTTON buttonID)
 	{
 		if (ID_BUTTON.ID_YES == buttonID)
 		{
-			string text = Localization.instance.Get("IDS_GOOGLE_GRANTED_FROM");
-			string s1 = string.Format(text, _pendingAcceptedGR.SenderDisplayName);
-			string text2 = Localization.instance.Get("IDS_GOOGLE_GRANT_HEALTH_POTION");
-			string s2 = string.Format(text2, _numItemsToGift);
-			UIMessageBoxManager.Instance.ShowMessageBox( s1, s2, MB_TYPE.MB_OK, OnDeliverHealthPotion, true );
+			string fromFormat = Localization.instance.Get("IDS_GOOGLE_GRANTED_FROM");
+			string fromText = string.Format(fromFormat, _pendingAcceptedGR.SenderDisplayName);
+			string grantFormat = Localization.instance.Get("IDS_GOOGLE_GRANT_HEALTH_POTION");
+			string grantText = string.Format(grantFormat, _numItemsToGift);
+			UIMessageBoxManager.Instance.ShowMessageBox( fromText, grantText, MB_TYPE.MB_OK, OnDeliverHealthPotion, true );
 		}
 		else
 		{
@@ -294,22 +294,22 @@ public class AndroidGoogleGiftingManager : MonoBehaviour
 	{
 		_numItemsToGift = numEnergyPotions;
 		_pendingAcceptedGR = acceptedGR;
-		string text = Localization.instance.Get("IDS_GOOGLE_PROCESS_ENERGY_POTION");
-		string s1 = string.Format(text, _pendingAcceptedGR.SenderDisplayName);
-		string s2 = Localization.instance.Get("IDS_GOOGLE_CLAIM_AMOUNT");
-		string s = string.Format(s2, _dailyQuota, DAILY_QUOTA_MAX);
-		UIMessageBoxManager.Instance.ShowMessageBox( s1, s, "Claim", "Dismiss", MB_TYPE.MB_YESNO, OnPromptEnergyPotion, true );
+		string processFormat = Localization.instance.Get("IDS_GOOGLE_PROCESS_ENERGY_POTION");
+		string processText = string.Format(processFormat, _pendingAcceptedGR.SenderDisplayName);
+		string claimFormat = Localization.instance.Get("IDS_GOOGLE_CLAIM_AMOUNT");
+		string claimText = string.Format(claimFormat, _dailyQuota, DAILY_QUOTA_MAX);
+		UIMessageBoxManager.Instance.ShowMessageBox( processText, claimText, "Claim", "Dismiss", MB_TYPE.MB_YESNO, OnPromptEnergyPotion, true );
 	}
 	
 	void OnPromptEnergyPotion(ID_BUTTON buttonID)
 	{
 		if (ID_BUTTON.ID_YES == buttonID)
 		{
-			string text = Localization.instance.Get("IDS_GOOGLE_GRANTED_FROM");
-			string s1 = string.Format(text, _pendingAcceptedGR.SenderDisplayName);
-			string text2 = Localization.instance.Get("IDS_GOOGLE_GRANT_ENERGY_POTION");
-			string s2 = string.Format(text2, _numItemsToGift);
-			UIMessageBoxManager.Instance.ShowMessageBox( s1, s2, MB_TYPE.MB_OK, OnDeliverEnergyPotion, true );
+			string fromFormat = Localization.instance.Get("IDS_GOOGLE_GRANTED_FROM");
+			string fromText = string.Format(fromFormat, _pendingAcceptedGR.SenderDisplayName);
+			string grantFormat = Localization.instance.Get("IDS_GOOGLE_GRANT_ENERGY_POTION");
+			string grantText = string.Format(grantFormat, _numItemsToGift);
+			UIMessageBoxManager.Instance.ShowMessageBox( fromText, grantText, MB_TYPE.MB_OK, OnDeliverEnergyPotion, true );
 		}
 		else
 		{
@@ -349,22 +349,22 @@ public class AndroidGoogleGiftingManager : MonoBehaviour
 	{
 		_numItemsToGift = numTokens;
 		_pendingAcceptedGR = acceptedGR;
-		string text = Localization.instance.Get("IDS_GOOGLE_PROCESS_IRON_TOKEN");
-		string s1 = string.Format(text, _pendingAcceptedGR.SenderDisplayName);
-		string s2 = Localization.instance.Get("IDS_GOOGLE_CLAIM_AMOUNT");
-		string s = string.Format(s2, _dailyQuota, DAILY_QUOTA_MAX);
-		UIMessageBoxManager.Instance.ShowMessageBox( s1, s, "Claim", "Dismiss", MB_TYPE.MB_YESNO, OnPromptIronToken, true );
+		string processFormat = Localization.instance.Get("IDS_GOOGLE_PROCESS_IRON_TOKEN");
+		string processText = string.Format(processFormat, _pendingAcceptedGR.SenderDisplayName);
+		string claimFormat = Localization.instance.Get("IDS_GOOGLE_CLAIM_AMOUNT");
+		string claimText = string.Format(claimFormat, _dailyQuota, DAILY_QUOTA_MAX);
+		UIMessageBoxManager.Instance.ShowMessageBox( processText, claimText, "Claim", "Dismiss", MB_TYPE.MB_YESNO, OnPromptIronToken, true );
 	}
 	
 	void OnPromptIronToken(ID_BUTTON buttonID)
 	{
 		if (ID_BUTTON.ID_YES == buttonID)
 		{
-			string text = Localization.instance.Get("IDS_GOOGLE_GRANTED_FROM");
-			string s1 = string.Format(text, _pendingAcceptedGR.SenderDisplayName);
-			string text2 = Localization.instance.Get("IDS_GOOGLE_GRANT_IRON_TOKEN");
-			string s2 = string.Format(text2, _numItemsToGift);
-			UIMessageBoxManager.Instance.ShowMessageBox( s1, s2, MB_TYPE.MB_OK, OnDeliverIronToken, true );
+			string fromFormat = Localization.instance.Get("IDS_GOOGLE_GRANTED_FROM");
+			string fromText = string.Format(fromFormat, _pendingAcceptedGR.SenderDisplayName);
+			string grantFormat = Localization.instance.Get("IDS_GOOGLE_GRANT_IRON_TOKEN");
+			string grantText = string.Format(grantFormat, _numItemsToGift);
+			UIMessageBoxManager.Instance.ShowMessageBox( fromText, grantText, MB_TYPE.MB_OK, OnDeliverIronToken, true );
 		}
 		else
 		{
