@@ -113,7 +113,6 @@ public class AndroidGoogleGiftingManager : MonoBehaviour
 			return;
 		}
 		
-		Enum enumGGType = (Enum)GGType;
 		string requestType = GGType.ToString();
 		Debug.LogError("DEV--OnRequestGift " + requestType);
 		

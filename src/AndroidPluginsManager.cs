@@ -273,8 +273,6 @@ public class AndroidPluginsManager : MonoBehaviour
 	// Video Ads
 	void HandleVideoAdsAward (object sender, VideoAdsAwardEventArgs e)
 	{
-		int Sum = e.Sum;
-
 		AAdsAmount = 0;
 
 		foreach(VideoAdsReward reward in e.Rewards) 
