@@ -198,14 +198,14 @@ public class FriendManager
                     AndroidAchievementsManager.Instance.AddProgressFriends();
 				}
                 
-				List<string> tmpList = new List<string>();
+				List<string> friendIds = new List<string>();
 				for (int i = 0; i < friendListValue.Count; ++i)
 				{
-					tmpList.Add((string)friendListValue[i]);
+					friendIds.Add((string)friendListValue[i]);
 				}
 				// Entries are made only from this reply, so ids the server does not return never
 				// show up as friends.
-				Gluon.Instance.GetAttributeForPlayers(tmpList, "loginTime", OnGetFriendAttributeResponse);
+				Gluon.Instance.GetAttributeForPlayers(friendIds, "loginTime", OnGetFriendAttributeResponse);
 			}
 		}
         else
@@ -458,9 +458,9 @@ public class FriendManager
                         if(propId != null && count != null)
                         {
                             string itemId = propId.ToString();
-                            int num = int.Parse(count.ToString());
+                            int itemCount = int.Parse(count.ToString());
                             string memo = string.Format(Localization.instance.Get("IDS_INVITECODE_INVITE_FRIEND"), index);
-                            InviteCodeRewardInfo rewardInfo = new InviteCodeRewardInfo(0, memo, index, itemId, num, InviteCodeRewardInfo.STATE.NONE);
+                            InviteCodeRewardInfo rewardInfo = new InviteCodeRewardInfo(0, memo, index, itemId, itemCount, InviteCodeRewardInfo.STATE.NONE);
                             _inviteCodeRewardList.Add(rewardInfo);
                         }
                     }
@@ -560,12 +560,12 @@ public class FriendManager
             if (cgsmm.response.status == GluonResponseStatus.SUCCESS)
             {
                 Hashtable responseParams = EW3Json.jsonDecode(cgsmm.response.payload as string) as Hashtable;
-                object flagNode = responseParams["success"];
-                if(flagNode != null)
+                object successNode = responseParams["success"];
+                if(successNode != null)
                 {
-                    bool flag = (int.Parse(flagNode.ToString()) == 1) ? true : false;
-                    string title = flag ? Localization.instance.Get("IDS_CONGRATULATION") : Localization.instance.Get("IDS_MESSAGE_TITLE_GLOBAL");
-                    string content = flag ? Localization.instance.Get("IDS_ENTER_CODE_SUCCEED") : Localization.instance.Get("IDS_ENTER_CODE_FAILED");
+                    bool succeeded = (int.Parse(successNode.ToString()) == 1) ? true : false;
+                    string title = succeeded ? Localization.instance.Get("IDS_CONGRATULATION") : Localization.instance.Get("IDS_MESSAGE_TITLE_GLOBAL");
+                    string content = succeeded ? Localization.instance.Get("IDS_ENTER_CODE_SUCCEED") : Localization.instance.Get("IDS_ENTER_CODE_FAILED");
                     UIMessageBoxManager.Instance.ShowMessageBox(content, title, MB_TYPE.MB_OK);
                 }
 
