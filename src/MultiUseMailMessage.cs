@@ -123,10 +123,10 @@ public class MultiUseMailMessage : MailMessage
         GluonManager.Instance.Mailbox.RequestDeleteMail(this.id);
     }
 
-	MessageType GetMessageTypeFromTag(string s)
+	MessageType GetMessageTypeFromTag(string tag)
 	{
         MessageType messageType = MessageType.PLAYER_MESSAGE;
-		switch(s)
+		switch(tag)
 		{
             case "Server":
 				messageType = MessageType.SYSTEM_MESSAGE;

@@ -294,9 +294,9 @@ using System.Collections.Generic;
 			zenmetor.Telbeto.Gluon.Instance.MarkMailAsRead(mm.id, null, 15f);
 		}
 		
-		public void SetNoDeletionWarning(bool val)
+		public void SetNoDeletionWarning(bool noWarning)
 		{
-			if (val)
+			if (noWarning)
 			{
 				PlayerPrefs.SetInt("MAIL_DELETE_WARNING", 1);				
 			}
@@ -309,8 +309,8 @@ using System.Collections.Generic;
 		public bool IsNoDeletionWarning()
 		{
 			// Missing key defaults to 0, meaning the warning is shown.
-			int val = PlayerPrefs.GetInt("MAIL_DELETE_WARNING", 0);
-			return (val == 1) ? true : false;
+			int noWarning = PlayerPrefs.GetInt("MAIL_DELETE_WARNING", 0);
+			return (noWarning == 1) ? true : false;
 		}
 		
 		

@@ -153,17 +153,17 @@ public class UIMailReadHandler : MonoBehaviour, CGSCallback
 		_totalSc = 0;
 		_totalHc = 0;
         _titleIcon.spriteName = "mail_gift";
-        object obj = mb.getValue("attachments");
+        object attachments = mb.getValue("attachments");
         // With no attachments entry, the attachment panel and claim or delete buttons keep the
         // hidden state set in OnEnable.
-        if (obj != null)
+        if (attachments != null)
         {
             _attachment.SetActive(true);
-            _items = (System.Collections.ArrayList)obj;
+            _items = (System.Collections.ArrayList)attachments;
             setupItems(_items);
             // An empty attachment list shows delete instead of claim, since there is nothing to
             // receive.
-            if (((ArrayList)obj).Count > 0)
+            if (((ArrayList)attachments).Count > 0)
             {
                 _giftClaimBtn.SetActive(true);
 				_giftDeleteBtn.SetActive(false);
