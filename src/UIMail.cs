@@ -28,8 +28,7 @@ using System.Collections.Generic;
 		
 		public string encode()
 		{
-			string json=Zenmetor.Utils.EW3Json.jsonEncode(_table);
-			return json;	
+			return Zenmetor.Utils.EW3Json.jsonEncode(_table);
 		}
 		
 		public object getValue(string key,Hashtable table)
