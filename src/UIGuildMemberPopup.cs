@@ -225,11 +225,11 @@ public class UIGuildMemberPopup : MonoBehaviour,CGSCallback
     	UIGuildManagementHandler._isShow = false;
         zenmetor.Telbeto.PlayerInfo playerInfo = new zenmetor.Telbeto.PlayerInfo(_memberItem._member._id, _memberItem._member._name);
         UIManager.Instance.OpenUI("TownHome");
-    	GameObject _chat =UIManager.Instance.GetUI("UITownChat");
+    	GameObject chat =UIManager.Instance.GetUI("UITownChat");
     	
-    	UIChatHandler _chatHandler = _chat.GetComponent<UIChatHandler>();
+    	UIChatHandler chatHandler = chat.GetComponent<UIChatHandler>();
 
-        _chatHandler.SelectPrivateChannel( playerInfo );
+        chatHandler.SelectPrivateChannel( playerInfo );
     }
 
     public void onConfirmFire(ID_BUTTON button)
