@@ -49,7 +49,7 @@ public class UIInviteCodeRewardItem : MonoBehaviour
 
 		// The item is looked up before the currency checks, and its _type is read in the first
 		// branch, so even "money" and "hard_currency" need an item entry here.
-		ItemData id =  DataManager.Instance.GetItemData(rewardInfo.RewardItemID);
+		ItemData itemData =  DataManager.Instance.GetItemData(rewardInfo.RewardItemID);
 
 		// Every optional node starts hidden so a reused row shows no leftovers from its previous
 		// reward.
@@ -69,12 +69,12 @@ public class UIInviteCodeRewardItem : MonoBehaviour
 		_lbl_desc.text = Localization.instance.Get(rewardInfo.Desc);
 			
 		// Drill and Rune always show a count and a rarity frame, whatever the count.
-		if(id._type == ItemType.Drill || id._type == ItemType.Rune)
+		if(itemData._type == ItemType.Drill || itemData._type == ItemType.Rune)
 		{
 			_node_equip.SetActive(true);
-			_txtr_item.mainTexture = UIUtils.LoadTexture(id); 
+			_txtr_item.mainTexture = UIUtils.LoadTexture(itemData); 
 			_lbl_count.text = "x" + rewardInfo.RewardItemCount;
-			_bg_itemRarity.spriteName = (UIGlobalSettings._colorSprites[id._rareLevel]);
+			_bg_itemRarity.spriteName = (UIGlobalSettings._colorSprites[itemData._rareLevel]);
 			
 			_node_equipFrame.SetActive(true);
 		}
@@ -90,16 +90,16 @@ public class UIInviteCodeRewardItem : MonoBehaviour
 			_icon_hc.gameObject.SetActive(true);
 			_lbl_count.text = "x" + rewardInfo.RewardItemCount;
 		}
-		else if(id._type == ItemType.Drug)
+		else if(itemData._type == ItemType.Drug)
 		{
 			_node_equip.SetActive(true);
-			_txtr_item.mainTexture = UIUtils.LoadTexture(id); 
+			_txtr_item.mainTexture = UIUtils.LoadTexture(itemData); 
 			_lbl_count.text = "x" + rewardInfo.RewardItemCount;
 		}
 		else
 		{
 			_node_equip.SetActive(true);
-			_txtr_item.mainTexture = UIUtils.LoadTexture(id); 
+			_txtr_item.mainTexture = UIUtils.LoadTexture(itemData); 
 			if(rewardInfo.RewardItemCount>1)
 			{
 				_lbl_count.text = "x" + rewardInfo.RewardItemCount;
@@ -109,7 +109,7 @@ public class UIInviteCodeRewardItem : MonoBehaviour
 				_lbl_count.gameObject.SetActive(false);
 			}
 			// _rareLevel indexes _colorSprites directly and must be within that array.
-			_bg_itemRarity.spriteName = (UIGlobalSettings._colorSprites[id._rareLevel]);
+			_bg_itemRarity.spriteName = (UIGlobalSettings._colorSprites[itemData._rareLevel]);
 			
 			_node_equipFrame.SetActive(true);
 		}
