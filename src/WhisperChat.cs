@@ -89,9 +89,9 @@ public class WhisperChat : IChatChannel
     /// Ignores notifications without text and echoes of the local player's own messages; sent
     /// messages are added from the send response instead.
     /// </summary>
-    private void OnReceivePrivateMsg(object obj)
+    private void OnReceivePrivateMsg(object received)
     {
-        ReceivePrivateMessageNotification notification = (ReceivePrivateMessageNotification)obj;
+        ReceivePrivateMessageNotification notification = (ReceivePrivateMessageNotification)received;
 
         if (notification.message != null)
         {
