@@ -191,7 +191,7 @@ public class UILeaderboardComponent : MonoBehaviour
 			ResetTitleObject();
 			GameObject titlePrefab = GetLeaderboardListData(listType)._titlesPrefab;
 			if (titlePrefab != null)
-				_titleObject = NGUITools.AddChild(_titleAnchor, titlePrefab, true) as GameObject;
+				_titleObject = NGUITools.AddChild(_titleAnchor, titlePrefab, true);
 		}
 		_totalEntries = -1;
 		// startIndex is the rank before the first one wanted, so 0 loads from rank 1; _endIndex

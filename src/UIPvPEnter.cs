@@ -75,7 +75,7 @@ public class UIPvPEnter : UIPvpCGS
 		{
 			_tournamentBannerButton.GetComponent<UIButtonMessage>().target = gameObject;
 	        _tournamentBannerButton.GetComponent<UIButtonMessage>().functionName = "OpenTournament";
-			(_tournamentBannerButton.GetComponent<UIButtonMessage>() as Behaviour).enabled = true;
+			_tournamentBannerButton.GetComponent<UIButtonMessage>().enabled = true;
 		}
 	}
 
@@ -145,12 +145,12 @@ public class UIPvPEnter : UIPvpCGS
         {
             if (_tournamentBannerButton != null)
             {
-                (_tournamentBannerButton.GetComponent<UIButtonMessage>() as Behaviour).enabled = false;
+                _tournamentBannerButton.GetComponent<UIButtonMessage>().enabled = false;
             }
         }
         else if (_tournamentBannerButton != null)
         {
-            (_tournamentBannerButton.GetComponent<UIButtonMessage>() as Behaviour).enabled = true;
+            _tournamentBannerButton.GetComponent<UIButtonMessage>().enabled = true;
         }
     }
 
