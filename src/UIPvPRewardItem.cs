@@ -104,11 +104,11 @@ public class UIPvPRewardItem : MonoBehaviour
             _hcIcon.SetActive(false);
             _scIcon.SetActive(false);
             _itemNameLabel.text = Localization.instance.Get(itemdata._nameIds);
-            var val = 0;
-            // A count that does not parse leaves val at 0, so the amount is hidden as for a count
+            var count = 0;
+            // A count that does not parse leaves count at 0, so the amount is hidden as for a count
             // of 1.
-            int.TryParse(tr._itemCount, out val);
-            if (val > 1)
+            int.TryParse(tr._itemCount, out count);
+            if (count > 1)
             {
                 _valueLabel.text = "x" + tr._itemCount;
             }

@@ -238,9 +238,9 @@ public class UIPvpCGS : MonoBehaviour
 			
 			if(_findingMatchCounter % 20 == 0 && _findingMatchLabel != null)
 			{
-				int num = _findingMatchCounter / 20;
+				int dotCount = _findingMatchCounter / 20;
 				string dotString = string.Empty;
-				for(int i = 0; i < num; ++i)
+				for(int i = 0; i < dotCount; ++i)
 				{
 				    dotString += ".";	
 				}
