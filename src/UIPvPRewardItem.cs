@@ -63,7 +63,7 @@ public class UIPvPRewardItem : MonoBehaviour
             // Tokens, drills and runes use border style 4; the generic branch uses 0.
             UIUtils.SetBorder(_itemBorder, 4, itemdata._pvpPower > 0);
             // _rareLevel indexes _colorSprites directly, so it must lie within that array.
-            _itemBG.spriteName = (UIGlobalSettings._colorSprites)[itemdata._rareLevel];
+            _itemBG.spriteName = UIGlobalSettings._colorSprites[itemdata._rareLevel];
         }
         else if (tr._itemId == "money")
         {
@@ -118,7 +118,7 @@ public class UIPvPRewardItem : MonoBehaviour
             }
 
             UIUtils.SetBorder(_itemBorder, 0, itemdata._pvpPower > 0);
-            _itemBG.spriteName = (UIGlobalSettings._colorSprites)[itemdata._rareLevel];
+            _itemBG.spriteName = UIGlobalSettings._colorSprites[itemdata._rareLevel];
         }
 
         // Even rows hide the background, which gives alternating stripes.
