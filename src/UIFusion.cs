@@ -47,7 +47,7 @@ public class UIFusion : MonoBehaviour
 	public bool _blockBackKey;
 	private bool _isFusing;
 	private int _send_fusionPos;
-	private ArrayList _send_fusionLis;
+	private ArrayList _send_fusionList;
 	private ItemInventory _fusionItemInventory;
 	private GameObject[] _particleObjs = new GameObject[6];
 	private GameObject[] _particleOnFusionItem = new GameObject[2];
@@ -96,19 +96,19 @@ public class UIFusion : MonoBehaviour
 				// The tween's start colour is set first, so the fade always runs from a fixed
 				// alpha (clear to 0.8 dark, or the reverse) and not from wherever a previous tween
 				// stopped.
-				TweenColor component = this._blackMaskAll.GetComponent<TweenColor>();
-				if (component != null)
+				TweenColor tween = this._blackMaskAll.GetComponent<TweenColor>();
+				if (tween != null)
 				{
-					component.color = new Color(0f, 0f, 0f, 0f);
+					tween.color = new Color(0f, 0f, 0f, 0f);
 				}
 				TweenColor.Begin(this._blackMaskAll, 1f, new Color(0f, 0f, 0f, 0.8f));
 			}
 			else
 			{
-				TweenColor component2 = this._blackMaskAll.GetComponent<TweenColor>();
-				if (component2 != null)
+				TweenColor tween = this._blackMaskAll.GetComponent<TweenColor>();
+				if (tween != null)
 				{
-					component2.color = new Color(0f, 0f, 0f, 0.8f);
+					tween.color = new Color(0f, 0f, 0f, 0.8f);
 				}
 				TweenColor.Begin(this._blackMaskAll, 1f, new Color(0f, 0f, 0f, 0f));
 			}
@@ -138,8 +138,8 @@ public class UIFusion : MonoBehaviour
 		GameObject[] addButtons = this._addButtons;
 		for (int i = 0; i < addButtons.Length; i++)
 		{
-			GameObject gameObject = addButtons[i];
-			gameObject.GetComponent<UIImageButton>().isEnabled = enable;
+			GameObject addButton = addButtons[i];
+			addButton.GetComponent<UIImageButton>().isEnabled = enable;
 		}
 		for (int j = 0; j < 6; j++)
 		{
@@ -203,13 +203,13 @@ public class UIFusion : MonoBehaviour
 		this.TryFinishTutorial();
 		KontagentManager.Instance.TrackUpdateItem("FUSION_ATTEMPTED", this._currentItem.ObservedItem._fusionLevel, this._currentItem.ObservedItem.ItemData._kontagentId, this._currentItem.ObservedItem._evolutionLevel);
 	}
-	public void EnterFusion(UIInventoryItem uIInventoryItem)
+	public void EnterFusion(UIInventoryItem inventoryItem)
 	{
 		if (BackKeyManager.Instance)
 		{
 			BackKeyManager.Instance.Push(this, base.gameObject, new BackKeyManager.BackDelegate(this.OnBackButton), MethodBase.GetCurrentMethod().Name, new StackFrame(0, true).GetFileLineNumber());
 		}
-		this._currentItem = uIInventoryItem;
+		this._currentItem = inventoryItem;
 		this.ResetFusion();
 		this.TryStartTutorial();
 	}
@@ -284,31 +284,31 @@ public class UIFusion : MonoBehaviour
 			progressBar.sliderValue = 1f;
 		}
 	}
-	private void UpdateCurrentItemInfo(UIInventoryItem uIInventoryItem)
+	private void UpdateCurrentItemInfo(UIInventoryItem inventoryItem)
 	{
-		ItemData itemData = uIInventoryItem.ObservedItem.ItemData;
+		ItemData itemData = inventoryItem.ObservedItem.ItemData;
 		this._itemName.text = Localization.instance.Get(itemData._nameIds);
-		string text = Localization.instance.Get("IDS_FUSION_LEVEL") + uIInventoryItem.ObservedItem._fusionLevel.ToString() + "/" + DataManager.Instance.GetFusionLevelCount(uIInventoryItem.ObservedItem);
+		string levelText = Localization.instance.Get("IDS_FUSION_LEVEL") + inventoryItem.ObservedItem._fusionLevel.ToString() + "/" + DataManager.Instance.GetFusionLevelCount(inventoryItem.ObservedItem);
 		if (this._levelUp > 0)
 		{
-			text += ItemInventory.GetUpString(this._levelUp.ToString());
+			levelText += ItemInventory.GetUpString(this._levelUp.ToString());
 		}
-		this._fusionLevel.text = text;
-		UIFusion.UpdateFusionLevelInfo(uIInventoryItem.ObservedItem, this._fusionProgressValue, this._fusionProgressBar);
-		UISprite component = this._fusionProgressBar.foreground.GetComponent<UISprite>();
+		this._fusionLevel.text = levelText;
+		UIFusion.UpdateFusionLevelInfo(inventoryItem.ObservedItem, this._fusionProgressValue, this._fusionProgressBar);
+		UISprite barSprite = this._fusionProgressBar.foreground.GetComponent<UISprite>();
 		// A different bar sprite marks an item that has reached the last fusion level.
-		if (uIInventoryItem.ObservedItem._fusionLevel == DataManager.Instance.GetFusionLevelCount(uIInventoryItem.ObservedItem))
+		if (inventoryItem.ObservedItem._fusionLevel == DataManager.Instance.GetFusionLevelCount(inventoryItem.ObservedItem))
 		{
-			component.spriteName = "fusion_level_bg_blue";
+			barSprite.spriteName = "fusion_level_bg_blue";
 		}
 		else
 		{
-			component.spriteName = "fusion_level_2";
+			barSprite.spriteName = "fusion_level_2";
 		}
-		List<string> attributesTextInFusion = uIInventoryItem.ObservedItem.GetAttributesTextInFusion(this._levelUp);
+		List<string> attributesTextInFusion = inventoryItem.ObservedItem.GetAttributesTextInFusion(this._levelUp);
 		UIUtils.DrawText(this._attributes, attributesTextInFusion);
-		this._fusionLevel_max.text = Localization.instance.Get("IDS_FUSION_LEVEL") + " " + DataManager.Instance.GetFusionLevelCount(uIInventoryItem.ObservedItem).ToString();
-		List<string> attributesTextInFusion_MaxLevel = uIInventoryItem.ObservedItem.GetAttributesTextInFusion_MaxLevel();
+		this._fusionLevel_max.text = Localization.instance.Get("IDS_FUSION_LEVEL") + " " + DataManager.Instance.GetFusionLevelCount(inventoryItem.ObservedItem).ToString();
+		List<string> attributesTextInFusion_MaxLevel = inventoryItem.ObservedItem.GetAttributesTextInFusion_MaxLevel();
 		UIUtils.DrawText(this._attributes_max, attributesTextInFusion_MaxLevel);
 	}
 	public void FusionCancel()
@@ -352,12 +352,12 @@ public class UIFusion : MonoBehaviour
 		if (active)
 		{
 			FusionData fusionData = DataManager.Instance.GetFusionData(this._currentItem.ObservedItem);
-			float num = 1f * (this._currentItem.ObservedItem._fusionXp + this._totalXp) / fusionData._needXp;
-			if (num > 1f)
+			float ratio = 1f * (this._currentItem.ObservedItem._fusionXp + this._totalXp) / fusionData._needXp;
+			if (ratio > 1f)
 			{
-				num = 1f;
+				ratio = 1f;
 			}
-			Vector3 localScale = new Vector3(216f * num, 24f, 0f);
+			Vector3 localScale = new Vector3(216f * ratio, 24f, 0f);
 			this._progressBarFlash.transform.localScale = localScale;
 			this._progressBarFlash.Flash(active);
 		}
@@ -372,15 +372,15 @@ public class UIFusion : MonoBehaviour
 		{
 			UIUtils.UnloadTexture(textureList[i]);
 		}
-		int num = 0;
+		int slot = 0;
 		using (List<UIInventoryItem>.Enumerator enumerator = itemList.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				UIInventoryItem current = enumerator.Current;
-				ItemInventory observedItem = current.ObservedItem;
-				UIUtils.LoadTexture(textureList[num], observedItem.ItemData);
-				num++;
+				UIInventoryItem slotItem = enumerator.Current;
+				ItemInventory observedItem = slotItem.ObservedItem;
+				UIUtils.LoadTexture(textureList[slot], observedItem.ItemData);
+				slot++;
 			}
 		}
 		for (int j = 0; j < 6; j++)
@@ -403,9 +403,9 @@ public class UIFusion : MonoBehaviour
 		else if (accountProfile.SoftCurrency >= this._totalSc)
 		{
 			ArrayList arrayList = new ArrayList();
-			foreach (UIInventoryItem current in this._fusionItems)
+			foreach (UIInventoryItem fusionItem in this._fusionItems)
 			{
-				arrayList.Add(current.ObservedItem._inventoryPos);
+				arrayList.Add(fusionItem.ObservedItem._inventoryPos);
 			}
 			this.PreSendFusionRequest(arrayList, this._currentItem.ObservedItem._inventoryPos);
 		}
@@ -433,7 +433,7 @@ public class UIFusion : MonoBehaviour
 	{
 		if (buttonID == ID_BUTTON.ID_OK)
 		{
-			this._uiInventory.OnScButton((UIStoreGold.OnIAPFinish)null);
+			this._uiInventory.OnScButton(null);
 		}
 	}
 	private void FusionBeginParticles()
@@ -469,13 +469,12 @@ public class UIFusion : MonoBehaviour
 		particle.transform.localPosition = Vector3.zero;
 		particle.transform.localScale = Vector3.one;
 	}
-	private void StopParticle(GameObject obj)
+	private void StopParticle(GameObject particle)
 	{
-		ParticleSystem[] componentsInChildren = obj.GetComponentsInChildren<ParticleSystem>();
-		ParticleSystem[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		ParticleSystem[] particleSystems = particle.GetComponentsInChildren<ParticleSystem>();
+		for (int i = 0; i < particleSystems.Length; i++)
 		{
-			ParticleSystem particleSystem = array[i];
+			ParticleSystem particleSystem = particleSystems[i];
 			particleSystem.Stop();
 		}
 	}
@@ -601,25 +600,25 @@ public class UIFusion : MonoBehaviour
 		itemInventory._evolutionLevel = target._evolutionLevel;
 		itemInventory._itemDataId = target._itemDataId;
 		itemInventory.ForceUpdateItemData();
-		int num = 0;
+		int levelUp = 0;
 		FusionData fusionData = DataManager.Instance.GetFusionData(itemInventory);
-		int num2 = fusionData._needXp;
+		int levelNeedXp = fusionData._needXp;
 		// Each pass adds at most what is left to add, and at most what is missing to fill the
 		// current level. Any overflow is carried into the next pass, which uses the next level's
 		// need.
 		while (totalAddXp > 0)
 		{
-			int num3 = num2;
-			if (totalAddXp - num3 < 0)
+			int addXp = levelNeedXp;
+			if (totalAddXp - addXp < 0)
 			{
-				num3 = totalAddXp;
+				addXp = totalAddXp;
 			}
-			if (itemInventory._fusionXp + num3 > fusionData._needXp)
+			if (itemInventory._fusionXp + addXp > fusionData._needXp)
 			{
-				num3 = fusionData._needXp - itemInventory._fusionXp;
+				addXp = fusionData._needXp - itemInventory._fusionXp;
 			}
-			totalAddXp -= num3;
-			itemInventory._fusionXp += num3;
+			totalAddXp -= addXp;
+			itemInventory._fusionXp += addXp;
 			if (itemInventory._fusionXp >= fusionData._needXp)
 			{
 				// Past the last level the XP is clamped to the full bar and the loop stops, so
@@ -629,15 +628,15 @@ public class UIFusion : MonoBehaviour
 					itemInventory._fusionXp -= fusionData._needXp;
 					itemInventory._fusionLevel++;
 					fusionData = DataManager.Instance.GetFusionData(itemInventory);
-					num2 = fusionData._needXp;
-					num++;
+					levelNeedXp = fusionData._needXp;
+					levelUp++;
 					continue;
 				}
 				itemInventory._fusionXp = fusionData._needXp;
 			}
 			break;
 		}
-		return num;
+		return levelUp;
 	}
 	/// <summary>
 	/// Plays the gain in steps of a tenth of the current level's need, one step per frame. It
@@ -647,35 +646,35 @@ public class UIFusion : MonoBehaviour
 	/// </summary>
 	private IEnumerator AddXpAnimation()
 	{
-		ItemInventory itemInvenory = this._currentItem.ObservedItem;
-		FusionData fusionData = DataManager.Instance.GetFusionData(itemInvenory);
-		int detal = fusionData._needXp / 10;
-		int addXpdetal = detal;
+		ItemInventory itemInventory = this._currentItem.ObservedItem;
+		FusionData fusionData = DataManager.Instance.GetFusionData(itemInventory);
+		int delta = fusionData._needXp / 10;
+		int addXpDelta = delta;
 		while (this._totalXp > 0)
 		{
-			addXpdetal = detal;
-			if (this._totalXp - addXpdetal < 0)
+			addXpDelta = delta;
+			if (this._totalXp - addXpDelta < 0)
 			{
-				addXpdetal = this._totalXp;
+				addXpDelta = this._totalXp;
 			}
-			if (itemInvenory._fusionXp + addXpdetal > fusionData._needXp)
+			if (itemInventory._fusionXp + addXpDelta > fusionData._needXp)
 			{
-				addXpdetal = fusionData._needXp - itemInvenory._fusionXp;
+				addXpDelta = fusionData._needXp - itemInventory._fusionXp;
 			}
-			this._totalXp -= addXpdetal;
-			itemInvenory._fusionXp += addXpdetal;
-			if (itemInvenory._fusionXp >= fusionData._needXp)
+			this._totalXp -= addXpDelta;
+			itemInventory._fusionXp += addXpDelta;
+			if (itemInventory._fusionXp >= fusionData._needXp)
 			{
-				if (itemInvenory.IsCanFusion())
+				if (itemInventory.IsCanFusion())
 				{
-					itemInvenory._fusionXp -= fusionData._needXp;
-					itemInvenory._fusionLevel++;
-					fusionData = DataManager.Instance.GetFusionData(itemInvenory);
-					detal = fusionData._needXp / 10;
+					itemInventory._fusionXp -= fusionData._needXp;
+					itemInventory._fusionLevel++;
+					fusionData = DataManager.Instance.GetFusionData(itemInventory);
+					delta = fusionData._needXp / 10;
 				}
 				else
 				{
-					itemInvenory._fusionXp = fusionData._needXp;
+					itemInventory._fusionXp = fusionData._needXp;
 					yield break;
 				}
 			}
@@ -698,15 +697,15 @@ public class UIFusion : MonoBehaviour
 		{
 			while (enumerator.MoveNext())
 			{
-				UIInventoryItem current = enumerator.Current;
-				ItemInventory observedItem = current.ObservedItem;
+				UIInventoryItem materialItem = enumerator.Current;
+				ItemInventory observedItem = materialItem.ObservedItem;
 				FusionData fusionData = DataManager.Instance.GetFusionData(observedItem);
 				totalXp += Convert.ToInt32(fusionData._outputXp * observedItem.ItemData._defaultXp);
 			}
 		}
-		FusionData fusionData2 = DataManager.Instance.GetFusionData(fusionItem);
+		FusionData targetFusionData = DataManager.Instance.GetFusionData(fusionItem);
 		float fusionFactor = DataManager.Instance._upgradeConfigData.GetFusionFactor(fusionItem.ItemData._part);
-		totalSc += (int)(totalXp * fusionData2._needSc * fusionFactor);
+		totalSc += (int)(totalXp * targetFusionData._needSc * fusionFactor);
 		fusionInfo.text = totalXp.ToString();
 		fusionInfo2.text = totalSc.ToString();
 		// selectedInfo is optional. This screen passes null, so only a caller that shows a
@@ -724,13 +723,13 @@ public class UIFusion : MonoBehaviour
 	public void PreSendFusionRequest(ArrayList fusionList, int fusionPos)
 	{
 		this._isFusing = true;
-		this._send_fusionLis = fusionList;
+		this._send_fusionList = fusionList;
 		this._send_fusionPos = fusionPos;
 		ConnectManager.Instance.RegisterHandler(new ConnectManager.sourceAPIDelegate(this.DoSendFusionRequest), true);
 	}
 	public void DoSendFusionRequest()
 	{
-		this.SendFusionRequest(this._send_fusionLis, this._send_fusionPos);
+		this.SendFusionRequest(this._send_fusionList, this._send_fusionPos);
 	}
 	public void SendFusionRequest(ArrayList posList, int fusionPos)
 	{
@@ -738,13 +737,13 @@ public class UIFusion : MonoBehaviour
 		hashtable.Add("messageType", "fusion");
 		hashtable.Add("op_type", "do_fusion");
 		hashtable.Add("FusionItemPos", fusionPos);
-		hashtable.Add("MaterialItemPosList", this._send_fusionLis);
+		hashtable.Add("MaterialItemPosList", this._send_fusionList);
 		if (TournamentManager.Instance.IsInTournament(TournamentTypes.Normal, ActionTypes.FUSION))
 		{
 			hashtable.Add("vp_action", "FUSION");
 		}
-		string placeholder = EW3Json.jsonEncode(hashtable);
-		Utils.CustomGameServerMessage(placeholder, GameManager.Instance.CGSID, new CustomGameServerMessageMessage.OnResponse(this.OnFusionResponse));
+		string message = EW3Json.jsonEncode(hashtable);
+		Utils.CustomGameServerMessage(message, GameManager.Instance.CGSID, new CustomGameServerMessageMessage.OnResponse(this.OnFusionResponse));
 	}
 	public void PreSendFusionRequest_tutorial(int fusionPos)
 	{
@@ -761,8 +760,8 @@ public class UIFusion : MonoBehaviour
 		hashtable.Add("messageType", "fusion");
 		hashtable.Add("op_type", "do_tutorial");
 		hashtable.Add("FusionItemPos", fusionPos);
-		string placeholder = EW3Json.jsonEncode(hashtable);
-		Utils.CustomGameServerMessage(placeholder, GameManager.Instance.CGSID, new CustomGameServerMessageMessage.OnResponse(this.OnFusionResponse_tutorial));
+		string message = EW3Json.jsonEncode(hashtable);
+		Utils.CustomGameServerMessage(message, GameManager.Instance.CGSID, new CustomGameServerMessageMessage.OnResponse(this.OnFusionResponse_tutorial));
 	}
 	/// <summary>
 	/// The tutorial fusion ends the tutorial both on success and on a known server error. This way
@@ -780,10 +779,10 @@ public class UIFusion : MonoBehaviour
 				ArrayList arrayList = (ArrayList)hashtable["items"];
 				if (arrayList != null)
 				{
-					foreach (Hashtable hashtable2 in arrayList)
+					foreach (Hashtable itemJson in arrayList)
 					{
 						this._fusionItemInventory = new ItemInventory();
-						this._fusionItemInventory.LoadFromJson(hashtable2);
+						this._fusionItemInventory.LoadFromJson(itemJson);
 					}
 				}
 			}
@@ -792,15 +791,15 @@ public class UIFusion : MonoBehaviour
 		}
 		else
 		{
-			string cGSErrorCode = Utils.GetCGSErrorCode(cgsmm.response.payload);
-			if (string.IsNullOrEmpty(cGSErrorCode))
+			string errorCode = Utils.GetCGSErrorCode(cgsmm.response.payload);
+			if (string.IsNullOrEmpty(errorCode))
 			{
 				ConnectManager.Instance.SendACK(new ConnectManager.sourceAPIDelegate(this.DoSendFusionRequest_tutorial), false, "99999", cgsmm.response.errorType.ToString(), cgsmm.response.description);
 			}
 			else
 			{
-				ConnectManager.Instance.SendACK(new ConnectManager.sourceAPIDelegate(this.DoSendFusionRequest_tutorial), true, cGSErrorCode, cgsmm.response.errorType.ToString(), cgsmm.response.description);
-				UIMessageBoxManager.Instance.ShowCGSErrorMessageBox(cGSErrorCode, null);
+				ConnectManager.Instance.SendACK(new ConnectManager.sourceAPIDelegate(this.DoSendFusionRequest_tutorial), true, errorCode, cgsmm.response.errorType.ToString(), cgsmm.response.description);
+				UIMessageBoxManager.Instance.ShowCGSErrorMessageBox(errorCode, null);
 				TutorialTownManager.Instance.TryFinishTutorialTown(TutorialTownManager._town_fusion_60);
 				TutorialTownManager.Instance.SaveAfterCompleteTutorial();
 			}
@@ -827,10 +826,10 @@ public class UIFusion : MonoBehaviour
 			}
 			if (hashtable["xp_sum"] != null)
 			{
-				int num = (int)((double)hashtable["xp_sum"]);
-				if (num != this._totalXp)
+				int xpSum = (int)((double)hashtable["xp_sum"]);
+				if (xpSum != this._totalXp)
 				{
-					this._totalXp = num;
+					this._totalXp = xpSum;
 				}
 			}
 			if (hashtable["hc_current"] != null)
@@ -841,12 +840,12 @@ public class UIFusion : MonoBehaviour
 			}
 			if (hashtable["sc_current"] != null)
 			{
-				int num2 = (int)((double)hashtable["sc_current"]);
+				int scCurrent = (int)((double)hashtable["sc_current"]);
 				// The coin amount spent is the difference between the local balance and the server
 				// balance, tracked before the local value is replaced.
-				int sainkCount = accountProfile.SoftCurrency - num2;
-				KontagentManager.Instance.TrackECO("SC_SINK", "Fusion", this._currentItem.ObservedItem.ItemData._kontagentId, new int?(sainkCount), null);
-				accountProfile.SoftCurrency = num2;
+				int sinkCount = accountProfile.SoftCurrency - scCurrent;
+				KontagentManager.Instance.TrackECO("SC_SINK", "Fusion", this._currentItem.ObservedItem.ItemData._kontagentId, new int?(sinkCount), null);
+				accountProfile.SoftCurrency = scCurrent;
 				UIInventory._refreshHcAndSc = true;
 				SoundManager.Instance.PlaySoundEffect("money_loot");
 			}
@@ -857,10 +856,10 @@ public class UIFusion : MonoBehaviour
 				if (arrayList != null)
 				{
 					// Only the last entry of "items" is kept as the fused item's result.
-					foreach (Hashtable hashtable2 in arrayList)
+					foreach (Hashtable itemJson in arrayList)
 					{
 						this._fusionItemInventory = new ItemInventory();
-						this._fusionItemInventory.LoadFromJson(hashtable2);
+						this._fusionItemInventory.LoadFromJson(itemJson);
 					}
 				}
 			}
@@ -869,8 +868,8 @@ public class UIFusion : MonoBehaviour
 		}
 		else
 		{
-			string cGSErrorCode = Utils.GetCGSErrorCode(cgsmm.response.payload);
-			if (string.IsNullOrEmpty(cGSErrorCode))
+			string errorCode = Utils.GetCGSErrorCode(cgsmm.response.payload);
+			if (string.IsNullOrEmpty(errorCode))
 			{
 				ConnectManager.Instance.SendACK(new ConnectManager.sourceAPIDelegate(this.DoSendFusionRequest), false, "99999", cgsmm.response.errorType.ToString(), cgsmm.response.description);
 			}
@@ -879,8 +878,8 @@ public class UIFusion : MonoBehaviour
 				// The refused request is over: the fusion button and the back key work again.
 				this._isFusing = false;
 				this._blockBackKey = false;
-				ConnectManager.Instance.SendACK(new ConnectManager.sourceAPIDelegate(this.DoSendFusionRequest), true, cGSErrorCode, cgsmm.response.errorType.ToString(), cgsmm.response.description);
-				UIMessageBoxManager.Instance.ShowCGSErrorMessageBox(cGSErrorCode, null);
+				ConnectManager.Instance.SendACK(new ConnectManager.sourceAPIDelegate(this.DoSendFusionRequest), true, errorCode, cgsmm.response.errorType.ToString(), cgsmm.response.description);
+				UIMessageBoxManager.Instance.ShowCGSErrorMessageBox(errorCode, null);
 				GluonManager.Instance.DownloadInventoryAttributes();
 			}
 		}
@@ -954,8 +953,8 @@ public class UIFusion : MonoBehaviour
 		GameObject[] tutorialTips = this._tutorialTips;
 		for (int i = 0; i < tutorialTips.Length; i++)
 		{
-			GameObject gameObject = tutorialTips[i];
-			gameObject.SetActive(false);
+			GameObject tip = tutorialTips[i];
+			tip.SetActive(false);
 		}
 		this._tutorialColliderMask.SetActive(false);
 		this._backArrow.SetActive(false);
