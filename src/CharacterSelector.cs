@@ -167,14 +167,14 @@ public class CharacterSelector : MonoBehaviour
         // plus one.
         for (int i = 0; i < 3; ++i)
         {
-            GameObject obj = CharacterAssembler.Singleton.AssembleCharacterWithoutAI(defaultRoleLabels[i]);
-            obj.transform.parent = stage_3_axis.FindChild("Dummy00"+(i+1).ToString());
-            obj.transform.localPosition = Vector3.zero;
-            obj.transform.localRotation = Quaternion.identity;
-            AvatarController avatar = obj.GetComponent<AvatarController>();
+            GameObject roleModel = CharacterAssembler.Singleton.AssembleCharacterWithoutAI(defaultRoleLabels[i]);
+            roleModel.transform.parent = stage_3_axis.FindChild("Dummy00"+(i+1).ToString());
+            roleModel.transform.localPosition = Vector3.zero;
+            roleModel.transform.localRotation = Quaternion.identity;
+            AvatarController avatar = roleModel.GetComponent<AvatarController>();
             avatar.Init(String.Empty, String.Empty, i);
-            _defaultRoles[i] = obj;
-            _roleAnimators[i] = obj.GetComponent<LoginCharAnimation>();
+            _defaultRoles[i] = roleModel;
+            _roleAnimators[i] = roleModel.GetComponent<LoginCharAnimation>();
         }
     }
 
@@ -566,8 +566,8 @@ public class CharacterSelector : MonoBehaviour
         // destroyed.
         foreach (var equipmentObj in equipments)
         {
-            var equipments1 = equipmentObj.GetComponentsInChildren<EWEquipmentsBase>();
-            assembledEquipments.AddRange(equipments1);
+            var parts = equipmentObj.GetComponentsInChildren<EWEquipmentsBase>();
+            assembledEquipments.AddRange(parts);
             Destroy(equipmentObj);
         }
 
