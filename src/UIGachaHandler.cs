@@ -930,9 +930,9 @@ public class UIGachaHandler : MonoBehaviour, CGSCallback
         ArrayList itemList = (ArrayList)msg.getValue("items");
         _gachaInventory.ChangeItems(itemList, false, true);
         
-        ArrayList result1 =(ArrayList)msg.getValue("result");
+        ArrayList results =(ArrayList)msg.getValue("result");
         // Soft currency gained from the draw is reported as a source only when positive.
-        int SCChange = _gachaInventory.resetForGacha(result1);
+        int SCChange = _gachaInventory.resetForGacha(results);
         if (SCChange > 0)
             KontagentManager.Instance.TrackECO("SC_SOURCE", null, _gachaItem._kontagentId, SCChange);
 
@@ -941,7 +941,7 @@ public class UIGachaHandler : MonoBehaviour, CGSCallback
 
         if (_isOpneAll)
         {
-            KontagentManager.Instance.TrackGachaReward(_gachaItem._kontagentId, true, result1.Count, _gachaInventory, isGoldenHit);
+            KontagentManager.Instance.TrackGachaReward(_gachaItem._kontagentId, true, results.Count, _gachaInventory, isGoldenHit);
         }
         else
         {
@@ -976,8 +976,8 @@ public class UIGachaHandler : MonoBehaviour, CGSCallback
 
         // One result means the single-draw price was paid. Anything else is reported with the
         // ten-draw type and cost.
-        bool isToken = result1.Count == 1 ? _costType1 == TYPE_TOKEN : _costType10 == TYPE_TOKEN;
-        int cost = result1.Count == 1 ? _cost1 : _cost10;
+        bool isToken = results.Count == 1 ? _costType1 == TYPE_TOKEN : _costType10 == TYPE_TOKEN;
+        int cost = results.Count == 1 ? _cost1 : _cost10;
 
         if (!_isOpneAll)
         {
@@ -986,7 +986,7 @@ public class UIGachaHandler : MonoBehaviour, CGSCallback
        
         if (!_isOpneAll)
         {
-            if (result1.Count == 1)
+            if (results.Count == 1)
             {
                 if (_costType1 == TYPE_HC)
                 {
