@@ -267,10 +267,10 @@ public class UIEnterLevel : MonoBehaviour
         // prevents starting before the cost is known.
         EnergyManager.Instance.GetLevelEnergyInfo(_levelName, OnGetEnergyInfo);
 
-        var local1 = Localization.instance.Get("IDS_GLUON_MSGBOX_RECONNECT_WAIT");
-        var local2 = Localization.instance.Get("IDS_GLUON_MSGBOX_RECONNECT_WAIT");
+        var text = Localization.instance.Get("IDS_GLUON_MSGBOX_RECONNECT_WAIT");
+        var title = Localization.instance.Get("IDS_GLUON_MSGBOX_RECONNECT_WAIT");
         // The waiting box stays up until OnGetEnergyInfo receives the energy reply.
-        _waitingScreen = UIMessageBoxManager.Instance.ShowMessageBox(local1, local2, MB_TYPE.MB_WAITING);
+        _waitingScreen = UIMessageBoxManager.Instance.ShowMessageBox(text, title, MB_TYPE.MB_WAITING);
         TowerManager.Instance.UpdateEnergyPoint();
 
         if (BackKeyManager.Instance)
@@ -430,15 +430,15 @@ public class UIEnterLevel : MonoBehaviour
                 // Vector3.down * -80 points up, so visible shields sit 80 units above the holder's
                 // origin.
                 shield.transform.localPosition = Vector3.right * (start + i * padding) + Vector3.down * -80.0f;
-                var temp = PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.GetLevelState(WorldMapController.LevelName, i);
+                var levelState = PlayerInfoManager.Singleton.AccountProfile.CurPlayerProfile.GetLevelState(WorldMapController.LevelName, i);
 
                 UITexture shieldScore = shield.transform.FindChild("Score").GetComponent<UITexture>();
                 // Score textures appear only for states at or above PSSSED. The rank value from
                 // ChangeToLeveRank is used directly as an index, so _resultTextures must hold an
                 // entry for every rank.
-                if (temp >= EW_LEVEL_STATE.PSSSED)
+                if (levelState >= EW_LEVEL_STATE.PSSSED)
                 {
-                    LEVEL_RANK rank = BattleSummary.ChangeToLeveRank(temp);
+                    LEVEL_RANK rank = BattleSummary.ChangeToLeveRank(levelState);
                     shieldScore.mainTexture = _resultTextures[(int)rank];
                     shieldScore.gameObject.SetActive(true);
                 }
