@@ -301,18 +301,18 @@ public class EndlessLevel : MonoBehaviour
                 // threshold.
                 data._speed = enemy._attributes[0];
                 data.HitPoint = (int)enemy._attributes[1];
-                data._physicalDamage = (float)enemy._attributes[2];
-                data._physicalResist = (float)enemy._attributes[3];
-                data._iceDamage = (float)enemy._attributes[4];
-                data._iceResist = (float)enemy._attributes[5];
-                data._fireDamage = (float)enemy._attributes[6];
-                data._fireResist = (float)enemy._attributes[7];
-                data._thunderDamage = (float)enemy._attributes[8];
-                data._thunderResist = (float)enemy._attributes[9];
-                data._poisonDamage = (float)enemy._attributes[10];
-                data._poisonResist = (float)enemy._attributes[11];
-                data._critRate = (float)enemy._attributes[12];
-                data._critDamage = (float)enemy._attributes[13];
+                data._physicalDamage = enemy._attributes[2];
+                data._physicalResist = enemy._attributes[3];
+                data._iceDamage = enemy._attributes[4];
+                data._iceResist = enemy._attributes[5];
+                data._fireDamage = enemy._attributes[6];
+                data._fireResist = enemy._attributes[7];
+                data._thunderDamage = enemy._attributes[8];
+                data._thunderResist = enemy._attributes[9];
+                data._poisonDamage = enemy._attributes[10];
+                data._poisonResist = enemy._attributes[11];
+                data._critRate = enemy._attributes[12];
+                data._critDamage = enemy._attributes[13];
                 data._thresholdMax = (int)enemy._attributes[14];
                 break;
             }

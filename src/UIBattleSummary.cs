@@ -83,7 +83,7 @@ public class UIBattleSummary : GestureProcessor
 
             _isNewCheckpointReached = BattleSummary.Instance.NewCheckpointReached;
                                     
-            int character = (int)PlayerInfoManager.Singleton.AccountProfile._curRole;
+            int character = PlayerInfoManager.Singleton.AccountProfile._curRole;
 
             if (_isNewCheckpointReached)
             {

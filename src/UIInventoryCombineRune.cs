@@ -386,7 +386,7 @@ public class UIInventoryCombineRune : MonoBehaviour
 		data.Add("inventoryPos", inventoryPos);
 		data.Add("costType", costType);
 		
-		string contentParam = (string)Zenmetor.Utils.EW3Json.jsonEncode(data);
+		string contentParam = Zenmetor.Utils.EW3Json.jsonEncode(data);
 		
 		Utils.CustomGameServerMessage(contentParam, GameManager.Instance.CGSID, OnUpgradeRuneResponse);
 	}

@@ -130,7 +130,7 @@ public class UILevelLootItem : MonoBehaviour
             _node_equipFrame.SetActive(true);
 
             // The rarity enum value indexes _colorSprites, so every rarity needs an entry there.
-            _bg_itemRarity.spriteName = UIGlobalSettings._colorSprites[(int)itemData._rareLevel];
+            _bg_itemRarity.spriteName = UIGlobalSettings._colorSprites[itemData._rareLevel];
             _bg_itemRarity.color = UIGlobalSettings.Instance.GetColorByEnum(itemData._rareLevel);
             _bg_itemRarity.gameObject.SetActive(true);           
             _lbl_desc.text = Localization.instance.Get(itemData._descriptionIds);
