@@ -464,7 +464,7 @@ public class UIFusion : MonoBehaviour
 	}
 	private void CreateParticle(ref GameObject particle, GameObject prefab, Transform parent)
 	{
-		particle = (UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject);
+		particle = UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
 		particle.transform.parent = parent;
 		particle.transform.localPosition = Vector3.zero;
 		particle.transform.localScale = Vector3.one;
@@ -844,7 +844,7 @@ public class UIFusion : MonoBehaviour
 				// The coin amount spent is the difference between the local balance and the server
 				// balance, tracked before the local value is replaced.
 				int sinkCount = accountProfile.SoftCurrency - scCurrent;
-				KontagentManager.Instance.TrackECO("SC_SINK", "Fusion", this._currentItem.ObservedItem.ItemData._kontagentId, new int?(sinkCount), null);
+				KontagentManager.Instance.TrackECO("SC_SINK", "Fusion", this._currentItem.ObservedItem.ItemData._kontagentId, sinkCount, null);
 				accountProfile.SoftCurrency = scCurrent;
 				UIInventory._refreshHcAndSc = true;
 				SoundManager.Instance.PlaySoundEffect("money_loot");
