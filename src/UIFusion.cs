@@ -12,7 +12,7 @@ using UnityEngine;
 public class UIFusion : MonoBehaviour
 {
 	public GameObject _blackMaskAll;
-	public GameObject[] _addButtons = new GameObject[6];
+	public GameObject[] _addButtons = new GameObject[UIInventory.MAX_FUSION_ITEMS];
 	public UITexture _currentTexture;
 	public UISprite _currentRareBg;
 	public GameObject _fusionButton;
@@ -26,9 +26,9 @@ public class UIFusion : MonoBehaviour
 	public float _rotateTime = 3f;
 	public float _rotateSpeed = 5f;
 	private float _rotTimer;
-	private UITexture[] _fusionTexture = new UITexture[6];
-	private GameObject[] _addIcons = new GameObject[6];
-	private UISprite[] _rareIcons = new UISprite[6];
+	private UITexture[] _fusionTexture = new UITexture[UIInventory.MAX_FUSION_ITEMS];
+	private GameObject[] _addIcons = new GameObject[UIInventory.MAX_FUSION_ITEMS];
+	private UISprite[] _rareIcons = new UISprite[UIInventory.MAX_FUSION_ITEMS];
 	private List<UIInventoryItem> _fusionItems = new List<UIInventoryItem>();
 	private int _totalXp;
 	private int _totalSc;
@@ -49,7 +49,7 @@ public class UIFusion : MonoBehaviour
 	private int _send_fusionPos;
 	private ArrayList _send_fusionList;
 	private ItemInventory _fusionItemInventory;
-	private GameObject[] _particleObjs = new GameObject[6];
+	private GameObject[] _particleObjs = new GameObject[UIInventory.MAX_FUSION_ITEMS];
 	private GameObject[] _particleOnFusionItem = new GameObject[2];
 	public GameObject _tutorialColliderMask;
 	public GameObject _backArrow;
@@ -120,7 +120,7 @@ public class UIFusion : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < UIInventory.MAX_FUSION_ITEMS; i++)
 		{
 			this._addButtons[i].GetComponent<UIButtonMessage>().target = base.gameObject;
 			this._addButtons[i].GetComponent<UIButtonMessage>().functionName = "OnClickAddButton";
@@ -141,7 +141,7 @@ public class UIFusion : MonoBehaviour
 			GameObject addButton = addButtons[i];
 			addButton.GetComponent<UIImageButton>().isEnabled = enable;
 		}
-		for (int j = 0; j < 6; j++)
+		for (int j = 0; j < UIInventory.MAX_FUSION_ITEMS; j++)
 		{
 			this._addIcons[j].GetComponent<UIAlphaFlash>().Flash(enable);
 		}
@@ -231,7 +231,7 @@ public class UIFusion : MonoBehaviour
 	public void UpdateAddButton()
 	{
 		UIFusion.UpdateTexture(this._fusionTexture, this._addIcons, this._fusionItems);
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < UIInventory.MAX_FUSION_ITEMS; i++)
 		{
 			if (i < this._fusionItems.Count)
 			{
@@ -368,7 +368,7 @@ public class UIFusion : MonoBehaviour
 	/// </summary>
 	public static void UpdateTexture(UITexture[] textureList, GameObject[] iconList, List<UIInventoryItem> itemList)
 	{
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < UIInventory.MAX_FUSION_ITEMS; i++)
 		{
 			UIUtils.UnloadTexture(textureList[i]);
 		}
@@ -383,7 +383,7 @@ public class UIFusion : MonoBehaviour
 				slot++;
 			}
 		}
-		for (int j = 0; j < 6; j++)
+		for (int j = 0; j < UIInventory.MAX_FUSION_ITEMS; j++)
 		{
 			iconList[j].SetActive(j >= itemList.Count);
 		}
@@ -438,7 +438,7 @@ public class UIFusion : MonoBehaviour
 	}
 	private void FusionBeginParticles()
 	{
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < UIInventory.MAX_FUSION_ITEMS; i++)
 		{
 			this.CreateParticle(ref this._particleObjs[i], this._particlePrefabs[0], this._fusionTexture[i].transform);
 		}
@@ -450,7 +450,7 @@ public class UIFusion : MonoBehaviour
 	/// </summary>
 	private IEnumerator FusionEndParticles()
 	{
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < UIInventory.MAX_FUSION_ITEMS; i++)
 		{
 			if (this._particleObjs[i] != null)
 			{
@@ -485,7 +485,7 @@ public class UIFusion : MonoBehaviour
 	private IEnumerator DelayDestroyParticle(float time)
 	{
 		yield return new WaitForSeconds(time);
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < UIInventory.MAX_FUSION_ITEMS; i++)
 		{
 			if (this._particleObjs[i] != null)
 			{
