@@ -402,12 +402,12 @@ public class UIFusion : MonoBehaviour
 		}
 		else if (accountProfile.SoftCurrency >= this._totalSc)
 		{
-			ArrayList arrayList = new ArrayList();
+			ArrayList materialPositions = new ArrayList();
 			foreach (UIInventoryItem fusionItem in this._fusionItems)
 			{
-				arrayList.Add(fusionItem.ObservedItem._inventoryPos);
+				materialPositions.Add(fusionItem.ObservedItem._inventoryPos);
 			}
-			this.PreSendFusionRequest(arrayList, this._currentItem.ObservedItem._inventoryPos);
+			this.PreSendFusionRequest(materialPositions, this._currentItem.ObservedItem._inventoryPos);
 		}
 		else
 		{
@@ -733,16 +733,16 @@ public class UIFusion : MonoBehaviour
 	}
 	public void SendFusionRequest(ArrayList posList, int fusionPos)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("messageType", "fusion");
-		hashtable.Add("op_type", "do_fusion");
-		hashtable.Add("FusionItemPos", fusionPos);
-		hashtable.Add("MaterialItemPosList", this._send_fusionList);
+		Hashtable request = new Hashtable();
+		request.Add("messageType", "fusion");
+		request.Add("op_type", "do_fusion");
+		request.Add("FusionItemPos", fusionPos);
+		request.Add("MaterialItemPosList", this._send_fusionList);
 		if (TournamentManager.Instance.IsInTournament(TournamentTypes.Normal, ActionTypes.FUSION))
 		{
-			hashtable.Add("vp_action", "FUSION");
+			request.Add("vp_action", "FUSION");
 		}
-		string message = EW3Json.jsonEncode(hashtable);
+		string message = EW3Json.jsonEncode(request);
 		Utils.CustomGameServerMessage(message, GameManager.Instance.CGSID, new CustomGameServerMessageMessage.OnResponse(this.OnFusionResponse));
 	}
 	public void PreSendFusionRequest_tutorial(int fusionPos)
@@ -756,11 +756,11 @@ public class UIFusion : MonoBehaviour
 	}
 	public void SendFusionRequest_tutorial(int fusionPos)
 	{
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("messageType", "fusion");
-		hashtable.Add("op_type", "do_tutorial");
-		hashtable.Add("FusionItemPos", fusionPos);
-		string message = EW3Json.jsonEncode(hashtable);
+		Hashtable request = new Hashtable();
+		request.Add("messageType", "fusion");
+		request.Add("op_type", "do_tutorial");
+		request.Add("FusionItemPos", fusionPos);
+		string message = EW3Json.jsonEncode(request);
 		Utils.CustomGameServerMessage(message, GameManager.Instance.CGSID, new CustomGameServerMessageMessage.OnResponse(this.OnFusionResponse_tutorial));
 	}
 	/// <summary>
@@ -773,13 +773,13 @@ public class UIFusion : MonoBehaviour
 		{
 			ConnectManager.Instance.SendACK(new ConnectManager.sourceAPIDelegate(this.DoSendFusionRequest_tutorial), true, string.Empty, string.Empty, string.Empty);
 			this.RealDoFusion();
-			Hashtable hashtable = (Hashtable)EW3Json.jsonDecode(cgsmm.response.payload.ToString());
-			if (hashtable["items"] != null)
+			Hashtable reply = (Hashtable)EW3Json.jsonDecode(cgsmm.response.payload.ToString());
+			if (reply["items"] != null)
 			{
-				ArrayList arrayList = (ArrayList)hashtable["items"];
-				if (arrayList != null)
+				ArrayList items = (ArrayList)reply["items"];
+				if (items != null)
 				{
-					foreach (Hashtable itemJson in arrayList)
+					foreach (Hashtable itemJson in items)
 					{
 						this._fusionItemInventory = new ItemInventory();
 						this._fusionItemInventory.LoadFromJson(itemJson);
@@ -818,29 +818,29 @@ public class UIFusion : MonoBehaviour
 			ConnectManager.Instance.SendACK(new ConnectManager.sourceAPIDelegate(this.DoSendFusionRequest), true, string.Empty, string.Empty, string.Empty);
 			this.RealDoFusion();
 			AccountProfile accountProfile = PlayerInfoManager.Singleton.AccountProfile;
-			Hashtable hashtable = (Hashtable)EW3Json.jsonDecode(cgsmm.response.payload.ToString());
-			PlayerInfoManager.Singleton.AccountProfile._playerGS[PlayerInfoManager.Singleton.AccountProfile._curRole] = (int)((double)hashtable["gs"]);
+			Hashtable reply = (Hashtable)EW3Json.jsonDecode(cgsmm.response.payload.ToString());
+			PlayerInfoManager.Singleton.AccountProfile._playerGS[PlayerInfoManager.Singleton.AccountProfile._curRole] = (int)((double)reply["gs"]);
 			if (Properties.IsBuildGoogle() && PlayGameServices.IsPlayServicesSupportedOnDevice())
 			{
 				PlayGameServices.SubmitScore("EW3_TOTAL_GEAR_SCORE", PlayerInfoManager.Singleton.LocalPlayerInfo.GetTotalGS());
 			}
-			if (hashtable["xp_sum"] != null)
+			if (reply["xp_sum"] != null)
 			{
-				int xpSum = (int)((double)hashtable["xp_sum"]);
+				int xpSum = (int)((double)reply["xp_sum"]);
 				if (xpSum != this._totalXp)
 				{
 					this._totalXp = xpSum;
 				}
 			}
-			if (hashtable["hc_current"] != null)
+			if (reply["hc_current"] != null)
 			{
-				accountProfile.HardCurrency = (int)((double)hashtable["hc_current"]);
+				accountProfile.HardCurrency = (int)((double)reply["hc_current"]);
 				UIInventory._refreshHcAndSc = true;
 				TieredSpenderHcManager.Instance.CheckTieredSpenderHcState();
 			}
-			if (hashtable["sc_current"] != null)
+			if (reply["sc_current"] != null)
 			{
-				int scCurrent = (int)((double)hashtable["sc_current"]);
+				int scCurrent = (int)((double)reply["sc_current"]);
 				// The coin amount spent is the difference between the local balance and the server
 				// balance, tracked before the local value is replaced.
 				int sinkCount = accountProfile.SoftCurrency - scCurrent;
@@ -849,14 +849,14 @@ public class UIFusion : MonoBehaviour
 				UIInventory._refreshHcAndSc = true;
 				SoundManager.Instance.PlaySoundEffect("money_loot");
 			}
-			GameManager.Instance.HandleTournamentVp(hashtable, true);
-			if (hashtable["items"] != null)
+			GameManager.Instance.HandleTournamentVp(reply, true);
+			if (reply["items"] != null)
 			{
-				ArrayList arrayList = (ArrayList)hashtable["items"];
-				if (arrayList != null)
+				ArrayList items = (ArrayList)reply["items"];
+				if (items != null)
 				{
 					// Only the last entry of "items" is kept as the fused item's result.
-					foreach (Hashtable itemJson in arrayList)
+					foreach (Hashtable itemJson in items)
 					{
 						this._fusionItemInventory = new ItemInventory();
 						this._fusionItemInventory.LoadFromJson(itemJson);
