@@ -178,7 +178,7 @@ public class UITownHome : MonoBehaviour
 			{
                 // Adds a press scale of 1.2 with no tween to these named buttons. Hover keeps them
                 // at their normal size.
-                UIButtonScale buttonScale = alllTrans[i].gameObject.AddComponent<UIButtonScale>() as UIButtonScale;
+                UIButtonScale buttonScale = alllTrans[i].gameObject.AddComponent<UIButtonScale>();
                 buttonScale.hover = Vector3.one;
                 buttonScale.pressed = new Vector3(1.2f, 1.2f, 1.2f);
                 buttonScale.duration = 0;
@@ -1283,7 +1283,7 @@ public class UITownHome : MonoBehaviour
 		{
 			_townTips[index].SetActive(true);
 		}
-		if((bool)BackKeyManager.Instance)
+		if(BackKeyManager.Instance)
 		{
 			BackKeyManager.Instance.Push(this, gameObject ,OnCloseTips ,MethodBase.GetCurrentMethod().Name, new StackFrame(0, true).GetFileLineNumber());
 		}
@@ -1296,7 +1296,7 @@ public class UITownHome : MonoBehaviour
 			tip.SetActive(false);
 		}
 		
-		if((bool)BackKeyManager.Instance)
+		if(BackKeyManager.Instance)
 		{
 			BackKeyManager.Instance.Pop();
 		}
