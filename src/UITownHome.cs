@@ -1094,9 +1094,9 @@ public class UITownHome : MonoBehaviour
 	{
 		// Completed quests take priority. While any are completed, the new-quest number stays
 		// hidden.
-		int num = QuestManager.instance.GetCompletedQuestCount();
+		int questCount = QuestManager.instance.GetCompletedQuestCount();
 		
-		if (num > 0)
+		if (questCount > 0)
 		{
 			questCompletedBG.SetActive(true);
 			
@@ -1107,14 +1107,14 @@ public class UITownHome : MonoBehaviour
 		{
 			questCompletedBG.SetActive(false);
 			
-			num = QuestManager.instance.GetNewQuestCount();
+			questCount = QuestManager.instance.GetNewQuestCount();
 			
-			labelNewQuestCount.gameObject.SetActive(num > 0);
-			questNumberBG.SetActive(num > 0);
+			labelNewQuestCount.gameObject.SetActive(questCount > 0);
+			questNumberBG.SetActive(questCount > 0);
 			
-			if (num > 0)
+			if (questCount > 0)
 			{
-				labelNewQuestCount.text = num.ToString();
+				labelNewQuestCount.text = questCount.ToString();
 			}
 		}
 	}
