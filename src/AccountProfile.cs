@@ -488,13 +488,12 @@ public class AccountProfile
         list.Clear();
         if (sourceHt == null || sourceHt.Count == 0)
             return;
-        Hashtable ht = sourceHt as Hashtable;
         // convert questID-QuestProgress pair Hashtable (jsonDecode) 
         // to quest progress list
-        foreach (object key in ht.Keys)
+        foreach (object key in sourceHt.Keys)
         {
             int idx = 0;
-            ArrayList quest = ht[key] as ArrayList;
+            ArrayList quest = sourceHt[key] as ArrayList;
 
             QuestProgress qp = new QuestProgress();
 
@@ -891,8 +890,7 @@ public class AccountProfile
 
         dataTable["_giftInformation"] = _giftInformation;
 
-        string dataString = EW3Json.jsonEncode(dataTable);
-        return dataString;
+        return EW3Json.jsonEncode(dataTable);
     }
     /// <summary>
     /// Same silent catch as the server loader. The eight fields up to _haveReviveWithFree are
@@ -991,7 +989,7 @@ public class AccountProfile
         foreach (string element in list)
         {
             SaveObject row = new SaveObject();
-            row["value"] = (SaveValue)element;
+            row["value"] = element;
             rootArray.Add(row);
         }
         saveObject[name] = rootArray;
@@ -1015,7 +1013,7 @@ public class AccountProfile
         foreach (int element in list)
         {
             SaveObject row = new SaveObject();
-            row["value"] = (SaveValue)element;
+            row["value"] = element;
             rootArray.Add(row);
         }
         saveObject[name] = rootArray;
