@@ -380,8 +380,8 @@ public static partial class UIViews
 		evolution.buttonBuyAll.transform.parent = evolution.discountBtnBuyAll.transform;
 		Button(evolution.buttonBuyAll.gameObject, evoPanel, "OnBtnClickedBuyAll");
 		Button(evolution.buttonEvolve, evoPanel, "OnButtonEvolutionClick");
-		foreach (Component w in new Component[] { evolution.buyMaterialIcon, evolution.buyMaterialName, evolution.buyMaterialDescription, evolution.buyMaterialAmount, evolution.buyMaterialBG, evolution.btnGoToLevel, evolution.nodeSingleNormalPrice.transform, evolution.nodeSingleDiscountPrice.transform, evolution.nodeSingleDiscount.transform })
-			w.transform.parent = evolution.buyMaterialPanel.transform;
+		foreach (Component widget in new Component[] { evolution.buyMaterialIcon, evolution.buyMaterialName, evolution.buyMaterialDescription, evolution.buyMaterialAmount, evolution.buyMaterialBG, evolution.btnGoToLevel, evolution.nodeSingleNormalPrice.transform, evolution.nodeSingleDiscountPrice.transform, evolution.nodeSingleDiscount.transform })
+			widget.transform.parent = evolution.buyMaterialPanel.transform;
 		Button(evolution.btnGoToLevel.gameObject, evoPanel, "OnButtonGoToLevelClick");
 		Button(Child(evolution.buyMaterialPanel, "Buy"), evoPanel, "OnButtonBuyMissingMaterialClick");
 		Button(Child(evolution.buyMaterialPanel, "Cancel"), evoPanel, "OnButtonCancelBuyMissingMaterialClick");
@@ -390,13 +390,13 @@ public static partial class UIViews
 		inventory._combineRune = combine;
 		Fill(combine);
 		Buttons(combine._hcButton.gameObject, combine._scButton.gameObject, combine._successConfirmButton.gameObject, combine._failedConfirmButton.gameObject, combine._failedMakeOfferingButton.gameObject);
-		foreach (Component w in new Component[] { combine._leftAtt, combine._leftCount, combine._leftBG, combine._leftIcon, combine._rightAtt, combine._rightCount, combine._rightBG, combine._rightIcon, combine._hcButton, combine._hcNeeded, combine._hcTips, combine._scButton, combine._scNeeded, combine._scTips, combine._combineEffect.transform })
-			w.transform.parent = combine._combineRunePanel.transform;
+		foreach (Component widget in new Component[] { combine._leftAtt, combine._leftCount, combine._leftBG, combine._leftIcon, combine._rightAtt, combine._rightCount, combine._rightBG, combine._rightIcon, combine._hcButton, combine._hcNeeded, combine._hcTips, combine._scButton, combine._scNeeded, combine._scTips, combine._combineEffect.transform })
+			widget.transform.parent = combine._combineRunePanel.transform;
 		Button(Child(combine._combineRunePanel, "Close"), combinePanel, "OnClickClose");
-		foreach (Component w in new Component[] { combine._successRuneName, combine._successRuneIcon, combine._successRuneBG, combine._successRuneAtt, combine._successConfirmButton })
-			w.transform.parent = combine._combineRuneSuccessPanel.transform;
-		foreach (Component w in new Component[] { combine._failedTips, combine._failedTokenIcon, combine._failedConfirmButton, combine._failedMakeOfferingButton })
-			w.transform.parent = combine._combineRuneFailedPanel.transform;
+		foreach (Component widget in new Component[] { combine._successRuneName, combine._successRuneIcon, combine._successRuneBG, combine._successRuneAtt, combine._successConfirmButton })
+			widget.transform.parent = combine._combineRuneSuccessPanel.transform;
+		foreach (Component widget in new Component[] { combine._failedTips, combine._failedTokenIcon, combine._failedConfirmButton, combine._failedMakeOfferingButton })
+			widget.transform.parent = combine._combineRuneFailedPanel.transform;
 		inventory._detailPanel = Child(ui, "Detail", typeof(UIInventoryDetail)).GetComponent<UIInventoryDetail>();
 		Fill(inventory._detailPanel);
 		ItemDetail(inventory._detailPanel);
@@ -434,7 +434,7 @@ public static partial class UIViews
 		Child(handler.list1_node, "Grid", typeof(UIGrid));
 		Child(handler.list10_node, "Grid", typeof(UIGrid));
 		handler._openAll.transform.parent = handler._buyAll.transform;
-		foreach (Component w in new Component[] { handler._buyAllCount, handler._buyAllText, handler._buyAllIcon }) w.transform.parent = handler._buyAll.transform;
+		foreach (Component widget in new Component[] { handler._buyAllCount, handler._buyAllText, handler._buyAllIcon }) widget.transform.parent = handler._buyAll.transform;
 		Button(handler._backBtn.gameObject, page, "OnClickBack");
 		Button(handler._open1.gameObject, page, "OnOpen1");
 		Button(handler._open10.gameObject, page, "OnOpen10");
